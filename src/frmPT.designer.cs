@@ -1,0 +1,10 @@
+using Foundation;
+using AppKit;
+
+namespace GalroVex
+{
+	[Register ("frmPT")]
+	partial class FrmPT
+	{
+	}
+}
