@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.IO;
-using System.Data.SqlClient;
 using Nevron.Nov.Text;
 using Nevron.Nov.Text.Formats;
 using Nevron.Nov.Graphics;
@@ -18,7 +17,7 @@ using Mono.Data.Sqlite;
 
 namespace GalroVex
 {
-    public static class ModMain2
+    public static partial class ModMain2
     {
         internal static void CheckMatch(Rubric sm)
         {

@@ -5,7 +5,6 @@ using ObjCRuntime;
 using CoreGraphics;
 using System.Drawing;
 using Nevron.Nov.Chart;
-using VisionForms;
 
 
 using Nevron.Nov.DataFormats.Rtf;

@@ -6,7 +6,6 @@ using ObjCRuntime;
 using CoreGraphics;
 using System.Drawing;
 using Nevron.Nov.Chart;
-using VisionForms;
 
 
 using Nevron.Nov.DataFormats.Rtf;

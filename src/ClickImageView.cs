@@ -7,7 +7,6 @@ using Nevron.Nov.Graphics;
 using Nevron.Nov.Text;
 using Nevron.Nov.UI;
 using Nevron.Nov.Widgets;
-using DRAVIRIOAnonymous;
 
 namespace GalroVex
 {

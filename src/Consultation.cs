@@ -8,7 +8,6 @@ using Mono.Data.Sqlite;
 using Nevron.Nov.Graphics.Imaging;
 using Nevron.Nov.DataFormats;
 using Nevron.Nov.Dom;
-using Nevron.Nov.Demos.Charting;
 using Nevron.Nov.Text;
 using Nevron.Nov.Table;
 using Nevron.Nov.Editors;

@@ -9,7 +9,6 @@ using static GalroVex.ModLoadSave;
 using static GalroVex.ModLocal;
 using static GalroVex.ModMain;
 using static GalroVex.ModRepNotes;
-using static GalroVex.ModUppy;
 
 namespace GalroVex
 {

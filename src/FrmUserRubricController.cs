@@ -5,10 +5,7 @@ using System;
 using static GalroVex.ModDeclare;
 using static GalroVex.ModLocal;
 using static GalroVex.ModMain;
-using static GalroVex.ModPacting;
 using static GalroVex.ModUser;
-using static GalroVex.ModUserRemPath;
-using static GalroVex.ModUppy;
 
 namespace GalroVex
 {

@@ -2,8 +2,6 @@ using System;
 using AppKit;
 using CoreGraphics;
 using Foundation;
-using DRAVIRIO_Vision_Support;
-using DRAVIRIOModule;
 
 namespace GalroVex
 {

@@ -6,7 +6,6 @@ using Foundation;
 using AppKit;
 using CoreGraphics;
 using Mono.Data.Sqlite;
-using Microsoft.Win32;
 using System.Text;
 using System.Data.Common;
 using System.IO.Compression;
@@ -19,48 +18,6 @@ namespace GalroVex
 {
 	public partial class MainWindow : NSWindow
 	{
-		#region properties
-
-		/// <summary>    
-		/// Contains all the books and chapters
-		/// </summary>
-		internal BookListView vwBookView;
-		
-		/// <summary>
-		/// The search and file panel, Represents the top panel to the left of the display
-		/// </summary>
-		internal CVPanel tb;
-
-		/// <summary>
-		/// The repertory view holder, in the middle panel, top half
-		/// </summary>
-		internal RepDisplayView rdv;
-		
-		/// <summary>
-		/// The Quick Rep view holder, in the middle panel, top half
-		/// </summary>
-		internal QRepView pnlQRep;
-
-		/// <summary>
-		/// The hierachical view, in the middle panel, top half
-		/// </summary>
-		internal HierView rhv;
-		
-		/// <summary>
-		/// The Repertput view slider on the right of the display, movers it up a full screen at a time
-		/// </summary>
-		internal VisionSlider sl1;
-		
-		/// <summary>
-		/// The Hierarchic view slider on the right of the Repertory, middle, top screen
-		/// </summary>
-		internal VisionSlider sl2;
-		
-		/// <summary>
-		/// The array of Rubrics that are bieng displayed on the middle, top screen, Rep view
-		/// </summary>
-		internal Rubric[] lRubric;
-		#endregion
 
 		#region methods
 		internal void SaveCase(bool bTemp, string sFilename = "", bool bUpdate = true, bool bSavePatient = true)

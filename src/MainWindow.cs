@@ -88,6 +88,10 @@ namespace GalroVex
  		private int IntPicSnd;
 
 		[Export ("initWithCoder:")]
+		public MainWindow (NSCoder coder) : base (coder)
+		{
+		}
+
 		public override bool InLiveResize { 
 			get {
 				if (!ModDeclare.bLoading) {

@@ -7,7 +7,6 @@ using Nevron.Nov.Text;
 using AppKit;
 using Foundation;
 using ObjCRuntime;
-using Nevron.CommandLine;
 using Nevron.Nov;
 using Nevron.Nov.Data;
 using Nevron.Nov.Data.Integration;
@@ -26,7 +25,6 @@ using System.Collections.Generic;
 using CoreGraphics;
 using Nevron.Nov.Mac;
 using Nevron.Nov.Dom;
-using Nevron.Nov.Demos.Data.Integration;
 using System.Drawing;
 using Nevron.Nov.Text.Html;
 using Nevron.Nov.Text.UI;
@@ -39,7 +37,6 @@ using Nevron.Nov.Data.Transform;
 
 namespace GalroVex
 {
-	[Register ("MainWindow")]
 public partial class MainWindow : NSWindow
 	{
 private void LoadMainForm()

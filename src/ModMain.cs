@@ -139,7 +139,7 @@ namespace GalroVex
         }
 
 
-        internal static nint AskYN(string sValue, string sHeader)
+        internal static nint AskYN(string sValue, string sHeader = "")
         {
             try
             {
@@ -985,7 +985,7 @@ namespace GalroVex
                 }
             }
         }
-        internal static string GetStringValue(string sKeyName, string sDefault)
+        internal static string GetStringValue(string sKeyName, string sDefault = "")
         {
             string sValue;
             // Lookup lowercases only the requested name and compares it exactly, so it matches

@@ -4,7 +4,7 @@ using System;
 using Mono.Data.Sqlite;
 using AppKit;
 using System.Collections;
-using ClsCompare;
+using static GalroVex.ClsCompare;
 using System.IO;
 
 namespace GalroVex

@@ -2,13 +2,10 @@ using AppKit;
 using System;
 using System.Collections.Generic;
 using System.IO;
-using static GalroVex.ModArrayUtilities;
 using static GalroVex.ModDeclare;
-using static GalroVex.ModFileIO;
 using static GalroVex.ModLoadSave;
     using static GalroVex.ModLocal;
 using static GalroVex.ModMain;
-using static GalroVex.ModWPure;
 
 namespace GalroVex
 {

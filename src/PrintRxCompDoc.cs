@@ -6,8 +6,6 @@ using Foundation;
 using AppKit;
 using static GalroVex.ModLocal;
 using static GalroVex.ModDeclare;
-using static GalroVex.ModFRMAppGlobals;
-using static GalroVex.BackEnd;
 using Mono.Data.Sqlite;
 using System.Drawing;
 namespace GalroVex

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using AppKit;
 using CoreGraphics;
 using Foundation;
-using DRAVIRIO_Vision_Support;
-using DRAVIRIOModule;
 
 namespace GalroVex
 {

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.Data;
-using SingleDataBits;
 using Foundation;
 using AppKit;
 

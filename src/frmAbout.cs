@@ -8,7 +8,6 @@ using GalroVex;
 using System.Drawing;
 using System.IO;
 using System.Reflection;
-using ModRep;
 using System.IO.Compression;
 
 namespace GalroVex

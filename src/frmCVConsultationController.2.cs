@@ -9,7 +9,7 @@ namespace GalroVex
 	/// Use the Xcode designer to edit this controllers associated XIB file.
 	/// </summary>
 	[Register("frmCVConsultationController")]
-	public class frmCVConsultationController : NSWindowController
+	public partial class frmCVConsultationController : NSWindowController
 	{
         #region Variables
 

@@ -1,6 +1,5 @@
 using System;
 using GalroVex;
-using System.Data.SqlClient;
 using AppKit;
 using Foundation;
 

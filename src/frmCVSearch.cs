@@ -1,7 +1,6 @@
 using System;
 using GalroVex;
 using System.Data;
-using System.Data.SqlClient;
 using AppKit;
 using Foundation;
 using CoreGraphics;

@@ -3,7 +3,6 @@ using System.Linq;
 using Foundation;
 using AppKit;
 using CoreGraphics;
-using System.Windows;
 using System.Diagnostics;
 using Nevron.Nov.Host.XamarinMac;
 using Nevron.Nov.Presentation;

@@ -154,17 +154,17 @@ namespace GalroVex {
                     // this is a sub class 2 item
                     else if (lPer[0].X < 0 && lPer[0].Str.Length > 0)
                     {
-                        sFullPath = ModDeclare.sLibPath + "Kingdoms" + System.IO.Path.DirectorySeparatorChar + ModLocal.GetEnglishString(lPer[0].Str, "Sub Class 2") + ".rtf";
+                        sFullPath = ModDeclare.sLibPath + "Kingdoms" + System.IO.Path.DirectorySeparatorChar + ModMain2.GetEnglishString(lPer[0].Str, "Sub Class 2") + ".rtf";
                         if (!System.IO.File.Exists(sFullPath)) {
-                            sFullPath = ModDeclare.sLibPath + "Kingdoms" + System.IO.Path.DirectorySeparatorChar + ModLocal.GetEnglishString(lPer[0].Str, "Sub Class 2") + ".rtf";
+                            sFullPath = ModDeclare.sLibPath + "Kingdoms" + System.IO.Path.DirectorySeparatorChar + ModMain2.GetEnglishString(lPer[0].Str, "Sub Class 2") + ".rtf";
                         }
                     }
                     // is a sub class 1 item
                     else if (lPer[0].Y < 0 && lPer[0].Str.Length > 0)
                     {
-                        sFullPath = ModDeclare.sLibPath + "Kingdoms" + System.IO.Path.DirectorySeparatorChar + ModLocal.GetEnglishString(lPer[0].Str, "Sub Class 1") + ".rtf";
+                        sFullPath = ModDeclare.sLibPath + "Kingdoms" + System.IO.Path.DirectorySeparatorChar + ModMain2.GetEnglishString(lPer[0].Str, "Sub Class 1") + ".rtf";
                         if (!System.IO.File.Exists(sFullPath)) {
-                            sFullPath = ModDeclare.sLibPath + "Kingdoms" + System.IO.Path.DirectorySeparatorChar + ModLocal.GetEnglishString(lPer[0].Str, "Sub Class 1") + ".rtf";
+                            sFullPath = ModDeclare.sLibPath + "Kingdoms" + System.IO.Path.DirectorySeparatorChar + ModMain2.GetEnglishString(lPer[0].Str, "Sub Class 1") + ".rtf";
                         }
                     }
                     // An empty path means nothing matched, and no document is shown.

@@ -1,6 +1,5 @@
 using System;
 using CoreGraphics;
-using Vision2.Classes;
 using AppKit;
 using Foundation;
 

@@ -1,5 +1,4 @@
 using System;
-using Vision2.Classes;
 using AppKit;
 using Foundation;
 

@@ -1,5 +1,4 @@
 using System;
-using Vision2.Classes;
 using System.Data;
 using Mono.Data.Sqlite;
 using AppKit;

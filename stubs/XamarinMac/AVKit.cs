@@ -1,0 +1,5 @@
+// Stand-in for Xamarin.Mac (AVKit): the player view, which plays nothing.
+namespace AVKit
+{
+    public class AVPlayerView : AppKit.NSView {}
+}

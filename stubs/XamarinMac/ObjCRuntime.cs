@@ -1,0 +1,7 @@
+// Stand-in for Xamarin.Mac (ObjCRuntime): written from what GalroVex calls; it keeps state and draws nothing.
+using System;
+
+namespace ObjCRuntime
+{
+    public class Selector {}
+}
