@@ -149,7 +149,7 @@ namespace GalroVex
 			MainWindow mwc = ModDeclare.mainWindowController.Window;
 			try {
 				if (ov.SelectedRow > -1) {
-					System.nint selRow = ov.SelectedRow;
+					nint selRow = ov.SelectedRow;
 					BookChap b = (BookChap)ov.ItemAtRow (selRow);
 					// Only the tree tagged 0 opens a book and moves to its first chapter; items
 					// under "My Notes" are not expanded.

@@ -17,6 +17,8 @@ using Mono.Data.Sqlite;
 internal class ClsfmDRAVIRIO
 {
     internal static string searchHyper = "";
+    // Keeps the search-as-you-type window controllers alive while they are open.
+    internal static List<NSWindowController> VTYPcontroller = new List<NSWindowController>();
 
     /// <summary>
     /// Fills ModDeclare.dsSrch6 for Index 6 (materia medica lookup for the remedy in

@@ -493,6 +493,12 @@ namespace GalroVex
         internal static bool bRemOrder;
         internal static DataTable BookDataTable;
         internal static int nMMSearchMethod; //Starts with, contains etc.
+        // Same numbers as nMMSrchPart (0 section, 1 paragraph, 2 sentence, 3 expert).
+        internal enum EMatMethod { emBySection = 0, emByParagraph = 1, emBySentence = 2, emFalk = 3 }
+        // srchIndex: 1 repertory, 2 materia medica, 3 remedy, 4 dictionary.
+        internal enum ESearch { byMateriaMedica = 2 }
+        // Analysis presets of the repertorisation chart; also the index of the preset's menu item.
+        internal const int REPERTORIALCOMBOALL = 0, REPERTORIALCOMBO210 = 1, REPERTORIALCOMBO311 = 2, REPERTORIALCOMBO422 = 3, REPERTORIALCOMBO533 = 4;
         internal static int NSrchWordDifference;
 
         internal static List<string> lFiles;

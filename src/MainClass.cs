@@ -8,6 +8,7 @@ namespace GalroVex
 
 		static void Main(string[] args)
 		{
+            System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
             // The document folder is set up before anything else so the output file below and any
             // early logging have a place to go; LoadSettings builds the same path again.
             ModDeclare.sDocPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal) + "/Documents/Vision/";

@@ -127,6 +127,7 @@ namespace GalroVex
 				case "MMs":
 				case "Mat Meds":
 				case "Materia meds":
+				case "Materia Meds":
 				case "Materia medica":
 					ModDeclare.bRpMMFilter = false;
 					window.LoadMMData();

@@ -36,6 +36,8 @@ namespace GalroVex
             DataView dvOrd = null;
             DataView dvorder = null;
             ArrayList addedChapters = new ArrayList();
+            string schapter = "";
+            SearchValue sv;
             // Counts finished stages. The catch shows it next to the exception text, so a failure
             // message tells how far the search got.
             int iStage = 0;

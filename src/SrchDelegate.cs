@@ -68,6 +68,7 @@ namespace GalroVex
             {
                 ModDeclare.nMMSrchPart = 4;
             }
+            ModDeclare.nMMSearchMethod = ModDeclare.nMMSrchPart;
             ModDeclare.nMMSrchWithin = (int)x.sldWord.IntValue;
             ModDeclare.bSynMM = (x.btnMMSyn.IntValue == 1);
             ModDeclare.bStemMM = (x.btnMMStem.IntValue == 1);

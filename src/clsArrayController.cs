@@ -134,7 +134,7 @@ namespace GalroVex
 				// Moves the remedy strip left by slider value times label width plus 4; slider 3
 				// with size 20 gives -72.
 				frmRepChart.vwRemedies.SetFrameOrigin (
-					new CGPoint ((nfloat)-((NSControl)frmRepChart.sl2).IntValue
+					new CGPoint ((nfloat)(-((NSControl)frmRepChart.sl2).IntValue)
 						* (ModDeclare.nRepRemSize + 4), frmRepChart.vwRemedies.Frame.Top)
 				);
 				//update Remedy- Data View

@@ -1,18 +1,217 @@
-// Stand-in for Xamarin.Mac (AppKit): written from what GalroVex calls; it keeps state and draws nothing.
+// Stand-in for Xamarin.Mac (AppKit): colours, fonts, images, paths and text attributes, written from what GalroVex calls; they keep or measure what they are given and draw nothing.
 using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using CoreGraphics;
+using Foundation;
 
 namespace AppKit
 {
-    public class NSColor : Foundation.NSObject {}
-    public class NSFont : Foundation.NSObject {}
-    public class NSFontManager : Foundation.NSObject {}
-    public class NSFontPanel : NSPanel {}
-    public class NSBezierPath : Foundation.NSObject {}
-    public class NSGradient : Foundation.NSObject {}
-    public class NSGraphicsContext : Foundation.NSObject {}
-    public class NSStringAttributes {}
-    public class NSParagraphStyle : Foundation.NSObject {}
-    public class NSMutableParagraphStyle : NSParagraphStyle {}
-    public static class NSStringAttributeKey {}
-    public static class NSStringDrawing {}
+	public enum NSUnderlineStyle : long { None = 0, Single = 1, Thick = 2, Double = 9, ByWord = 0x8000 }
+	public enum NSUnderlinePattern : long { Solid = 0, Dot = 0x100, Dash = 0x200 }
+	public enum NSTextLayoutOrientation : long { Horizontal = 0, Vertical = 1 }
+	public enum NSImageResizingMode : long { Tile = 0, Stretch = 1 }
+	[Flags]
+	public enum NSFontTraitMask : ulong { Italic = 1, Bold = 2, Unbold = 4, NonStandardCharacterSet = 8, Narrow = 0x10, Expanded = 0x20, Condensed = 0x40, SmallCaps = 0x80, Poster = 0x100, Compressed = 0x200, FixedPitch = 0x400, Unitalic = 0x1000000 }
+
+	public class NSColor : NSObject
+	{
+		NSColor(nfloat r, nfloat g, nfloat b, nfloat a) { RedComponent = r; GreenComponent = g; BlueComponent = b; AlphaComponent = a; }
+		public nfloat RedComponent { get; }
+		public nfloat GreenComponent { get; }
+		public nfloat BlueComponent { get; }
+		public nfloat AlphaComponent { get; }
+		public static NSColor FromRgba(nfloat red, nfloat green, nfloat blue, nfloat alpha) => new NSColor(red, green, blue, alpha);
+		public static NSColor FromRgba(int red, int green, int blue, int alpha) => new NSColor(red / 255f, green / 255f, blue / 255f, alpha / 255f);
+		public static NSColor FromRgb(nfloat red, nfloat green, nfloat blue) => new NSColor(red, green, blue, 1);
+		public static NSColor FromRgb(int red, int green, int blue) => FromRgba(red, green, blue, 255);
+		public static NSColor Black { get; } = FromRgb(0, 0, 0);
+		public static NSColor Blue { get; } = FromRgb(0, 0, 255);
+		public static NSColor Brown { get; } = FromRgb(0.6f, 0.4f, 0.2f);
+		public static NSColor Clear { get; } = FromRgba(0, 0, 0, 0);
+		public static NSColor DarkGray { get; } = FromRgb(1 / 3f, 1 / 3f, 1 / 3f);
+		public static NSColor Gray { get; } = FromRgb(0.5f, 0.5f, 0.5f);
+		public static NSColor Green { get; } = FromRgb(0, 255, 0);
+		public static NSColor LightGray { get; } = FromRgb(2 / 3f, 2 / 3f, 2 / 3f);
+		public static NSColor Magenta { get; } = FromRgb(255, 0, 255);
+		public static NSColor Orange { get; } = FromRgb(1, 0.5f, 0);
+		public static NSColor Purple { get; } = FromRgb(0.5f, 0, 0.5f);
+		public static NSColor Red { get; } = FromRgb(255, 0, 0);
+		public static NSColor White { get; } = FromRgb(255, 255, 255);
+		public static NSColor Yellow { get; } = FromRgb(255, 255, 0);
+		public void Set() { }
+		public void SetFill() { }
+		public void SetStroke() { }
+		public void DrawSwatchInRect(CGRect rect) { }
+		public override bool Equals(object obj) => obj is NSColor c && c.RedComponent == RedComponent && c.GreenComponent == GreenComponent && c.BlueComponent == BlueComponent && c.AlphaComponent == AlphaComponent;
+		public override int GetHashCode() => HashCode.Combine(RedComponent, GreenComponent, BlueComponent, AlphaComponent);
+		public override string ToString() => $"NSColor {RedComponent:0.###} {GreenComponent:0.###} {BlueComponent:0.###} {AlphaComponent:0.###}";
+	}
+
+	public class NSFont : NSObject
+	{
+		NSFont(string name, nfloat size) { FontName = name; PointSize = size; }
+		public string FontName { get; }
+		public string FamilyName => FontName.Split('-')[0];
+		public string DisplayName => FontName.Replace('-', ' ');
+		public nfloat PointSize { get; }
+		public nfloat CapHeight => PointSize * 0.7f;
+		public nfloat XHeight => PointSize * 0.5f;
+		public static NSFont FromFontName(string fontName, nfloat fontSize) => new NSFont(string.IsNullOrEmpty(fontName) ? "Helvetica" : fontName, fontSize > 0 ? fontSize : 12);
+		public static NSFont SystemFontOfSize(nfloat fontSize) => FromFontName(".AppleSystemUIFont", fontSize);
+		public static NSFont BoldSystemFontOfSize(nfloat fontSize) => FromFontName(".AppleSystemUIFontBold", fontSize);
+		public static NSFont UserFontOfSize(nfloat fontSize) => FromFontName("Helvetica", fontSize);
+		public static NSFont LabelFontOfSize(nfloat fontSize) => SystemFontOfSize(fontSize);
+		public override string ToString() => FontName + " " + PointSize + "pt";
+	}
+
+	public class NSFontManager : NSObject
+	{
+		static NSFontPanel panel;
+		static NSFont selected;
+		public static NSFontManager SharedFontManager { get; } = new NSFontManager();
+		public string[] AvailableFonts => new[] { "Arial", "Courier", "Geneva", "Helvetica", "Lucida Grande", "Times New Roman", "Verdana" };
+		public string[] AvailableFontFamilies => AvailableFonts;
+		public NSFontPanel FontPanel(bool create) => panel ??= create ? new NSFontPanel() : null;
+		public NSFont SelectedFont => selected;
+		public void SetSelectedFont(NSFont fontObj, bool isMultiple) => selected = fontObj;
+		public NSFont ConvertFont(NSFont fontObj) => fontObj;
+	}
+
+	public class NSFontPanel : NSPanel
+	{
+		public NSFont PanelConvertFont(NSFont fontObj) => fontObj;
+	}
+
+	public class NSBezierPath : NSObject
+	{
+		readonly List<CGPoint> points = new List<CGPoint>();
+		public nfloat LineWidth { get; set; } = 1;
+		public static nfloat DefaultLineWidth { get; set; } = 1;
+		public static NSBezierPath FromRect(CGRect rect) { var p = new NSBezierPath(); p.AppendPathWithRect(rect); return p; }
+		public static NSBezierPath FromOvalInRect(CGRect rect) => FromRect(rect);
+		public static NSBezierPath FromRoundedRect(CGRect rect, nfloat xRadius, nfloat yRadius) => FromRect(rect);
+		public static void FillRect(CGRect rect) { }
+		public static void StrokeRect(CGRect rect) { }
+		public static void StrokeLine(CGPoint point1, CGPoint point2) { }
+		public void MoveTo(CGPoint point) => points.Add(point);
+		public void LineTo(CGPoint point) => points.Add(point);
+		public void CurveTo(CGPoint endPoint, CGPoint controlPoint1, CGPoint controlPoint2) => points.Add(endPoint);
+		public void ClosePath() { }
+		public void Append(CGPoint[] points) => this.points.AddRange(points);
+		public void AppendPath(NSBezierPath path) => points.AddRange(path.points);
+		public void AppendPathWithRect(CGRect rect) => points.AddRange(new[] { rect.Location, new CGPoint(rect.Right, rect.Bottom) });
+		public void AppendPathWithOvalInRect(CGRect rect) => AppendPathWithRect(rect);
+		public void AppendPathWithRoundedRect(CGRect rect, nfloat xRadius, nfloat yRadius) => AppendPathWithRect(rect);
+		public void RemoveAllPoints() => points.Clear();
+		public bool IsEmpty => points.Count == 0;
+		public CGRect Bounds
+		{
+			get
+			{
+				if (points.Count == 0)
+					return new CGRect();
+				double x = points.Min(p => (double)p.X), y = points.Min(p => (double)p.Y);
+				return new CGRect(x, y, points.Max(p => (double)p.X) - x, points.Max(p => (double)p.Y) - y);
+			}
+		}
+		public bool ContainsPoint(CGPoint point) => Bounds.Contains(point);
+		public void Fill() { }
+		public void Stroke() { }
+	}
+
+	public class NSGradient : NSObject
+	{
+		public NSGradient(NSColor startingColor, NSColor endingColor) { StartingColor = startingColor; EndingColor = endingColor; }
+		public NSColor StartingColor { get; }
+		public NSColor EndingColor { get; }
+		public void DrawInRect(CGRect rect, nfloat angle) { }
+	}
+
+	public class NSGraphicsContext : NSObject {}
+
+	public class NSParagraphStyle : NSObject
+	{
+		public NSTextAlignment Alignment { get; set; }
+		public NSLineBreakMode LineBreakMode { get; set; }
+		public nfloat LineSpacing { get; set; }
+		public nfloat HeadIndent { get; set; }
+	}
+	public class NSMutableParagraphStyle : NSParagraphStyle {}
+
+	public class NSStringAttributes
+	{
+		public NSFont Font { get; set; }
+		public NSColor ForegroundColor { get; set; }
+		public NSColor BackgroundColor { get; set; }
+		public NSColor StrokeColor { get; set; }
+		public float? StrokeWidth { get; set; }
+		public float? Obliqueness { get; set; }
+		public NSColor UnderlineColor { get; set; }
+		public NSUnderlineStyle UnderlineStyle { get; set; }
+		public NSParagraphStyle ParagraphStyle { get; set; }
+		public NSTextLayoutOrientation VerticalGlyphForm { get; set; }
+		public void SetUnderlineStyle(NSUnderlineStyle style, NSUnderlinePattern pattern, bool byWord) => UnderlineStyle = style | (NSUnderlineStyle)pattern | (byWord ? NSUnderlineStyle.ByWord : 0);
+	}
+
+	public static class NSStringAttributeKey
+	{
+		public static NSString Font { get; } = new NSString("NSFont");
+		public static NSString ForegroundColor { get; } = new NSString("NSColor");
+		public static NSString BackgroundColor { get; } = new NSString("NSBackgroundColor");
+		public static NSString ParagraphStyle { get; } = new NSString("NSParagraphStyle");
+		public static NSString UnderlineStyle { get; } = new NSString("NSUnderline");
+	}
+
+	public static class NSStringDrawing
+	{
+		public static CGSize StringSize(this string str, NSStringAttributes attributes) => new NSString(str).StringSize(attributes);
+		public static void DrawAtPoint(this string str, CGPoint point, NSStringAttributes attributes) { }
+		public static void DrawInRect(this string str, CGRect rect, NSStringAttributes attributes) { }
+	}
+
+	public static class NSStringDrawing_NSString
+	{
+		public static CGSize StringSize(this NSString str, NSStringAttributes attributes) => str.StringSize(attributes);
+		public static CGSize StringSize(this NSString str, NSDictionary attributes) => str.StringSize(attributes);
+		public static void DrawAtPoint(this NSString str, CGPoint point, NSStringAttributes attributes) { }
+		public static void DrawAtPoint(this NSString str, CGPoint point, NSDictionary attributes) { }
+		public static void DrawInRect(this NSString str, CGRect rect, NSStringAttributes attributes) { }
+		public static void DrawInRect(this NSString str, CGRect rect, NSDictionary attributes) { }
+	}
+
+	public class NSImage : NSObject
+	{
+		public NSImage() { }
+		public NSImage(CGSize size) { Size = size; }
+		public NSImage(CGImage cgImage, CGSize size) { Size = size.Width > 0 ? size : new CGSize(cgImage?.Width ?? 0, cgImage?.Height ?? 0); }
+		public NSImage(string fileName)
+		{
+			Name = Path.GetFileNameWithoutExtension(fileName);
+			if (File.Exists(fileName))
+				using (FileStream s = File.OpenRead(fileName))
+					Size = SizeOf(s);
+		}
+		public NSImage(NSData data) { using (var s = new MemoryStream(data.ToArray())) Size = SizeOf(s); }
+		public static NSImage FromStream(Stream stream) => new NSImage { Size = SizeOf(stream) };
+		public static NSImage ImageNamed(string name) => new NSImage { Name = name };
+		static CGSize SizeOf(Stream s)
+		{
+			var b = new byte[24];
+			if (s.Read(b, 0, 24) < 24 || b[1] != 'P' || b[2] != 'N' || b[3] != 'G')
+				return new CGSize();
+			return new CGSize(b[16] << 24 | b[17] << 16 | b[18] << 8 | b[19], b[20] << 24 | b[21] << 16 | b[22] << 8 | b[23]);
+		}
+		public string Name { get; set; }
+		public CGSize Size { get; set; }
+		public NSImageResizingMode ResizingMode { get; set; }
+		public bool Template { get; set; }
+		public void LockFocus() { }
+		public void UnlockFocus() { }
+		public void Draw(CGRect rect) { }
+		public void DrawInRect(CGRect rect) { }
+		public NSData AsTiff() => NSData.FromArray(new byte[0]);
+		public NSImage Copy() => new NSImage { Name = Name, Size = Size, ResizingMode = ResizingMode };
+	}
 }

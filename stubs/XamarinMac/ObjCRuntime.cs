@@ -3,5 +3,10 @@ using System;
 
 namespace ObjCRuntime
 {
-    public class Selector {}
+	public class Selector
+	{
+		public string Name { get; }
+		public Selector(string name) { Name = name; }
+		public override string ToString() => Name;
+	}
 }

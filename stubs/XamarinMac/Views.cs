@@ -1,42 +1,320 @@
-// Stand-in for Xamarin.Mac (AppKit): written from what GalroVex calls; it keeps state and draws nothing.
+// Stand-in for Xamarin.Mac (AppKit): responder, view and container views, written from what GalroVex calls; it keeps state and draws nothing.
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using CoreGraphics;
+using Foundation;
 
 namespace AppKit
 {
-    public class NSResponder : Foundation.NSObject {}
-    public class NSView : NSResponder {}
-    public class NSControl : NSView {}
-    public class NSCell : Foundation.NSObject {}
-    public class NSActionCell : NSCell {}
-    public class NSButtonCell : NSActionCell {}
-    public class NSTextFieldCell : NSActionCell {}
-    public class NSButton : NSControl {}
-    public class NSTextField : NSControl {}
-    public class NSSecureTextField : NSTextField {}
-    public class NSComboBox : NSTextField {}
-    public class NSComboBoxDataSource : Foundation.NSObject {}
-    public class NSComboBoxDelegate : Foundation.NSObject {}
-    public class NSTextFieldDelegate : Foundation.NSObject {}
-    public class NSSlider : NSControl {}
-    public class NSStepper : NSControl {}
-    public class NSBox : NSView {}
-    public class NSImageView : NSControl {}
-    public class NSImage : Foundation.NSObject {}
-    public class NSScrollView : NSView {}
-    public class NSClipView : NSView {}
-    public class NSScroller : NSControl {}
-    public class NSTabView : NSView {}
-    public class NSTabViewItem : Foundation.NSObject {}
-    public class NSTabViewDelegate : Foundation.NSObject {}
-    public class NSColorWell : NSControl {}
-    public class NSDatePicker : NSControl {}
-    public class NSStackView : NSView {}
-    public class NSCollectionView : NSView {}
-    public class NSTextView : NSView {}
-    public class NSTextViewDelegate : Foundation.NSObject {}
-    public class NSTextStorage : Foundation.NSMutableAttributedString {}
-    public class NSTextContainer : Foundation.NSObject {}
-    public class NSLayoutManager : Foundation.NSObject {}
-    public class NSAppearance : Foundation.NSObject {}
-    public class NSCursor : Foundation.NSObject {}
+	public class NSResponder : NSObject
+	{
+		public NSResponder() { }
+		public NSResponder(IntPtr handle) : base(handle) { }
+		public NSResponder(NSCoder coder) : base(coder) { }
+		public virtual NSResponder NextResponder { get; set; }
+		public virtual NSMenu Menu { get; set; }
+		public virtual bool AcceptsFirstResponder() => false;
+		public virtual bool BecomeFirstResponder() => true;
+		public virtual bool ResignFirstResponder() => true;
+		public virtual void KeyDown(NSEvent theEvent) => NextResponder?.KeyDown(theEvent);
+		public virtual void KeyUp(NSEvent theEvent) => NextResponder?.KeyUp(theEvent);
+		public virtual void FlagsChanged(NSEvent theEvent) => NextResponder?.FlagsChanged(theEvent);
+		public virtual void MouseDown(NSEvent theEvent) => NextResponder?.MouseDown(theEvent);
+		public virtual void MouseUp(NSEvent theEvent) => NextResponder?.MouseUp(theEvent);
+		public virtual void MouseDragged(NSEvent theEvent) => NextResponder?.MouseDragged(theEvent);
+		public virtual void MouseMoved(NSEvent theEvent) => NextResponder?.MouseMoved(theEvent);
+		public virtual void MouseEntered(NSEvent theEvent) => NextResponder?.MouseEntered(theEvent);
+		public virtual void MouseExited(NSEvent theEvent) => NextResponder?.MouseExited(theEvent);
+		public virtual void RightMouseDown(NSEvent theEvent) => NextResponder?.RightMouseDown(theEvent);
+		public virtual void ScrollWheel(NSEvent theEvent) => NextResponder?.ScrollWheel(theEvent);
+	}
+
+	[Flags]
+	public enum NSViewResizingMask : ulong { NotSizable = 0, MinXMargin = 1, WidthSizable = 2, MaxXMargin = 4, MinYMargin = 8, HeightSizable = 16, MaxYMargin = 32 }
+
+	public class NSView : NSResponder
+	{
+		readonly List<NSView> subviews = new List<NSView>();
+		CGRect frame;
+		CGRect? bounds;
+		internal NSWindow window;
+		public NSView() { }
+		public NSView(CGRect frameRect) { frame = frameRect; }
+		public NSView(IntPtr handle) : base(handle) { }
+		public NSView(NSCoder coder) : base(coder) { }
+		public virtual CGRect Frame { get => frame; set => frame = value; }
+		public virtual CGRect Bounds { get => bounds ?? new CGRect(0, 0, frame.Width, frame.Height); set => bounds = value; }
+		public virtual void SetFrameOrigin(CGPoint newOrigin) => Frame = new CGRect(newOrigin, Frame.Size);
+		public virtual void SetFrameSize(CGSize newSize) => Frame = new CGRect(Frame.Location, newSize);
+		public virtual NSView[] Subviews => subviews.ToArray();
+		public NSView Superview { get; private set; }
+		public virtual NSWindow Window => window ?? Superview?.Window;
+		public override NSResponder NextResponder { get => base.NextResponder ?? (NSResponder)Superview ?? window; set => base.NextResponder = value; }
+		public virtual void AddSubview(NSView aView)
+		{
+			aView.RemoveFromSuperview();
+			subviews.Add(aView);
+			aView.Superview = this;
+			aView.ViewDidMoveToSuperview();
+		}
+		public virtual void RemoveFromSuperview()
+		{
+			Superview?.subviews.Remove(this);
+			Superview = null;
+		}
+		public virtual void ViewDidMoveToSuperview() { }
+		public virtual bool Hidden { get; set; }
+		public virtual nint Tag { get; set; }
+		public virtual string ToolTip { get; set; }
+		public virtual string Identifier { get; set; }
+		public virtual NSViewResizingMask AutoresizingMask { get; set; }
+		public virtual bool AutoresizesSubviews { get; set; } = true;
+		public virtual bool WantsLayer { get; set; }
+		public virtual NSAppearance Appearance { get; set; }
+		public virtual bool IsFlipped => false;
+		public virtual bool InLiveResize => false;
+		public virtual void ViewDidEndLiveResize() { }
+		public virtual void ResizeWithOldSuperviewSize(CGSize oldSize) { }
+		public virtual void UpdateTrackingAreas() { }
+		public virtual bool AcceptsFirstMouse(NSEvent theEvent) => false;
+		public virtual bool IsMouseInRect(CGPoint aPoint, CGRect aRect) => aRect.Contains(aPoint);
+		public virtual bool NeedsDisplay { get; set; }
+		public virtual void SetNeedsDisplayInRect(CGRect invalidRect) => NeedsDisplay = true;
+		public void SetNeedsDisplay() => NeedsDisplay = true;
+		public nfloat FrameRotation { get; set; }
+		public void RemoveAllToolTips() => ToolTip = null;
+		public void LockFocus() { }
+		public void UnlockFocus() { }
+		public virtual void DrawRect(CGRect dirtyRect) { }
+		public virtual void Display()
+		{
+			NeedsDisplay = false;
+			DrawRect(Bounds);
+			foreach (NSView v in subviews.ToArray())
+				if (!v.Hidden)
+					v.Display();
+		}
+		public void DisplayIfNeeded()
+		{
+			if (NeedsDisplay)
+				Display();
+			else
+				foreach (NSView v in subviews.ToArray())
+					if (!v.Hidden)
+						v.DisplayIfNeeded();
+		}
+		CGPoint ToSuperview(CGPoint p)
+		{
+			CGRect b = Bounds;
+			nfloat y = p.Y - b.Y;
+			if (IsFlipped != (Superview?.IsFlipped ?? false))
+				y = b.Height - y;
+			return new CGPoint(Frame.X + p.X - b.X, Frame.Y + y);
+		}
+		CGPoint FromWindow(CGPoint p)
+		{
+			if (Superview == null)
+				return p;
+			p = Superview.FromWindow(p);
+			CGRect b = Bounds;
+			nfloat y = p.Y - Frame.Y;
+			if (IsFlipped != Superview.IsFlipped)
+				y = b.Height - y;
+			return new CGPoint(p.X - Frame.X + b.X, y + b.Y);
+		}
+		public CGPoint ConvertPointToView(CGPoint aPoint, NSView aView)
+		{
+			for (NSView v = this; v.Superview != null; v = v.Superview)
+				aPoint = v.ToSuperview(aPoint);
+			return aView == null ? aPoint : aView.FromWindow(aPoint);
+		}
+		public CGPoint ConvertPointFromView(CGPoint aPoint, NSView aView) => FromWindow(aView == null ? aPoint : aView.ConvertPointToView(aPoint, null));
+		public void AddCursorRect(CGRect aRect, NSCursor cursor) { }
+		public void DiscardCursorRects() { }
+		public virtual void RegisterForDraggedTypes(string[] newTypes) => RegisteredDraggedTypes = newTypes;
+		public string[] RegisteredDraggedTypes { get; private set; } = new string[0];
+		public virtual NSDragOperation DraggingEntered(NSDraggingInfo sender) => NSDragOperation.None;
+		public virtual NSDragOperation DraggingUpdated(NSDraggingInfo sender) => NSDragOperation.None;
+		public virtual void DraggingExited(NSDraggingInfo sender) { }
+		public virtual void DraggingEnded(NSDraggingInfo sender) { }
+		public virtual NSDraggingSession BeginDraggingSession(NSDraggingItem[] items, NSEvent evnt, INSDraggingSource source) => null;
+		public virtual void Print(NSObject sender) => NSPrintOperation.FromView(this).RunOperation();
+		public virtual bool KnowsPageRange(ref NSRange aRange) => false;
+		public virtual CGRect RectForPage(nint pageNumber) => Bounds;
+		public virtual void BeginDocument() { }
+	}
+
+	public class NSClipView : NSView
+	{
+		public NSClipView() { }
+		public NSClipView(CGRect frameRect) : base(frameRect) { }
+		public NSView DocumentView { get => Subviews.FirstOrDefault(); set { foreach (NSView v in Subviews) v.RemoveFromSuperview(); if (value != null) AddSubview(value); } }
+		public CGRect DocumentVisibleRect => Bounds;
+		public virtual void ScrollToPoint(CGPoint newOrigin) => Bounds = new CGRect(newOrigin, Bounds.Size);
+	}
+
+	public enum NSScrollerStyle : long { Legacy = 0, Overlay = 1 }
+	public enum NSBorderType : ulong { NoBorder = 0, LineBorder = 1, BezelBorder = 2, GrooveBorder = 3 }
+
+	public class NSScroller : NSControl
+	{
+		public NSScroller() { }
+		public NSScroller(CGRect frameRect) : base(frameRect) { }
+	}
+
+	public class NSScrollView : NSView
+	{
+		NSClipView contentView;
+		public NSScrollView() : this(new CGRect()) { }
+		public NSScrollView(CGRect frameRect) : base(frameRect) { ContentView = new NSClipView(new CGRect(0, 0, frameRect.Width, frameRect.Height)); }
+		public NSScrollView(IntPtr handle) : base(handle) { ContentView = new NSClipView(); }
+		public override CGRect Frame { get => base.Frame; set { base.Frame = value; contentView?.SetFrameSize(value.Size); } }
+		public NSClipView ContentView
+		{
+			get => contentView;
+			set { NSView doc = contentView?.DocumentView; contentView?.RemoveFromSuperview(); contentView = value; AddSubview(value); if (doc != null && value.DocumentView == null) value.DocumentView = doc; }
+		}
+		public NSView DocumentView { get => contentView.DocumentView; set => contentView.DocumentView = value; }
+		public CGRect DocumentVisibleRect => contentView.DocumentVisibleRect;
+		public CGSize ContentSize => contentView.Frame.Size;
+		public bool HasVerticalScroller { get; set; }
+		public bool HasHorizontalScroller { get; set; }
+		public bool HasVerticalRuler { get; set; }
+		public bool HasHorizontalRuler { get; set; }
+		public bool AutohidesScrollers { get; set; }
+		public NSBorderType BorderType { get; set; }
+		public NSScrollerStyle ScrollerStyle { get; set; }
+		public NSColor BackgroundColor { get; set; }
+		public bool DrawsBackground { get; set; } = true;
+		public NSScroller VerticalScroller { get; set; } = new NSScroller();
+		public NSScroller HorizontalScroller { get; set; } = new NSScroller();
+		public void ReflectScrolledClipView(NSClipView cView) { }
+	}
+
+	public enum NSTitlePosition : ulong { NoTitle = 0, AboveTop = 1, AtTop = 2 }
+
+	public class NSBox : NSView
+	{
+		public NSBox() { }
+		public NSBox(CGRect frameRect) : base(frameRect) { }
+		public NSBox(IntPtr handle) : base(handle) { }
+		public string Title { get; set; } = "Title";
+		public NSTitlePosition TitlePosition { get; set; } = NSTitlePosition.AtTop;
+	}
+
+	public enum NSTabViewType : ulong { TopTabsBezelBorder = 0, NoTabsBezelBorder = 4, NoTabsNoBorder = 6 }
+
+	public class NSTabViewItem : NSObject
+	{
+		NSView view;
+		public NSTabViewItem() { }
+		public NSTabViewItem(NSObject identifier) { Identifier = identifier; }
+		public string Label { get; set; } = "";
+		public string ToolTip { get; set; }
+		public NSObject Identifier { get; set; }
+		public NSColor Color { get; set; }
+		public NSTabView TabView { get; internal set; }
+		public NSView View
+		{
+			get => view;
+			set { bool shown = view != null && view.Superview == TabView && TabView != null; view?.RemoveFromSuperview(); view = value; if (shown && value != null) TabView.AddSubview(value); }
+		}
+	}
+
+	public class NSTabViewDelegate : NSObject
+	{
+		public virtual bool ShouldSelectTabViewItem(NSTabView tabView, NSTabViewItem item) => true;
+		public virtual void WillSelect(NSTabView tabView, NSTabViewItem item) { }
+		public virtual void DidSelect(NSTabView tabView, NSTabViewItem item) { }
+	}
+
+	public class NSTabView : NSView
+	{
+		readonly List<NSTabViewItem> items = new List<NSTabViewItem>();
+		public NSTabView() { }
+		public NSTabView(CGRect frameRect) : base(frameRect) { }
+		public NSTabView(IntPtr handle) : base(handle) { }
+		public NSTabViewDelegate Delegate { get; set; }
+		public NSTabViewType TabViewType { get; set; }
+		public NSTabViewItem[] Items => items.ToArray();
+		public nint Count => items.Count;
+		public NSTabViewItem Selected { get; private set; }
+		public nint IndexOf(NSTabViewItem tabViewItem) => items.IndexOf(tabViewItem);
+		public NSTabViewItem Item(nint index) => items[(int)index];
+		public void Add(NSTabViewItem tabViewItem) => Insert(tabViewItem, items.Count);
+		public void Insert(NSTabViewItem tabViewItem, nint index)
+		{
+			items.Insert((int)index, tabViewItem);
+			tabViewItem.TabView = this;
+			if (Selected == null)
+				Select(tabViewItem);
+		}
+		public void Remove(NSTabViewItem tabViewItem)
+		{
+			items.Remove(tabViewItem);
+			tabViewItem.View?.RemoveFromSuperview();
+			tabViewItem.TabView = null;
+			if (Selected == tabViewItem)
+			{
+				Selected = null;
+				if (items.Count > 0)
+					Select(items[0]);
+			}
+		}
+		public void Select(NSTabViewItem tabViewItem)
+		{
+			if (tabViewItem == Selected || !items.Contains(tabViewItem) || !(Delegate?.ShouldSelectTabViewItem(this, tabViewItem) ?? true))
+				return;
+			Delegate?.WillSelect(this, tabViewItem);
+			Selected?.View?.RemoveFromSuperview();
+			Selected = tabViewItem;
+			if (tabViewItem.View != null)
+				AddSubview(tabViewItem.View);
+			Delegate?.DidSelect(this, tabViewItem);
+		}
+		public void SelectAt(nint index) => Select(items[(int)index]);
+		public void SelectFirst(NSObject sender) { if (items.Count > 0) Select(items[0]); }
+		public void SelectLast(NSObject sender) { if (items.Count > 0) Select(items[items.Count - 1]); }
+	}
+
+	public enum NSUserInterfaceLayoutOrientation : long { Horizontal = 0, Vertical = 1 }
+	public enum NSStackViewGravity : long { Top = 1, Leading = 1, Center = 2, Bottom = 3, Trailing = 3 }
+
+	public class NSStackView : NSView
+	{
+		public NSStackView() { }
+		public NSStackView(CGRect frameRect) : base(frameRect) { }
+		public NSStackView(IntPtr handle) : base(handle) { }
+		public NSUserInterfaceLayoutOrientation Orientation { get; set; }
+		public nfloat Spacing { get; set; } = 8;
+		public NSView[] Views => Subviews;
+		public NSView[] ArrangedSubviews => Subviews;
+		public void AddView(NSView view, NSStackViewGravity gravity) => AddSubview(view);
+		public void AddArrangedSubview(NSView view) => AddSubview(view);
+	}
+
+	public class NSCollectionView : NSView
+	{
+		public NSCollectionView() { }
+		public NSCollectionView(CGRect frameRect) : base(frameRect) { }
+		public NSCollectionView(IntPtr handle) : base(handle) { }
+		public NSCollectionView(NSCoder coder) : base(coder) { }
+		public nint MaxNumberOfRows { get; set; }
+		public nint MaxNumberOfColumns { get; set; }
+	}
+
+	public class NSAppearance : NSObject
+	{
+		public static NSAppearance CurrentAppearance { get; set; } = new NSAppearance { Name = "NSAppearanceNameAqua" };
+		public string Name { get; private set; }
+	}
+
+	public class NSCursor : NSObject
+	{
+		public static NSCursor ArrowCursor { get; } = new NSCursor();
+		public static NSCursor PointingHandCursor { get; } = new NSCursor();
+		public static NSCursor CurrentCursor { get; private set; } = ArrowCursor;
+		public void Set() => CurrentCursor = this;
+	}
 }
