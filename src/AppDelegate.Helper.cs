@@ -334,26 +334,26 @@ namespace GalroVex
                 {
                     Directory.CreateDirectory(ModDeclare.sDocPath + "Data" + Path.DirectorySeparatorChar);
                 }
-                if (!File.Exists(ModDeclare.sDocPath + "Data" + Path.DirectorySeparatorChar + "sym00038.bin"))
+                if (!File.Exists(ModDeclare.sDocPath + "Data" + Path.DirectorySeparatorChar + "SYM00038.bin"))
                 {
-                    if (File.Exists(ModDeclare.sLibPath + "Data" + Path.DirectorySeparatorChar + "sym00038.bin"))
+                    if (File.Exists(ModDeclare.sLibPath + "Data" + Path.DirectorySeparatorChar + "SYM00038.bin"))
                     {
-                        File.Copy(ModDeclare.sLibPath + "Data" + Path.DirectorySeparatorChar + "sym00038.bin", ModDeclare.sDocPath + "Data" + Path.DirectorySeparatorChar + "sym00038.bin");
+                        File.Copy(ModDeclare.sLibPath + "Data" + Path.DirectorySeparatorChar + "SYM00038.bin", ModDeclare.sDocPath + "Data" + Path.DirectorySeparatorChar + "SYM00038.bin");
                     }
                     else
                     {
-                        File.Create(ModDeclare.sDocPath + "Data" + Path.DirectorySeparatorChar + "sym00038.bin");
+                        File.Create(ModDeclare.sDocPath + "Data" + Path.DirectorySeparatorChar + "SYM00038.bin").Dispose();
                     }
                 }
-                if (!File.Exists(ModDeclare.sDocPath + "Data" + Path.DirectorySeparatorChar + "sdl00038.bin"))
+                if (!File.Exists(ModDeclare.sDocPath + "Data" + Path.DirectorySeparatorChar + "SDL00038.bin"))
                 {
-                    if (File.Exists(ModDeclare.sLibPath + "Data" + Path.DirectorySeparatorChar + "sdl00038.bin"))
+                    if (File.Exists(ModDeclare.sLibPath + "Data" + Path.DirectorySeparatorChar + "SDL00038.bin"))
                     {
-                        File.Copy(ModDeclare.sLibPath + "Data" + Path.DirectorySeparatorChar + "sdl00038.bin", ModDeclare.sDocPath + "Data" + Path.DirectorySeparatorChar + "sdl00038.bin");
+                        File.Copy(ModDeclare.sLibPath + "Data" + Path.DirectorySeparatorChar + "SDL00038.bin", ModDeclare.sDocPath + "Data" + Path.DirectorySeparatorChar + "SDL00038.bin");
                     }
                     else
                     {
-                        File.Create(ModDeclare.sDocPath + "Data" + Path.DirectorySeparatorChar + "sdl00038.bin");
+                        File.Create(ModDeclare.sDocPath + "Data" + Path.DirectorySeparatorChar + "SDL00038.bin").Dispose();
                     }
                 }
 
@@ -512,6 +512,7 @@ namespace GalroVex
                     // Chapter 38 is loaded in full so new rubrics can be appended and the whole
                     // chapter rewritten. Remedies are read only if the SDL file exists.
                     ModMain.RepReader(38, ref iSymptom);
+                    if (iSymptom.Length == 0) iSymptom = new Rubric[1];
                     if (File.Exists(ModDeclare.sDocPath + "Data" + Path.DirectorySeparatorChar + "SDL00038.bin"))
                     {
                         ModMain.RemReader(38, ref iRemedy, true);
@@ -673,12 +674,12 @@ namespace GalroVex
                 if (sRubric.sRubric.Length > 200)
                     sRubric.sRubric = sRubric.sRubric.Substring(0, 100);
                 Array.Resize(ref MyRepSymptom, MyRepSymptom.GetUpperBound(0) + 2);
-                MyRepSymptom[MyRepSymptom.GetUpperBound(0)].Initialize();
+                MyRepSymptom[MyRepSymptom.GetUpperBound(0)]?.Initialize();
 				iNewRub = MyRepSymptom.GetUpperBound(0);
                 // iNumRem records where this rubric's remedies start: the current remedy count
                 // times 8. With 10 remedies already stored it is 80. It must be computed before
                 // the loop below appends more.
-                MyRepSymptom[iNewRub] = new Rubric(sRubric) { sRubric = ModMain.MyRepAddBookChap(sRubric.sRubric, sRubric), iNumRem = (MyRepRemedy.GetUpperBound(0) + 1) * 8 };
+                MyRepSymptom[iNewRub] = new Rubric(sRubric) { sRubric = ModMain.MyRepAddBookChap(sRubric.sRubric, sRubric), iNumRem = (MyRepRemedy.GetUpperBound(0) + 1) * 8, lCrossRef = sRubric.oRem.Count };
                 for (j = 0; j < sRubric.oRem.Count; j++)
                 {
                     // The remedy array grows by one slot per remedy, keeping the rubric's remedies

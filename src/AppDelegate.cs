@@ -108,7 +108,7 @@ namespace GalroVex
             MenuItem(mainMenu, 2, 6).Hidden = true;
             MenuItem(mainMenu, 2, 7).Hidden = true;
             MenuItem(mainMenu, 2, 8).Activated += ModMain2.Find;
-            MenuItem(mainMenu, 2, 12).Activated += ModMain2.Message;
+            MenuItem(mainMenu, 2, 12).Activated += controller.Window.ShowAuthorSource;
             // Items 17 and 18 are hidden unless bNewfeatures is set, but their handlers are still
             // attached.
             MenuItem(mainMenu, 2, 17).Hidden = !ModDeclare.bNewfeatures;

@@ -121,7 +121,7 @@ namespace GalroVex
 			BookChap b = (BookChap)item;
 			// A book with one chapter and a metadata record still holds only a placeholder, which
 			// is swapped for the chapters read from its file.
-			if (b.Chapters.Count == 1 && b.MD != null && ModDeclare.nTabCtlIndex == 2) {  //Books
+			if (b.Chapters.Count == 1 && b.MD != null && b.MD.SBook != ModLocal.GetLocalString ("My Notes") && ModDeclare.nTabCtlIndex == 2) {  //Books
 				// Clearing first leaves no stale placeholder next to the chapters just read.
 				b.Chapters.Clear ();  //remove pseudo chapter to prevent a +ve for no expandable items
 				ModMain.ReadChapters (ModDeclare.sLibPath+"Books" + Path.DirectorySeparatorChar + b.MD.MMFP + ".nma", b, false);

@@ -459,7 +459,7 @@ namespace GalroVex
                     or 29:
                         {
                             // clipboard 0
-                            int cb = (int)theEvent.KeyCode - 1;
+                            int cb = Array.IndexOf(new int[] { 18, 19, 20, 21, 23, 22, 26, 28, 25, 29 }, (int)theEvent.KeyCode);
                             var _with1 = new FrmClipController(cb);
                             ModMain.ActivateClipboard(cb, ref _with1);
                             break;
@@ -498,7 +498,7 @@ namespace GalroVex
                     or 28   // Clipboard 9
                     or 29: // Clipboard 10
                         {
-                            int cb = (int)theEvent.KeyCode - 1;
+                            int cb = Array.IndexOf(new int[] { 18, 19, 20, 21, 23, 22, 26, 28, 25, 29 }, (int)theEvent.KeyCode);
                             // Both branches open the clipboard the same way, whatever the current
                             // tab.
                             if (ModDeclare.nTabCtlIndex == 0)

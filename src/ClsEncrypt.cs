@@ -230,7 +230,7 @@ namespace GalroVex
 			//Decrypts the given file into a memory stream.
 
 
-			return EncryptOrDecryptFile(strFileToDecrypt.ToLower(), CreateKey(sPwd), CreateIV(sPwd), CryptoAction.ActionDecrypt);
+			return EncryptOrDecryptFile(strFileToDecrypt, CreateKey(sPwd), CreateIV(sPwd), CryptoAction.ActionDecrypt);
 		}
 	}
 }

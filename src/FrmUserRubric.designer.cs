@@ -318,7 +318,7 @@ namespace GalroVex
 			System.Collections.Generic.List<Rubric> aRub = new System.Collections.Generic.List<Rubric>();
 
 
-			if (File.Exists(ModDeclare.sDocPath + "User" + Path.DirectorySeparatorChar + "UserSym" + ModDeclare.nLoadedChapter.ToString("00000") + ".bin"))
+			if (File.Exists(ModDeclare.sDocPath + "USER" + Path.DirectorySeparatorChar + "UserSym" + ModDeclare.nLoadedChapter.ToString("00000") + ".bin"))
 			{
 				GalroVex.ModUser.UserRepReader(ModDeclare.nLoadedChapter, ref aRub);
 			}
@@ -410,9 +410,9 @@ namespace GalroVex
 			int i = 0;
 			int j = 0;
 
-			if (!Directory.Exists(ModDeclare.sDocPath + "User"))
+			if (!Directory.Exists(ModDeclare.sDocPath + "USER"))
 			{
-				Directory.CreateDirectory(ModDeclare.sDocPath + "User");
+				Directory.CreateDirectory(ModDeclare.sDocPath + "USER");
 			}
 			if (nRubNum > -1 & !bRuAdd)
 			{
@@ -903,9 +903,9 @@ namespace GalroVex
 				}
 				else
 				{
-					if (File.Exists(ModDeclare.sDocPath + "User" + Path.DirectorySeparatorChar + "UserSym" + ModDeclare.nLoadedChapter.ToString("00000") + ".bin"))
+					if (File.Exists(ModDeclare.sDocPath + "USER" + Path.DirectorySeparatorChar + "UserSym" + ModDeclare.nLoadedChapter.ToString("00000") + ".bin"))
 					{
-						File.Delete(ModDeclare.sDocPath + "User" + Path.DirectorySeparatorChar + "UserSym" + ModDeclare.nLoadedChapter.ToString("00000") + ".bin");
+						File.Delete(ModDeclare.sDocPath + "USER" + Path.DirectorySeparatorChar + "UserSym" + ModDeclare.nLoadedChapter.ToString("00000") + ".bin");
 					}
 				}
 				bChanged = false;
@@ -919,13 +919,13 @@ namespace GalroVex
 			if (ModMain.AskYN(ModLocal.GetLocalString("This action is unrecoverable!  Are you really sure you wish to reset this chapter back to its original state?") + Environment.NewLine + Environment.NewLine + ModLocal.GetLocalString("All rubrics you have added yourself will be discarded and all rubrics you have modified will be reset back to their original values. If you proceed you cannot recover your changes - they will be discarded.") + Environment.NewLine + Environment.NewLine + ModLocal.GetLocalString("Do you wish to proceed?"), ModLocal.GetLocalString("Reset entire chapter") + ": " + BC.Name) == 1000)
 			{
 				int nChapNo = Convert.ToInt32(aRub.lOrdRef / 1000000);
-				if (File.Exists(ModDeclare.sDocPath + "User" + Path.DirectorySeparatorChar + "USERSYM" + nChapNo.ToString("00000") + ".bin"))
+				if (File.Exists(ModDeclare.sDocPath + "USER" + Path.DirectorySeparatorChar + "UserSym" + nChapNo.ToString("00000") + ".bin"))
 				{
-					File.Delete(ModDeclare.sDocPath + "User" + Path.DirectorySeparatorChar + "USERSYM" + nChapNo.ToString("00000") + ".bin");
+					File.Delete(ModDeclare.sDocPath + "USER" + Path.DirectorySeparatorChar + "UserSym" + nChapNo.ToString("00000") + ".bin");
 				}
-				if (File.Exists(ModDeclare.sDocPath + "User" + Path.DirectorySeparatorChar + "USERSDA" + nChapNo.ToString("00000") + ".bin"))
+				if (File.Exists(ModDeclare.sDocPath + "USER" + Path.DirectorySeparatorChar + "USERSDA" + nChapNo.ToString("00000") + ".bin"))
 				{
-					File.Delete(ModDeclare.sDocPath + "User" + Path.DirectorySeparatorChar + "USERSDA" + nChapNo.ToString("00000") + ".bin");
+					File.Delete(ModDeclare.sDocPath + "USER" + Path.DirectorySeparatorChar + "USERSDA" + nChapNo.ToString("00000") + ".bin");
 				}
 			}
 			Close();

@@ -52,7 +52,7 @@ namespace GalroVex
             // separates the buttons into visual groups; elsewhere the gap is 4.
             newx += btn.Frame.Width + 20;
 
-            btn = Createbutton32("Rx comp", ModDeclare.sResPath + "RxCompare48.png", newx);
+            btn = Createbutton32("Rx Comp", ModDeclare.sResPath + "RxCompare48.png", newx);
             tb.AddSubview(btn);
             newx += btn.Frame.Width + 4;
 

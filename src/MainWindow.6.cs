@@ -14,6 +14,7 @@ namespace GalroVex
                 // Undo does nothing while the third tab is active.
                 if (ModDeclare.nTabCtlIndex == 2)
                     return;
+                ModMain2.KeepRedo(this);
 
                 int newChap;
                 foreach (var c in ModDeclare.dsRep.BookChaps)

@@ -6,11 +6,8 @@ namespace GalroVex
 {
 	internal partial class ModMain
 	{
-		/// <summary>
-		/// Reads a whole chapter: element i is the rubric GetRepertory(i + 1) gives, so the file,
-		/// record layout and text handling are those of GetRepertory. For chapter 38 the document
-		/// copy is read from record 0 on, its placeholder included. No file gives an empty array.
-		/// </summary>
+		// Element i is GetRepertory(i + 1); chapter 38's document copy is read from its record 0
+		// (the placeholder) on. No file gives an empty array.
 		internal static void RepReader(int nChCode, ref Rubric[] aRubric)
 		{
 			string sName = "Data/SYM" + nChCode.ToString("00000");
@@ -29,13 +26,9 @@ namespace GalroVex
 				aRubric[i] = GetRepertory(i + nFirst, nChCode, false);
 		}
 
-		/// <summary>
-		/// Reads every record of a chapter's remedy file in order, so a rubric's remedies are
-		/// elements iNumRem / RemedyFileSize onward. The files and layouts are those of
-		/// GetRemedies: 8-byte records, or 20-byte records with authors and publications when the
-		/// SDA file exists (or for chapter 2600) and the file starts with -1, 2. bUser reads the
-		/// document copy, which chapter 38 always prefers. Sets RemedyFileSize and bVersion2.
-		/// </summary>
+		// Every record of the SDL file in order (files and layouts as GetRemedies reads them), so a
+		// rubric's remedies start at element iNumRem / RemedyFileSize. bUser reads the document
+		// copy, which chapter 38 always prefers.
 		internal static void RemReader(int nChCode, ref Remedy[] aRemedy, bool bUser)
 		{
 			string sName = "Data/SDL" + nChCode.ToString("00000");
@@ -63,7 +56,6 @@ namespace GalroVex
 				{
 					br.BaseStream.Position = (long)i * nSize;
 					int nCode = br.ReadInt32();
-					// Codes below 10000 are grade 1, as GetRemedies reads them.
 					if (nCode < 10000 && nCode > -1)
 						nCode += 10000;
 					if (bV2)
@@ -76,11 +68,8 @@ namespace GalroVex
 			}
 		}
 
-		/// <summary>
-		/// Adds a materia medica or dictionary book's chapters from its .nma file: a text file
-		/// with one chapter title per line, line n being piece n of the book text (split on
-		/// END tags). Blank lines keep their number but add no chapter. No file adds nothing.
-		/// </summary>
+		// The .nma file is text, one chapter title per line; line n is piece n of the book text
+		// (split on <END>). Blank lines add no chapter. The third argument is false at every caller.
 		internal static void ReadChapters(string sFile, BookChap bcBook, bool bUnused)
 		{
 			if (!File.Exists(sFile))
@@ -97,13 +86,9 @@ namespace GalroVex
 			}
 		}
 
-		/// <summary>
-		/// Loads a book's cross references from Data/XRF{book:00000}.bin, 20-byte records of five
-		/// Int32 in XRefData order. One record is one reference: nChapter and nSymRef give the
-		/// target rubric (chapter code, 0-based index), nRefNo numbers the reference, nRecNo is
-		/// the source rubric's lOrdRef % 100000000 and nEntries the source's count of references.
-		/// No file gives an empty list.
-		/// </summary>
+		// Data/XRF{book:00000}.bin: one reference per record of five Int32 in XRefData order:
+		// target chapter code and 0-based rubric index, reference number, the source rubric's
+		// lOrdRef % 100000000, and the source's count of references.
 		internal static void LoadXRef(int nBook, ref List<ModDeclare.XRefData> lXRef)
 		{
 			lXRef = new List<ModDeclare.XRefData>();
@@ -119,10 +104,7 @@ namespace GalroVex
 			}
 		}
 
-		/// <summary>
-		/// Fills aXRefPtr with the reference numbers (nRefNo) of rubric lOrdRef, at most nEntries
-		/// of them when nEntries is above 0, read from its book's file; returns their count.
-		/// </summary>
+		// Fills aXRefPtr with the reference numbers of rubric lOrdRef (at most nEntries when above 0).
 		internal static int GetXRef(long lOrdRef, int nEntries, ref List<ModDeclare.XRefData> lRubXRef)
 		{
 			List<ModDeclare.XRefData> lBook = null;
@@ -136,13 +118,9 @@ namespace GalroVex
 			return ModDeclare.aXRefPtr.Count;
 		}
 
-		/// <summary>
-		/// Builds aHD, the rubric tree, from each rubric's sNode levels in list order: a level
-		/// joins the last node of its parent's list when the names match (ignoring case), else
-		/// starts a new node. sNode1 is the level's name; nStart is the index of the node's own
-		/// rubric (else of the first rubric under it) and sDisplay that rubric's text (else the
-		/// name); nCount counts the rubrics at and under the node.
-		/// </summary>
+		// A rubric's sNode levels join the last node of each list when the names match, else add
+		// one. nStart/sDisplay: the node's own rubric (else the first under it, and the level
+		// name); nCount: rubrics at and under the node.
 		internal static void LoadHierarchicdata(Rubric[] aRub)
 		{
 			ModDeclare.aHD = new List<HierData>();

@@ -226,7 +226,7 @@ namespace GalroVex
         internal static void UserRepWriter(int nBk, ref Rubric[] LRC)
         {
 
-            FileStream aFile = new FileStream(sDocPath + "User" + Path.DirectorySeparatorChar + "UserSym" + nBk.ToString("00000") + ".bin", FileMode.Create);
+            FileStream aFile = new FileStream(sDocPath + "USER" + Path.DirectorySeparatorChar + "UserSym" + nBk.ToString("00000") + ".bin", FileMode.Create);
             BinaryWriter swr = new BinaryWriter(aFile, fEncU);
 
             int i = 0;
@@ -459,10 +459,10 @@ namespace GalroVex
                 {
                     Directory.CreateDirectory(sDocPath + "UserWin" + Path.DirectorySeparatorChar);
                 }
-                string s = sDocPath + "User" + Path.DirectorySeparatorChar + "UserSym" + nChCode.ToString("00000") + ".bin";
+                string s = sDocPath + "USER" + Path.DirectorySeparatorChar + "UserSym" + nChCode.ToString("00000") + ".bin";
                 if (File.Exists(sDocPath + "UserWin" + Path.DirectorySeparatorChar + Path.GetFileName(s))) {File.Delete(sDocPath + "UserWin" + Path.DirectorySeparatorChar + Path.GetFileName(s));}
                 File.Move(s, sDocPath + "UserWin" + Path.DirectorySeparatorChar + Path.GetFileName(s));
-                s = sDocPath + "User" + Path.DirectorySeparatorChar + "UserSDL" + nChCode.ToString("00000") + ".bin";
+                s = sDocPath + "USER" + Path.DirectorySeparatorChar + "UserSDL" + nChCode.ToString("00000") + ".bin";
                 if (File.Exists(sDocPath + "UserWin" + Path.DirectorySeparatorChar + Path.GetFileName(s))) {File.Delete(sDocPath + "UserWin" + Path.DirectorySeparatorChar + Path.GetFileName(s));}
                 File.Move(s, sDocPath + "UserWin" + Path.DirectorySeparatorChar + Path.GetFileName(s));
             }
@@ -503,7 +503,7 @@ namespace GalroVex
         /// </summary>
         private static void UserRemReader(int nChCode, ref List<UserDrug> recRem)
         {
-            FileStream aFile = new FileStream(sDocPath + "USER" + Path.DirectorySeparatorChar + "UserSdl" + nChCode.ToString("00000") + ".bin", FileMode.Open);
+            FileStream aFile = new FileStream(sDocPath + "USER" + Path.DirectorySeparatorChar + "UserSDL" + nChCode.ToString("00000") + ".bin", FileMode.Open);
             BinaryReader sr = new BinaryReader(aFile, fEncU);
             long k;
             try

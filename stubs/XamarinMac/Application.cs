@@ -35,7 +35,7 @@ namespace AppKit
 			try
 			{
 				app.Delegate?.DidFinishLaunching(NSNotification.FromName("NSApplicationDidFinishLaunchingNotification", app));
-				RunLoop.Run(() => app.terminated, () => (app.KeyWindow ?? app.MainWindow)?.Title);
+				RunLoop.Run(() => app.terminated, () => app.KeyWindow ?? app.MainWindow);
 			}
 			finally { app.inMain = false; }
 		}
@@ -59,7 +59,7 @@ namespace AppKit
 			try
 			{
 				window.MakeKeyAndOrderFront(this);
-				RunLoop.Run(() => s.Code != null || inMain && terminated, () => window.Title);
+				RunLoop.Run(() => s.Code != null || inMain && terminated, () => window);
 			}
 			finally { modals.Pop(); }
 			return s.Code ?? (nint)(long)NSModalResponse.Abort;

@@ -36,6 +36,7 @@ namespace Foundation
 				foreach (XElement c in conns.Elements("outlet"))
 					if (ids.TryGetValue((string)c.Attribute("destination") ?? "", out object dest)) SetMember(obj, (string)c.Attribute("property"), dest);
 			foreach (NSObject o in created) o.AwakeFromNib();
+			owner?.AwakeFromNib();
 			return top;
 		}
 
@@ -94,10 +95,10 @@ namespace Foundation
 
 		static object Create(Type t)
 		{
-			ConstructorInfo c = t.GetConstructor(All, null, new[] { typeof(IntPtr) }, null);
-			if (c != null) return c.Invoke(new object[] { IntPtr.Zero });
-			c = t.GetConstructor(All, null, new[] { typeof(NSCoder) }, null);
+			ConstructorInfo c = t.GetConstructor(All, null, new[] { typeof(NSCoder) }, null);
 			if (c != null) return c.Invoke(new object[] { new NSCoder() });
+			c = t.GetConstructor(All, null, new[] { typeof(IntPtr) }, null);
+			if (c != null) return c.Invoke(new object[] { IntPtr.Zero });
 			return Activator.CreateInstance(t, true);
 		}
 

@@ -1,0 +1,172 @@
+using System;
+using System.Collections.Generic;
+using AppKit;
+using CoreGraphics;
+using Foundation;
+
+namespace GalroVex
+{
+	/// <summary>
+	/// Controller of one clipboard window (frmClip), kept in ModDeclare.cClipform under its Index
+	/// (0-9). It holds the clipboard's rubrics, fonts, print options and the one-step undo.
+	/// </summary>
+	[Register("FrmClipController")]
+	public class FrmClipController : NSWindowController
+	{
+		internal int Index;
+		internal CBRubric[] aRubric = new CBRubric[0];
+		internal ModDeclare.MyFont[] fntClipStd = new ModDeclare.MyFont[3];
+		internal bool bShowDetail = true, bShowInfo = true;
+		internal int nPrintFrom, nPrintTo;
+		internal string Drawremedies_sRub;
+		// aUndo: the list before the last delete. aSeen: the list as this controller last left it
+		// or showed it; a list changed from outside since then (a paste) is undone back to it.
+		CBRubric[] aUndo, aSeen;
+
+		[Outlet]
+		internal NSButton BUndo { get; set; }
+
+		public FrmClipController(IntPtr handle) : base(handle)
+		{
+		}
+
+		[Export("initWithCoder:")]
+		public FrmClipController(NSCoder coder) : base(coder)
+		{
+		}
+
+		public FrmClipController(int i) : base("frmClip")
+		{
+			Index = i;
+			aSeen = aRubric;
+		}
+
+		public new frmClip Window
+		{
+			get { return (frmClip)base.Window; }
+		}
+
+		/// <summary>
+		/// Wires the toolbar the nib lays out in tb (Subviews[14] is Show/Hide, as frmClip.KeyUp
+		/// expects) and shows the clipboard's saved remedy setting.
+		/// </summary>
+		public override void AwakeFromNib()
+		{
+			base.AwakeFromNib();
+			frmClip w = Window;
+			w.bShowClipNoRem = ModDeclare.gaCBSet[Index].bShowClipNoRem;
+			EventHandler[] acts = {
+				(s, e) => SelectAll(), (s, e) => SelectNone(), (s, e) => DeleteRubric(), (s, e) => UndoAction(),
+				(s, e) => ModMain2.CopyToWClipboard(this), ModMain2.Paste, (s, e) => w.cbdv.OpenMenu(new CGPoint(0, w.cbdv.Frame.Height)),
+				(s, e) => Print(), (s, e) => new ClipLoginSheetController().ShowSheet(w),
+				(s, e) => ModMain.ShowRepertorisation(Index, ModDeclare.mainWindowController.Window),
+				ModMain2.OpenSearchRep, ModMain2.OpenRxComp, ModMain2.DragBackToRubric, (s, e) => Close(), (s, e) => ShowHide(false) };
+			for (int i = 0; i < acts.Length; i++)
+				((NSButton)w.tb.Subviews[i]).Activated += acts[i];
+			ShowHide(true);
+		}
+
+		public override void ShowWindow(NSObject sender)
+		{
+			aSeen = aRubric;
+			base.ShowWindow(sender);
+		}
+
+		internal void SelectAll()
+		{
+			Highlight(true);
+		}
+
+		internal void SelectNone()
+		{
+			Highlight(false);
+		}
+
+		void Highlight(bool b)
+		{
+			foreach (CBRubric r in aRubric ?? new CBRubric[0])
+				if (r != null)
+					r.bHighlight = b;
+			Window.cbdv.SetNeedsDisplayInRect(Window.cbdv.Frame);
+		}
+
+		/// <summary>
+		/// Removes the highlighted rubrics; the list before is kept for UndoAction.
+		/// </summary>
+		internal void DeleteRubric()
+		{
+			if (aRubric == null || !Array.Exists(aRubric, r => r != null && r.bHighlight))
+				return;
+			aUndo = aRubric;
+			SetRubrics(Array.FindAll(aRubric, r => r != null && !r.bHighlight));
+		}
+
+		/// <summary>
+		/// One step back: a change made from outside since this controller last saw the list (a
+		/// paste), otherwise the last delete.
+		/// </summary>
+		internal void UndoAction()
+		{
+			CBRubric[] prev = aRubric != aSeen ? aSeen : aUndo;
+			aUndo = null;
+			if (prev != null)
+				SetRubrics(prev);
+			if (BUndo != null)
+				BUndo.Enabled = false;
+		}
+
+		void SetRubrics(CBRubric[] a)
+		{
+			aRubric = aSeen = a;
+			if (BUndo != null)
+				BUndo.Enabled = aUndo != null;
+			frmClip w = Window;
+			w.sl1.MinValue = -Math.Max(a.GetUpperBound(0), 0);
+			if (w.sl1.IntValue < w.sl1.MinValue)
+				w.sl1.IntValue = (int)w.sl1.MinValue;
+			w.cbdv.SetNeedsDisplayInRect(w.cbdv.Frame);
+			w.cv.SetNeedsDisplayInRect(w.cv.Frame);
+			ModMain.CheckTickedRubrics();
+			MainWindow mw = ModDeclare.mainWindowController.Window;
+			mw.cv.SetNeedsDisplayInRect(mw.cv.Frame);
+			mw.rdv.SetNeedsDisplayInRect(mw.rdv.Frame);
+			mw.rhv.SetNeedsDisplayInRect(mw.rhv.Frame);
+			if (ModDeclare.bAutoRepert)
+				foreach (KeyValuePair<int, frmRepChartController> kv in ModDeclare.cRepertForm)
+					if (kv.Value.Index == Index)
+					{
+						if (a.Length > 0)
+							kv.Value.aRubric = a;
+						kv.Value.Window.PrepareRCRems(true);
+					}
+			ModDeclare.bChangedClipboards = true;
+			ModDeclare.bSaveCheck = true;
+			ModMain2.SaveTempFile();
+		}
+
+		// The button names what a click does: "Show" while the remedies are hidden.
+		void ShowHide(bool bTitleOnly)
+		{
+			frmClip w = Window;
+			if (!bTitleOnly)
+			{
+				w.bShowClipNoRem = !w.bShowClipNoRem;
+				ModDeclare.gaCBSet[Index].bShowClipNoRem = w.bShowClipNoRem;
+				w.cbdv.SetNeedsDisplayInRect(w.cbdv.Frame);
+			}
+			((NSButton)w.tb.Subviews[14]).Title = ModLocal.GetLocalString(w.bShowClipNoRem ? "Show" : "Hide");
+		}
+
+		void Print()
+		{
+			if (aRubric == null || aRubric.Length == 0)
+				return;
+			nPrintFrom = 0;
+			nPrintTo = aRubric.GetUpperBound(0);
+			NSPrintInfo pInfo = new NSPrintInfo() { Orientation = NSPrintingOrientation.Portrait };
+			NSPrintOperation op = NSPrintOperation.FromView(new PrintClipDoc(this, pInfo));
+			op.PrintInfo = pInfo;
+			op.RunOperation();
+		}
+	}
+}
