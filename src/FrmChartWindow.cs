@@ -30,9 +30,12 @@ namespace GalroVex
 		{
 			base.AwakeFromNib ();
 			Delegate = new ChartDelegate ();
-			CGRect rc = ModMain.GetRectValue ("Chart window", "");
-			if (rc.Width > 100 && rc.Height > 100)
-				SetFrame (rc, true);
+			try {
+				CGRect rc = ModMain.GetRectValue ("Chart window", "");
+				if (rc.Width > 100 && rc.Height > 100)
+					SetFrame (rc, true);
+			} catch (FormatException) {
+			}
 			chartView = new NChartView ();
 			NNovWidgetHost host = new NNovWidgetHost (chartView) {
 				Frame = ContentView.Bounds,

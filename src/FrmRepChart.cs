@@ -47,6 +47,10 @@ namespace GalroVex
 		// Presentation: remedies grouped by 1 family, 2 kingdom, 3 family theme, 4 miasm.
 		int nPresent;
 		NSView pnlLeft, pnlRight;
+		// Per undo item: whether it was a delete (the rubrics became fewer), as nLoc 0 is both
+		// the delete and the substitution of the first rubric.
+		List<bool> lUndoDel = new List<bool>();
+		int nRubs;
 
 		public FrmRepChart(IntPtr handle) : base(handle)
 		{
@@ -188,6 +192,9 @@ namespace GalroVex
 			frmRepChartController wc = Ctl;
 			if (wc.aRubric == null)
 				wc.aRubric = FindRubrics(wc.Index);
+			for (int i = lUndoDel.Count; i < OUndo.Count; i++)
+				lUndoDel.Add(wc.aRubric.Length < nRubs);
+			nRubs = wc.aRubric.Length;
 			if (bReset || wc.asRepXRefData.Count != wc.aRubric.Length)
 				PrepareRCRubrics(false);
 			if (bReset)
@@ -237,7 +244,7 @@ namespace GalroVex
 			foreach (NSView v in vwRemedies.Subviews)
 				v.RemoveFromSuperview();
 			for (int i = 0; i < wc.aRx.Count; i++)
-				vwRemedies.AddSubview(new RCRemVertView(wc.aRx[i], CGRect.Empty, wc.aRx[i].BHighLight));
+				vwRemedies.AddSubview(new RCRemVertView(wc.aRx[i], new CGRect(), wc.aRx[i].BHighLight));
 			sl1.MinValue = -Math.Max(0, wc.aRubric.Length - 1);
 			sl1.MaxValue = 0;
 			sl2.MaxValue = Math.Max(0, wc.aRx.Count - 1);
@@ -438,11 +445,14 @@ namespace GalroVex
 				return;
 			UndoItem u = OUndo[OUndo.Count - 1];
 			OUndo.RemoveAt(OUndo.Count - 1);
+			bool bDel = u.nLoc < 0 || lUndoDel.Count > OUndo.Count && lUndoDel[OUndo.Count];
+			if (lUndoDel.Count > OUndo.Count)
+				lUndoDel.RemoveRange(OUndo.Count, lUndoDel.Count - OUndo.Count);
 			List<CBRubric> l = new List<CBRubric>(wc.aRubric);
-			if (u.nLoc > 0 && u.nLoc < l.Count)
+			if (!bDel && u.nLoc < l.Count)
 				l[u.nLoc] = u.rubric;
 			else
-				l.Insert(Math.Min(-u.nLoc, l.Count), u.rubric);
+				l.Insert(Math.Min(Math.Abs(u.nLoc), l.Count), u.rubric);
 			wc.aRubric = l.ToArray();
 			foreach (KeyValuePair<int, FrmClipController> kv in ModDeclare.cClipform)
 				if (kv.Value.Index == wc.Index)
@@ -568,7 +578,7 @@ namespace GalroVex
 					hs.Add(p.nFamilyCode);
 					continue;
 				}
-				pt ??= new PTImage(CGRect.Empty);
+				pt ??= new PTImage(new CGRect());
 				for (int i = 0; i < pt.Element.GetLength(0); i++)
 					for (int j = 0; j < pt.Element.GetLength(1); j++)
 						if ((p.X < 0 || i == p.X) && (p.Y < 0 || j == p.Y) && pt.Element[i, j].nNum > 0 && pt.dv.Find(pt.Element[i, j].nNum) is int k && k > -1)

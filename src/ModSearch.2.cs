@@ -654,7 +654,7 @@ namespace GalroVex
                 Rubric[] symp = null;
                 string srubric = null;
                 iStage += 1;
-                if (File.Exists(ModDeclare.sDocPath + @"Data" + Path.DirectorySeparatorChar + "sym00038.bin"))
+                if (File.Exists(ModDeclare.sDocPath + @"Data" + Path.DirectorySeparatorChar + "SYM00038.bin"))
                 {
                     if (fs.btnRem.IntValue == 1)
                     {

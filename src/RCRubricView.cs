@@ -211,7 +211,7 @@ namespace GalroVex
                 {
                     if (this.IsInRect(theEvent.LocationInWindow, wc.asRepList[i].RPosn))
                     {
-                        this.GetXRefs(wc.asRepList[i], i, theEvent.LocationInWindow);
+                        this.GetXRefs(wc.asRepList[i], wc.asRepList[i].NIndex, theEvent.LocationInWindow);
                         break;
                     }
                 }
@@ -808,6 +808,7 @@ namespace GalroVex
                 {
                     wc.asRepList = new();
                 }
+                wc.asRepList.Clear();
 
                 this.RemoveAllToolTips();
 

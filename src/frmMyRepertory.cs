@@ -46,11 +46,6 @@ namespace GalroVex
 			tfGrade = new NSTextField (new CGRect (275, h / 2, 40, 24)) { IntValue = 1, Enabled = false };
 			tfGrade.Activated += (s, e) => SetGrade (tfGrade.IntValue);
 			ContentView.AddSubview (tfGrade);
-			AddButton (new CGRect (245, h / 2 - 40, 110, 24), "Remove", (s, e) => {
-				if (lstSelRemedy.SelectedRow < 0) return;
-				dsSelRemedy.XRL.RemoveAt ((int)lstSelRemedy.SelectedRow);
-				lstSelRemedy.ReloadData ();
-			});
 			AddButton (new CGRect (w - 230, 12, 105, 24), "Cancel", (s, e) => Close ());
 			AddButton (new CGRect (w - 115, 12, 105, 24), "Save", BtnSave_Click);
 			Title = ModLocal.GetLocalString("My Repertory");

@@ -69,8 +69,8 @@ namespace AppKit
 		public void StopModal() => StopModalWithCode((nint)(long)NSModalResponse.Stop);
 		public void AbortModal() => StopModalWithCode((nint)(long)NSModalResponse.Abort);
 
-		public void BeginSheet(NSWindow sheet, NSWindow docWindow) => sheet.MakeKeyAndOrderFront(this);
-		public void EndSheet(NSWindow sheet) { }
+		public void BeginSheet(NSWindow sheet, NSWindow docWindow) { sheet.SheetParent = docWindow; sheet.MakeKeyAndOrderFront(this); }
+		public void EndSheet(NSWindow sheet) => sheet.SheetParent = null;
 	}
 
 	public class NSApplicationDelegate : NSObject

@@ -64,6 +64,7 @@ namespace AppKit
 		}
 
 		public nint SelectedRow => selection.Count > 0 ? selection[selection.Count - 1] : -1;
+		public nint GetRow(CGPoint point) { nint row = (nint)Math.Floor(point.Y / RowHeight); return row >= 0 && row < RowCount ? row : -1; }
 		public nint SelectedRowCount => selection.Count;
 		public NSIndexSet SelectedRows => NSIndexSet.FromArray(selection.ToArray());
 		public bool IsRowSelected(nint row) => selection.Contains(row);

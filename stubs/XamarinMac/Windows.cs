@@ -8,6 +8,7 @@ namespace AppKit
 {
 	public class NSWindow : NSResponder
 	{
+		public NSWindow SheetParent { get; internal set; }
 		internal static readonly List<NSWindow> all = new List<NSWindow>();
 		internal static NSWindow key, main;
 		static nint lastNumber;
