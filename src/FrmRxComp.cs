@@ -125,7 +125,7 @@ namespace GalroVex
 					l_aRSRem[p, j] = lRow[j][aOrd[p]];
 					found ??= l_aRSRem[p, j];
 				}
-				aRx.Add(new RCRemedy() { SRem = found?.SRem ?? asRem[aOrd[p]], ICodeRem = found == null ? 0 : found.ICodeRem % 10000 });
+				aRx.Add(new RCRemedy() { SRem = asRem[aOrd[p]], ICodeRem = found == null ? 0 : found.ICodeRem % 10000 });
 			}
 			Title += ": " + string.Join(", ", aRx.Select(x => x.SRem));
 			RsOrganize();
