@@ -7,11 +7,9 @@ using Foundation;
 
 namespace GalroVex
 {
-	/// <summary>
-	/// Multi-analysis of frmRepAnalyseController (nib frmRepAnalyse): six rankings of the remedies
-	/// of lRubric, drawn as bars by RAPanel under the titles of raHdrPanel; Vscr scrolls them (0
-	/// down to minus the last index). A click on a column opens the chart of clipindex so ranked.
-	/// </summary>
+	// Multi-analysis of frmRepAnalyseController (nib frmRepAnalyse): six rankings of the remedies
+	// of lRubric, drawn as bars by RAPanel under the titles of raHdrPanel; Vscr scrolls them (0
+	// down to minus the last index). A click on a column opens the chart of clipindex so ranked.
 	[Register("FrmRepAnalyse")]
 	public class FrmRepAnalyse : NSWindow
 	{
@@ -53,10 +51,8 @@ namespace GalroVex
 			ModMain.SetLocalText(this);
 		}
 
-		/// <summary>
-		/// Ranks the remedies of lRubric by each total of FrmRepChart.RemTotals (no filters); an
-		/// empty ranking is left null.
-		/// </summary>
+		// Ranks the remedies of lRubric by each total of FrmRepChart.RemTotals (no filters); an
+		// empty ranking is left null.
 		internal void LoadData()
 		{
 			Dictionary<int, Remedy> dRem = new Dictionary<int, Remedy>();

@@ -8,11 +8,9 @@ using Foundation;
 
 namespace GalroVex
 {
-	/// <summary>
-	/// Repertorisation chart of frmRepChartController (nib frmRepChart): settings and rubrics on
-	/// the left, remedy names with their totals and the grade grid on the right. sl1 scrolls the
-	/// rubrics (0 down to minus the last index), sl2 the remedies (first column shown).
-	/// </summary>
+	// Repertorisation chart of frmRepChartController (nib frmRepChart): settings and rubrics on
+	// the left, remedy names with their totals and the grade grid on the right. sl1 scrolls the
+	// rubrics (0 down to minus the last index), sl2 the remedies (first column shown).
 	[Register("FrmRepChart")]
 	public class FrmRepChart : NSWindow
 	{
@@ -111,17 +109,15 @@ namespace GalroVex
 			ModMain.SetLocalText(this);
 		}
 
-		/// <summary>
-		/// Totals of every remedy over the rubrics with a weight, by remedy number: 0 rubric count,
-		/// 1 grade total, 2 weighted (grade x rubric weight), 3 incidence (grade per 100 remedies
-		/// of the rubric), 4 expert, 5 eliminating (the grade total of the remedies that are in
-		/// every rubric marked eliminative, else 0), 6 polarity difference (grade less the grade in
-		/// the rubric's polar opposite). The expert score multiplies each grade by the rubric weight
-		/// times the Weighting factor, by the SRP factor in rubrics of at most 10 remedies, by
-		/// Significance for grades of 3 and more, by Causative or Eliminative for so marked
-		/// rubrics, and the total by Small Remedies for remedies of size Small or Tiny.
-		/// hsKeep, when set, holds the remedy numbers that pass the chart's filters.
-		/// </summary>
+		// Totals of every remedy over the rubrics with a weight, by remedy number: 0 rubric count,
+		// 1 grade total, 2 weighted (grade x rubric weight), 3 incidence (grade per 100 remedies
+		// of the rubric), 4 expert, 5 eliminating (the grade total of the remedies that are in
+		// every rubric marked eliminative, else 0), 6 polarity difference (grade less the grade in
+		// the rubric's polar opposite). The expert score multiplies each grade by the rubric weight
+		// times the Weighting factor, by the SRP factor in rubrics of at most 10 remedies, by
+		// Significance for grades of 3 and more, by Causative or Eliminative for so marked
+		// rubrics, and the total by Small Remedies for remedies of size Small or Tiny.
+		// hsKeep, when set, holds the remedy numbers that pass the chart's filters.
 		internal static Dictionary<int, double[]> RemTotals(CBRubric[] aRub, HashSet<int> hsKeep, Dictionary<int, Remedy> dRem)
 		{
 			Dictionary<int, double[]> d = new Dictionary<int, double[]>();
@@ -181,12 +177,10 @@ namespace GalroVex
 			return d;
 		}
 
-		/// <summary>
-		/// Recalculates the chart from the controller's rubrics: the remedies that pass the
-		/// filters with their totals for the chosen analysis, sorted by the chosen order (grouped
-		/// by the presentation), the grid of grades, the remedy names and the slider ranges.
-		/// bReset starts both sliders and the rubric data afresh.
-		/// </summary>
+		// Recalculates the chart from the controller's rubrics: the remedies that pass the
+		// filters with their totals for the chosen analysis, sorted by the chosen order (grouped
+		// by the presentation), the grid of grades, the remedy names and the slider ranges.
+		// bReset starts both sliders and the rubric data afresh.
 		internal void PrepareRCRems(bool bReset)
 		{
 			frmRepChartController wc = Ctl;
@@ -268,11 +262,9 @@ namespace GalroVex
 			Sliderchanged(sl2, EventArgs.Empty);
 		}
 
-		/// <summary>
-		/// Prepares the rubric side: each rubric's count of cross references (the marks
-		/// RCRubricView draws and opens), and the widths of the panes. bRems recalculates the
-		/// remedies too.
-		/// </summary>
+		// Prepares the rubric side: each rubric's count of cross references (the marks
+		// RCRubricView draws and opens), and the widths of the panes. bRems recalculates the
+		// remedies too.
 		internal void PrepareRCRubrics(bool bRems)
 		{
 			frmRepChartController wc = Ctl;
@@ -315,11 +307,9 @@ namespace GalroVex
 			return (CBRubric[])(a ?? new CBRubric[0]).Clone();
 		}
 
-		/// <summary>
-		/// Lays the panes out for the rubric font: the left pane is as wide as the longest rubric
-		/// (at least the settings' 460, at most 60% of the window), the top band holds the
-		/// settings and the remedy names above the rows of totals.
-		/// </summary>
+		// Lays the panes out for the rubric font: the left pane is as wide as the longest rubric
+		// (at least the settings' 460, at most 60% of the window), the top band holds the
+		// settings and the remedy names above the rows of totals.
 		internal void ResizeRubricPane()
 		{
 			frmRepChartController wc = Ctl;
@@ -351,10 +341,8 @@ namespace GalroVex
 			vwSettings.ViewDidEndLiveResize();
 		}
 
-		/// <summary>
-		/// Follows the sliders: the remedy names move with sl2, and the panes redraw from the
-		/// first rubric (-sl1) and the first remedy (sl2).
-		/// </summary>
+		// Follows the sliders: the remedy names move with sl2, and the panes redraw from the
+		// first rubric (-sl1) and the first remedy (sl2).
 		internal void Sliderchanged(object sender, EventArgs e)
 		{
 			if (sl1.IntValue > 0)
@@ -364,11 +352,9 @@ namespace GalroVex
 				v.SetNeedsDisplayInRect(v.Bounds);
 		}
 
-		/// <summary>
-		/// Copies the chart as tab-separated text to the OS clipboard: the remedies with their
-		/// counts and totals, then each rubric with the remedies' grades. Rubrics of books that do
-		/// not allow copying are left out.
-		/// </summary>
+		// Copies the chart as tab-separated text to the OS clipboard: the remedies with their
+		// counts and totals, then each rubric with the remedies' grades. Rubrics of books that do
+		// not allow copying are left out.
 		internal void CopyRCToCB()
 		{
 			frmRepChartController wc = Ctl;
@@ -408,10 +394,8 @@ namespace GalroVex
 			op.RunOperation();
 		}
 
-		/// <summary>
-		/// Shows the kingdom colours below the point (window coordinates); a click on the legend
-		/// removes it.
-		/// </summary>
+		// Shows the kingdom colours below the point (window coordinates); a click on the legend
+		// removes it.
 		internal void ShowLegend(CGPoint p)
 		{
 			foreach (NSView v in ContentView.Subviews)
@@ -434,10 +418,8 @@ namespace GalroVex
 			p.ShowSheet(this);
 		}
 
-		/// <summary>
-		/// Takes back the last delete (nLoc minus the place) or substitution (nLoc the place) and
-		/// gives the clipboards of this chart the same rubrics.
-		/// </summary>
+		// Takes back the last delete (nLoc minus the place) or substitution (nLoc the place) and
+		// gives the clipboards of this chart the same rubrics.
 		void UndoClick(object sender, EventArgs e)
 		{
 			frmRepChartController wc = Ctl;
@@ -464,10 +446,8 @@ namespace GalroVex
 			PrepareRCRubrics(true);
 		}
 
-		/// <summary>
-		/// A filter of the Filters menu: None clears them all; the others open their window
-		/// modally and take its choice (Kingdoms frmClass, Periodic FrmPT, the rest FrmFrequency).
-		/// </summary>
+		// A filter of the Filters menu: None clears them all; the others open their window
+		// modally and take its choice (Kingdoms frmClass, Periodic FrmPT, the rest FrmFrequency).
 		void FilterChosen(object sender, EventArgs e)
 		{
 			nRepCombo3 = (int)((NSMenuItem)sender).Tag;
@@ -514,10 +494,8 @@ namespace GalroVex
 			return new[] { 0, asClass.Count, asFamily.Count, asPer.Count, asFreq.Count, asMiasm.Count, asState.Count, asGeneral.Count };
 		}
 
-		/// <summary>
-		/// Numbers of the remedies that pass every filter set (a remedy passes a filter when it
-		/// has any of its entries); null when none is set.
-		/// </summary>
+		// Numbers of the remedies that pass every filter set (a remedy passes a filter when it
+		// has any of its entries); null when none is set.
 		HashSet<int> FilterRems()
 		{
 			if (Array.TrueForAll(FilterCounts(), n => n == 0))

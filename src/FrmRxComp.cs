@@ -88,7 +88,6 @@ namespace GalroVex
 						continue;
 					Remedy[] row = new Remedy[nRem];
 					int n = 0, j = r.iNumRem / ModDeclare.RemedyFileSize;
-					r.oRem.Clear();
 					for (int i = 0; i < r.lCrossRef && i + j < aRem.Length; i++)
 					{
 						Remedy rx = aRem[i + j];
@@ -104,7 +103,7 @@ namespace GalroVex
 					}
 					if (n >= nMin && n > 0)
 					{
-						lRub.Add(new CBRubric(r, lRub.Count) { Book = ch.SParent, Chapter = ch.Name, bHighlight = false });
+						lRub.Add(new CBRubric(r, lRub.Count) { Book = ch.SParent, Chapter = ch.Name });
 						lRow.Add(row);
 					}
 				}
@@ -119,13 +118,9 @@ namespace GalroVex
 			aRx = new List<RCRemedy>();
 			for (int p = 0; p < nRem; p++)
 			{
-				Remedy found = null;
 				for (int j = 0; j < lRow.Count; j++)
-				{
 					l_aRSRem[p, j] = lRow[j][aOrd[p]];
-					found ??= l_aRSRem[p, j];
-				}
-				aRx.Add(new RCRemedy() { SRem = asRem[aOrd[p]], ICodeRem = found == null ? 0 : found.ICodeRem % 10000 });
+				aRx.Add(new RCRemedy() { SRem = asRem[aOrd[p]] });
 			}
 			Title += ": " + string.Join(", ", aRx.Select(x => x.SRem));
 			RsOrganize();

@@ -64,9 +64,23 @@ namespace GalroVex
 					h.rDrill = new CGRect(4, y - lh, 12, lh);
 					((NSString)"+").DrawInRect(h.rDrill, aPri);
 				}
-				y = Lay(lr[hd.nStart], hd.nStart, hd.sNode1.Length > 0 ? hd.sNode1 : hd.sDisplay, aPri, 18, Frame.Width - 4, y, true);
-				h.rRubric = lc[lc.Count - 1].RLocation;
-				h.rXRef = lr[hd.nStart].rXRef;
+				// A node without a rubric of its own (nStart is then its first sub-rubric) shows only
+				// its name.
+				int d = 0;
+				while (d < 5 && !string.IsNullOrEmpty(lr[hd.nStart].sNode[d]))
+					d++;
+				if (d > ddTag.nNode + 1)
+				{
+					h.rRubric = new CGRect(18, y - lh, ((NSString)hd.sNode1).StringSize(aPri).Width, lh);
+					((NSString)hd.sNode1).DrawInRect(h.rRubric, aPri);
+					y -= lh;
+				}
+				else
+				{
+					y = Lay(lr[hd.nStart], hd.nStart, hd.sNode1.Length > 0 ? hd.sNode1 : hd.sDisplay, aPri, 18, Frame.Width - 4, y, true);
+					h.rRubric = lc[lc.Count - 1].RLocation;
+					h.rXRef = lr[hd.nStart].rXRef;
+				}
 				alHier.Add(h);
 			}
 		}

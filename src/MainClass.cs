@@ -11,7 +11,7 @@ namespace GalroVex
             System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
             // The document folder is set up before anything else so the output file below and any
             // early logging have a place to go; LoadSettings builds the same path again.
-            ModDeclare.sDocPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal) + "/Documents/Vision/";
+            ModDeclare.sDocPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.UserProfile) + "/Documents/Vision/";
             if (!System.IO.Directory.Exists(ModDeclare.sDocPath))
             {
                 System.IO.Directory.CreateDirectory(ModDeclare.sDocPath);
@@ -270,7 +270,7 @@ namespace GalroVex
             {
                 try
                 {
-                    ModDeclare.sLibPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal) + "/Documents/VisionResources/";
+                    ModDeclare.sLibPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.UserProfile) + "/Documents/VisionResources/";
                     if (!System.IO.Directory.Exists(ModDeclare.sLibPath))
                     {
                         System.IO.Directory.CreateDirectory(ModDeclare.sLibPath);
@@ -289,7 +289,7 @@ namespace GalroVex
 
             ModMain2.WriteLog("LoadSettings, Line 3", ModDeclare.sLibPath);
 
-            ModDeclare.sDocPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal) + "/Documents/Vision/";
+            ModDeclare.sDocPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.UserProfile) + "/Documents/Vision/";
             if (!System.IO.Directory.Exists(ModDeclare.sDocPath))
             {
                 System.IO.Directory.CreateDirectory(ModDeclare.sDocPath);

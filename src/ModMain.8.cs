@@ -6,11 +6,9 @@ namespace GalroVex
 {
 	internal partial class ModMain
 	{
-		/// <summary>
-		/// Repertorises clipboard clip: its chart (kept in cRepertForm under the same index) takes
-		/// a copy of the clipboard's rubrics and is recalculated; a chart already open keeps its
-		/// remedy position.
-		/// </summary>
+		// Repertorises clipboard clip: its chart (kept in cRepertForm under the same index) takes
+		// a copy of the clipboard's rubrics and is recalculated; a chart already open keeps its
+		// remedy position.
 		internal static void ShowRepertorisation(int clip, MainWindow owner)
 		{
 			if (!ModDeclare.cClipform.TryGetValue(clip, out FrmClipController cb))
@@ -72,11 +70,9 @@ namespace GalroVex
 			c.ShowWindow(ModDeclare.mainWindowController?.Window);
 		}
 
-		/// <summary>
-		/// Shows the materia medica of the remedy in lngPos[0]: the books that hold it (all
-		/// materia medica books without bFilter) in the main window's search list, as the materia
-		/// medica result of a search (nTabCtlIndex 6).
-		/// </summary>
+		// Shows the materia medica of the remedy in lngPos[0]: the books that hold it (all
+		// materia medica books without bFilter) in the main window's search list, as the materia
+		// medica result of a search (nTabCtlIndex 6).
 		internal static void MatMedLink(bool bFilter)
 		{
 			MainWindow w = ModDeclare.mainWindowController.Window;
