@@ -311,7 +311,9 @@ namespace GalroVex
 			}
 			MainWindow mw = ModDeclare.mainWindowController.Window;
 			ModDeclare.nTabCtlIndex = 5;
-			ModDeclare.sSelectedSearch = "";
+			// The Search tab opens the first hit ("book:chapter"), as it restores a chosen one.
+			BookChap b0 = ModDeclare.dsSrch.BookChaps.FirstOrDefault(b => b.Chapters.Count > 0 || ModDeclare.srchIndex == 3);
+			ModDeclare.sSelectedSearch = b0 == null ? "" : b0.Chapters.Count > 0 ? b0.Name + ":" + b0.Chapters[0].Name : b0.Name;
 			if (mw.TabView1.Selected == mw.TabView1.Item(4))
 				mw.TabView1.Delegate.DidSelect(mw.TabView1, mw.TabView1.Selected);
 			else

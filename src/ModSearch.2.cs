@@ -328,7 +328,7 @@ namespace GalroVex
                                 // This loop relies on aAthIndex being sorted, so that every entry
                                 // starting with sFind sits in one contiguous run after the first
                                 // match.
-                                for (; ModDeclare.aAthIndex[iindex].StartsWith(sFind); iindex += 1)
+                                for (; iindex < ModDeclare.aAthIndex.Count && ModDeclare.aAthIndex[iindex].StartsWith(sFind); iindex += 1)
                                 {
                                     sOther = ModDeclare.aAthIndex[iindex];
                                     if (!(sl.Holds(sOther)))
@@ -348,7 +348,7 @@ namespace GalroVex
                                     sl.Otherwords.Add(sOther);
                                 }
                                 iindex += 1;
-                                for (; ModDeclare.aAthIndex[iindex].StartsWith(sFind); iindex += 1)
+                                for (; iindex < ModDeclare.aAthIndex.Count && ModDeclare.aAthIndex[iindex].StartsWith(sFind); iindex += 1)
                                 {
                                     sOther = ModDeclare.aAthIndex[iindex].Replace("ä", "a").Replace("ö", "o").Replace("ü", "u");
                                     if (!(sl.Holds(sOther)))
@@ -567,9 +567,9 @@ namespace GalroVex
                     // kept. The comparison ignores case.
                     if (!ModDeclare.bFWC || ValidChapter(dvorder, r, schapter))
                     {
-                        // The remedy-count check runs only when the count button is on and the
-                        // slider is above zero. Otherwise every hit is taken as it is.
-                        if (fs.btnRemCount.IntValue == 1 && fs.sldWord.IntValue > 0)
+                        // The remedy-count check runs only when the count button or a kingdom or family
+                        // filter is on and the slider is above zero. Otherwise every hit is taken as it is.
+                        if ((fs.btnRemCount.IntValue == 1 || bSearchFamilies | bSearchKingdoms) && fs.sldWord.IntValue > 0)
                         {
                             // Each hit's rubric is loaded here, so this branch costs one repertory
                             // read per hit.

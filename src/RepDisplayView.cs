@@ -341,8 +341,9 @@ namespace GalroVex
 		protected static bool In(CGPoint p, CGRect r) => p.X > r.X && p.X < r.X + r.Width && p.Y > r.Y && p.Y < r.Y + r.Height;
 
 		/// <summary>
-		/// A remedy shows its popup; a cross-reference mark opens the references; Command on a
-		/// rubric highlights it (alone unless Control) and opens the rubric menu.
+		/// A remedy shows its popup (and becomes the one ShowAuthorSource shows); a cross-reference
+		/// mark opens the references; Command on a rubric highlights it (alone unless Control) and
+		/// opens the rubric menu.
 		/// </summary>
 		public override void MouseDown(NSEvent theEvent)
 		{
@@ -354,6 +355,8 @@ namespace GalroVex
 				if (In(p, h.R))
 				{
 					ModDeclare.RemHotSpot = h;
+					foreach (RemedyHotSpot o in rhs)
+						o.rRem.BHighLight = o == h;
 					popX = h.R.X;
 					rpuv.nPopUpValue = 1;
 					rpuv.Rx = h.rRem;

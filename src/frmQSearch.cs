@@ -415,7 +415,7 @@ namespace GalroVex
                                 // so every completion is collected. This assumes aAthIndex is
                                 // sorted.
                                 index = index + 1;
-                                while (ModDeclare.aAthIndex[index].StartsWith(fnd))
+                                while (index < ModDeclare.aAthIndex.Count && ModDeclare.aAthIndex[index].StartsWith(fnd))
                                 {
                                     atm = ModDeclare.aAthIndex[index];
                                     if (!sl.Holds(atm))
@@ -442,7 +442,7 @@ namespace GalroVex
                                 }
 
                                 index = index + 1;
-                                while (ModDeclare.aAthIndex[index].StartsWith(fndlwr))
+                                while (index < ModDeclare.aAthIndex.Count && ModDeclare.aAthIndex[index].StartsWith(fndlwr))
                                 {
                                     atm = ModDeclare.aAthIndex[index].Replace("ä", "a").Replace("ö", "o").Replace("ü", "u");
                                     if (!sl.Holds(atm))
