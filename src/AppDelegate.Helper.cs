@@ -490,8 +490,7 @@ namespace GalroVex
 
 
                 // 0 highlighted shows a message. 1 opens the dialog modally and reloads the book
-                // view. More than 1 asks first, and only a result of 1001 from AskMessage
-                // proceeds.
+                // view. More than 1 asks first, and only OK (1000) from AskMessage proceeds.
                 if (iCount == 0)
                 {
                     ModMain.ShowMessage(ModLocal.GetLocalString("No rubric selected."));
@@ -502,7 +501,7 @@ namespace GalroVex
                     ModDeclare.mainWindowController.Window.LoadOVData(ModDeclare.mainWindowController.Window.vwBookView);
 
                 }
-                else if (ModMain.AskMessage(ModLocal.GetLocalString("You have highlighted several rubrics. Do you really want to copy all of them to My Repertory?"), "") == 1001)
+                else if (ModMain.AskMessage(ModLocal.GetLocalString("You have highlighted several rubrics. Do you really want to copy all of them to My Repertory?"), "") == 1000)
                 {
                     Rubric[] iSymptom = null;
                     Remedy[] iRemedy = null;

@@ -438,7 +438,7 @@ namespace GalroVex
                 // entry never leaves the window open.
                 aForm.Window.Title = ModDeclare.gaCBSet[Index].Username;
                 aForm.Window.IsVisible = false;
-                ModDeclare.bChangedClipboards = true;
+                ModDeclare.bChangedClipboards = ModDeclare.bSaveCheck = true;
                 ModMain2.WriteLog("AddToCB" + Index.ToString() + ", Line 16 " + (System.Environment.TickCount - tc).ToString(), "");
                 // The temporary file is saved after every batch so that clipboard changes are
                 // kept.
@@ -500,6 +500,7 @@ namespace GalroVex
                     aRect.Y = aRect.Y + ModDeclare.mainWindowController.Window.cv.Superview.Frame.Top;
                     ModDeclare.mainWindowController.Window.cv.DrawRect(aRect);
                     aForm.Window.Title = ModDeclare.gaCBSet[Index].Username;
+                    ModDeclare.bSaveCheck = true;
                     ModMain2.SaveTempFile();
                     ModDeclare.anRubrictoClip.Add(new CBNums(r));
                 }

@@ -622,6 +622,7 @@ namespace GalroVex
 			// This pass appends any available repertory that the saved order left out, such as a
 			// newly installed one. Those books land at the end, in gsRepType order.
 			if (dsBk.XRL.Count < ModDeclare.gsRepType.Count) {
+				dv1.Sort = "[Book Name]";
 				foreach (string s in ModDeclare.gsRepType) {
 					if (!DSContains (dsBk, s)) {
 						k = dv1.Find (s);

@@ -83,17 +83,19 @@ namespace GalroVex
 			foreach (NSView v in new NSView[] { vwRemedies, vwData, sl1, sl2 })
 				pnlRight.AddSubview(v);
 
-			// The chart's toolbar sits in the top band of the settings; Undo must stay item 7
-			// (RCRubricView.ReplaceRubric enables it there).
+			// The chart's toolbar sits in the top band of the settings. The code reaches only Undo,
+			// item 7 (RCRubricView.ReplaceRubric enables it there); Preferences opens the chart's
+			// preferences sheet, which nothing else opens. What items 1 to 6 were is not known.
 			tb = new CVPanel(new CGRect(0, 0, 460, 30));
-			string[] asBtn = { "Print", "Copy", "Find", "Rx Comp", "Legend", "Preferences", "Repertorise", "Undo" };
-			EventHandler[] acts = { ShowPrint, (s, e) => CopyRCToCB(), FindRemedy, ModMain2.OpenRxComp,
-				(s, e) => ShowLegend(new CGPoint(pnlRight.Frame.X + 4, ContentView.Frame.Height - nTopHeight)), ShowPreferences,
-				(s, e) => ModMain.ShowRepertorisation(Ctl.Index, ModDeclare.mainWindowController.Window), UndoClick };
-			for (int i = 0; i < asBtn.Length; i++)
+			for (int i = 0; i < 8; i++)
 			{
-				NSButton b = new NSButton(new CGRect(2 + i * 57, 3, 55, 24)) { Title = ModLocal.GetLocalString(asBtn[i]), BezelStyle = NSBezelStyle.RoundRect };
-				b.Activated += acts[i];
+				if (i > 0 && i < 7)
+				{
+					tb.AddSubview(new NSView(new CGRect()));
+					continue;
+				}
+				NSButton b = new NSButton(new CGRect(2 + (i == 0 ? 0 : 57), 3, 55, 24)) { Title = ModLocal.GetLocalString(i == 0 ? "Preferences" : "Undo"), BezelStyle = NSBezelStyle.RoundRect };
+				b.Activated += i == 0 ? ShowPreferences : UndoClick;
 				tb.AddSubview(b);
 			}
 			((NSButton)tb.Subviews[7]).Enabled = false;
@@ -113,10 +115,11 @@ namespace GalroVex
 		// 1 grade total, 2 weighted (grade x rubric weight), 3 incidence (grade per 100 remedies
 		// of the rubric), 4 expert, 5 eliminating (the grade total of the remedies that are in
 		// every rubric marked eliminative, else 0), 6 polarity difference (grade less the grade in
-		// the rubric's polar opposite). The expert score multiplies each grade by the rubric weight
+		// the rubric's polar opposite), 7 top grade. The expert score multiplies each grade by the rubric weight
 		// times the Weighting factor, by the SRP factor in rubrics of at most 10 remedies, by
 		// Significance for grades of 3 and more, by Causative or Eliminative for so marked
-		// rubrics, and the total by Small Remedies for remedies of size Small or Tiny.
+		// rubrics, and the total by the factor of the remedy's size (Sizes: Polychrest, Frequent,
+		// Infrequent, Small, Tiny), small and tiny remedies by Small Remedies too.
 		// hsKeep, when set, holds the remedy numbers that pass the chart's filters.
 		internal static Dictionary<int, double[]> RemTotals(CBRubric[] aRub, HashSet<int> hsKeep, Dictionary<int, Remedy> dRem)
 		{
@@ -135,7 +138,7 @@ namespace GalroVex
 					hs.Add(n);
 					if (!d.TryGetValue(n, out double[] t))
 					{
-						d[n] = t = new double[7];
+						d[n] = t = new double[8];
 						dRem[n] = x;
 					}
 					double s = g * r.Weight * ModDeclare.g_sngExpWt;
@@ -149,6 +152,7 @@ namespace GalroVex
 						s *= ModDeclare.g_sngExpElim;
 					t[0]++;
 					t[1] += g;
+					t[7] = Math.Max(t[7], g);
 					t[2] += g * r.Weight;
 					t[3] += 100.0 * g / r.oRem.Count;
 					t[4] += s;
@@ -163,16 +167,17 @@ namespace GalroVex
 						hsElim.IntersectWith(hs);
 				}
 			}
-			HashSet<int> hsSmall = new HashSet<int>();
+			Dictionary<int, int> dSize = new Dictionary<int, int>();
 			if (d.Count > 0)
-				foreach (DataRowView rv in ModGlobal.FillDataView("SELECT Remedy_Number FROM Remedies WHERE Size >= 4", ModDeclare.SQLiteConnection1))
-					hsSmall.Add(ModMain.NulltoZero(rv[0]));
+				foreach (DataRowView rv in ModGlobal.FillDataView("SELECT Remedy_Number, Size FROM Remedies", ModDeclare.SQLiteConnection1))
+					dSize[ModMain.NulltoZero(rv[0])] = ModMain.NulltoZero(rv[1]);
+			nfloat[] aSize = { 1, ModDeclare.g_sngSizePolychrest, ModDeclare.g_sngSizeFrequent, ModDeclare.g_sngSizeInfrequent, ModDeclare.g_sngSizeSmall * ModDeclare.g_sngExpSmall, ModDeclare.g_sngSizeTiny * ModDeclare.g_sngExpSmall };
 			foreach (KeyValuePair<int, double[]> kv in d)
 			{
 				if (hsElim == null || hsElim.Contains(kv.Key))
 					kv.Value[5] = kv.Value[1];
-				if (hsSmall.Contains(kv.Key))
-					kv.Value[4] *= ModDeclare.g_sngExpSmall;
+				if (dSize.TryGetValue(kv.Key, out int n) && n > 0 && n < aSize.Length)
+					kv.Value[4] *= aSize[n];
 			}
 			return d;
 		}
@@ -209,11 +214,11 @@ namespace GalroVex
 				double t = kv.Value[nCol];
 				if (nCol == 5 && t == 0)
 					continue;
-				wc.aRx.Add(new RCRemedy(dRem[kv.Key]) { Count = (int)kv.Value[0], SumGrade = (int)Math.Round(t), Maxgrade = (nfloat)t, Pol = (int)kv.Value[6], BHighLight = hsLit.Contains(kv.Key) });
+				wc.aRx.Add(new RCRemedy(dRem[kv.Key]) { Count = (int)kv.Value[0], SumGrade = (int)Math.Round(t), Maxgrade = (nfloat)kv.Value[7], Pol = (int)kv.Value[6], BHighLight = hsLit.Contains(kv.Key) });
 			}
 			IComparer<RCRemedy> c = nRepCombo2 switch
 			{
-				1 => bBgHShow ? new PolSortBgH() : nCol == 3 || nCol == 4 ? new PolSort4() : new PolSort1(),
+				1 => bBgHShow ? new PolSortBgH() : new PolSort1(),
 				2 => new PolSort2(),
 				3 => new PolSort3(),
 				_ => new PolSort0()
@@ -402,13 +407,6 @@ namespace GalroVex
 				if (v is LegendView)
 					v.RemoveFromSuperview();
 			ContentView.AddSubview(new LegendView(new CGRect(p.X, Math.Max(0, p.Y - 176), 130, 176)));
-		}
-
-		void FindRemedy(object sender, EventArgs e)
-		{
-			RepChartRxSearchController rxC = new RepChartRxSearchController();
-			rxC.Window.owner = this;
-			rxC.ShowSheet(this);
 		}
 
 		void ShowPreferences(object sender, EventArgs e)

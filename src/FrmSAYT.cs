@@ -7,11 +7,9 @@ using Foundation;
 
 namespace GalroVex
 {
-	/// <summary>
-	/// Search as you type (nib frmSAYT): the rubrics of the chosen chapter (or of all chapters of the
-	/// open book) that hold every word typed into Text0 are listed while typing; Open, Return or a
-	/// double click shows the chosen rubric in the main window.
-	/// </summary>
+	// Search as you type (nib frmSAYT): the rubrics of the chosen chapter (or of all chapters of the
+	// open book) that hold every word typed into Text0 are listed while typing; Open, Return or a
+	// double click shows the chosen rubric in the main window.
 	[Register("frmSAYT")]
 	public class FrmSAYT : NSWindow
 	{

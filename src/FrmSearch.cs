@@ -9,12 +9,10 @@ using Foundation;
 
 namespace GalroVex
 {
-	/// <summary>
-	/// The search window (nib frmSearch, opened modally by MainWindow.OpenSearch): a tab for each
-	/// kind of book, the search words, and per tab the options the search engine (ModSearch) reads.
-	/// Search runs the search of the chosen tab, shows the hits in the main window's Search tab and
-	/// closes the window; SrchDelegate then keeps the options.
-	/// </summary>
+	// The search window (nib frmSearch, opened modally by MainWindow.OpenSearch): a tab for each
+	// kind of book, the search words, and per tab the options the search engine (ModSearch) reads.
+	// Search runs the search of the chosen tab, shows the hits in the main window's Search tab and
+	// closes the window; SrchDelegate then keeps the options.
 	[Register("frmSearch")]
 	public class FrmSearch : NSWindow
 	{

@@ -750,7 +750,7 @@ namespace GalroVex
 			if (ListView1.SelectedRows.Count == 1)
 			{
 				var rem = lv.Rx[(int)ListView1.SelectedRow];
-				Rubric arubric = ModMain.GetRepertory(nRubNum + 1, (int)(aRub.lOrdRef / 1000000), false);
+				Rubric arubric = ModMain.GetRepertory(aRub.lOrdRef % 1000000 + 1, (int)(aRub.lOrdRef / 1000000), false);
 				for (int i = 0; i < arubric.lCrossRef; i++)
 				{
 					arubric.oRem.Add(ModMain.GetRemedies(arubric.iNumRem, Convert.ToInt32(i), (int)(arubric.lOrdRef / 1000000)));

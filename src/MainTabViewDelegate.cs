@@ -101,7 +101,7 @@ namespace GalroVex
 					window.rdv.Hidden = ModDeclare.bShowHier;
 					window.sl1.Hidden = ModDeclare.bShowHier;
 					window.rhv.Hidden = !ModDeclare.bShowHier;
-					window.sl1.Hidden = !ModDeclare.bShowHier;
+					window.sl2.Hidden = !ModDeclare.bShowHier;
 					window.Btn1Col.Enabled = !ModDeclare.bShowHier;
 					window.Btn2Col.Enabled = !ModDeclare.bShowHier;
 					window.BtnIncInd.Enabled = !ModDeclare.bShowHier;
@@ -425,7 +425,7 @@ namespace GalroVex
 							window.rdv.Hidden = false;
 							window.sl1.Hidden = false;
 							window.rhv.Hidden = true;
-							window.sl1.Hidden = true;
+							window.sl2.Hidden = true;
 
 							window.nhMyNote.Hidden = true;
 							window.nhMM.Hidden = true;

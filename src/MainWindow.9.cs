@@ -113,6 +113,7 @@ namespace GalroVex
 		internal void CheckPatientsDatabase()
 		{
 			string sDb = ModDeclare.sDocPath + ModGlobal.defaultDatabaseName;
+			Directory.CreateDirectory(ModDeclare.sDocPath + "Patients");
 			if (File.Exists(sDb))
 				return;
 			try

@@ -8,10 +8,10 @@ namespace GalroVex
 	{
 		// Repertorises clipboard clip: its chart (kept in cRepertForm under the same index) takes
 		// a copy of the clipboard's rubrics and is recalculated; a chart already open keeps its
-		// remedy position.
+		// remedy position. A missing or empty clipboard gives the program's message.
 		internal static void ShowRepertorisation(int clip, MainWindow owner)
 		{
-			if (!ModDeclare.cClipform.TryGetValue(clip, out FrmClipController cb))
+			if (!ModDeclare.cClipform.TryGetValue(clip, out FrmClipController cb) || cb.aRubric == null || cb.aRubric.Length == 0)
 			{
 				ShowMessage(ModLocal.LocGetStr(ModLocal.ELocGuruStringID.Hardcode104_str));
 				return;
@@ -19,7 +19,7 @@ namespace GalroVex
 			bool bNew = !ModDeclare.cRepertForm.TryGetValue(clip, out frmRepChartController rc);
 			if (bNew)
 				ModDeclare.cRepertForm[clip] = rc = new frmRepChartController(clip);
-			rc.aRubric = (CBRubric[])(cb.aRubric ?? new CBRubric[0]).Clone();
+			rc.aRubric = (CBRubric[])cb.aRubric.Clone();
 			int iPos = rc.Window.sl2.IntValue;
 			rc.Window.PrepareRCRems(true);
 			if (!bNew)

@@ -17,7 +17,7 @@ namespace GalroVex
             sender.ToString();
 
             String IniFile = ModDeclare.sResPath + "VisionWeb.ini";
-            System.Diagnostics.Process.Start(ModMain.GetStringValue("Settings", "Buylink", "http://www.draleza.com", IniFile));
+            NSWorkspace.SharedWorkspace.OpenUrl(new NSUrl(ModMain.GetStringValue("Settings", "Buylink", "http://www.draleza.com", IniFile)));
         }
         internal static void OpenWebsite(object sender, EventArgs e)
         {
@@ -25,11 +25,11 @@ namespace GalroVex
             sender.ToString();
 
             String IniFile = ModDeclare.sResPath + "VisionWeb.ini";
-            System.Diagnostics.Process.Start(ModMain.GetStringValue("Settings", "Support", "http://www.draleza.com", IniFile));
+            NSWorkspace.SharedWorkspace.OpenUrl(new NSUrl(ModMain.GetStringValue("Settings", "Support", "http://www.draleza.com", IniFile)));
         }
         internal static void OpenKeyShortcuts(object sender, EventArgs e)
         {
-            System.Diagnostics.Process.Start("https://www.draleza.com/macshortcuts.html");
+            NSWorkspace.SharedWorkspace.OpenUrl(new NSUrl("https://www.draleza.com/macshortcuts.html"));
         }
         internal static void RegisterWebsite(object sender, EventArgs e)
         {
@@ -37,7 +37,7 @@ namespace GalroVex
             sender.ToString();
 
             String IniFile = ModDeclare.sResPath + "VisionWeb.ini";
-            System.Diagnostics.Process.Start(ModMain.GetStringValue("Settings", "RegistrationURL", "https://www.draleza.com", IniFile));
+            NSWorkspace.SharedWorkspace.OpenUrl(new NSUrl(ModMain.GetStringValue("Settings", "RegistrationURL", "https://www.draleza.com", IniFile)));
         }
         internal static void ReadLatest(object sender, EventArgs e)
         {
@@ -49,7 +49,7 @@ namespace GalroVex
 
                 String IniFile = ModDeclare.sResPath + "VisionWeb.ini";
                 sLatestURL = ModMain.GetStringValue("Settings", "ReadLatest", "http://www.draleza.com/version2upgrades.html", IniFile);
-                System.Diagnostics.Process.Start(sLatestURL);
+                NSWorkspace.SharedWorkspace.OpenUrl(new NSUrl(sLatestURL));
             }
             catch
             {

@@ -269,6 +269,14 @@ namespace Nevron.Nov.Text
 			Content = new NRichTextDocument { Parent = this };
 			Content.Sections[0].Blocks.Add(new NParagraph());
 			Content.Modified = false;
+			Commander.Add(new ViewCommandAction(PrintCommand, Print));
+		}
+		class ViewCommandAction : NCommandAction
+		{
+			readonly NCommand command; readonly Action action;
+			public ViewCommandAction(NCommand command, Action action) { this.command = command; this.action = action; }
+			public override NCommand GetCommand() => command;
+			public override void Execute(NNode target, object parameter) => action();
 		}
 		public NRichTextDocument Content { get; }
 		public NRichTextDocument Document => Content;
@@ -281,7 +289,7 @@ namespace Nevron.Nov.Text
 		public NFill ContentBackgroundFill { get; set; }
 		public NFill TextFill { get; set; }
 		public void EnsureCaretVisible() { }
-		public void Print() { }
+		public void Print() { lock (AppKit.StandIn.Shown) AppKit.StandIn.Shown.Add("print: " + GetType().Name); }
 		public void Print(NPrintDialog dialog) { }
 		public void LoadNewDocument() => Content.SetParagraphs(new string[0]);
 		public void LoadFromFile() => LoadNewDocument();

@@ -89,6 +89,16 @@ namespace AppKit
 		public CGRect Frame => new CGRect(0, 0, 1440, 900);
 	}
 
+	public class NSWorkspace : NSObject
+	{
+		public static NSWorkspace SharedWorkspace { get; } = new NSWorkspace();
+		public bool OpenUrl(NSUrl url)
+		{
+			StandIn.Show("open url: " + url);
+			return true;
+		}
+	}
+
 	public class NSPasteboard : NSObject
 	{
 		public const string NSTiffType = "NeXT TIFF v4.0 pasteboard type";

@@ -144,6 +144,7 @@ namespace AppKit
 		public NSText CurrentEditor { get; } = new NSText();
 		public override void SizeToFit() => SetFrameSize(TextMetric.Size(StringValue, Font?.PointSize ?? 12));
 		public void SelectText(NSObject sender) { }
+		public virtual void TextDidChange(NSNotification notification) => Changed?.Invoke(this, EventArgs.Empty);
 	}
 
 	public class NSSecureTextField : NSTextField

@@ -32,7 +32,11 @@ namespace AppKit
 		public bool PopUpMenu(NSMenuItem item, CGPoint location, NSView view)
 		{
 			StandIn.Show("menu: " + string.Join(" | ", items.Where(i => !i.Hidden && !i.IsSeparatorItem).Select(i => i.Title)));
-			return true;
+			if (StandIn.MenuAnswers.Count == 0) return true;
+			NSMenu m = this;
+			foreach (string t in StandIn.MenuAnswers.Dequeue().Split(" > ")) { item = m?.ItemWithTitle(t); m = item?.Submenu; }
+			item?.Activate();
+			return item != null;
 		}
 	}
 

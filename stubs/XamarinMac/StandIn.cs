@@ -8,6 +8,8 @@ namespace AppKit
 	{
 		public static readonly Queue<nint> AlertAnswers = new Queue<nint>();
 		public static readonly Queue<string> PanelAnswers = new Queue<string>();
+		// Item chosen in the next popped-up menu, by title; " > " leads into a submenu ("Multimedia > Show").
+		public static readonly Queue<string> MenuAnswers = new Queue<string>();
 		public static readonly List<string> Shown = new List<string>();
 		public static Action<string> WaitingForInput = title =>
 		{

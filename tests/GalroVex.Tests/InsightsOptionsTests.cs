@@ -1,47 +1,324 @@
 using System;
+using System.IO;
 using System.Linq;
 using AppKit;
+using CoreGraphics;
 using Nevron.Nov.Mac;
 using Nevron.Nov.UI;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace GalroVex.Tests
 {
 	public class InsightsOptionsTests
 	{
-		readonly ITestOutputHelper o;
-		public InsightsOptionsTests(ITestOutputHelper o) { this.o = o; }
+		static NSApplication App => NSApplication.SharedApplication;
+		static void Perform(int m, int i) => Gate.Main.Menu.ItemAt(m).Submenu.PerformActionForItem(i);
+		static void Later(Action a) => App.BeginInvokeOnMainThread(a);
+		static T Win<T>() where T : NSWindow => App.Windows.OfType<T>().Last(w => w.IsVisible);
+		static string[] ShownSince(int n) => StandIn.Shown.Skip(n).ToArray();
 
-		static NSMenuItem Item(int m, int i) => NSApplication.SharedApplication.MainMenu.ItemAt(0).Menu.ItemAt(m).Submenu.ItemAt(i);
-		static void Perform(int m, int i) => Item(m, i).Menu.PerformActionForItem(i);
-		static void Later(Action a) => NSApplication.SharedApplication.BeginInvokeOnMainThread(a);
+		static T[] All<T>(NSView v) where T : NSView => v.Subviews.SelectMany(s => All<T>(s)).Prepend(v as T).Where(x => x != null).ToArray();
+		static NSButton Button(NSWindow w, string title) => All<NSButton>(w.ContentView).First(b => b.Title == title);
+		static void Toolbar(string title) => Gate.Main.tb.Subviews.OfType<NSButton>().First(b => b.Title == title).PerformClick(null);
 
 		static NListBox[] Lists(NSWindow w) => w.ContentView.Subviews.OfType<NNovWidgetHost>().Select(h => (NListBox)h.Widget).ToArray();
-		static string[] Texts(NListBox l) => l.Items.Select(i => i.Text).ToArray();
+		static void Select(NListBox l, string text) => l.Selection.SingleSelect(l.Items.First(i => i.Text == text));
+
+		// Command-click on a rubric of the browsed chapter opens its context menu; answer chooses the item.
+		static void RubricMenu(int nRubric, string answer)
+		{
+			MainWindow w = Gate.Main;
+			w.rdv.Display();
+			RubricRect r = w.rdv.lc.First(c => c.NRubric == nRubric);
+			CGPoint p = w.rdv.ConvertPointToView(new CGPoint(r.RLocation.X + 2, r.RLocation.Y + r.RLocation.Height / 2), null);
+			StandIn.MenuAnswers.Enqueue(answer);
+			w.rdv.MouseDown(NSEvent.MouseEvent(NSEventType.LeftMouseDown, p, NSEventModifierMask.CommandKeyMask, 0, w.WindowNumber, null, 0, 1, 1));
+		}
+
+		// Back to the tab the test began on.
+		static void BackToTab(int nTab) { if (nTab >= 1 && nTab <= 4) Perform(3, nTab - 1); }
 
 		[Fact]
-		public void InsightsListTheRemediesOfAStateAndAFamily()
+		public void InsightsListTheRemediesOfAStateAndAFamilyAndOpenTheMateriaMedica()
 		{
-			_ = Gate.Main;
-			string[] shown = null;
-			int n = StandIn.Shown.Count;
+			int tab = ModDeclare.nTabCtlIndex;
+			string[] remedies = null;
 			Later(() =>
 			{
-				FrmInsight w = NSApplication.SharedApplication.Windows.OfType<FrmInsight>().Last();
+				FrmInsight w = Win<FrmInsight>();
 				NListBox[] l = Lists(w);
-				l[0].Selection.SingleSelect(l[0].Items.First(i => i.Text == "Acute"));
-				l[1].Selection.SingleSelect(l[1].Items.First(i => i.Text == "Meadow theme"));
-				shown = Texts(l[2]);
-				l[2].Selection.SingleSelect(l[2].Items.First(i => i.Text == "Gamm"));
+				Select(l[0], "Acute");
+				Select(l[1], "Meadow theme");
+				remedies = l[2].Items.Select(i => i.Text).ToArray();
+				Select(l[2], "Alph");
 				w.Close();
 			});
 			Perform(6, 1);
-			foreach (var s in StandIn.Shown.Skip(n)) o.WriteLine(s);
-			Assert.Equal(new[] { "Alph", "Gamm", "Iota" }, shown);
-			var w0 = Gate.Main;
-			o.WriteLine(ModDeclare.nTabCtlIndex + " " + w0.TabView1.Selected?.Label + " rows " + w0.vwBookView.RowCount);
-			foreach (var b in ModDeclare.dsSrch6.BookChaps) { o.WriteLine("book " + b.Name); foreach (var c in b.Chapters) o.WriteLine("  ch " + c.Name); }
+			try
+			{
+				Assert.Equal(new[] { "Alph", "Gamm", "Iota" }, remedies);
+				Assert.Equal(6, ModDeclare.nTabCtlIndex);
+				Assert.Equal("Sample Materia Medica", ((BookChap)Gate.Main.vwBookView.ItemAtRow(0)).Name);
+			}
+			finally { BackToTab(tab); }
+		}
+
+		[Fact]
+		public void KingdomsChartOfAChapterHasOnePointPerKingdomPresent()
+		{
+			_ = Gate.Main;
+			Toolbar("Kingdoms");
+			FrmChart c = Win<FrmChart>();
+			try
+			{
+				var points = c.chartView.Surface.Charts[0].Series[0].DataPoints;
+				Assert.StartsWith("Kingdoms", c.Title);
+				Assert.Equal(new[] { "Animals", "Fungi", "Minerals", "Plants", "Viruses" }, points.Select(p => p.Label).OrderBy(s => s));
+				Assert.True(points.All(p => p.Value > 0));
+			}
+			finally { c.Close(); }
+		}
+
+		[Fact]
+		public void PreferencesChangeAFontSizeThatIsSavedToVisionIniAndReadBackAtTheNextStart()
+		{
+			_ = Gate.Main;
+			Perform(6, 3);
+			LoginSheet s = Win<LoginSheet>();
+			double old = s.fs1.DoubleValue;
+			try
+			{
+				s.fs1.DoubleValue = old + 2;
+				s.fs1.PerformClick(null);
+				Assert.Equal(old + 2, s.ft1.DoubleValue);
+				Button(s, "OK").PerformClick(null);
+				Assert.False(s.IsVisible);
+
+				Console.WriteLine("DBG tab " + ModDeclare.nTabCtlIndex + " ini " + new IniFileReader(ModDeclare.sIniFile).GetIniValue("Settings", "Primary Font"));
+				ModMain.LoadIniFile(ModDeclare.sIniFile);
+				Console.WriteLine("DBG mem " + ModMain.GetStringValue("Primary Font", "none"));
+				Perform(6, 3);
+				s = Win<LoginSheet>();
+				Console.WriteLine("DBG after " + ModMain.GetStringValue("Primary Font", "none") + " fs1 " + s.fs1.DoubleValue + " ft1 " + s.ft1.StringValue + " old " + old);
+				Assert.Equal(old + 2, s.fs1.DoubleValue);
+			}
+			finally
+			{
+				s.fs1.DoubleValue = old;
+				Button(s, "OK").PerformClick(null);
+			}
+		}
+
+		[Fact]
+		public void AColourThemeRecoloursTheMainWindow()
+		{
+			MainWindow w = Gate.Main;
+			Perform(6, 2);
+			ThemesSheet s = Win<ThemesSheet>();
+			ColourSelector[] rows = All<ColourSelector>(s.ContentView);
+			Assert.Equal(ModDeclare.MyColourThemes.Count, rows.Length);
+			ColourTheme evening = ModDeclare.MyColourThemes[1];
+			rows.First(r => r.nTag == 2).MouseDown(null);
+			Button(s, "OK").PerformClick(null);
+			Assert.False(s.IsVisible);
+			Assert.Same(evening.Colors[4], ModDeclare.cRepBackCol);
+			Assert.Same(evening.Colors[11], w.BVTitle.TextColor);
+			Assert.All(w.TabView1.Items, t => Assert.Same(evening.Colors[0], t.Color));
+		}
+
+		[Fact]
+		public void HelpItemsOpenTheSupportShortcutsAndNewsPages()
+		{
+			_ = Gate.Main;
+			int n = StandIn.Shown.Count;
+			Perform(8, 1);
+			Perform(8, 2);
+			Perform(8, 5);
+			Assert.Equal(new[] { "open url: https://support.galrovex.example/", "open url: https://www.draleza.com/macshortcuts.html", "open url: https://news.galrovex.example/latest.html" }, ShownSince(n));
+		}
+
+		[Fact]
+		public void BuyAndRegisterOpenTheShopAndRegistrationPages()
+		{
+			_ = Gate.Main;
+			int n = StandIn.Shown.Count;
+			Perform(8, 3);
+			Perform(8, 4);
+			Assert.Equal(new[] { "open url: https://shop.galrovex.example/", "open url: https://register.galrovex.example/" }, ShownSince(n));
+		}
+
+		[Fact]
+		public void AboutShowsTheVersionAndCopiesTheDetails()
+		{
+			_ = Gate.Main;
+			string[] texts = null;
+			Later(() =>
+			{
+				frmAbout w = Win<frmAbout>();
+				texts = All<NSTextField>(w.ContentView).Select(t => t.StringValue).ToArray();
+				Button(w, "Copy").PerformClick(null);
+				Button(w, "Close").PerformClick(null);
+			});
+			Perform(8, 12);
+			try
+			{
+				Assert.Contains(texts, t => t.StartsWith("Version 15.0.0"));
+				string copied = NSPasteboard.GeneralPasteboard.GetStringForType("public.utf8-plain-text");
+				Assert.StartsWith("Version 15.0.0", copied);
+				Assert.Contains("Processors: " + Environment.ProcessorCount, copied);
+			}
+			finally { NSPasteboard.GeneralPasteboard.ClearContents(); }
+		}
+
+		[Fact]
+		public void AMediaFileAttachedToARubricIsShownAndRemoved()
+		{
+			MainWindow w = Gate.Main;
+			Rubric r = w.lRubric[1];
+			string media = ModDeclare.sDocPath + "Media/r" + r.lOrdRef.ToString().PadLeft(9, '0') + ".png";
+			string picture = Path.Combine(Gate.Home, "picture.png");
+			File.Copy(ModDeclare.sLibPath + "media/p0000001.png", picture, true);
+			string ini = File.ReadAllText(ModDeclare.sIniFile);
+			try
+			{
+				StandIn.PanelAnswers.Enqueue(picture);
+				RubricMenu(1, "Multimedia > Add");
+				Assert.True(File.Exists(media));
+
+				NSImage shown = null;
+				Later(() => { FrmImage f = Win<FrmImage>(); shown = f.imgRemedy.Image; f.Close(); });
+				RubricMenu(1, "Multimedia > Show");
+				Assert.NotNull(shown);
+
+				StandIn.AlertAnswers.Enqueue(1000);
+				RubricMenu(1, "Multimedia > Delete");
+				Assert.False(File.Exists(media));
+			}
+			finally
+			{
+				File.Delete(media);
+				File.WriteAllText(ModDeclare.sIniFile, ini);
+				r.bHighlight = false;
+			}
+		}
+
+		[Fact]
+		public void TheAuthorsItemOpensTheOptionsWhoseExpertWeightingIsSaved()
+		{
+			_ = Gate.Main;
+			double old = ModDeclare.g_sngExpWt;
+			string[] authors = null;
+			bool authorsShown = false;
+			Later(() =>
+			{
+				FrmOptions f = Win<FrmOptions>();
+				authorsShown = !f.svAu1.Hidden && f.tb.Selected.Label == "Authors";
+				var t = (NSTableView)f.svAu1.DocumentView;
+				authors = Enumerable.Range(0, (int)t.RowCount).Select(i => All<NSTextField>(t.GetView(1, i, false))[0].StringValue).ToArray();
+				All<NSStepper>(f.pnlExpert)[0].FloatValue = 2.5f;
+				Button(f, "OK").PerformClick(null);
+			});
+			try
+			{
+				RubricMenu(1, "Authors");
+				Assert.True(authorsShown);
+				Assert.Equal(new[] { "A. Sample", "B. Example", "C. Placeholder" }, authors);
+				Assert.Equal(2.5, ModDeclare.g_sngExpWt, 3);
+				Assert.Equal("2.5", new IniFileReader(ModDeclare.sIniFile).GetIniValue("Expert", "Weighting"));
+			}
+			finally
+			{
+				ModDeclare.g_sngExpWt = (nfloat)old;
+				ModMain.SetFloatValue("Expert", "Weighting", (float)old, ModDeclare.sIniFile);
+				foreach (Rubric r in Gate.Main.lRubric) r.bHighlight = false;
+			}
+		}
+
+		[Fact]
+		public void RefreshingTheLicenceIsRefusedWithTheProgramsMessage()
+		{
+			_ = Gate.Main;
+			TurboActivate ta = ModDeclare.ta;
+			ModDeclare.ta ??= new TurboActivate("YOUR_TURBOACTIVATE_VERSION_GUID", null);
+			int n = StandIn.Shown.Count;
+			try
+			{
+				Perform(8, 8);
+				Assert.Equal(new[] { "alert: DRAVIRIO has not been activated on this computer by a software product key and therefore the license cannot be refreshed. | " }, ShownSince(n));
+			}
+			finally { ModDeclare.ta = ta; }
+		}
+
+		[Fact]
+		public void DeactivatingANeverActivatedLicenceDoesNothing()
+		{
+			_ = Gate.Main;
+			TurboActivate ta = ModDeclare.ta;
+			ModDeclare.ta ??= new TurboActivate("YOUR_TURBOACTIVATE_VERSION_GUID", null);
+			int n = StandIn.Shown.Count;
+			try
+			{
+				Perform(8, 9);
+				Assert.Empty(ShownSince(n));
+				Assert.False(ModDeclare.ta.IsActivated());
+			}
+			finally { ModDeclare.ta = ta; }
+		}
+
+		static void Type(NSTextField f, string s)
+		{
+			foreach (char c in s)
+			{
+				f.StringValue += c;
+				f.TextDidChange(null);
+			}
+		}
+
+		[Fact]
+		public void AStartUpPasswordIsAskedForAtTheNextStartAndAWrongOneIsRefused()
+		{
+			_ = Gate.Main;
+			Later(() =>
+			{
+				frmPassword p = Win<frmPassword>();
+				p.label1.StringValue = "open sesame";
+				p.label3.StringValue = "open sesame";
+				p.bOK.PerformClick(null);
+			});
+			Perform(8, 10);
+			try
+			{
+				string stored = new IniFileReader(ModDeclare.sIniFile).GetIniValue("Settings", "Standard font style");
+				Assert.False(string.IsNullOrEmpty(stored));
+				Assert.DoesNotContain("sesame", stored);
+
+				int n = StandIn.Shown.Count;
+				bool refused = false, accepted = false;
+				Later(() =>
+				{
+					frmLogin l = Win<frmLogin>();
+					Type(l.label1, "open sesam");
+					l.bOK.PerformClick(null);
+					refused = l.IsVisible && !l.boolOK;
+					l.label1.StringValue = "";
+					l.label1.Value = "";
+					Type(l.label1, "open sesame");
+					Assert.DoesNotContain("sesame", l.label1.StringValue);
+					l.bOK.PerformClick(null);
+					accepted = l.boolOK;
+				});
+				ModMain.LoadIniFile(ModDeclare.sIniFile);
+				ModMain.LoadConfiguration();
+				Assert.True(refused);
+				Assert.True(accepted);
+				Assert.Contains("alert: Incorrect password | ", ShownSince(n));
+			}
+			finally
+			{
+				Later(() => Win<frmPassword>().bOK.PerformClick(null));
+				Perform(8, 10);
+				ModMain.LoadIniFile(ModDeclare.sIniFile);
+			}
 		}
 	}
 }

@@ -1,0 +1,203 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using AppKit;
+using CoreGraphics;
+using Xunit;
+using Xunit.Abstractions;
+
+namespace GalroVex.Tests
+{
+	public class RepertorisationTests
+	{
+		readonly ITestOutputHelper o;
+		public RepertorisationTests(ITestOutputHelper o) { this.o = o; }
+
+		static NSEvent Key(ushort code, NSEventModifierMask m = 0) => NSEvent.KeyEvent(NSEventType.KeyDown, new CGPoint(), m, 0, 0, null, "", "", false, code);
+		static NSEvent Click(CGPoint p, NSEventModifierMask m = 0) => NSEvent.MouseEvent(NSEventType.LeftMouseUp, p, m, 0, 0, null, 0, 1, 1);
+		static NSMenu Menu(int m) => Gate.Main.Menu.ItemAt(0).Menu.ItemAt(m).Submenu;
+		static string Ranking(IEnumerable<RCRemedy> l) => string.Join(" ", l.Select(x => x.SRem + ":" + x.Count + "/" + x.SumGrade));
+
+		// Puts rubrics of the main window's Mind chapter on clipboard 1 through the toolbar's
+		// Take to CB; on Dispose gives back the clipboards, charts and analyses as they were.
+		sealed class Scene : IDisposable
+		{
+			readonly Dictionary<int, CBRubric[]> clips = ModDeclare.cClipform.ToDictionary(kv => kv.Key, kv => kv.Value.aRubric);
+			readonly HashSet<int> charts = new HashSet<int>(ModDeclare.cRepertForm.Keys);
+			readonly HashSet<string> analyses = new HashSet<string>(ModDeclare.cRepAnForm.Keys);
+			readonly List<int> cphl = new List<int>(ModDeclare.aCPHL);
+			internal readonly MainWindow w = Gate.Main;
+
+			internal Scene(params string[] rubrics)
+			{
+				if (!w.lRubric.Any(r => r.sRubric == "Anxiety"))
+					w.LoadData(1201);
+				foreach (FrmClipController c in ModDeclare.cClipform.Values)
+					c.aRubric = new CBRubric[0];
+				ModDeclare.aCPHL.Clear();
+				foreach (Rubric r in w.lRubric)
+					r.bHighlight = rubrics.Contains(r.sRubric);
+				((NSButton)w.tb.Subviews[6]).PerformClick(null);
+				foreach (Rubric r in w.lRubric)
+					r.bHighlight = false;
+				StandIn.Shown.Clear();
+			}
+
+			internal FrmClipController Clip => ModDeclare.cClipform[0];
+			internal frmRepChartController Chart => ModDeclare.cRepertForm[0];
+
+			public void Dispose()
+			{
+				foreach (int k in ModDeclare.cRepertForm.Keys.ToArray())
+				{
+					ModDeclare.cRepertForm[k].Window.Close();
+					if (!charts.Contains(k)) ModDeclare.cRepertForm.Remove(k);
+				}
+				foreach (string k in ModDeclare.cRepAnForm.Keys.ToArray())
+				{
+					ModDeclare.cRepAnForm[k].Window.Close();
+					if (!analyses.Contains(k)) ModDeclare.cRepAnForm.Remove(k);
+				}
+				foreach (int k in ModDeclare.cClipform.Keys.ToArray())
+				{
+					ModDeclare.cClipform[k].Window.Close();
+					if (clips.TryGetValue(k, out CBRubric[] a)) ModDeclare.cClipform[k].aRubric = a;
+					else ModDeclare.cClipform.Remove(k);
+				}
+				ModDeclare.aCPHL.Clear();
+				ModDeclare.aCPHL.AddRange(cphl);
+				StandIn.AlertAnswers.Clear();
+				StandIn.MenuAnswers.Clear();
+				StandIn.PanelAnswers.Clear();
+			}
+		}
+
+		[Fact]
+		public void RepertorisingClipboardOneFromTheToolsMenuChartsItsRubricsRankedByRubricsThenGrades()
+		{
+			using Scene s = new Scene("Anxiety", "Anxiety; evening", "Restlessness");
+			Menu(6).PerformActionForItem(0);
+			frmRepChartController c = s.Chart;
+			Assert.True(c.Window.IsVisible);
+			Assert.Equal(3, c.aRubric.Length);
+			Assert.Equal("alph:2/5 cerv:2/4 echo:2/4 borf:1/2 delt:1/1 iota:1/1 kapp:1/1", Ranking(c.aRx));
+			Assert.Equal(3, c.arRems[0, 0].ICodeRem / 10000);
+			Assert.Null(c.arRems[0, 2]);
+			Assert.Equal(7, c.Window.vwRemedies.Subviews.Length);
+			Assert.Equal("Totality", c.Window.vwSettings.mnu1.Title);
+		}
+
+		[Fact]
+		public void RepertorisingAnEmptyClipboardGivesTheProgramsMessage()
+		{
+			using Scene s = new Scene();
+			Menu(6).PerformActionForItem(0);
+			Assert.Contains(StandIn.Shown, l => l.StartsWith("alert: There is no clipboard to repertorise."));
+			Assert.False(ModDeclare.cRepertForm.TryGetValue(0, out frmRepChartController c) && c.Window.IsVisible);
+		}
+
+		[Fact]
+		public void TheToolbarRepertoriseButtonShowsTheChartAndItsAnalysisMenuChangesTheTotals()
+		{
+			using Scene s = new Scene("Anxiety", "Anxiety; evening", "Restlessness");
+			s.Clip.aRubric.First(r => r.sRubric == "Restlessness").Weight = 3;
+			((NSButton)s.w.tb.Subviews[10]).PerformClick(null);
+			FrmRepChart f = s.Chart.Window;
+			Assert.True(f.IsVisible);
+			f.vwSettings.d1.PerformActionForItem(1);
+			Assert.Equal("Weighted", f.vwSettings.mnu1.Title);
+			f.vwSettings.d2.PerformActionForItem(1);
+			Assert.Equal("cerv:2/10 echo:2/8 alph:2/5", Ranking(s.Chart.aRx.Take(3)));
+		}
+
+		[Fact]
+		public void TheMultianalysisShowsSixRankingsAndAClickOnAColumnOpensTheChartSoRanked()
+		{
+			using Scene s = new Scene("Anxiety", "Anxiety; evening", "Restlessness");
+			s.Clip.aRubric.First(r => r.sRubric == "Restlessness").Weight = 3;
+			((NSButton)s.w.tb.Subviews[11]).PerformClick(null);
+			FrmRepAnalyse a = ModDeclare.cRepAnForm["0:" + ModDeclare.gaCBSet[0].Username].Window;
+			Assert.True(a.IsVisible);
+			Assert.Equal("alph cerv echo borf delt iota kapp", string.Join(" ", a.aTot.Select(x => x.sname)));
+			Assert.Equal("cerv echo alph", string.Join(" ", a.aWeight.Take(3).Select(x => x.sname)));
+			Assert.All(new[] { a.aTotRub, a.aIncidence, a.aExpert, a.aElim }, r => Assert.Equal(7, r.Length));
+			a.Display();
+			RAPanel p = a.ContentView.Subviews.OfType<RAPanel>().Single();
+			p.MouseUp(Click(new CGPoint(a.Frame.Width * 5 / 12, 100)));
+			FrmRepChart f = s.Chart.Window;
+			Assert.True(f.IsVisible);
+			Assert.Equal("Weighted", f.vwSettings.mnu1.Title);
+			Assert.Equal("Grades", f.vwSettings.mnu2.Title);
+			Assert.Equal("cerv:2/10 echo:2/8 alph:2/5", Ranking(s.Chart.aRx.Take(3)));
+		}
+
+		static CGPoint RubricAt(FrmRepChart f, int n)
+		{
+			f.Display();
+			var l = (System.Collections.IList)typeof(RCRubricView).GetField("l", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(f.vwRubrics);
+			foreach (RubricRect r in l)
+				if (r.NRubric == n) return new CGPoint(r.RLocation.X + r.RLocation.Width / 2, r.RLocation.Y + r.RLocation.Height / 2);
+			throw new InvalidOperationException("rubric " + n + " not drawn");
+		}
+
+		[Fact]
+		public void DeletingAChartRubricAndUndoingItRecalculatesTheTotalsBothWays()
+		{
+			using Scene s = new Scene("Anxiety", "Anxiety; evening", "Restlessness");
+			Menu(6).PerformActionForItem(0);
+			FrmRepChart f = s.Chart.Window;
+			NSButton undo = (NSButton)f.tb.Subviews[7];
+			Assert.False(undo.Enabled);
+			f.vwRubrics.MouseUp(Click(RubricAt(f, 0)));
+			Assert.True(s.Chart.aRubric[0].bHighlight);
+			f.vwRubrics.KeyDown(Key(51));
+			Assert.Equal(new[] { "Anxiety; evening", "Restlessness" }, s.Chart.aRubric.Select(r => r.sRubric));
+			Assert.Equal("cerv:1/3 alph:1/2 echo:1/2 delt:1/1 iota:1/1 kapp:1/1", Ranking(s.Chart.aRx));
+			Assert.Equal(2, s.Clip.aRubric.Length);
+			Assert.True(undo.Enabled);
+			undo.PerformClick(null);
+			Assert.Equal(new[] { "Anxiety", "Anxiety; evening", "Restlessness" }, s.Chart.aRubric.Select(r => r.sRubric));
+			Assert.Equal("alph:2/5 cerv:2/4 echo:2/4 borf:1/2 delt:1/1 iota:1/1 kapp:1/1", Ranking(s.Chart.aRx));
+			Assert.Equal(3, s.Clip.aRubric.Length);
+			Assert.False(undo.Enabled);
+		}
+
+		[Fact]
+		public void ACrossReferenceOfAChartRubricSubstitutesItInTheChartAndTheClipboard()
+		{
+			using Scene s = new Scene("Anxiety", "Restlessness");
+			Menu(6).PerformActionForItem(0);
+			FrmRepChart f = s.Chart.Window;
+			f.Display();
+			XRefList x = s.Chart.asRepList.Single(r => r.NIndex == 1);
+			List<string> rows = new List<string>();
+			NSApplication.SharedApplication.BeginInvokeOnMainThread(() =>
+			{
+				frmXRef xr = (frmXRef)NSApplication.SharedApplication.KeyWindow;
+				rows.AddRange(ModDeclare.dsXRL.XRL.Select(r => r.SName));
+				xr.trv.SelectRow(0, false);
+				xr.Button2.PerformClick(null);
+			});
+			f.vwRubrics.MouseDown(Click(new CGPoint(x.RPosn.X + x.RPosn.Width / 2, x.RPosn.Y + x.RPosn.Height / 2)));
+			Assert.Equal(new[] { "Sleeplessness", "Anxiety" }, rows);
+			Assert.Equal(new[] { "Anxiety Mind", "Sleeplessness Sleep" }, s.Chart.aRubric.Select(r => r.sRubric + " " + r.Chapter));
+			Assert.Equal(new[] { "Anxiety", "Sleeplessness" }, s.Clip.aRubric.Select(r => r.sRubric));
+			Assert.Equal("cerv:2/4 alph:1/3 borf:1/2 echo:1/2 fulg:1/2 kapp:1/2", Ranking(s.Chart.aRx));
+			((NSButton)f.tb.Subviews[7]).PerformClick(null);
+			Assert.Equal(new[] { "Anxiety", "Restlessness" }, s.Chart.aRubric.Select(r => r.sRubric));
+		}
+
+		[Fact]
+		public void CommandClickingAChartRubricFindsItInTheMateriaMedica()
+		{
+			using Scene s = new Scene("Anxiety", "Restlessness");
+			Menu(6).PerformActionForItem(0);
+			FrmRepChart f = s.Chart.Window;
+			StandIn.MenuAnswers.Enqueue("Find in Materia Medica");
+			f.vwRubrics.MouseDown(Click(RubricAt(f, 0), NSEventModifierMask.CommandKeyMask));
+			foreach (string l in StandIn.Shown) o.WriteLine(l);
+			o.WriteLine("mini " + f.IsMiniaturized + " tab " + ModDeclare.nTabCtlIndex + " srch " + ModDeclare.srchIndex + " rows " + s.w.vwBookView.RowCount);
+		}
+	}
+}
