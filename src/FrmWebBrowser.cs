@@ -65,13 +65,4 @@ namespace GalroVex
 
     }
 
-    [Register("FrmWebBrowserController")]
-    public class FrmWebBrowserController
-	{
-		public FrmWebBrowserController()
-		{
-						
-		}
-		
-	}
 }

@@ -639,6 +639,7 @@ namespace GalroVex {
 							aBtn.Activated -= new EventHandler(HandleToolbarClickNew);
 							aBtn.Enabled = false;
 						} else {
+							aBtn.Activated -= HandleToolbarClickNew;
 							aBtn.Activated += HandleToolbarClickNew;
 							aBtn.Enabled = true;
 						}

@@ -224,7 +224,7 @@ namespace GalroVex
 							// Media files are then found by the pattern "*0000123.*", which allows
 							// any extension.
 							string s = Row["Remedy_Number"].ToString().PadLeft(7).Replace(" ", "0");
-							string[] saFile = System.IO.Directory.GetFiles(ModDeclare.sLibPath + "Media", "*" + s + ".*");
+							string[] saFile = System.IO.Directory.GetFiles(ModDeclare.sLibPath + "media", "*" + s + ".*");
 							if (saFile != null && saFile.GetLength(0) > 0 && MMContains(saFile, "audio"))
 							{
 								cBook = new BookChap(Row["Abbreviation"].ToString(), Convert.ToInt32(Row["Remedy_Number"]), Row["Long_Name"].ToString(), new BookChap());
@@ -237,7 +237,7 @@ namespace GalroVex
 						{
 							ModMain.UpperLower(Row["Abbreviation"].ToString());
 							string s = Row["Remedy_Number"].ToString().PadLeft(7).Replace(" ", "0");
-							string[] saFile = System.IO.Directory.GetFiles(ModDeclare.sLibPath + "Media", "*" + s + ".*");
+							string[] saFile = System.IO.Directory.GetFiles(ModDeclare.sLibPath + "media", "*" + s + ".*");
 							if (saFile != null && saFile.GetLength(0) > 0 && MMContains(saFile, "image"))
 							{
 								cBook = new BookChap(Row["Abbreviation"].ToString(), Convert.ToInt32(Row["Remedy_Number"]), Row["Long_Name"].ToString(), new BookChap());

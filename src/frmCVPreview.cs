@@ -7,14 +7,6 @@ using CoreGraphics;
 
 namespace GalroVex
 {
-	[Register("frmCVPreview")]
-	public class frmCVPreview
-	{
-		public frmCVPreview()
-		{
-		}
-	}
-
 
 	public class FrmCVPreviewController : NSWindowController
 	{
@@ -47,14 +39,6 @@ namespace GalroVex
 	}
 
 
-
-	[Register("frmCVPreviewController")]
-	public class frmCVPreviewController
-	{
-		public frmCVPreviewController()
-		{
-		}
-	}
 
 	public class FrmCVPreview : NSWindow {
 		public FrmCVPreview (IntPtr handle) : base (handle)

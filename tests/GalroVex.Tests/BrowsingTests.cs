@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using AppKit;
 using CoreGraphics;
 using Nevron.Nov.Text;
@@ -45,24 +46,41 @@ namespace GalroVex.Tests
 
 		static string Text(NRichTextView v) => string.Join("\n", v.Content.Sections.SelectMany(s => s.Blocks).OfType<NParagraph>().Select(p => p.Text));
 
+		static void Rx(MainWindow w, string abbr)
+		{
+			for (int i = 0; i < w.vwBookView.RowCount; i++)
+				if (((BookChap)w.vwBookView.ItemAtRow(i)).Name == abbr) { w.vwBookView.SelectRow(i, false); return; }
+			throw new Exception("no remedy " + abbr);
+		}
+		static NSButton Field(MainWindow w, string name) => (NSButton)typeof(MainWindow).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(w);
+
 		[Fact]
 		public void Explore()
 		{
 			MainWindow w = Gate.Main;
 			Menu(w, 3).PerformActionForItem(2);
-			Try("Rx1", () => {
-				w.vwBookView.SelectRow(2, false);
-				o.WriteLine("sRemedy " + ModDeclare.sRemedy + " key: " + Text(w.rxdv.tvKey) + " rel: " + Text(w.rxdv.tvRel) + " img " + (w.rxdv.imView.Image != null) + " frame " + w.rxdv.Frame + " hidden " + w.rxdv.Hidden);
-				w.rxdv.Display();
-				for (int i = 0; i < ModDeclare.arrRemedy.Length; i++) o.WriteLine("link " + i + " " + ModDeclare.arrRemedy[i].hypertext + " " + ModDeclare.arrRemedy[i].Rect);
-				o.WriteLine("cv0 " + w.ContentView.Subviews[0] + " " + w.ContentView.Subviews[0].Subviews[2] + " " + w.ContentView.Subviews[0].Subviews[2].Frame + " cv1 " + w.ContentView.Subviews[1] + w.ContentView.Subviews[1].Frame);
-				for (NSView v = w.rxdv; v != null; v = v.Superview) o.WriteLine("  up " + v.GetType().Name + " " + v.Frame);
+			Try("Rx2", () => {
+				Rx(w, "Alph");
+				w.rxdv.tvKey.Content.Sections[0].Blocks.Add(new NParagraph("My own note"));
+				var d = (Nevron.Nov.Function<Nevron.Nov.UI.NKeyEventArgs>)typeof(Nevron.Nov.UI.NWidget).GetField("KeyUp", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(w.rxdv.tvKey);
+				d(new Nevron.Nov.UI.NKeyEventArgs(default));
+				o.WriteLine("dirty " + ModDeclare.dirty1);
+				Rx(w, "Borf");
+				o.WriteLine("files " + string.Join(",", Directory.GetFiles(ModDeclare.sDocPath + "My Keynotes")));
+				Rx(w, "Alph");
+				o.WriteLine("key " + Text(w.rxdv.tvKey));
 			});
-			Try("Rx6", () => {
-				var r = ModDeclare.arrRemedy[ModDeclare.arrRemedy.Length - 1].Rect;
-				CGPoint p = w.rxdv.ConvertPointToView(new CGPoint(r.X + 2, r.Y + 2), null);
-				w.rxdv.MouseDown(NSEvent.MouseEvent(NSEventType.LeftMouseDown, p, 0, 0, w.WindowNumber, null, 0, 1, 1));
-				o.WriteLine("sv " + w.RIView.sv.Hidden + " rows " + w.RIView.tbView.RowCount);
+			Try("Rx3", () => { Field(w, "BtnRxImages").PerformClick(null); o.WriteLine("rows " + w.vwBookView.RowCount + " " + ((BookChap)w.vwBookView.ItemAtRow(0)).Name); Field(w, "BtnAllRx").PerformClick(null); o.WriteLine("rows " + w.vwBookView.RowCount); });
+			Try("Rx4", () => { Rx(w, "Alph"); o.WriteLine("img " + (w.rxdv.imView.Image != null)); w.rxdv.imView.Image = null; StandIn.MenuAnswers.Enqueue("p0000001"); ((NSButton)w.rxdv.tb.Subviews[0]).PerformClick(null); o.WriteLine("img " + (w.rxdv.imView.Image != null)); });
+			Try("Rx5", () => {
+				Rx(w, "Cerv"); string f = Path.Combine(Gate.Home, "pic.png"); File.Copy(Path.Combine(ModDeclare.sLibPath, "media", "p0000001.png"), f, true);
+				StandIn.PanelAnswers.Enqueue(f); StandIn.MenuAnswers.Enqueue("Add"); ((NSButton)w.rxdv.tb.Subviews[3]).PerformClick(null);
+				o.WriteLine("files " + string.Join(",", Directory.GetFiles(ModDeclare.sDocPath + "media")) + " img " + (w.rxdv.imView.Image != null));
+				StandIn.AlertAnswers.Enqueue((nint)(long)NSAlertButtonReturn.First);
+				Later(() => { var k = (FrmMultiMedia)NSApplication.SharedApplication.KeyWindow; o.WriteLine("tiles " + k.sv.Subviews.Length); var t = k.sv.Subviews[0]; t.MouseDown(NSEvent.MouseEvent(NSEventType.LeftMouseDown, t.ConvertPointToView(new CGPoint(5, 5), null), 0, 0, k.WindowNumber, null, 0, 1, 1));
+					((NSButton)k.ContentView.Subviews[0]).PerformClick(null); ((NSButton)k.ContentView.Subviews[1]).PerformClick(null); });
+				StandIn.MenuAnswers.Enqueue("Remove"); ((NSButton)w.rxdv.tb.Subviews[3]).PerformClick(null);
+				o.WriteLine("files " + string.Join(",", Directory.GetFiles(ModDeclare.sDocPath + "media")) + " img " + (w.rxdv.imView.Image != null));
 			});
 			Menu(w, 3).PerformActionForItem(0);
 			foreach (var s in StandIn.Shown) o.WriteLine("shown " + s);

@@ -326,6 +326,8 @@ namespace GalroVex.Tests
 				f.lvConsultation.SelectRow(0, false);
 				Visit(f.btnEditConsultation, c => c.btnRepertorise.PerformClick(null));
 				patientsOpen = f.IsVisible;
+				// Back in the patient records, the linked visit opens first.
+				Later(() => Top<frmCVConsultation>().Close());
 			}, f =>
 			{
 				title = w.Title; saveName = ModDeclare.SaveFileName; newEnabled = Tool("New").Enabled;
@@ -343,6 +345,15 @@ namespace GalroVex.Tests
 			Assert.True(Tool("New").Enabled);
 			Assert.False(ModDeclare.bCVLink);
 			Assert.Empty(alerts);
+		}
+
+		[Fact]
+		public void AfterThePatientRecordsTheToolbarsOpenAsksOnce()
+		{
+			Patients(f => { }, f => { });
+			int from = StandIn.Shown.Count;
+			Tool("Open").PerformClick(null);
+			Assert.Single(StandIn.Shown.Skip(from), s => s.StartsWith("open panel:"));
 		}
 	}
 }

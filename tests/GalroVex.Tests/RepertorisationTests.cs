@@ -195,7 +195,14 @@ namespace GalroVex.Tests
 			Menu(6).PerformActionForItem(0);
 			FrmRepChart f = s.Chart.Window;
 			StandIn.MenuAnswers.Enqueue("Find in Materia Medica");
-			f.vwRubrics.MouseDown(Click(RubricAt(f, 0), NSEventModifierMask.CommandKeyMask));
+			NSApplication.SharedApplication.BeginInvokeOnMainThread(() =>
+			{
+				NSWindow mm = NSApplication.SharedApplication.KeyWindow;
+				o.WriteLine("mm window " + mm.Title + " " + mm.GetType().Name + " " + string.Join(",", mm.ContentView.Subviews.OfType<NSButton>().Select(b => b.Title + ":" + b.IntValue)));
+				mm.ContentView.Subviews.OfType<NSButton>().First(b => b.Title == "OK").PerformClick(null);
+				NSApplication.SharedApplication.BeginInvokeOnMainThread(() => mm.ContentView.Subviews.OfType<NSButton>().First(b => b.Title == "Cancel").PerformClick(null));
+			});
+			f.vwRubrics.MouseDown(Click(RubricAt(f, 1), NSEventModifierMask.CommandKeyMask));
 			foreach (string l in StandIn.Shown) o.WriteLine(l);
 			o.WriteLine("mini " + f.IsMiniaturized + " tab " + ModDeclare.nTabCtlIndex + " srch " + ModDeclare.srchIndex + " rows " + s.w.vwBookView.RowCount);
 		}
