@@ -28,6 +28,7 @@ namespace GalroVex
 					f.Window.SaveVisit();
 				}
 			}
+			ModDeclare.mainWindowController.Window.Menu.ItemAt(0).Menu.ItemAt(2).Submenu.ItemAt(0).Enabled = true;
 			// Ends the modal session, so this window is expected to run through RunModalForWindow.
 			NSApplication.SharedApplication.StopModal();
 		}

@@ -504,7 +504,7 @@ namespace GalroVex
         internal static List<string> lFiles;
         
 
-        internal static List<MMLink> listMMLinks;
+        internal static List<MMLink> listMMLinks = new List<MMLink>();
         internal static string sMultiMediaPath;
         internal static int nExpressionCount;
         internal static Rubric qsRubric;

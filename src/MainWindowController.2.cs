@@ -92,6 +92,7 @@ namespace GalroVex {
                                     ModDeclare.lUserRubrics = new List<Rubric>();
                                     ModUser.UserRepReader(bc.ChapCode, ref ModDeclare.lUserRubrics);
                                     if (ModDeclare.lUserRubrics.Count > 0) {
+                                        ModDeclare.lUserRubrics.Sort(new OrdRefSorter().Compare);
                                         int k;
                                         int i0;
                                         List<Rubric> lRub = new List<Rubric>();
@@ -105,8 +106,7 @@ namespace GalroVex {
                                             // far. Starting it at 1 places the first added rubric
                                             // just after its anchor. Example: with anchors at k =
                                             // 3 and then k = 7, the inserts land at 4 and then 9.
-                                            // This holds only if user rubrics come in ascending
-                                            // anchor order.
+                                            // The user rubrics are sorted into anchor order above.
                                             k = RubricIndex(lRubric, r.lOrdRef);
                                             if (k > -1) {
                                                 // A positive lOrdRefAdd marks a rubric the user
@@ -118,7 +118,7 @@ namespace GalroVex {
                                                     i0++;
                                                 }
                                                 else {
-                                                    lRub[k] = r;
+                                                    lRub[k + i0 - 1] = r;
                                                 }
                                             }
                                         }

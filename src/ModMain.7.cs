@@ -41,7 +41,8 @@ namespace GalroVex
 
 		// Puts the rubric on the four-grade scale: its highest grade (1-4) becomes 4 and the others
 		// rise in proportion, so a rubric of a book with fewer grades weighs as much as the rest.
-		// Grades outside 1-4 stay. The remedies are replaced, not changed, as rubrics share them.
+		// Grades outside 1-4 stay. As the callers say, the list is adjusted in place, once it is
+		// complete; its entries get new remedies, as other lists may hold the old ones.
 		internal static bool RepEqualisation(CBRubric r, ref List<Remedy> rems)
 		{
 			int top = 0;
@@ -50,15 +51,13 @@ namespace GalroVex
 					top = Math.Max(top, GetGradeValue(m.ICodeRem));
 			if (top == 0 || top == 4)
 				return false;
-			List<Remedy> l = new List<Remedy>();
-			foreach (Remedy m in rems)
+			for (int i = 0; i < rems.Count; i++)
 			{
+				Remedy m = rems[i];
 				int g = GetGradeValue(m.ICodeRem);
 				if (g >= 1 && g <= 4)
-					g = (int)Math.Round(g * 4.0 / top);
-				l.Add(new Remedy(m.ICodeRem % 10000 + g * 10000, m.ICodeSrc, m.IAuNum, m.IAuCt, m.ILibNum, m.ILibCt));
+					rems[i] = new Remedy(m.ICodeRem % 10000 + (int)Math.Round(g * 4.0 / top) * 10000, m.ICodeSrc, m.IAuNum, m.IAuCt, m.ILibNum, m.ILibCt);
 			}
-			rems = l;
 			return true;
 		}
 

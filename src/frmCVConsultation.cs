@@ -450,7 +450,7 @@ namespace GalroVex
 
 
 		/// <summary>
-		/// Disables a main-menu item while the window is open. FrmConsultation_Closing enables it
+		/// Disables a main-menu item while the window is open. Closing the window enables it
 		/// again. It then fills the lookups and either blanks the form for a new visit or shows the
 		/// controller's current visit.
 		/// </summary>

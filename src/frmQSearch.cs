@@ -717,6 +717,7 @@ namespace GalroVex
 				// The sheet is ended on every close, including the title-bar button, so the parent
 				// window is released.
 				NSApplication.SharedApplication.EndSheet(ww);
+				NSApplication.SharedApplication.StopModal();
 		}
     }
 }

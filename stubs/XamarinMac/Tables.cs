@@ -26,7 +26,7 @@ namespace AppKit
 		public NSTableView(IntPtr handle) : base(handle) { }
 		public NSTableView(NSCoder coder) : base(coder) { }
 
-		public INSTableViewDataSource DataSource { get => dataSource as INSTableViewDataSource; set { dataSource = value; Changed(); } }
+		public INSTableViewDataSource DataSource { get => dataSource as INSTableViewDataSource; set { dataSource = value; ReloadData(); } }
 		public NSTableViewDelegate Delegate { get => tableDelegate as NSTableViewDelegate; set => tableDelegate = value; }
 		public NSTableHeaderView HeaderView { get; set; } = new NSTableHeaderView();
 		public NSColor BackgroundColor { get; set; }
@@ -140,7 +140,7 @@ namespace AppKit
 		public NSOutlineView(IntPtr handle) : base(handle) { }
 		public NSOutlineView(NSCoder coder) : base(coder) { }
 
-		public new INSOutlineViewDataSource DataSource { get => dataSource as INSOutlineViewDataSource; set { dataSource = value; rows = null; } }
+		public new INSOutlineViewDataSource DataSource { get => dataSource as INSOutlineViewDataSource; set { dataSource = value; ReloadData(); } }
 		public new NSOutlineViewDelegate Delegate { get => tableDelegate as NSOutlineViewDelegate; set => tableDelegate = value; }
 		public NSTableColumn OutlineTableColumn { get; set; }
 		public nfloat IndentationPerLevel { get; set; } = 16;

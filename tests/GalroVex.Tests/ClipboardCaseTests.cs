@@ -12,10 +12,12 @@ namespace GalroVex.Tests
 	public class ClipboardCaseTests : IDisposable
 	{
 		readonly MainWindow w;
+		static string saveDir;
 
 		public ClipboardCaseTests()
 		{
 			w = Gate.Main;
+			saveDir ??= ModDeclare.SaveDir;
 			Reset();
 			StandIn.Shown.Clear();
 		}
@@ -37,6 +39,7 @@ namespace GalroVex.Tests
 			ModDeclare.aCombinedSymp.Clear();
 			ModDeclare.LCopyRubrics = null;
 			ModDeclare.bChangedClipboards = ModDeclare.bSaveCheck = false;
+			ModDeclare.SaveDir = saveDir;
 		}
 
 		static NSEvent Key(ushort code, NSEventModifierMask m = 0) => NSEvent.KeyEvent(NSEventType.KeyDown, new CGPoint(0, 0), m, 0, 0, null, "", "", false, code);
@@ -79,6 +82,17 @@ namespace GalroVex.Tests
 			Take(0, 6);
 			Assert.Equal(new[] { "Anxiety", "Cheerfulness", "Restlessness" }, Names(c));
 			Assert.Equal(3, ModDeclare.anRubrictoClip.Count);
+		}
+
+		[Fact]
+		public void DroppingRubricsOnAClipboardButtonAddsThemThereAndToClipboard1()
+		{
+			w.lRubric[6].bHighlight = true;
+			w.rdv.Display();
+			w.rdv.MouseDragged(Click(new CGPoint(0, 0), w));
+			w.cv.DraggingEnded(new NSDraggingInfo { DraggingLocation = Button(w.cv, 2), DraggingSource = w.rdv });
+			Assert.Equal(new[] { "Restlessness" }, Names(ModDeclare.cClipform[2]));
+			Assert.Equal(new[] { "Restlessness" }, Names(ModDeclare.cClipform[0]));
 		}
 
 		[Fact]
@@ -313,6 +327,68 @@ namespace GalroVex.Tests
 			Assert.True(File.Exists(Path.Combine(target, "RepOrder.dta")));
 			Assert.True(Directory.Exists(Path.Combine(target, "Data")));
 			Assert.Equal(Directory.GetFiles(ModDeclare.sDocPath + "Colour").Length, Directory.GetFiles(Path.Combine(target, "Colour")).Length);
+		}
+
+		[Fact]
+		public void ACancelledSaveOrOpenChangesNothing()
+		{
+			Take(0);
+			int cases = Directory.GetFiles(Gate.Home, "*.cdt", SearchOption.AllDirectories).Length;
+			Menu(1).PerformActionForItem(2);
+			Assert.Contains("save panel: Save file -> Cancel", StandIn.Shown);
+			Assert.Equal("", ModDeclare.SaveFileName);
+			Assert.True(ModDeclare.bChangedClipboards);
+			Menu(1).PerformActionForItem(1);
+			Assert.Equal(new[] { "Anxiety" }, Names(ModDeclare.cClipform[0]));
+			Assert.Equal("Main", w.Title);
+			Assert.Equal(cases, Directory.GetFiles(Gate.Home, "*.cdt", SearchOption.AllDirectories).Length);
+		}
+
+		[Fact]
+		public void AShorterCaseSavedOverALongerFileOpensAsTheShorterCase()
+		{
+			Take(0, 1, 2, 3, 4, 5, 6);
+			StandIn.PanelAnswers.Enqueue(Case("overwritten"));
+			Menu(1).PerformActionForItem(2);
+			long longer = new FileInfo(Case("overwritten")).Length;
+			Reset();
+			Take(4);
+			StandIn.PanelAnswers.Enqueue(Case("overwritten"));
+			Menu(1).PerformActionForItem(2);
+			Assert.Equal(longer, new FileInfo(Case("overwritten")).Length);
+			Reset();
+			StandIn.PanelAnswers.Enqueue(Case("overwritten"));
+			Menu(1).PerformActionForItem(1);
+			Assert.Equal(new[] { "Cheerfulness" }, Names(ModDeclare.cClipform[0]));
+			Assert.Single(ModDeclare.cClipform);
+		}
+
+		[Fact]
+		public void OpeningAFileThatIsNoCaseSaysSoAndKeepsTheOpenCase()
+		{
+			Take(0);
+			File.WriteAllText(Case("notes"), "Anxiety, Alph");
+			StandIn.PanelAnswers.Enqueue(Case("notes"));
+			Menu(1).PerformActionForItem(1);
+			Assert.Contains(StandIn.Shown, s => s.StartsWith("alert: " + ModLocal.GetLocalString("Unable to load file:") + " " + Case("notes")));
+			Assert.Equal(new[] { "Anxiety" }, Names(ModDeclare.cClipform[0]));
+		}
+
+		[Fact]
+		public void AnsweringNoAtTheStartDeletesTheAutosavedCase()
+		{
+			Take(0);
+			string tmp = ModDeclare.TempSaveDir + ModDeclare.sTempFile;
+			foreach (FrmClipController c in ModDeclare.cClipform.Values)
+				c.Close();
+			ModDeclare.cClipform.Clear();
+			ModDeclare.anRubrictoClip.Clear();
+			w.Delegate = null;
+			w.Close();
+			StandIn.AlertAnswers.Enqueue(1001);
+			Gate.Reopen();
+			Assert.False(File.Exists(tmp));
+			Assert.Empty(ModDeclare.cClipform);
 		}
 
 		// Runs SQL on a patients database through the program's own SQLite library.

@@ -35,6 +35,19 @@ namespace GalroVex.Tests
 			w.rdv.MouseDown(NSEvent.MouseEvent(NSEventType.LeftMouseDown, p, NSEventModifierMask.CommandKeyMask, 0, w.WindowNumber, null, 0, 1, 1));
 		}
 
+		// OK in the preferences saves the ini again on a thread of its own: wait until the file stays the same.
+		static void SettleIni()
+		{
+			string last = null;
+			for (int i = 0; i < 40; i++)
+			{
+				System.Threading.Thread.Sleep(50);
+				string now = File.ReadAllText(ModDeclare.sIniFile);
+				if (now == last && now.TrimEnd().EndsWith("</ini>")) return;
+				last = now;
+			}
+		}
+
 		// Back to the tab the test began on.
 		static void BackToTab(int nTab) { if (nTab >= 1 && nTab <= 4) Perform(3, nTab - 1); }
 
@@ -80,6 +93,92 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
+		public void TheChartsFamilyMembersListAFamilyAndADoubleClickOpensAMembersPage()
+		{
+			MainWindow w = Gate.Main;
+			int tab = ModDeclare.nTabCtlIndex;
+			var clips = ModDeclare.cClipform.ToDictionary(kv => kv.Key, kv => kv.Value.aRubric);
+			var charts = ModDeclare.cRepertForm.Keys.ToList();
+			string[] groups = null, members = null;
+			try
+			{
+				foreach (FrmClipController c in ModDeclare.cClipform.Values) c.aRubric = new CBRubric[0];
+				foreach (Rubric r in w.lRubric) r.bHighlight = r.sRubric == "Anxiety";
+				Toolbar("Take to CB");
+				foreach (Rubric r in w.lRubric) r.bHighlight = false;
+				Toolbar("Repertorise");
+				FrmRepChart chart = ModDeclare.cRepertForm[0].Window;
+				Later(() =>
+				{
+					frmFamily f = Win<frmFamily>();
+					groups = All<NSButton>(f.ContentView).Where(b => !b.Hidden && b.Title != "Close").Select(b => b.Title).ToArray();
+					All<NSButton>(f.ContentView).First(b => b.Title == "Meadow family").PerformClick(null);
+					FamButton[] m = All<FamButton>(f.ContentView);
+					members = m.Select(b => b.Title).ToArray();
+					m.First(b => b.Title == "Gamm").MouseDown(NSEvent.MouseEvent(NSEventType.LeftMouseDown, new CGPoint(), 0, 0, f.WindowNumber, null, 0, 2, 1));
+				});
+				StandIn.MenuAnswers.Enqueue("Family members");
+				chart.vwRemedies.Subviews.OfType<RCRemVertView>().First(v => v.rRem.SRem.ToLower() == "alph").MouseUp(NSEvent.MouseEvent(NSEventType.LeftMouseUp, new CGPoint(), NSEventModifierMask.CommandKeyMask, 0, chart.WindowNumber, null, 0, 1, 1));
+				Assert.Equal(new[] { "Meadow herbs", "Meadow family", "Worse from cold", "Worse in the evening" }, groups);
+				Assert.Equal(new[] { "Alph", "Delt", "Gamm", "Iota" }, members);
+				Assert.Equal(3, ModDeclare.nTabCtlIndex);
+				Assert.Equal("Gamm", ((BookChap)w.vwBookView.ItemAtRow(w.vwBookView.SelectedRow)).Name);
+				Assert.False(chart.IsVisible);
+			}
+			finally
+			{
+				foreach (int k in ModDeclare.cRepertForm.Keys.ToArray())
+				{
+					ModDeclare.cRepertForm[k].Window.Close();
+					if (!charts.Contains(k)) ModDeclare.cRepertForm.Remove(k);
+				}
+				foreach (int k in ModDeclare.cClipform.Keys.ToArray())
+				{
+					ModDeclare.cClipform[k].Window.Close();
+					if (clips.TryGetValue(k, out CBRubric[] a)) ModDeclare.cClipform[k].aRubric = a;
+					else ModDeclare.cClipform.Remove(k);
+				}
+				BackToTab(tab);
+			}
+		}
+
+		[Fact]
+		public void TheFamilyLinkOfARemedyPageShowsTheFamilysDescription()
+		{
+			MainWindow w = Gate.Main;
+			int tab = ModDeclare.nTabCtlIndex;
+			FrmTxtView v = null;
+			try
+			{
+				Perform(3, 2);
+				w.vwBookView.SelectRow(Enumerable.Range(0, (int)w.vwBookView.RowCount).First(i => ((BookChap)w.vwBookView.ItemAtRow(i)).Name == "Cerv"), false);
+				w.rxdv.Display();
+				CGRect r = ModDeclare.arrRemedy.First(h => h.hypertext == "Shore family").Rect;
+				CGPoint p = w.rxdv.ConvertPointToView(new CGPoint(r.X + r.Width / 2, r.Y + r.Height / 2), null);
+				w.rxdv.MouseDown(NSEvent.MouseEvent(NSEventType.LeftMouseDown, p, 0, 0, w.WindowNumber, null, 0, 1, 1));
+				v = Win<FrmTxtView>();
+				var text = ((Nevron.Nov.Layout.NStackPanel)v.ContentView.Subviews.OfType<NNovWidgetHost>().First().Widget).Children.OfType<Nevron.Nov.Text.NRichTextView>().First();
+				Assert.Equal("Shore family", v.Title);
+				Assert.Contains("creatures of the shore", string.Join("\n", text.Content.Sections.SelectMany(s => s.Blocks).OfType<Nevron.Nov.Text.NParagraph>().Select(q => q.Text)));
+			}
+			finally { v?.Close(); BackToTab(tab); }
+		}
+
+		[Fact]
+		public void TheFamiliesChartCountsARemedyInEachOfItsFamilies()
+		{
+			_ = Gate.Main;
+			Toolbar("Families");
+			FrmChart c = Win<FrmChart>();
+			try
+			{
+				var points = c.chartView.Surface.Charts[0].Series[0].DataPoints;
+				Assert.Equal(new[] { "Meadow family:8", "Shore family:6", "Stone family:4" }, points.Select(p => p.Label + ":" + p.Value));
+			}
+			finally { c.Close(); }
+		}
+
+		[Fact]
 		public void PreferencesChangeAFontSizeThatIsSavedToVisionIniAndReadBackAtTheNextStart()
 		{
 			_ = Gate.Main;
@@ -94,18 +193,17 @@ namespace GalroVex.Tests
 				Button(s, "OK").PerformClick(null);
 				Assert.False(s.IsVisible);
 
-				Console.WriteLine("DBG tab " + ModDeclare.nTabCtlIndex + " ini " + new IniFileReader(ModDeclare.sIniFile).GetIniValue("Settings", "Primary Font"));
+				SettleIni();
 				ModMain.LoadIniFile(ModDeclare.sIniFile);
-				Console.WriteLine("DBG mem " + ModMain.GetStringValue("Primary Font", "none"));
 				Perform(6, 3);
 				s = Win<LoginSheet>();
-				Console.WriteLine("DBG after " + ModMain.GetStringValue("Primary Font", "none") + " fs1 " + s.fs1.DoubleValue + " ft1 " + s.ft1.StringValue + " old " + old);
 				Assert.Equal(old + 2, s.fs1.DoubleValue);
 			}
 			finally
 			{
 				s.fs1.DoubleValue = old;
 				Button(s, "OK").PerformClick(null);
+				SettleIni();
 			}
 		}
 
@@ -179,6 +277,10 @@ namespace GalroVex.Tests
 			string picture = Path.Combine(Gate.Home, "picture.png");
 			File.Copy(ModDeclare.sLibPath + "media/p0000001.png", picture, true);
 			string ini = File.ReadAllText(ModDeclare.sIniFile);
+			// The user's media folder, which the program expects to be there (on the Mac's
+			// case-insensitive volume it is also the "media" folder of the remedy pictures).
+			bool made = !Directory.Exists(ModDeclare.sDocPath + "Media");
+			Directory.CreateDirectory(ModDeclare.sDocPath + "Media");
 			try
 			{
 				StandIn.PanelAnswers.Enqueue(picture);
@@ -196,7 +298,8 @@ namespace GalroVex.Tests
 			}
 			finally
 			{
-				File.Delete(media);
+				if (File.Exists(media)) File.Delete(media);
+				if (made) Directory.Delete(ModDeclare.sDocPath + "Media");
 				File.WriteAllText(ModDeclare.sIniFile, ini);
 				r.bHighlight = false;
 			}
@@ -319,6 +422,27 @@ namespace GalroVex.Tests
 				Perform(8, 10);
 				ModMain.LoadIniFile(ModDeclare.sIniFile);
 			}
+		}
+
+		[Fact]
+		public void APasswordWhoseRetypeDiffersIsRefusedAndNotStored()
+		{
+			_ = Gate.Main;
+			int n = StandIn.Shown.Count;
+			bool open = false;
+			Later(() =>
+			{
+				frmPassword p = Win<frmPassword>();
+				p.label1.StringValue = "one";
+				p.label3.StringValue = "One";
+				p.bOK.PerformClick(null);
+				open = p.IsVisible;
+				p.bCancel.PerformClick(null);
+			});
+			Perform(8, 10);
+			Assert.True(open);
+			Assert.Equal(new[] { "window: Password", "alert: Incorrect password | " }, ShownSince(n));
+			Assert.True(string.IsNullOrEmpty(new IniFileReader(ModDeclare.sIniFile).GetIniValue("Settings", "Standard font style")));
 		}
 	}
 }

@@ -18,19 +18,21 @@ namespace GalroVex.Tests
 
 		// Opens the patient records from the main window's Patients button once per session on a
 		// fresh cases.db, does the user's steps there and closes the window; the database goes
-		// again at the end. Returns the alerts shown meanwhile.
+		// again at the end. Returns the alerts shown while the window was open.
 		static List<string> Patients(params Action<FrmPatients>[] sessions)
 		{
 			_ = Gate.Main;
 			string db = ModDeclare.sDocPath + "cases.db";
 			File.Delete(db);
-			int from = StandIn.Shown.Count;
+			var alerts = new List<string>();
 			try
 			{
 				foreach (Action<FrmPatients> act in sessions)
 				{
-					Later(() => { FrmPatients f = Top<FrmPatients>(); try { act(f); } finally { if (f.IsVisible) f.Close(); } });
+					int from = 0;
+					Later(() => { from = StandIn.Shown.Count; FrmPatients f = Top<FrmPatients>(); try { act(f); } finally { if (f.IsVisible) f.Close(); } });
 					Tool("Patients").PerformClick(null);
+					alerts.AddRange(Alerts(from));
 				}
 			}
 			finally
@@ -39,7 +41,7 @@ namespace GalroVex.Tests
 				Directory.Delete(ModDeclare.sDocPath + "Patients", true);
 				StandIn.AlertAnswers.Clear();
 			}
-			return Alerts(from);
+			return alerts;
 		}
 
 		static void NewPatient(FrmPatients f, string last, string first, string phone = "")
@@ -176,26 +178,48 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void AConsultationIsRecordedAndListedForItsPatient()
+		public void SelectingAPatientShowsTheirDetailsAndConsultations()
 		{
-			string remedy = null, potency = null; int rows = 0, otherRows = -1;
+			var seen = new List<string>();
+			var alerts = Patients(f =>
+			{
+				NewPatient(f, "Adler", "Eva", "0101");
+				NewVisit(f, "Alph", "6c", "60");
+				NewPatient(f, "Brun", "Max", "0202");
+				NewVisit(f, "Borf", "30c", "70");
+				NewVisit(f, "Cerv", "1m", "71", 4);
+				for (int i = 0; i < 2; i++)
+				{
+					f.lvPatient.SelectRow(i, false);
+					seen.Add(f.txtFirstName.StringValue + " " + f.txtPhone.StringValue + ": " + string.Join(", ", Enumerable.Range(0, (int)f.lvConsultation.RowCount).Select(r => Cell(f.lvConsultation, 0, r))));
+				}
+			});
+			Assert.Equal(new[] { "Eva 0101: Alph", "Max 0202: Cerv, Borf" }, seen);
+			Assert.Empty(alerts);
+		}
+
+		[Fact]
+		public void ANewConsultationIsSavedAndListed()
+		{
+			string row = null; string[] stored = null;
 			var alerts = Patients(f =>
 			{
 				NewPatient(f, "Adler", "Eva");
-				NewPatient(f, "Brun", "Max");
-				NewVisit(f, "Cerv", "30c", "70");
-				otherRows = -1;
-				f.lvPatient.SelectRow(0, false);
-				otherRows = (int)f.lvConsultation.RowCount;
-				f.lvPatient.SelectRow(1, false);
-				rows = (int)f.lvConsultation.RowCount;
-				remedy = Cell(f.lvConsultation, 0, 0);
-				potency = Cell(f.lvConsultation, 1, 0);
+				Visit(f.btnNewConsultation, c =>
+				{
+					c.UcDateCtl1.DateValue = (NSDate)new DateTime(2024, 5, 6);
+					c.cmbRxPrescribed.SelectRow(3, false);
+					c.cmbPotency.StringValue = "30c";
+					c.cmbFrequency.StringValue = "Daily";
+					c.txtWeight.StringValue = "150";
+					c.btnSaveVisit.PerformClick(null);
+				});
+				row = string.Join(" ", Enumerable.Range(0, 3).Select(i => Cell(f.lvConsultation, i, 0)));
+				f.lvConsultation.SelectRow(0, false);
+				Visit(f.btnEditConsultation, c => stored = new[] { ((DateTime)c.UcDateCtl1.DateValue).ToString("yyyy-MM-dd"), c.txtRx1.StringValue, c.cmbPotency.StringValue, c.cmbFrequency.StringValue, c.txtWeight.StringValue });
 			});
-			Assert.Equal(0, otherRows);
-			Assert.Equal(1, rows);
-			Assert.Equal("Cerv", remedy);
-			Assert.Equal("30c", potency);
+			Assert.StartsWith("Cerv 30c ", row);
+			Assert.Equal(new[] { "2024-05-06", "Cerv", "30c", "Daily", "150" }, stored);
 			Assert.Empty(alerts);
 		}
 
@@ -275,8 +299,8 @@ namespace GalroVex.Tests
 			var alerts = Patients(f =>
 			{
 				NewPatient(f, "Adler", "Eva");
-				NewVisit(f, "Alph", "6c", "60");
-				NewVisit(f, "Borf", "200c", "61");
+				NewVisit(f, "Borf", "200c", "61", 4);
+				NewVisit(f, "Alph", "6c", "60", 3);
 				Later(() => { var h = Top<FrmTxtView2>(); title = h.Title; h.Close(); });
 				f.btnPrintHistory.PerformClick(null);
 				history = File.ReadAllText(ModDeclare.sDocPath + "History.rtf");
@@ -285,8 +309,7 @@ namespace GalroVex.Tests
 			Assert.Equal("History", title);
 			Assert.Contains("Eva", history);
 			Assert.Contains("Consultation 2", history);
-			Assert.Contains("Alph: 6c", history);
-			Assert.Contains("Borf: 200c", history);
+			Assert.InRange(history.IndexOf("Alph: 6c"), 0, history.IndexOf("Borf: 200c"));
 			Assert.Empty(alerts);
 		}
 
@@ -316,7 +339,9 @@ namespace GalroVex.Tests
 			Tool("Take to CB").PerformClick(null);
 			foreach (Rubric r in w.lRubric) r.bHighlight = false;
 			string cdt = Path.Combine(Gate.Home, "visit case.cdt");
+			string saveDir = ModDeclare.SaveDir;
 			w.SaveCase(false, cdt, true, true);
+			ModDeclare.SaveDir = saveDir;
 			w.Newcase(false, false);
 			string title = null, saveName = null; int rubrics = 0; bool chart = false, patientsOpen = true, newEnabled = true;
 			var alerts = Patients(f =>
@@ -354,6 +379,136 @@ namespace GalroVex.Tests
 			int from = StandIn.Shown.Count;
 			Tool("Open").PerformClick(null);
 			Assert.Single(StandIn.Shown.Skip(from), s => s.StartsWith("open panel:"));
+		}
+
+		[Fact]
+		public void ANewPatientNeedsALastNameAndAnEmailWithAtAndDot()
+		{
+			string phone = null; int rows = -1;
+			var alerts = Patients(f =>
+			{
+				Later(() =>
+				{
+					FrmNewPatient n = Top<FrmNewPatient>();
+					n.txtFirstName.StringValue = "Eva";
+					n.btnOK.PerformClick(null);
+					n.txtLastName.StringValue = "Adler";
+					n.txtEmail.StringValue = "eva.example.org";
+					n.btnOK.PerformClick(null);
+					n.txtEmail.StringValue = "eva@example";
+					n.btnOK.PerformClick(null);
+					n.txtPhone.StringValue = "+41 (0)22-abc 1";
+					n.txtPhone.PerformClick(null);
+					phone = n.txtPhone.StringValue;
+					n.btnCancel.PerformClick(null);
+				});
+				f.btnCreateNewPatient.PerformClick(null);
+				rows = (int)f.lvPatient.RowCount;
+			});
+			Assert.Equal(new[] { "alert: Last Name can't be left blank. | ", "alert: Invalid Email ID. | ", "alert: Invalid Email ID. | " }, alerts);
+			Assert.Equal("41 022- 1", phone);
+			Assert.Equal(0, rows);
+		}
+
+		[Fact]
+		public void SavingWithNoPatientSelectedPointsToCreateNewPatient()
+		{
+			var alerts = Patients(f => f.btnSavePatient.PerformClick(null));
+			Assert.Equal(new[] { "alert: Use 'Create new Patient' to add a new patient | " }, alerts);
+		}
+
+		[Fact]
+		public void SearchWantsANumberForAnIdAndSaysWhenNothingIsFound()
+		{
+			string selected = null;
+			var alerts = Patients(f =>
+			{
+				NewPatient(f, "Adler", "Eva");
+				Later(() =>
+				{
+					var v = Top<frmCVSearch>().ContentView.Subviews;
+					NSTextField text = (NSTextField)v.First(x => x.GetType() == typeof(NSTextField));
+					NSButton search = v.OfType<NSButton>().First(b => b.Title == "Search");
+					v.OfType<NSBox>().First().Subviews.OfType<NSButton>().First(b => b.Title == "Unique ID").PerformClick(null);
+					text.StringValue = "Adler";
+					search.PerformClick(null);
+					text.StringValue = "7";
+					search.PerformClick(null);
+					v.OfType<NSButton>().First(b => b.Title == "Close").PerformClick(null);
+				});
+				f.Button1.PerformClick(null);
+				selected = f.txtLastName.StringValue;
+			});
+			Assert.Equal(new[] { "alert: Sought value should be a number. | ", "alert: No patent record found. | " }, alerts);
+			Assert.Equal("Adler", selected);
+		}
+
+		[Fact]
+		public void MovingToAnotherPatientOffersToSaveAChangedRecord()
+		{
+			string dob = null;
+			var alerts = Patients(f =>
+			{
+				NewPatient(f, "Adler", "Eva");
+				NewPatient(f, "Brun", "Max");
+				f.UcDate1.DateValue = (NSDate)new DateTime(1990, 2, 3);
+				f.UcDate1.PerformClick(null);
+				StandIn.AlertAnswers.Enqueue((nint)1000);
+				f.lvPatient.SelectRow(0, false);
+				f.lvPatient.SelectRow(1, false);
+				dob = ((DateTime)f.UcDate1.DateValue).ToString("yyyy-MM-dd");
+			});
+			Assert.Equal(new[] { "alert: Patient Record Changed. Do you want to save it? | Patients" }, alerts);
+			Assert.Equal("1990-02-03", dob);
+		}
+
+		[Fact]
+		public void AFeeThatIsNotANumberKeepsTheVisitFromBeingSaved()
+		{
+			int rows = -1;
+			var alerts = Patients(f =>
+			{
+				NewPatient(f, "Adler", "Eva");
+				Visit(f.btnNewConsultation, c => { c.txtFeeCharged.StringValue = "forty"; c.btnSaveVisit.PerformClick(null); });
+				rows = (int)f.lvConsultation.RowCount;
+			});
+			Assert.Equal(0, rows);
+			Assert.Single(alerts, a => a.EndsWith("(in Save Visit function) | "));
+		}
+
+		[Fact]
+		public void ANewConsultationCanStartFromACopyOfThePreviousCase()
+		{
+			string old = Path.Combine(Gate.Home, "first visit.cdt"), copy = null;
+			File.WriteAllText(old, "case");
+			var alerts = Patients(f =>
+			{
+				NewPatient(f, "Adler", "Eva");
+				Visit(f.btnNewConsultation, c => { c.txtCaseFile.StringValue = old; c.btnSaveVisit.PerformClick(null); });
+				StandIn.AlertAnswers.Enqueue((nint)1000);
+				Visit(f.btnNewConsultation, c => { copy = c.txtCaseFile.StringValue; c.btnSaveVisit.PerformClick(null); });
+			});
+			string expected = Path.Combine(Gate.Home, "1.Eva Adler." + DateTime.Today.ToString("dd.MM.yyyy") + ".cdt");
+			bool copied = File.Exists(expected);
+			File.Delete(old); File.Delete(expected);
+			Assert.Equal(expected, copy);
+			Assert.True(copied);
+			Assert.Equal(new[] { "alert: Do you want your previous consultation rubrics copied to this consultation? | New consultation" }, alerts);
+		}
+
+		[Fact]
+		public void UndoIsOffWhileAVisitIsOpenAndOnAgainAfter()
+		{
+			NSMenuItem undo = Gate.Main.Menu.ItemAt(0).Menu.ItemAt(2).Submenu.ItemAt(0);
+			bool during = true, after = false;
+			Patients(f =>
+			{
+				NewPatient(f, "Adler", "Eva");
+				Visit(f.btnNewConsultation, c => during = undo.Enabled);
+				after = undo.Enabled;
+			});
+			Assert.False(during);
+			Assert.True(after);
 		}
 	}
 }

@@ -28,11 +28,18 @@ namespace GalroVex.Tests
 			readonly HashSet<string> analyses = new HashSet<string>(ModDeclare.cRepAnForm.Keys);
 			readonly List<int> cphl = new List<int>(ModDeclare.aCPHL);
 			internal readonly MainWindow w = Gate.Main;
+			readonly nint tab;
+			readonly int chapter = ModDeclare.nLoadedChapter;
 
-			internal Scene(params string[] rubrics)
+			internal Scene(params string[] rubrics) : this(1201, rubrics) { }
+
+			internal Scene(int nChapter, params string[] rubrics)
 			{
-				if (!w.lRubric.Any(r => r.sRubric == "Anxiety"))
-					w.LoadData(1201);
+				tab = w.TabView1.IndexOf(w.TabView1.Selected);
+				if (tab != 0)
+					w.TabView1.SelectAt(0);
+				if (chapter != nChapter)
+					Open(nChapter);
 				foreach (FrmClipController c in ModDeclare.cClipform.Values)
 					c.aRubric = new CBRubric[0];
 				ModDeclare.aCPHL.Clear();
@@ -42,6 +49,13 @@ namespace GalroVex.Tests
 				foreach (Rubric r in w.lRubric)
 					r.bHighlight = false;
 				StandIn.Shown.Clear();
+			}
+
+			void Open(int nChapter)
+			{
+				for (int i = 0; i < w.vwBookView.RowCount; i++)
+					if (((BookChap)w.vwBookView.ItemAtRow(i)).ChapCode == nChapter)
+						w.vwBookView.SelectRow(i, false);
 			}
 
 			internal FrmClipController Clip => ModDeclare.cClipform[0];
@@ -67,6 +81,10 @@ namespace GalroVex.Tests
 				}
 				ModDeclare.aCPHL.Clear();
 				ModDeclare.aCPHL.AddRange(cphl);
+				if (w.TabView1.IndexOf(w.TabView1.Selected) != tab)
+					w.TabView1.SelectAt(tab);
+				if (ModDeclare.nLoadedChapter != chapter)
+					Open(chapter);
 				StandIn.AlertAnswers.Clear();
 				StandIn.MenuAnswers.Clear();
 				StandIn.PanelAnswers.Clear();
@@ -132,6 +150,10 @@ namespace GalroVex.Tests
 			Assert.Equal("cerv:2/10 echo:2/8 alph:2/5", Ranking(s.Chart.aRx.Take(3)));
 		}
 
+		static IEnumerable<string> Rows(MainWindow w) => Enumerable.Range(0, (int)w.vwBookView.RowCount).Select(i => ((BookChap)w.vwBookView.ItemAtRow(i)).Name);
+
+		static IEnumerable<NSView> All(NSView v) => v.Subviews.SelectMany(x => new[] { x }.Concat(All(x)));
+
 		static CGPoint RubricAt(FrmRepChart f, int n)
 		{
 			f.Display();
@@ -191,20 +213,57 @@ namespace GalroVex.Tests
 		[Fact]
 		public void CommandClickingAChartRubricFindsItInTheMateriaMedica()
 		{
-			using Scene s = new Scene("Anxiety", "Restlessness");
+			using Scene s = new Scene(1203, "Sleeplessness; after midnight");
 			Menu(6).PerformActionForItem(0);
 			FrmRepChart f = s.Chart.Window;
 			StandIn.MenuAnswers.Enqueue("Find in Materia Medica");
 			NSApplication.SharedApplication.BeginInvokeOnMainThread(() =>
 			{
 				NSWindow mm = NSApplication.SharedApplication.KeyWindow;
-				o.WriteLine("mm window " + mm.Title + " " + mm.GetType().Name + " " + string.Join(",", mm.ContentView.Subviews.OfType<NSButton>().Select(b => b.Title + ":" + b.IntValue)));
+				foreach (NSButton b in All(mm.ContentView).OfType<NSButton>().Where(b => b.Title == "Sleeplessness" || b.Title == "after"))
+					b.IntValue = 0;
 				mm.ContentView.Subviews.OfType<NSButton>().First(b => b.Title == "OK").PerformClick(null);
-				NSApplication.SharedApplication.BeginInvokeOnMainThread(() => mm.ContentView.Subviews.OfType<NSButton>().First(b => b.Title == "Cancel").PerformClick(null));
 			});
-			f.vwRubrics.MouseDown(Click(RubricAt(f, 1), NSEventModifierMask.CommandKeyMask));
-			foreach (string l in StandIn.Shown) o.WriteLine(l);
-			o.WriteLine("mini " + f.IsMiniaturized + " tab " + ModDeclare.nTabCtlIndex + " srch " + ModDeclare.srchIndex + " rows " + s.w.vwBookView.RowCount);
+			f.vwRubrics.MouseDown(Click(RubricAt(f, 0), NSEventModifierMask.CommandKeyMask));
+			Assert.Contains("menu: Multimedia | Find in Materia Medica", StandIn.Shown);
+			Assert.True(f.IsMiniaturized);
+			Assert.Equal(5, ModDeclare.nTabCtlIndex);
+			Assert.Equal(2, ModDeclare.srchIndex);
+			Assert.Contains("Cervus imaginarius", Rows(s.w));
+		}
+
+		[Fact]
+		public void TheRemedyMenuOfAChartColumnShowsTheRemedysMateriaMedica()
+		{
+			using Scene s = new Scene("Anxiety", "Restlessness");
+			Menu(6).PerformActionForItem(0);
+			FrmRepChart f = s.Chart.Window;
+			RCRemVertView v = f.vwRemedies.Subviews.Cast<RCRemVertView>().Single(x => x.rRem.SRem == "cerv");
+			StandIn.MenuAnswers.Enqueue("View materia medica");
+			v.MouseUp(Click(new CGPoint(), NSEventModifierMask.CommandKeyMask));
+			Assert.Contains("menu: Remedy Information | Family members | View materia medica", StandIn.Shown);
+			Assert.Equal("Cervus imaginarius", ModDeclare.lngPos[0].sLongName);
+			Assert.Equal(6, ModDeclare.nTabCtlIndex);
+			Assert.Equal("Sample Materia Medica", Rows(s.w).First());
+			Assert.True(f.IsMiniaturized);
+		}
+
+		[Fact]
+		public void TheChartsRemedyFinderScrollsTheChartToTheRemedy()
+		{
+			using Scene s = new Scene("Anxiety", "Anxiety; evening", "Restlessness");
+			Menu(6).PerformActionForItem(0);
+			FrmRepChart f = s.Chart.Window;
+			f.vwRubrics.KeyDown(Key(15, NSEventModifierMask.ControlKeyMask));
+			RepChartRxSearch sheet = (RepChartRxSearch)NSApplication.SharedApplication.KeyWindow;
+			Assert.Same(f, sheet.SheetParent);
+			RxSearchTextField t = sheet.ContentView.Subviews.OfType<RxSearchTextField>().Single();
+			t.StringValue = "IOT";
+			t.KeyUp(Key(36));
+			Assert.Equal(s.Chart.aRx.FindIndex(x => x.SRem == "iota"), f.sl2.IntValue);
+			Assert.True(s.Chart.aRx.Single(x => x.SRem == "iota").BHighLight);
+			Assert.Equal("Iota fungus; Tiny mould", f.TRxName.StringValue);
+			Assert.False(sheet.IsVisible);
 		}
 	}
 }

@@ -257,11 +257,7 @@ namespace GalroVex.Tests
 				f.LBRemedies.SelectRow(f.lb1.Rx.FindIndex(r => r.ICodeRem == 7), false);
 				f.Button5.PerformClick(null);
 				Press(Key<UserRemEdit>(), "Save");
-			});
-			Assert.Equal(3, Shown("Anxiety; evening").oRem.Count);
-
-			EditRubric("Anxiety; evening", f =>
-			{
+				Assert.Equal(3, f.lv.Rx.Count);
 				f.ListView1.SelectRow(f.lv.Rx.FindIndex(r => r.ICodeRem % 10000 == 1), false);
 				f.Button7.PerformClick(null);
 				Assert.Contains("alert: You can't remove a preexisting remedy from this rubric. | Remove remedy", StandIn.Shown);
