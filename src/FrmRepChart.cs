@@ -87,18 +87,14 @@ namespace GalroVex
 			// item 7 (RCRubricView.ReplaceRubric enables it there); Preferences opens the chart's
 			// preferences sheet, which nothing else opens. What items 1 to 6 were is not known.
 			tb = new CVPanel(new CGRect(0, 0, 460, 30));
-			for (int i = 0; i < 8; i++)
-			{
-				if (i > 0 && i < 7)
-				{
-					tb.AddSubview(new NSView(new CGRect()));
-					continue;
-				}
-				NSButton b = new NSButton(new CGRect(2 + (i == 0 ? 0 : 57), 3, 55, 24)) { Title = ModLocal.GetLocalString(i == 0 ? "Preferences" : "Undo"), BezelStyle = NSBezelStyle.RoundRect };
-				b.Activated += i == 0 ? ShowPreferences : UndoClick;
-				tb.AddSubview(b);
-			}
-			((NSButton)tb.Subviews[7]).Enabled = false;
+			NSButton bPref = new NSButton(new CGRect(2, 3, 55, 24)) { Title = ModLocal.GetLocalString("Preferences"), BezelStyle = NSBezelStyle.RoundRect };
+			NSButton bUndo = new NSButton(new CGRect(59, 3, 55, 24)) { Title = ModLocal.GetLocalString("Undo"), BezelStyle = NSBezelStyle.RoundRect, Enabled = false };
+			bPref.Activated += ShowPreferences;
+			bUndo.Activated += UndoClick;
+			tb.AddSubview(bPref);
+			for (int i = 1; i < 7; i++)
+				tb.AddSubview(new NSView(new CGRect()));
+			tb.AddSubview(bUndo);
 			vwSettings.AddSubview(tb);
 
 			DropDownMenu[] ad = { vwSettings.d1, vwSettings.d2, vwSettings.d3, vwSettings.d4 };
@@ -119,7 +115,7 @@ namespace GalroVex
 		// times the Weighting factor, by the SRP factor in rubrics of at most 10 remedies, by
 		// Significance for grades of 3 and more, by Causative or Eliminative for so marked
 		// rubrics, and the total by the factor of the remedy's size (Sizes: Polychrest, Frequent,
-		// Infrequent, Small, Tiny), small and tiny remedies by Small Remedies too.
+		// Infrequent; Small and Tiny by the Small Remedies weight of the preferences).
 		// hsKeep, when set, holds the remedy numbers that pass the chart's filters.
 		internal static Dictionary<int, double[]> RemTotals(CBRubric[] aRub, HashSet<int> hsKeep, Dictionary<int, Remedy> dRem)
 		{
@@ -171,7 +167,7 @@ namespace GalroVex
 			if (d.Count > 0)
 				foreach (DataRowView rv in ModGlobal.FillDataView("SELECT Remedy_Number, Size FROM Remedies", ModDeclare.SQLiteConnection1))
 					dSize[ModMain.NulltoZero(rv[0])] = ModMain.NulltoZero(rv[1]);
-			nfloat[] aSize = { 1, ModDeclare.g_sngSizePolychrest, ModDeclare.g_sngSizeFrequent, ModDeclare.g_sngSizeInfrequent, ModDeclare.g_sngSizeSmall * ModDeclare.g_sngExpSmall, ModDeclare.g_sngSizeTiny * ModDeclare.g_sngExpSmall };
+			nfloat[] aSize = { 1, ModDeclare.g_sngSizePolychrest, ModDeclare.g_sngSizeFrequent, ModDeclare.g_sngSizeInfrequent, ModDeclare.g_sngExpSmall, ModDeclare.g_sngExpSmall };
 			foreach (KeyValuePair<int, double[]> kv in d)
 			{
 				if (hsElim == null || hsElim.Contains(kv.Key))

@@ -48,7 +48,7 @@ namespace GalroVex
 			vwSettings = new RCSettingsView(new CGRect(0, 0, 300, 170)) { bRepChart = false, AutoresizingMask = NSViewResizingMask.MinYMargin };
 			vwSettings.mnu1.Hidden = vwSettings.mnu3.Hidden = vwSettings.mnu4.Hidden = true;
 			foreach (NSMenuItem mi in vwSettings.d2.Items)
-				mi.Activated += (s, e) => { nOrder = (int)((NSMenuItem)s).Tag; RsOrganize(); };
+				mi.Activated += (s, e) => { nOrder = (int)((NSMenuItem)s).Tag; RsOrganize(); PrepareRCRems(); };
 			pnlRx = new NSView() { AutoresizingMask = NSViewResizingMask.MinYMargin | NSViewResizingMask.WidthSizable };
 			pnlRx.AddSubview(vwRemedies = new NSView());
 			pnlRx.AddSubview(vwCounts = new RxCompRemedyView());
@@ -68,8 +68,9 @@ namespace GalroVex
 
 		/// <summary>
 		/// Reads the chosen chapters and keeps each rubric that holds at least nRxCompCount of the
-		/// remedies (all of them when fewer are chosen). bSort puts the remedies found most often
-		/// first; otherwise they keep the order chosen.
+		/// remedies (all of them when fewer are chosen), and counts each remedy's rubrics and grades.
+		/// bSort puts the remedies in the first order of the Order menu; otherwise they keep the
+		/// order chosen.
 		/// </summary>
 		internal void LoadRx(List<string> asRem, List<BookChap> aChap, bool bSort)
 		{
@@ -108,53 +109,53 @@ namespace GalroVex
 					}
 				}
 			}
-			int[] aCnt = Enumerable.Range(0, nRem).Select(k => lRow.Count(w => w[k] != null)).ToArray();
-			int[] aSum = Enumerable.Range(0, nRem).Select(k => lRow.Sum(w => w[k] == null ? 0 : w[k].ICodeRem / 10000)).ToArray();
-			int[] aOrd = Enumerable.Range(0, nRem).ToArray();
-			if (bSort)
-				aOrd = aOrd.OrderByDescending(k => aCnt[k]).ThenByDescending(k => aSum[k]).ToArray();
 			l_aRSSymp = lRub.ToArray();
 			l_aRSRem = new Remedy[nRem, lRub.Count];
 			aRx = new List<RCRemedy>();
-			for (int p = 0; p < nRem; p++)
+			for (int k = 0; k < nRem; k++)
 			{
+				RCRemedy rx = new RCRemedy() { SRem = asRem[k] };
 				for (int j = 0; j < lRow.Count; j++)
-					l_aRSRem[p, j] = lRow[j][aOrd[p]];
-				aRx.Add(new RCRemedy() { SRem = asRem[aOrd[p]] });
+				{
+					Remedy m = l_aRSRem[k, j] = lRow[j][k];
+					if (m == null)
+						continue;
+					rx.Count++;
+					rx.SumGrade += m.ICodeRem / 10000;
+					if (m.ICodeRem / 10000 > rx.Maxgrade)
+						rx.Maxgrade = m.ICodeRem / 10000;
+				}
+				aRx.Add(rx);
 			}
+			nOrder = bSort ? 0 : -1;
 			Title += ": " + string.Join(", ", aRx.Select(x => x.SRem));
 			RsOrganize();
 			PrepareRCRems();
 		}
 
 		/// <summary>
-		/// Puts the rubrics in the order of the Order menu (0 repertory, 1 grades, 2 alphabetical,
-		/// 3 chapter then alphabetical), sets the sliders' ranges and lays the views out again,
-		/// for example after a font change.
+		/// Puts the remedy columns in the order of the Order menu, with the chart's comparers
+		/// (rubrics, grades, alphabetical, rubrics and alpha; none before a choice when the results
+		/// are not sorted), sets the sliders' ranges and lays the views out again, for example
+		/// after a font change.
 		/// </summary>
 		internal void RsOrganize()
 		{
 			if (l_aRSSymp == null)
 				return;
-			int nRub = l_aRSSymp.Length, nRem = l_aRSRem.GetLength(0);
-			CBRubric[] a = l_aRSSymp;
-			Remedy[,] b = l_aRSRem;
-			Func<int, int> grade = j => Enumerable.Range(0, nRem).Sum(k => b[k, j] == null ? 0 : b[k, j].ICodeRem / 10000);
-			Func<int, string> text = j => a[j].sRubric ?? "";
-			IOrderedEnumerable<int> q = Enumerable.Range(0, nRub).OrderBy(j => 0);
-			if (nOrder == 1)
-				q = q.ThenByDescending(grade);
-			else if (nOrder == 2)
-				q = q.ThenBy(text, StringComparer.CurrentCultureIgnoreCase);
-			else if (nOrder == 3)
-				q = q.ThenBy(j => a[j].lOrdRef / 1000000).ThenBy(text, StringComparer.CurrentCultureIgnoreCase);
-			int[] idx = q.ThenBy(j => a[j].Counter).ToArray();
-			l_aRSSymp = idx.Select(j => a[j]).ToArray();
-			l_aRSRem = new Remedy[nRem, nRub];
-			for (int i = 0; i < nRub; i++)
+			int nRub = l_aRSSymp.Length, nRem = aRx.Count;
+			if (nOrder >= 0)
+			{
+				IComparer<RCRemedy> cmp = new IComparer<RCRemedy>[] { new PolSort0(), new PolSort1(), new PolSort2(), new PolSort3() }[nOrder];
+				int[] idx = Enumerable.Range(0, nRem).OrderBy(k => aRx[k], cmp).ToArray();
+				Remedy[,] b = l_aRSRem;
+				l_aRSRem = new Remedy[nRem, nRub];
 				for (int k = 0; k < nRem; k++)
-					l_aRSRem[k, i] = b[k, idx[i]];
-			vwSettings.SetDDValue(1, nOrder, 0);
+					for (int j = 0; j < nRub; j++)
+						l_aRSRem[k, j] = b[idx[k], j];
+				aRx = idx.Select(k => aRx[k]).ToList();
+				vwSettings.SetDDValue(1, nOrder, 0);
+			}
 			sl1.MinValue = -Math.Max(0, nRub - 1);
 			sl2.MaxValue = Math.Max(0, nRem - 1);
 			double w = ContentView.Frame.Width, h = ContentView.Frame.Height, l = Math.Max(200, w * 0.4), t = 170, s = 16, c = localfntRep.Size * 3 + 8;
@@ -172,7 +173,7 @@ namespace GalroVex
 		}
 
 		/// <summary>
-		/// Counts each remedy's rubrics and grades and puts its name up as a column heading.
+		/// Puts each remedy's name up as a column heading.
 		/// Columns are nRCRemSize + 4 wide, widened to fit three digits in the rubric font.
 		/// </summary>
 		internal void PrepareRCRems()
@@ -186,22 +187,7 @@ namespace GalroVex
 			foreach (NSView v in vwRemedies.Subviews)
 				v.RemoveFromSuperview();
 			for (int k = 0; k < aRx.Count; k++)
-			{
-				RCRemedy rx = aRx[k];
-				rx.Count = rx.SumGrade = 0;
-				rx.Maxgrade = 0;
-				for (int j = 0; j < l_aRSRem.GetLength(1); j++)
-				{
-					if (l_aRSRem[k, j] == null)
-						continue;
-					int g = l_aRSRem[k, j].ICodeRem / 10000;
-					rx.Count++;
-					rx.SumGrade += g;
-					if (g > rx.Maxgrade)
-						rx.Maxgrade = g;
-				}
-				vwRemedies.AddSubview(new RCXRemVertView(rx, new CGRect(4 + k * p, 0, p, vwRemedies.Frame.Height), rx.BHighLight));
-			}
+				vwRemedies.AddSubview(new RCXRemVertView(aRx[k], new CGRect(4 + k * p, 0, p, vwRemedies.Frame.Height), aRx[k].BHighLight));
 			vwRemedies.SetFrameSize(new CGSize(NMax(pnlRx.Frame.Width, 4 + aRx.Count * p), vwRemedies.Frame.Height));
 			vwCounts.SetFrameSize(new CGSize(vwRemedies.Frame.Width, vwCounts.Frame.Height));
 			Sliderchanged(sl2, EventArgs.Empty);

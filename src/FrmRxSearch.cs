@@ -145,16 +145,13 @@ namespace GalroVex
 
 		/// <summary>
 		/// Compares the chosen remedies over the chosen chapters, or over every repertory chapter
-		/// when none is chosen.
+		/// when none is chosen. With no remedy chosen nothing happens, as when the window closes.
 		/// </summary>
 		void Compare(object sender, EventArgs e)
 		{
 			List<string> asRem = dsRemSel.BookChaps.Select(b => b.Name.Trim()).Where(s => s.Length > 0).Distinct(StringComparer.OrdinalIgnoreCase).ToList();
 			if (asRem.Count == 0)
-			{
-				ModMain.ShowMessage(ModLocal.GetLocalString("Please select the remedies to compare"));
 				return;
-			}
 			List<BookChap> aChap = (dsChSel.BookChaps.Count > 0 ? dsChSel.BookChaps : ModDeclare.dsRep.BookChaps.SelectMany(b => b.Chapters)).Where(c => c.ChapCode > 0).Distinct().ToList();
 			frmRxCompController rc = new frmRxCompController(++nComp) { CalledBy = this };
 			rc.Window.LoadRx(asRem, aChap, chkSort.IntValue == 1);

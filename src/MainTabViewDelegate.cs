@@ -205,7 +205,7 @@ namespace GalroVex
 					window.rdv.Hidden = true;
 					window.rhv.Hidden = true;
 					window.sl1.Hidden = true;
-					window.sl1.Hidden = true;
+					window.sl2.Hidden = true;
 
 					if (ModDeclare.nTabCtlIndex == 2 || (ModDeclare.nTabCtlIndex == 5 && ModDeclare.srchIndex == 2))
 					{
@@ -275,7 +275,7 @@ namespace GalroVex
 					window.rdv.Hidden = true;
 					window.rhv.Hidden = true;
 					window.sl1.Hidden = true;
-					window.sl1.Hidden = true;
+					window.sl2.Hidden = true;
 
 					window.nhMM.Hidden = true;
 					window.nhMyNote.Hidden = true;
@@ -324,7 +324,7 @@ namespace GalroVex
 					window.rdv.Hidden = true;
 					window.rhv.Hidden = true;
 					window.sl1.Hidden = true;
-					window.sl1.Hidden = true;
+					window.sl2.Hidden = true;
 					window.nhMM.Hidden = false;
 					window.nhMyNote.Hidden = true;
 					window.rxdv.Hidden = true;
@@ -441,7 +441,7 @@ namespace GalroVex
 							window.rdv.Hidden = true;
 							window.rhv.Hidden = true;
 							window.sl1.Hidden = true;
-							window.sl1.Hidden = true;
+							window.sl2.Hidden = true;
 
 							window.nhMyNote.Hidden = true;
 							window.nhMM.Hidden = false;
@@ -456,7 +456,7 @@ namespace GalroVex
 							window.rdv.Hidden = true;
 							window.rhv.Hidden = true;
 							window.sl1.Hidden = true;
-							window.sl1.Hidden = true;
+							window.sl2.Hidden = true;
 
 							window.nhMyNote.Hidden = true;
 							window.nhMM.Hidden = true;

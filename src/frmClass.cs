@@ -208,7 +208,7 @@ namespace GalroVex {
 				// Nodes are added before the data source is attached, so the outline reads a
 				// complete tree on its first load.
 				ov.DataSource = dsClass;
-				ov.Delegate = new BookChapOutlineDelegate(dsClass);
+				ov.Delegate = new ClassOutlineDelegate(dsClass);
 
 			}
 
@@ -347,6 +347,19 @@ namespace GalroVex {
             }
 		}
 		#endregion
+	}
+
+	// Shows the classes as the book tree shows its books; choosing one only marks it for the
+	// filter and loads nothing into the main window.
+	internal class ClassOutlineDelegate : BookChapOutlineDelegate
+	{
+		internal ClassOutlineDelegate(BookChapOutlineDataSource ds) : base(ds)
+		{
+		}
+
+		public override void SelectionDidChange(NSNotification notification)
+		{
+		}
 	}
 
 	internal class ClDelegate : NSWindowDelegate

@@ -715,7 +715,7 @@ namespace GalroVex
 		{
 			frmQSearch ww = (frmQSearch)notification.Object;
 				// The sheet is ended on every close, including the title-bar button, so the parent
-				// window is released.
+				// window is released, and ShowQuickSearch's modal session ends.
 				NSApplication.SharedApplication.EndSheet(ww);
 				NSApplication.SharedApplication.StopModal();
 		}

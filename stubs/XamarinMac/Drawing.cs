@@ -71,7 +71,7 @@ namespace AppKit
 		static NSFontPanel panel;
 		static NSFont selected;
 		public static NSFontManager SharedFontManager { get; } = new NSFontManager();
-		public string[] AvailableFonts => new[] { "Arial", "Courier", "Geneva", "Helvetica", "Lucida Grande", "Times New Roman", "Verdana" };
+		public string[] AvailableFonts => new[] { "Arial", "Courier", "Geneva", "Helvetica", "Helvetica-Bold", "Lucida Grande", "Times New Roman", "Verdana" };
 		public string[] AvailableFontFamilies => AvailableFonts;
 		public NSFontPanel FontPanel(bool create) => panel ??= create ? new NSFontPanel() : null;
 		public NSFont SelectedFont => selected;

@@ -30,6 +30,13 @@ namespace GalroVex.Tests
 			if (up) v.MouseUp(e); else v.MouseDown(e);
 		}
 
+		// Selects item in the tree as a click does (a click on the selected row selects it anew).
+		static void Select(MainWindow w, BookChap item)
+		{
+			w.vwBookView.DeselectRow(w.vwBookView.SelectedRow);
+			w.vwBookView.SelectRow(w.vwBookView.RowForItem(item), false);
+		}
+
 		// The main window, key, on the repertory tab with chapter chap loaded through the tree.
 		static MainWindow Open(int chap)
 		{
@@ -39,7 +46,7 @@ namespace GalroVex.Tests
 				Menu(w, 3).PerformActionForItem(0);
 			BookChap bc = ModMain.TVFindvalue(ModDeclare.dsRep, chap, "ChapterCode");
 			w.vwBookView.ExpandItem(bc.bcParent);
-			w.vwBookView.SelectRow(w.vwBookView.RowForItem(bc), false);
+			Select(w, bc);
 			Assert.Equal(chap, ModDeclare.nLoadedChapter);
 			return w;
 		}
@@ -50,7 +57,7 @@ namespace GalroVex.Tests
 			w.MakeKeyAndOrderFront(null);
 			if (ModDeclare.nTabCtlIndex != 3)
 				Menu(w, 3).PerformActionForItem(2);
-			w.vwBookView.SelectRow(w.vwBookView.RowForItem(ModDeclare.dsRx.BookChaps.First(b => b.Name == abbr)), false);
+			Select(w, ModDeclare.dsRx.BookChaps.First(b => b.Name == abbr));
 			return w;
 		}
 
@@ -145,6 +152,13 @@ namespace GalroVex.Tests
 				w.rhv.KeyDown(Key(123));
 				w.rhv.Display();
 				Assert.Equal(new long[] { 0, 4 }, w.rhv.lc.Select(c => c.NRubric));
+				Menu(w, 3).PerformActionForItem(2);
+				Assert.True(w.rhv.Hidden);
+				Assert.True(w.sl2.Hidden);
+				Menu(w, 3).PerformActionForItem(0);
+				Assert.False(w.rhv.Hidden);
+				Assert.False(w.sl2.Hidden);
+				Assert.True(w.rdv.Hidden);
 				Tool(w, 9).PerformClick(null);
 				Assert.False(ModDeclare.bShowHier);
 				Assert.False(w.rdv.Hidden);
@@ -224,8 +238,8 @@ namespace GalroVex.Tests
 			{
 				Menu(w, 4).PerformActionForItem(4);
 				Assert.Equal(new[] { "Combined", "Sherr Qrep" }, Enumerable.Range(0, (int)w.vwBookView.RowCount).Select(i => ((BookChap)w.vwBookView.ItemAtRow(i)).Name));
-				w.vwBookView.SelectRow(0, false);
-				Assert.Equal(1201, ModDeclare.nLoadedChapter);
+				Select(w, ModDeclare.dsRep.BookChaps[0]);
+				Assert.Equal(ModDeclare.dsRep.BookChaps[0].Chapters[0].ChapCode, ModDeclare.nLoadedChapter);
 				w.vwBookView.KeyDown(Key(45, NSEventModifierMask.AlternateKeyMask));
 				Assert.Equal(1701, ModDeclare.nLoadedChapter);
 				Assert.Equal("Quick repertory", Row(w).Name);
@@ -237,6 +251,7 @@ namespace GalroVex.Tests
 		public void R8_ExcludingABookInTheBookOrderTakesItOutOfTheTree()
 		{
 			MainWindow w = Open(1202);
+			var books = ModDeclare.asRepBook.ToList();
 			static void Order(MainWindow w, string button, Func<FrmBookOrder, NSScrollView> list, string book)
 			{
 				Later(() =>
@@ -262,6 +277,8 @@ namespace GalroVex.Tests
 			finally
 			{
 				ModDeclare.asRepExcl.Clear();
+				ModDeclare.asRepBook.Clear();
+				ModDeclare.asRepBook.AddRange(books);
 				Home();
 			}
 		}
@@ -275,7 +292,7 @@ namespace GalroVex.Tests
 				Later(() =>
 				{
 					var f = (FrmBCFind)NSApplication.SharedApplication.KeyWindow;
-					Assert.Equal(3, f.lstFind.Subviews.Length);
+					Assert.Equal(ModDeclare.dsRep.BookChaps[0].Chapters.Select(c => c.Name), f.lstFind.Subviews.Cast<ImgView>().Select(i => i.sValue));
 					f.KeyDown(Key((ushort)NSKey.S));
 					f.KeyDown(Key((ushort)NSKey.Return));
 				});
@@ -420,6 +437,7 @@ namespace GalroVex.Tests
 		public void R15_ADoubleClickedQuickRepertoryTileGoesOnAndOffTheClipboard()
 		{
 			MainWindow w = Open(1701);
+			bool changed = ModDeclare.bChangedClipboards, check = ModDeclare.bSaveCheck;
 			try
 			{
 				Assert.False(w.pnlQRep.Hidden);
@@ -436,6 +454,8 @@ namespace GalroVex.Tests
 			}
 			finally
 			{
+				ModDeclare.bChangedClipboards = changed;
+				ModDeclare.bSaveCheck = check;
 				Home();
 				Assert.True(Gate.Main.pnlQRep.Hidden);
 			}
@@ -446,6 +466,7 @@ namespace GalroVex.Tests
 		{
 			MainWindow w = Open(1202);
 			FrmClipController c = null;
+			bool changed = ModDeclare.bChangedClipboards, check = ModDeclare.bSaveCheck;
 			try
 			{
 				w.lRubric[4].bHighlight = true;
@@ -468,6 +489,8 @@ namespace GalroVex.Tests
 					c.DeleteRubric();
 					c.Close();
 				}
+				ModDeclare.bChangedClipboards = changed;
+				ModDeclare.bSaveCheck = check;
 				Home();
 			}
 		}
@@ -572,7 +595,8 @@ namespace GalroVex.Tests
 			}
 			finally
 			{
-				File.Delete(added);
+				if (File.Exists(added))
+					File.Delete(added);
 				Home();
 			}
 		}

@@ -12,13 +12,19 @@ namespace GalroVex.Tests
 	public class ClipboardCaseTests : IDisposable
 	{
 		readonly MainWindow w;
+		readonly int chapter = ModDeclare.nLoadedChapter;
 		static string saveDir;
 
+		// The sample repertory's chapter Mind, opened through the book tree.
 		public ClipboardCaseTests()
 		{
 			w = Gate.Main;
 			saveDir ??= ModDeclare.SaveDir;
 			Reset();
+			w.MakeKeyAndOrderFront(null);
+			if (ModDeclare.nTabCtlIndex != 1)
+				Menu(3).PerformActionForItem(0);
+			Show(w, 1201);
 			StandIn.Shown.Clear();
 		}
 
@@ -26,7 +32,18 @@ namespace GalroVex.Tests
 		{
 			StandIn.AlertAnswers.Clear();
 			StandIn.PanelAnswers.Clear();
+			StandIn.MenuAnswers.Clear();
 			Reset();
+			Show(Gate.Main, chapter);
+		}
+
+		static void Show(MainWindow m, int chap)
+		{
+			BookChap bc = ModMain.TVFindvalue(ModDeclare.dsRep, chap, "ChapterCode");
+			if (bc?.bcParent != null)
+				m.vwBookView.ExpandItem(bc.bcParent);
+			if (bc != null)
+				m.vwBookView.SelectRow(m.vwBookView.RowForItem(bc), false);
 		}
 
 		// The program's own reset of the case (Delete all), and nothing highlighted or unsaved.
@@ -446,8 +463,8 @@ namespace GalroVex.Tests
 			Gate.Reopen();
 			Assert.Contains("alert: " + ModLocal.LocGetStr(ModLocal.ELocGuruStringID.Hardcode114_str) + " | ", StandIn.Shown);
 			Assert.Equal(new[] { "Anxiety", "Cheerfulness" }, Names(ModDeclare.cClipform[0]));
-			Assert.True(ModMain2.RubricOnClipboard(Gate.Main.lRubric[4]));
-			Assert.False(ModMain2.RubricOnClipboard(Gate.Main.lRubric[6]));
+			Assert.True(ModMain2.RubricOnClipboard(w.lRubric[4]));
+			Assert.False(ModMain2.RubricOnClipboard(w.lRubric[6]));
 		}
 	}
 }

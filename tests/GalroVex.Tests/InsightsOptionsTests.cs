@@ -48,13 +48,36 @@ namespace GalroVex.Tests
 			}
 		}
 
-		// Back to the tab the test began on.
-		static void BackToTab(int nTab) { if (nTab >= 1 && nTab <= 4) Perform(3, nTab - 1); }
+		// Selects a chapter of the sample repertory in the book tree.
+		static void Chapter(string name)
+		{
+			NSOutlineView t = Gate.Main.vwBookView;
+			t.SelectRow(Enumerable.Range(0, (int)t.RowCount).First(i => ((BookChap)t.ItemAtRow(i)).Name == name), false);
+		}
+
+		// Gives back the main window's tab and browsed chapter as they were.
+		sealed class Keep : IDisposable
+		{
+			readonly MainWindow w = Gate.Main;
+			readonly nint tab;
+			readonly int chapter = ModDeclare.nLoadedChapter, srch = ModDeclare.srchIndex;
+			internal Keep() { tab = w.TabView1.IndexOf(w.TabView1.Selected); }
+			public void Dispose()
+			{
+				if (w.TabView1.IndexOf(w.TabView1.Selected) != tab) w.TabView1.SelectAt(tab);
+				if (ModDeclare.nLoadedChapter != chapter) w.LoadData(chapter);
+				ModDeclare.srchIndex = srch;
+				foreach (Rubric r in w.lRubric) r.bHighlight = false;
+				StandIn.MenuAnswers.Clear();
+				StandIn.AlertAnswers.Clear();
+				StandIn.PanelAnswers.Clear();
+			}
+		}
 
 		[Fact]
 		public void InsightsListTheRemediesOfAStateAndAFamilyAndOpenTheMateriaMedica()
 		{
-			int tab = ModDeclare.nTabCtlIndex;
+			using Keep keep = new Keep();
 			string[] remedies = null;
 			Later(() =>
 			{
@@ -67,25 +90,22 @@ namespace GalroVex.Tests
 				w.Close();
 			});
 			Perform(6, 1);
-			try
-			{
-				Assert.Equal(new[] { "Alph", "Gamm", "Iota" }, remedies);
-				Assert.Equal(6, ModDeclare.nTabCtlIndex);
-				Assert.Equal("Sample Materia Medica", ((BookChap)Gate.Main.vwBookView.ItemAtRow(0)).Name);
-			}
-			finally { BackToTab(tab); }
+			Assert.Equal(new[] { "Alph", "Gamm", "Iota" }, remedies);
+			Assert.Equal(6, ModDeclare.nTabCtlIndex);
+			Assert.Equal("Sample Materia Medica", ((BookChap)Gate.Main.vwBookView.ItemAtRow(0)).Name);
 		}
 
 		[Fact]
 		public void KingdomsChartOfAChapterHasOnePointPerKingdomPresent()
 		{
-			_ = Gate.Main;
+			using Keep keep = new Keep();
+			Chapter("Mind");
 			Toolbar("Kingdoms");
 			FrmChart c = Win<FrmChart>();
 			try
 			{
 				var points = c.chartView.Surface.Charts[0].Series[0].DataPoints;
-				Assert.StartsWith("Kingdoms", c.Title);
+				Assert.Equal("Kingdoms: Mind", c.Title);
 				Assert.Equal(new[] { "Animals", "Fungi", "Minerals", "Plants", "Viruses" }, points.Select(p => p.Label).OrderBy(s => s));
 				Assert.True(points.All(p => p.Value > 0));
 			}
@@ -96,7 +116,8 @@ namespace GalroVex.Tests
 		public void TheChartsFamilyMembersListAFamilyAndADoubleClickOpensAMembersPage()
 		{
 			MainWindow w = Gate.Main;
-			int tab = ModDeclare.nTabCtlIndex;
+			using Keep keep = new Keep();
+			Chapter("Mind");
 			var clips = ModDeclare.cClipform.ToDictionary(kv => kv.Key, kv => kv.Value.aRubric);
 			var charts = ModDeclare.cRepertForm.Keys.ToList();
 			string[] groups = null, members = null;
@@ -138,7 +159,6 @@ namespace GalroVex.Tests
 					if (clips.TryGetValue(k, out CBRubric[] a)) ModDeclare.cClipform[k].aRubric = a;
 					else ModDeclare.cClipform.Remove(k);
 				}
-				BackToTab(tab);
 			}
 		}
 
@@ -146,7 +166,7 @@ namespace GalroVex.Tests
 		public void TheFamilyLinkOfARemedyPageShowsTheFamilysDescription()
 		{
 			MainWindow w = Gate.Main;
-			int tab = ModDeclare.nTabCtlIndex;
+			using Keep keep = new Keep();
 			FrmTxtView v = null;
 			try
 			{
@@ -161,13 +181,14 @@ namespace GalroVex.Tests
 				Assert.Equal("Shore family", v.Title);
 				Assert.Contains("creatures of the shore", string.Join("\n", text.Content.Sections.SelectMany(s => s.Blocks).OfType<Nevron.Nov.Text.NParagraph>().Select(q => q.Text)));
 			}
-			finally { v?.Close(); BackToTab(tab); }
+			finally { v?.Close(); }
 		}
 
 		[Fact]
 		public void TheFamiliesChartCountsARemedyInEachOfItsFamilies()
 		{
-			_ = Gate.Main;
+			using Keep keep = new Keep();
+			Chapter("Mind");
 			Toolbar("Families");
 			FrmChart c = Win<FrmChart>();
 			try
@@ -179,31 +200,73 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void PreferencesChangeAFontSizeThatIsSavedToVisionIniAndReadBackAtTheNextStart()
+		public void TheKingdomsChartOfSearchHitsCountsTheRemediesOfTheHits()
 		{
-			_ = Gate.Main;
-			Perform(6, 3);
-			LoginSheet s = Win<LoginSheet>();
-			double old = s.fs1.DoubleValue;
+			using Keep keep = new Keep();
+			string[] rep = null, mm = null;
+			int nPart = ModDeclare.nMMSrchPart;
 			try
 			{
-				s.fs1.DoubleValue = old + 2;
+				foreach (int item in new[] { 0, 1 })
+				{
+					Later(() =>
+					{
+						FrmSearch f = (FrmSearch)App.KeyWindow;
+						if (item == 1) f.btnPara.PerformClick(null);
+						f.Text1.StringValue = item == 0 ? "anxiety evening" : "alert hunted";
+						f.btnOK.PerformClick(null);
+					});
+					Perform(5, item);
+					Toolbar("Kingdoms");
+					FrmChart c = Win<FrmChart>();
+					string[] points = c.chartView.Surface.Charts[0].Series[0].DataPoints.Select(p => p.Label + ":" + p.Value).ToArray();
+					c.Close();
+					if (item == 0) rep = points; else mm = points;
+				}
+				Assert.Equal(new[] { "Plants:4" }, rep);
+				Assert.Equal(new[] { "Animals:1" }, mm);
+			}
+			finally { ModDeclare.nMMSrchPart = ModDeclare.nMMSearchMethod = nPart; }
+		}
+
+		static void Choose(NSComboBox c, string font) => c.SelectItem(Enumerable.Range(0, (int)c.Count).First(i => ((Foundation.NSAttributedString)c.GetItemObject(i)).Value == font));
+
+		[Fact]
+		public void PreferencesChangeAFontThatIsSavedToVisionIniAndReadBackAtTheNextStart()
+		{
+			using Keep keep = new Keep();
+			Perform(6, 3);
+			LoginSheet s = Win<LoginSheet>();
+			string[] fonts = { s.fp1.StringValue, s.fp2.StringValue, s.fp3.StringValue };
+			double size = s.fs1.DoubleValue;
+			try
+			{
+				Assert.Equal("Helvetica-Bold", fonts[0]);
+				Choose(s.fp1, "Verdana");
+				Assert.Equal("Verdana", s.fp3.StringValue);
+				s.fs1.DoubleValue = size + 2;
 				s.fs1.PerformClick(null);
-				Assert.Equal(old + 2, s.ft1.DoubleValue);
+				Assert.Equal(size + 2, s.ft1.DoubleValue);
 				Button(s, "OK").PerformClick(null);
 				Assert.False(s.IsVisible);
-
 				SettleIni();
+				Assert.StartsWith("Name;Verdana;" + (size + 2) + ";", new IniFileReader(ModDeclare.sIniFile).GetIniValue("Settings", "Primary Font"));
+
 				ModMain.LoadIniFile(ModDeclare.sIniFile);
 				Perform(6, 3);
 				s = Win<LoginSheet>();
-				Assert.Equal(old + 2, s.fs1.DoubleValue);
+				Assert.Equal("Verdana", s.fp1.StringValue);
+				Assert.Equal(size + 2, s.fs1.DoubleValue);
 			}
 			finally
 			{
-				s.fs1.DoubleValue = old;
+				Choose(s.fp1, fonts[0]);
+				Choose(s.fp2, fonts[1]);
+				Choose(s.fp3, fonts[2]);
+				s.fs1.DoubleValue = size;
 				Button(s, "OK").PerformClick(null);
 				SettleIni();
+				ModMain.LoadIniFile(ModDeclare.sIniFile);
 			}
 		}
 
@@ -271,6 +334,8 @@ namespace GalroVex.Tests
 		[Fact]
 		public void AMediaFileAttachedToARubricIsShownAndRemoved()
 		{
+			using Keep keep = new Keep();
+			Chapter("Mind");
 			MainWindow w = Gate.Main;
 			Rubric r = w.lRubric[1];
 			string media = ModDeclare.sDocPath + "Media/r" + r.lOrdRef.ToString().PadLeft(9, '0') + ".png";
@@ -301,14 +366,14 @@ namespace GalroVex.Tests
 				if (File.Exists(media)) File.Delete(media);
 				if (made) Directory.Delete(ModDeclare.sDocPath + "Media");
 				File.WriteAllText(ModDeclare.sIniFile, ini);
-				r.bHighlight = false;
 			}
 		}
 
 		[Fact]
 		public void TheAuthorsItemOpensTheOptionsWhoseExpertWeightingIsSaved()
 		{
-			_ = Gate.Main;
+			using Keep keep = new Keep();
+			Chapter("Mind");
 			double old = ModDeclare.g_sngExpWt;
 			string[] authors = null;
 			bool authorsShown = false;
@@ -333,7 +398,6 @@ namespace GalroVex.Tests
 			{
 				ModDeclare.g_sngExpWt = (nfloat)old;
 				ModMain.SetFloatValue("Expert", "Weighting", (float)old, ModDeclare.sIniFile);
-				foreach (Rubric r in Gate.Main.lRubric) r.bHighlight = false;
 			}
 		}
 

@@ -37,6 +37,7 @@ namespace GalroVex.Tests
 			StandIn.Shown.Clear();
 			lastMM = ModDeclare.sLastMM;
 			srchIndex = ModDeclare.srchIndex;
+			w.MakeKeyAndOrderFront(null);
 			w.TabView1.SelectAt(1);
 			return w;
 		}
@@ -44,7 +45,7 @@ namespace GalroVex.Tests
 		static void Leave(MainWindow w)
 		{
 			w.TabView1.SelectAt(0);
-			ModDeclare.sLastMM = lastMM ?? ModDeclare.sLastMM;
+			ModDeclare.sLastMM = lastMM;
 			ModDeclare.srchIndex = srchIndex;
 			ModDeclare.MyFile = "";
 			ModDeclare.bRTBEdit = false;
@@ -119,7 +120,7 @@ namespace GalroVex.Tests
 		[Fact]
 		public void M3_TypingLettersOnTheDictTabJumpsToTheEntryAndShowsIt()
 		{
-			MainWindow w = Gate.Main;
+			MainWindow w = OpenMM();
 			try
 			{
 				w.TabView1.SelectAt(3);
@@ -129,7 +130,11 @@ namespace GalroVex.Tests
 				Assert.Contains("A striking symptom that points to one remedy", Text(w.mmdv2));
 				Assert.DoesNotContain("worsening", Text(w.mmdv2));
 			}
-			finally { Leave(w); }
+			finally
+			{
+				typeof(BookListView).GetField("stvSearch", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(w.vwBookView, "");
+				Leave(w);
+			}
 		}
 
 		[Fact]

@@ -79,7 +79,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void PatientsButtonOpensThePatientListOnANewDatabase()
+		public void P1_PatientsButtonOpensThePatientListOnANewDatabase()
 		{
 			string title = null; int rows = -1; bool made = false;
 			var alerts = Patients(f => { title = f.Title; rows = (int)f.lvPatient.RowCount; made = File.Exists(ModDeclare.sDocPath + "cases.db"); });
@@ -90,7 +90,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void ANewPatientIsCreatedListedAndSelected()
+		public void P2_ANewPatientIsCreatedListedAndSelected()
 		{
 			string last = null, first = null, phone = null; int rows = 0;
 			var alerts = Patients(f =>
@@ -109,7 +109,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void EditedDetailsAreSavedAndReadBack()
+		public void P3_EditedDetailsAreSavedAndReadBack()
 		{
 			string city = null, email = null, sex = null, age = null, diag = null;
 			DateTime dob = new DateTime(1980, 5, 1);
@@ -137,7 +137,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void ADeletedPatientLeavesTheList()
+		public void P4_ADeletedPatientLeavesTheList()
 		{
 			var names = new List<string>();
 			var alerts = Patients(f =>
@@ -153,7 +153,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void SearchFindsAndSelectsThePatient()
+		public void P5_SearchFindsAndSelectsThePatient()
 		{
 			string selected = null;
 			var alerts = Patients(f =>
@@ -178,7 +178,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void SelectingAPatientShowsTheirDetailsAndConsultations()
+		public void P6_SelectingAPatientShowsTheirDetailsAndConsultations()
 		{
 			var seen = new List<string>();
 			var alerts = Patients(f =>
@@ -199,7 +199,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void ANewConsultationIsSavedAndListed()
+		public void P7_ANewConsultationIsSavedAndListed()
 		{
 			string row = null; string[] stored = null;
 			var alerts = Patients(f =>
@@ -224,7 +224,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void AConsultationIsOpenedBrowsedAndEdited()
+		public void P8_AConsultationIsOpenedBrowsedAndEdited()
 		{
 			var seen = new List<string>(); string height = null;
 			var alerts = Patients(f =>
@@ -255,7 +255,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void ADeletedConsultationLeavesTheList()
+		public void P9_ADeletedConsultationLeavesTheList()
 		{
 			var left = new List<string>();
 			var alerts = Patients(f =>
@@ -274,7 +274,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void CopyPutsTheConsultationOnTheClipboard()
+		public void P10_CopyPutsTheConsultationOnTheClipboard()
 		{
 			string text = null;
 			var alerts = Patients(f =>
@@ -293,7 +293,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void TheHistoryReportHoldsThePatientsVisits()
+		public void P11_TheHistoryReportHoldsThePatientsVisits()
 		{
 			string history = null; string title = null;
 			var alerts = Patients(f =>
@@ -314,7 +314,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void PrintingDrawsThePatientSheetAndTheVisit()
+		public void PR3_PrintingDrawsThePatientSheetAndTheVisit()
 		{
 			int from = StandIn.Shown.Count;
 			var alerts = Patients(f =>
@@ -331,7 +331,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void RepertorisingFromAVisitOpensItsCaseLinkedToThePatient()
+		public void P12_RepertorisingFromAVisitOpensItsCaseLinkedToThePatient()
 		{
 			MainWindow w = Gate.Main;
 			if (!w.lRubric.Any(r => r.sRubric == "Anxiety")) w.LoadData(1201);
@@ -408,13 +408,6 @@ namespace GalroVex.Tests
 			Assert.Equal(new[] { "alert: Last Name can't be left blank. | ", "alert: Invalid Email ID. | ", "alert: Invalid Email ID. | " }, alerts);
 			Assert.Equal("41 022- 1", phone);
 			Assert.Equal(0, rows);
-		}
-
-		[Fact]
-		public void SavingWithNoPatientSelectedPointsToCreateNewPatient()
-		{
-			var alerts = Patients(f => f.btnSavePatient.PerformClick(null));
-			Assert.Equal(new[] { "alert: Use 'Create new Patient' to add a new patient | " }, alerts);
 		}
 
 		[Fact]

@@ -5,15 +5,11 @@ using System.Linq;
 using AppKit;
 using CoreGraphics;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace GalroVex.Tests
 {
 	public class RepertorisationTests
 	{
-		readonly ITestOutputHelper o;
-		public RepertorisationTests(ITestOutputHelper o) { this.o = o; }
-
 		static NSEvent Key(ushort code, NSEventModifierMask m = 0) => NSEvent.KeyEvent(NSEventType.KeyDown, new CGPoint(), m, 0, 0, null, "", "", false, code);
 		static NSEvent Click(CGPoint p, NSEventModifierMask m = 0) => NSEvent.MouseEvent(NSEventType.LeftMouseUp, p, m, 0, 0, null, 0, 1, 1);
 		static NSMenu Menu(int m) => Gate.Main.Menu.ItemAt(0).Menu.ItemAt(m).Submenu;
@@ -24,8 +20,8 @@ namespace GalroVex.Tests
 		sealed class Scene : IDisposable
 		{
 			readonly Dictionary<int, CBRubric[]> clips = ModDeclare.cClipform.ToDictionary(kv => kv.Key, kv => kv.Value.aRubric);
-			readonly HashSet<int> charts = new HashSet<int>(ModDeclare.cRepertForm.Keys);
-			readonly HashSet<string> analyses = new HashSet<string>(ModDeclare.cRepAnForm.Keys);
+			readonly Dictionary<int, frmRepChartController> charts = new Dictionary<int, frmRepChartController>(ModDeclare.cRepertForm);
+			readonly Dictionary<string, frmRepAnalyseController> analyses = new Dictionary<string, frmRepAnalyseController>(ModDeclare.cRepAnForm);
 			readonly List<int> cphl = new List<int>(ModDeclare.aCPHL);
 			internal readonly MainWindow w = Gate.Main;
 			readonly nint tab;
@@ -35,11 +31,12 @@ namespace GalroVex.Tests
 
 			internal Scene(int nChapter, params string[] rubrics)
 			{
+				ModDeclare.cRepertForm.Clear();
+				ModDeclare.cRepAnForm.Clear();
 				tab = w.TabView1.IndexOf(w.TabView1.Selected);
 				if (tab != 0)
 					w.TabView1.SelectAt(0);
-				if (chapter != nChapter)
-					Open(nChapter);
+				Open(nChapter);
 				foreach (FrmClipController c in ModDeclare.cClipform.Values)
 					c.aRubric = new CBRubric[0];
 				ModDeclare.aCPHL.Clear();
@@ -63,16 +60,14 @@ namespace GalroVex.Tests
 
 			public void Dispose()
 			{
-				foreach (int k in ModDeclare.cRepertForm.Keys.ToArray())
-				{
-					ModDeclare.cRepertForm[k].Window.Close();
-					if (!charts.Contains(k)) ModDeclare.cRepertForm.Remove(k);
-				}
-				foreach (string k in ModDeclare.cRepAnForm.Keys.ToArray())
-				{
-					ModDeclare.cRepAnForm[k].Window.Close();
-					if (!analyses.Contains(k)) ModDeclare.cRepAnForm.Remove(k);
-				}
+				foreach (frmRepChartController c in ModDeclare.cRepertForm.Values)
+					c.Window.Close();
+				foreach (frmRepAnalyseController c in ModDeclare.cRepAnForm.Values)
+					c.Window.Close();
+				ModDeclare.cRepertForm.Clear();
+				ModDeclare.cRepAnForm.Clear();
+				foreach (var kv in charts) ModDeclare.cRepertForm[kv.Key] = kv.Value;
+				foreach (var kv in analyses) ModDeclare.cRepAnForm[kv.Key] = kv.Value;
 				foreach (int k in ModDeclare.cClipform.Keys.ToArray())
 				{
 					ModDeclare.cClipform[k].Window.Close();
@@ -109,7 +104,8 @@ namespace GalroVex.Tests
 		[Fact]
 		public void RepertorisingAnEmptyClipboardGivesTheProgramsMessage()
 		{
-			using Scene s = new Scene();
+			using Scene s = new Scene("Anxiety");
+			s.Clip.aRubric = new CBRubric[0];
 			Menu(6).PerformActionForItem(0);
 			Assert.Contains(StandIn.Shown, l => l.StartsWith("alert: There is no clipboard to repertorise."));
 			Assert.False(ModDeclare.cRepertForm.TryGetValue(0, out frmRepChartController c) && c.Window.IsVisible);
@@ -264,6 +260,151 @@ namespace GalroVex.Tests
 			Assert.True(s.Chart.aRx.Single(x => x.SRem == "iota").BHighLight);
 			Assert.Equal("Iota fungus; Tiny mould", f.TRxName.StringValue);
 			Assert.False(sheet.IsVisible);
+		}
+
+		[Fact]
+		public void AKingdomFilterKeepsOnlyTheRemediesOfThatClassAndNoneClearsIt()
+		{
+			using Scene s = new Scene("Anxiety", "Anxiety; evening", "Restlessness");
+			Menu(6).PerformActionForItem(0);
+			FrmRepChart f = s.Chart.Window;
+			NSApplication.SharedApplication.BeginInvokeOnMainThread(() =>
+			{
+				frmClass c = (frmClass)NSApplication.SharedApplication.KeyWindow;
+				for (int i = 0; i < c.ov.RowCount; i++)
+					if (((BookChap)c.ov.ItemAtRow(i)).Name == "Animals")
+						c.ov.SelectRow(i, false);
+				c.ContentView.Subviews.OfType<NSButton>().Single(b => b.Title == "Filter").PerformClick(null);
+			});
+			f.vwSettings.d3.PerformActionForItem(1);
+			Assert.Equal("cerv:2/4 echo:2/4", Ranking(s.Chart.aRx));
+			Assert.Equal(7, s.w.lRubric.Length);
+			Assert.Equal("Filtered", f.vwSettings.mnu3.Title);
+			f.vwSettings.d3.PerformActionForItem(0);
+			Assert.Equal(7, s.Chart.aRx.Count);
+			Assert.Equal("None", f.vwSettings.mnu3.Title);
+		}
+
+		[Fact]
+		public void TheChartPreferencesExpertWeightsReRankTheExpertTotalsAndAreSaved()
+		{
+			using Scene s = new Scene("Anxiety", "Anxiety; evening", "Restlessness");
+			Menu(6).PerformActionForItem(0);
+			FrmRepChart f = s.Chart.Window;
+			f.vwSettings.d1.PerformActionForItem(3);
+			f.vwSettings.d2.PerformActionForItem(1);
+			Assert.Equal("cerv:2/18 echo:2/12 alph:2/6 borf:1/3 iota:1/3 kapp:1/3 delt:1/2", Ranking(s.Chart.aRx));
+			nfloat old = ModDeclare.g_sngExpSig;
+			try
+			{
+				((NSButton)f.tb.Subviews[0]).PerformClick(null);
+				RepChPrefSheet p = (RepChPrefSheet)NSApplication.SharedApplication.KeyWindow;
+				Assert.Same(f, p.SheetParent);
+				NSStepper sig = p.vwExp.Subviews.OfType<NSStepper>().ElementAt(3);
+				sig.DoubleValue = 1;
+				sig.PerformClick(null);
+				p.ContentView.Subviews.OfType<NSButton>().Single(b => b.Title == "Close").PerformClick(null);
+				Assert.False(p.IsVisible);
+				Assert.Equal("echo:2/12 cerv:2/10 alph:2/4 borf:1/3 iota:1/3 kapp:1/3 delt:1/2", Ranking(s.Chart.aRx));
+				Assert.Contains("Significance", File.ReadAllText(ModDeclare.sIniFile));
+			}
+			finally
+			{
+				ModDeclare.g_sngExpSig = old;
+				ModMain.SetFloatValue("Expert", "Significance", (float)old, ModDeclare.sIniFile);
+			}
+		}
+
+		[Fact]
+		public void PrintingFromTheFileMenuPrintsTheChartOrAsksForARepertorisationFirst()
+		{
+			using Scene s = new Scene("Anxiety", "Restlessness");
+			Menu(1).PerformActionForItem(9);
+			Assert.Contains("alert: You must repertorise a clipboard first | ", StandIn.Shown);
+			Menu(6).PerformActionForItem(0);
+			StandIn.Shown.Clear();
+			Menu(1).PerformActionForItem(9);
+			Assert.Equal(new[] { "print: PrintRepChDoc" }, StandIn.Shown);
+		}
+
+		[Fact]
+		public void TheMultiClipboardAnalysisRanksTheRubricsOfAllClipboardsEachOnce()
+		{
+			using Scene s = new Scene("Anxiety", "Restlessness");
+			ModDeclare.aCPHL.Add(1);
+			foreach (Rubric r in s.w.lRubric)
+				r.bHighlight = r.sRubric == "Restlessness" || r.sRubric == "Cheerfulness";
+			((NSButton)s.w.tb.Subviews[6]).PerformClick(null);
+			foreach (Rubric r in s.w.lRubric)
+				r.bHighlight = false;
+			((NSButton)s.w.tb.Subviews[12]).PerformClick(null);
+			FrmRepAnalyse a = ModDeclare.cRepAnForm.Values.Single().Window;
+			Assert.Equal(-1, a.clipindex);
+			Assert.Equal(new[] { "Anxiety", "Restlessness", "Cheerfulness" }, a.lRubric.Select(r => r.sRubric));
+			Assert.Equal("cerv echo alph gamm borf heli iota kapp", string.Join(" ", a.aTot.Select(x => x.sname)));
+		}
+
+		[Fact]
+		public void TheEliminatingAnalysisKeepsOnlyTheRemediesOfEveryEliminativeRubric()
+		{
+			using Scene s = new Scene("Anxiety", "Anxiety; evening", "Restlessness");
+			s.Clip.aRubric.First(r => r.sRubric == "Restlessness").Elim = true;
+			Menu(6).PerformActionForItem(0);
+			s.Chart.Window.vwSettings.d1.PerformActionForItem(4);
+			Assert.Equal("cerv:2/4 echo:2/4 iota:1/1 kapp:1/1", Ranking(s.Chart.aRx));
+		}
+
+		[Fact]
+		public void AFrequencyFilterKeepsOnlyTheRemediesOfTheChosenSize()
+		{
+			using Scene s = new Scene("Anxiety", "Anxiety; evening", "Restlessness");
+			Menu(6).PerformActionForItem(0);
+			FrmRepChart f = s.Chart.Window;
+			NSApplication.SharedApplication.BeginInvokeOnMainThread(() =>
+			{
+				NSWindow w = NSApplication.SharedApplication.KeyWindow;
+				All(w.ContentView).OfType<NSButton>().Single(b => b.Title == "Tiny").IntValue = 1;
+				w.ContentView.Subviews.OfType<NSButton>().Single(b => b.Title == "Filter").PerformClick(null);
+			});
+			f.vwSettings.d3.PerformActionForItem(4);
+			Assert.Equal("iota:1/1 kapp:1/1", Ranking(s.Chart.aRx));
+			f.vwSettings.d3.PerformActionForItem(0);
+		}
+
+		[Fact]
+		public void CommandCCopiesTheChartToTheSystemClipboard()
+		{
+			using Scene s = new Scene("Anxiety", "Restlessness");
+			Menu(6).PerformActionForItem(0);
+			try
+			{
+				s.Chart.Window.vwRubrics.KeyDown(Key(8, NSEventModifierMask.CommandKeyMask));
+				string t = NSPasteboard.GeneralPasteboard.GetStringForType("public.utf8-plain-text");
+				Assert.Contains("Remedy\tcerv\techo\talph\tborf\tiota\tkapp", t);
+				Assert.Contains("Anxiety (4)\t1\t2\t3\t2\t\t", t);
+				Assert.Contains("alert: 2 Rubrics have been copied | ", StandIn.Shown);
+			}
+			finally
+			{
+				NSPasteboard.GeneralPasteboard.ClearContents();
+			}
+		}
+
+		[Fact]
+		public void APeriodicTableFilterKeepsTheRemediesOfTheChosenElementsFamily()
+		{
+			using Scene s = new Scene("Anxiety", "Anxiety; evening", "Restlessness");
+			Menu(6).PerformActionForItem(0);
+			FrmRepChart f = s.Chart.Window;
+			NSApplication.SharedApplication.BeginInvokeOnMainThread(() =>
+			{
+				NSWindow w = NSApplication.SharedApplication.KeyWindow;
+				w.ContentView.Subviews.OfType<PTImage>().Single().MouseDown(Click(new CGPoint(88, 465)));
+				w.ContentView.Subviews.OfType<NSButton>().Single(b => b.Title == "Filter").PerformClick(null);
+			});
+			f.vwSettings.d3.PerformActionForItem(3);
+			Assert.Equal("borf:1/2 kapp:1/1", Ranking(s.Chart.aRx));
+			f.vwSettings.d3.PerformActionForItem(0);
 		}
 	}
 }

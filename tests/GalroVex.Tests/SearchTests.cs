@@ -1,116 +1,415 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using AppKit;
 using CoreGraphics;
+using Foundation;
+using Nevron.Nov.Text;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace GalroVex.Tests
 {
+	// Jobs X1-X10: the search window (repertory, materia medica, remedies, dictionary, connections),
+	// work with the hits, quick search, search as you type, find in the MM text, MM search from a
+	// chart rubric; on the sample book Combined (1201 Mind, 1202 Head, 1203 Sleep), the sample
+	// materia medica and dictionary. X11 (XrefSheet) has no opener in the program.
 	public class SearchTests
 	{
-		readonly ITestOutputHelper o;
-		public SearchTests(ITestOutputHelper o) { this.o = o; }
 		static void Later(Action a) => NSApplication.SharedApplication.BeginInvokeOnMainThread(a);
 		static NSMenu Menu(MainWindow w, int m) => w.Menu.ItemAt(m).Submenu;
-		void Try(string n, Action a) { try { a(); o.WriteLine("OK " + n); } catch (Exception e) { o.WriteLine("FAIL " + n + ": " + e); } }
+		static NSButton Tool(MainWindow w, int tag) => w.tb.Subviews.OfType<NSButton>().First(b => b.Tag == tag);
+		static IEnumerable<NSView> All(NSView v) => new[] { v }.Concat(v.Subviews.SelectMany(All));
+		static NSEvent Key(ushort code, NSEventModifierMask m = 0, NSEventType t = NSEventType.KeyDown) => NSEvent.KeyEvent(t, new CGPoint(), m, 0, 0, null, "", "", false, code);
+		static string[] Rows(NSOutlineView v) => Enumerable.Range(0, (int)v.RowCount).Select(i => ((BookChap)v.ItemAtRow(i)).Name).ToArray();
+		static string[] Rubrics(MainWindow w) => w.lRubric.Select(r => r.sRubric).ToArray();
+		static string Text(NRichTextView v) => string.Join("\n", v.Content.Sections.SelectMany(s => s.Blocks).OfType<NParagraph>().Select(p => p.Text));
 
-		static System.Collections.Generic.IEnumerable<NSView> All(NSView v) => new[] { v }.Concat(v.Subviews.SelectMany(All));
-		void DumpSrch()
+		static void Open(MainWindow w, int nChapter)
 		{
-			foreach (var b in ModDeclare.dsSrch.BookChaps) { o.WriteLine("hit " + b.Name + " " + b.ChapCode); foreach (var c in b.Chapters) o.WriteLine("  ch " + c.Name + " " + c.ChapCode); }
+			for (int i = 0; i < w.vwBookView.RowCount; i++)
+				if (((BookChap)w.vwBookView.ItemAtRow(i)).ChapCode == nChapter)
+					w.vwBookView.SelectRow(i, false);
+		}
+
+		// Opens the search window from Search menu item nItem, lets the user fill it and click Search.
+		static MainWindow Search(int nItem, Action<FrmSearch> fill)
+		{
+			MainWindow w = Gate.Main;
+			StandIn.Shown.Clear();
+			Later(() =>
+			{
+				FrmSearch f = (FrmSearch)NSApplication.SharedApplication.KeyWindow;
+				fill(f);
+				f.btnOK.PerformClick(null);
+			});
+			Menu(w, 5).PerformActionForItem(nItem);
+			return w;
+		}
+
+		static MainWindow Rep(string sWords, Action<FrmSearch> fill = null) => Search(0, f => { f.Text1.StringValue = sWords; fill?.Invoke(f); });
+
+		// Back to where the gate leaves the program: the repertory tab with chapter Mind open.
+		static void Leave(MainWindow w)
+		{
+			foreach (NSWindow x in NSApplication.SharedApplication.Windows.Where(x => x.IsVisible && x != w))
+				x.Close();
+			w.TabView1.SelectAt(0);
+			ModDeclare.nTabCtlIndex = 1;
+			ModDeclare.srchIndex = 1;
+			if (ModDeclare.nLoadedChapter != 1201)
+				Open(w, 1201);
+			StandIn.AlertAnswers.Clear();
+			StandIn.MenuAnswers.Clear();
+		}
+
+		// Clipboards and charts as they were before a test put rubrics on them.
+		sealed class Clips : IDisposable
+		{
+			readonly Dictionary<int, CBRubric[]> clips = ModDeclare.cClipform.ToDictionary(kv => kv.Key, kv => kv.Value.aRubric);
+			readonly HashSet<int> charts = new HashSet<int>(ModDeclare.cRepertForm.Keys);
+			readonly int nCombined = ModDeclare.aCombinedSymp.Count;
+			readonly bool bChanged = ModDeclare.bChangedClipboards;
+
+			public void Dispose()
+			{
+				foreach (int k in ModDeclare.cRepertForm.Keys.ToArray())
+				{
+					ModDeclare.cRepertForm[k].Window.Close();
+					if (!charts.Contains(k)) ModDeclare.cRepertForm.Remove(k);
+				}
+				foreach (int k in ModDeclare.cClipform.Keys.ToArray())
+				{
+					ModDeclare.cClipform[k].Window.Close();
+					if (clips.TryGetValue(k, out CBRubric[] a)) ModDeclare.cClipform[k].aRubric = a;
+					else ModDeclare.cClipform.Remove(k);
+				}
+				ModDeclare.aCombinedSymp.RemoveRange(nCombined, ModDeclare.aCombinedSymp.Count - nCombined);
+				ModDeclare.bChangedClipboards = bChanged;
+			}
 		}
 
 		[Fact]
-		public void Explore()
+		public void X1_SearchingTheRepertoryForWordsListsTheChaptersAndRubricsHoldingThemOnTheSearchTab()
+		{
+			MainWindow w = Rep("anxiety evening");
+			try
+			{
+				Assert.Equal(4, w.TabView1.IndexOf(w.TabView1.Selected));
+				Assert.Equal(new[] { "Combined", "Mind" }, Rows(w.vwBookView));
+				Assert.Equal(new[] { "Anxiety; evening", "Anxiety; evening; in bed" }, Rubrics(w));
+				Assert.DoesNotContain(NSApplication.SharedApplication.Windows, x => x is FrmSearch && x.IsVisible);
+			}
+			finally { Leave(w); }
+		}
+
+		[Fact]
+		public void X2_SearchingTheMateriaMedicaShowsThePassageWhereTheWordsMeet()
+		{
+			int nPart = ModDeclare.nMMSrchPart;
+			MainWindow w = Search(1, f => { f.btnPara.PerformClick(null); f.Text1.StringValue = "alert hunted"; });
+			try
+			{
+				Assert.Equal(new[] { "Sample Materia Medica", "Cervus imaginarius" }, Rows(w.vwBookView));
+				Assert.Equal("Alert and watchful, as if hunted; dreams of running.", Text(w.mmdv2).Trim());
+			}
+			finally
+			{
+				ModDeclare.nMMSrchPart = ModDeclare.nMMSearchMethod = nPart;
+				Leave(w);
+			}
+		}
+
+		[Fact]
+		public void X3_SearchingRemediesByKingdomListsThePlants()
+		{
+			MainWindow w = Search(2, f =>
+			{
+				NSOutlineView cats = (NSOutlineView)((NSScrollView)f.vwRx.Subviews[0]).DocumentView;
+				cats.ExpandItem(cats.ItemAtRow(0));
+				cats.SelectRow(Array.IndexOf(Rows(cats), "Plants"), false);
+			});
+			try
+			{
+				Assert.Equal(new[] { "Alph", "Delt", "Gamm" }, Rows(w.vwBookView));
+			}
+			finally { Leave(w); }
+		}
+
+		[Fact]
+		public void X4_SearchingTheDictionaryShowsTheEntryHoldingTheWord()
+		{
+			MainWindow w = Search(3, f => f.Text1.StringValue = "symptom");
+			try
+			{
+				Assert.Equal(new[] { "Dictionary", "Keynote" }, Rows(w.vwBookView));
+				Assert.Contains("A striking symptom", Text(w.mmdv2));
+			}
+			finally { Leave(w); }
+		}
+
+		[Fact]
+		public void X5_SearchingByConnectionsListsTheRubricsLinkedToTheChosenWord()
+		{
+			MainWindow w = Rep("", f =>
+			{
+				All(f.vwRep).OfType<NSButton>().First(b => b.Title == "Connections").PerformClick(null);
+				NSOutlineView words = All(f.vwRep).OfType<NSOutlineView>().First(v => v.Tag == 0 && v.TableColumns()[0].Title == "Themes");
+				words.SelectRow(Array.IndexOf(Rows(words), "Hunted"), false);
+			});
+			try
+			{
+				Assert.Equal(new[] { "Combined", "Mind", "Sleep" }, Rows(w.vwBookView));
+				Assert.Equal(new[] { "Anxiety", "Restlessness" }, Rubrics(w));
+			}
+			finally { Leave(w); }
+		}
+
+		[Fact]
+		public void X6_CombiningTheHitsPutsOneRubricWithAllTheirRemediesOnClipboardOne()
+		{
+			using Clips c = new Clips();
+			MainWindow w = Rep("sleep");
+			try
+			{
+				Tool(w, 16).PerformClick(null);
+				CBRubric r = ModDeclare.cClipform[0].aRubric.Last();
+				Assert.Equal("Sleeplessness / Sleeplessness; after midnight / Sleepiness / Sleepiness; daytime", r.sRubric);
+				Assert.Equal("alph:1 cerv:3 fulg:3 gamm:2 heli:2 iota:3 kapp:2", string.Join(" ", r.oRem.Select(m => m.SRem.ToLower() + ":" + m.ICodeRem / 10000).OrderBy(s => s)));
+			}
+			finally { Leave(w); }
+		}
+
+		[Fact]
+		public void X7_QuickSearchOpensTheRubricItFinds()
 		{
 			MainWindow w = Gate.Main;
-			Try("X1", () => {
-				Later(() => { var f = (FrmSearch)NSApplication.SharedApplication.KeyWindow; f.Text1.StringValue = "anxiety evening"; f.btnOK.PerformClick(null); });
-				Menu(w, 5).PerformActionForItem(0);
-				DumpSrch();
-				o.WriteLine("tab " + w.TabView1.IndexOf(w.TabView1.Selected) + " rubrics " + string.Join(" / ", w.lRubric.Select(r => r.sRubric)));
+			int nHits = -1;
+			Later(() =>
+			{
+				frmQSearch f = (frmQSearch)NSApplication.SharedApplication.KeyWindow;
+				QSEnterView t = f.tb.Subviews.OfType<QSEnterView>().First();
+				t.StringValue = "anxiety bed";
+				t.KeyUp(Key(36, 0, NSEventType.KeyUp));
+				nHits = (int)f.tv.RowCount;
+				f.tv.SelectRow(0, false);
+				f.tb.Subviews.OfType<NSButton>().First(b => b.Tag == 1).PerformClick(null);
 			});
-			Try("X2", () => {
-				Later(() => { var f = (FrmSearch)NSApplication.SharedApplication.KeyWindow; f.btnPara.PerformClick(null); f.Text1.StringValue = "alert hunted"; f.btnOK.PerformClick(null); });
-				Menu(w, 5).PerformActionForItem(1);
-				DumpSrch();
-				o.WriteLine("tab " + w.TabView1.IndexOf(w.TabView1.Selected));
-			});
-			Try("X3", () => {
-				Later(() => { var f = (FrmSearch)NSApplication.SharedApplication.KeyWindow; var src = (NSOutlineView)((NSScrollView)f.vwRx.Subviews[0]).DocumentView; o.WriteLine("rx tab rows " + src.RowCount);
-					src.ExpandItem(src.ItemAtRow(0)); for (int i = 0; i < src.RowCount; i++) o.WriteLine(" r " + ((BookChap)src.ItemAtRow(i)).Name + " " + ((BookChap)src.ItemAtRow(i)).ChapCode);
-					src.SelectRow(1, false); o.WriteLine("sel " + f.ov2.RowCount); });
-				Later(() => { var f = (FrmSearch)NSApplication.SharedApplication.KeyWindow; f.btnOK.PerformClick(null); if (f.IsVisible) f.Close(); });
-				Menu(w, 5).PerformActionForItem(2);
-				DumpSrch();
-			});
-			Try("X4", () => {
-				Later(() => { var f = (FrmSearch)NSApplication.SharedApplication.KeyWindow; f.Text1.StringValue = "symptom"; f.btnOK.PerformClick(null); });
-				Menu(w, 5).PerformActionForItem(3);
-				DumpSrch();
-				o.WriteLine("tab " + w.TabView1.IndexOf(w.TabView1.Selected));
-			});
-			Try("X6", () => {
-				Later(() => { var f = (FrmSearch)NSApplication.SharedApplication.KeyWindow; f.Text1.StringValue = "sleep"; f.btnOK.PerformClick(null); });
-				Menu(w, 5).PerformActionForItem(0);
-				DumpSrch();
-				for (int i = 0; i < w.vwBookView.RowCount; i++) o.WriteLine(" row " + ((BookChap)w.vwBookView.ItemAtRow(i)).Name + (i == w.vwBookView.SelectedRow ? " *" : ""));
-				o.WriteLine("rubrics " + string.Join(" / ", w.lRubric.Select(r => r.sRubric)));
-				foreach (var b in w.tb.Subviews.OfType<NSButton>()) o.WriteLine(" tool " + b.Tag + " " + b.Title + " " + b.Hidden);
-				w.tb.Subviews.OfType<NSButton>().First(b => b.Tag == 16).PerformClick(null);
-				var c = ModDeclare.cClipform[0]; o.WriteLine("cb " + string.Join(" | ", c.aRubric.Select(r => r.sRubric + " (" + r.oRem?.Count + ")")));
-				c.Close();
-			});
-			Try("X7", () => {
-				ModDeclare.nTabCtlIndex = 1; w.TabView1.SelectAt(0);
-				for (int i = 0; i < w.vwBookView.RowCount; i++) o.WriteLine(" row " + ((BookChap)w.vwBookView.ItemAtRow(i)).Name + (i == w.vwBookView.SelectedRow ? " *" : ""));
-				Later(() => { var f = (frmQSearch)NSApplication.SharedApplication.KeyWindow; var t = f.tb.Subviews.OfType<QSEnterView>().First(); t.StringValue = "anxiety bed";
-					t.KeyUp(NSEvent.KeyEvent(NSEventType.KeyUp, new CGPoint(0, 0), 0, 0, 0, null, "\r", "\r", false, 36));
-					o.WriteLine("qs rows " + f.tv.RowCount); f.tv.SelectRow(0, false); f.tb.Subviews.OfType<NSButton>().First(b => b.Tag == 1).PerformClick(null); });
+			try
+			{
 				Menu(w, 2).PerformActionForItem(8);
-				o.WriteLine("loaded " + ModDeclare.nLoadedChapter + " sl1 " + w.sl1.IntValue + " " + w.lRubric[w.sl1.IntValue].sRubric);
-			});
-			Try("X8", () => {
-				w.vwBookView.KeyDown(NSEvent.KeyEvent(NSEventType.KeyDown, new CGPoint(0, 0), NSEventModifierMask.ShiftKeyMask, 0, 0, null, "", "", false, 11));
-				var f = (FrmSAYT)NSApplication.SharedApplication.KeyWindow;
-				f.Text0.StringValue = "pain";
-				f.Text0.Delegate.Changed(Foundation.NSNotification.FromName("NSControlTextDidChangeNotification", f.Text0));
-				var tv = f.ContentView.Subviews.OfType<NSScrollView>().First().DocumentView as NSTableView;
-				o.WriteLine("sayt rows " + tv.RowCount);
-				foreach (var fi in typeof(FrmSAYT).GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)) { var v = fi.GetValue(f); o.WriteLine(" f " + fi.Name + " " + (v is System.Collections.ICollection c ? "count " + c.Count : v is NSComboBox cb ? "cb " + cb.Count + " sel " + cb.SelectedIndex : "" + v)); }
-				f.Close();
-			});
-			Try("X9", () => {
+				Assert.Equal(1, nHits);
+				Assert.Equal(1201, ModDeclare.nLoadedChapter);
+				Assert.Equal("Anxiety; evening; in bed", w.lRubric[w.sl1.IntValue].sRubric);
+			}
+			finally { Leave(w); }
+		}
+
+		[Fact]
+		public void X8_SearchAsYouTypeNarrowsTheRubricsAndOpensTheChosenOne()
+		{
+			MainWindow w = Gate.Main;
+			Open(w, 1202);
+			try
+			{
+				w.vwBookView.KeyDown(Key(11, NSEventModifierMask.ShiftKeyMask));
+				FrmSAYT f = (FrmSAYT)NSApplication.SharedApplication.KeyWindow;
+				NSTableView list = (NSTableView)f.ContentView.Subviews.OfType<NSScrollView>().First().DocumentView;
+				string[] Shown() => Enumerable.Range(0, (int)list.RowCount).Select(i => ((NSTextField)list.GetView(0, i, false)).StringValue).ToArray();
+				void Type(string s)
+				{
+					f.Text0.StringValue = s;
+					f.Text0.Delegate.Changed(NSNotification.FromName("NSControlTextDidChangeNotification", f.Text0));
+				}
+				Type("pain");
+				Assert.Equal(new[] { "Pain", "Pain; morning", "Pain; morning; on waking", "Pain; from cold air" }, Shown());
+				Type("pain morning");
+				Assert.Equal(new[] { "Pain; morning", "Pain; morning; on waking" }, Shown());
+				list.SelectRow(1, false);
+				f.KeyDown(Key(36));
+				Assert.False(f.IsVisible);
+				Assert.Equal("Pain; morning; on waking", w.lRubric[w.sl1.IntValue].sRubric);
+			}
+			finally { Leave(w); }
+		}
+
+		[Fact]
+		public void X9_FindInTheOpenMateriaMedicaTextSelectsTheWord()
+		{
+			MainWindow w = Gate.Main;
+			try
+			{
 				w.TabView1.SelectAt(1);
 				BookChap b = ((BookChapOutlineDataSource)w.vwBookView.DataSource).BookChaps.First(x => x.Name == "Sample Materia Medica");
 				w.vwBookView.ExpandItem(b);
 				w.vwBookView.SelectRow(w.vwBookView.RowForItem(b.Chapters.First(c => c.Name == "Cervus imaginarius")), false);
-				o.WriteLine("tab " + ModDeclare.nTabCtlIndex);
 				Menu(w, 2).PerformActionForItem(8);
-				var p = (MMPopup)NSApplication.SharedApplication.KeyWindow;
+				MMPopup p = (MMPopup)NSApplication.SharedApplication.KeyWindow;
 				p.ContentView.Subviews.OfType<NSTextField>().First(t => t.Editable).StringValue = "hunted";
 				p.ContentView.Subviews.OfType<NSButton>().First(x => x.Title == "Find").PerformClick(null);
-				o.WriteLine("sel '" + w.mmdv2.Selection.GetSelectedText() + "'");
+				Assert.Equal("hunted", w.mmdv2.Selection.GetSelectedText());
 				p.ContentView.Subviews.OfType<NSButton>().First(x => x.Title == "Close").PerformClick(null);
-				o.WriteLine("visible " + p.IsVisible);
-				w.TabView1.SelectAt(0);
+				Assert.False(p.IsVisible);
+			}
+			finally { Leave(w); }
+		}
+
+		[Fact]
+		public void X10_FindingAChartRubricInTheMateriaMedicaAsksAgainUntilItsWordsMeet()
+		{
+			using Clips c = new Clips();
+			MainWindow w = Gate.Main;
+			try
+			{
+				Open(w, 1203);
+				foreach (FrmClipController cb in ModDeclare.cClipform.Values)
+					cb.aRubric = new CBRubric[0];
+				foreach (Rubric r in w.lRubric)
+					r.bHighlight = r.sRubric == "Sleeplessness; after midnight";
+				Tool(w, 6).PerformClick(null);
+				foreach (Rubric r in w.lRubric)
+					r.bHighlight = false;
+				Menu(w, 6).PerformActionForItem(0);
+				FrmRepChart f = ModDeclare.cRepertForm[0].Window;
+				f.vwRubrics.Display();
+				RubricRect rr = ((System.Collections.IList)typeof(RCRubricView).GetField("l", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(f.vwRubrics)).Cast<RubricRect>().First();
+				StandIn.Shown.Clear();
+				StandIn.MenuAnswers.Enqueue("Find in Materia Medica");
+				NSButton OK(NSWindow mm) => mm.ContentView.Subviews.OfType<NSButton>().First(b => b.Title == "OK");
+				Later(() => OK(NSApplication.SharedApplication.KeyWindow).PerformClick(null));
+				Later(() =>
+				{
+					NSWindow mm = NSApplication.SharedApplication.KeyWindow;
+					All(mm.ContentView).OfType<NSButton>().First(b => b.Title == "Sleeplessness").IntValue = 0;
+					OK(mm).PerformClick(null);
+				});
+				f.vwRubrics.MouseDown(NSEvent.MouseEvent(NSEventType.LeftMouseDown, new CGPoint(rr.RLocation.X + 5, rr.RLocation.Y + 5), NSEventModifierMask.CommandKeyMask, 0, 0, null, 0, 1, 1));
+				Assert.Single(StandIn.Shown, l => l.StartsWith("alert: No matches were found."));
+				Assert.True(f.IsMiniaturized);
+				Assert.Equal(new[] { "Sample Materia Medica", "Cervus imaginarius" }, Rows(w.vwBookView));
+				Assert.Contains("after midnight", Text(w.mmdv2));
+			}
+			finally { Leave(w); }
+		}
+
+		// Rules the repertory search rests on.
+
+		[Fact]
+		public void AWordNoRubricHoldsIsReportedAndTheSearchWindowStaysOpen()
+		{
+			MainWindow w = Gate.Main;
+			bool bOpen = false;
+			Later(() =>
+			{
+				FrmSearch f = (FrmSearch)NSApplication.SharedApplication.KeyWindow;
+				f.Text1.StringValue = "zebra";
+				f.btnOK.PerformClick(null);
+				bOpen = f.IsVisible;
+				All(f.ContentView).OfType<NSButton>().First(b => b.Title == "Cancel").PerformClick(null);
 			});
-			foreach (string mode in new[] { "Themes", "Connections" })
-			Try("X5 " + mode, () => {
-				Later(() => { var f = (FrmSearch)NSApplication.SharedApplication.KeyWindow;
-					All(f.vwRep).OfType<NSButton>().First(b => b.Title == mode).PerformClick(null);
-					var th = All(f.vwRep).OfType<NSOutlineView>().First(v => v.Tag == 0 && v != f.lstRepSearch && ((NSTableColumn)v.TableColumns()[0]).Title == "Themes");
-					for (int i = 0; i < th.RowCount; i++) o.WriteLine(" theme " + ((BookChap)th.ItemAtRow(i)).Name + " " + ((BookChap)th.ItemAtRow(i)).ChapCode);
-					th.SelectRow(0, false);
-					o.WriteLine(" selected " + f.tvSelThemes.RowCount);
-					f.btnOK.PerformClick(null); if (f.IsVisible) f.Close(); });
+			StandIn.Shown.Clear();
+			try
+			{
 				Menu(w, 5).PerformActionForItem(0);
-				DumpSrch();
-				o.WriteLine("title " + w.BVTitle.StringValue + " rubrics " + string.Join(" / ", (w.lRubric ?? new Rubric[0]).Select(r => r.sRubric)));
-				o.WriteLine("srchsymp " + string.Join(" / ", (ModDeclare.SrchSymp ?? new Rubric[0]).Select(r => r.sRubric)));
+				Assert.Contains("alert: No matches were found. | ", StandIn.Shown);
+				Assert.True(bOpen);
+				Assert.Equal(0, w.TabView1.IndexOf(w.TabView1.Selected));
+				Assert.Contains("Anxiety", Rubrics(w));
+			}
+			finally { Leave(w); }
+		}
+
+		[Fact]
+		public void ASynonymFromTheCrossReferenceListFindsTheRubricsOfItsWord()
+		{
+			MainWindow w = Rep("ache");
+			try
+			{
+				Assert.Equal(new[] { "Combined", "Head" }, Rows(w.vwBookView));
+				Assert.Equal(new[] { "Pain", "Pain; morning", "Pain; morning; on waking", "Pain; from cold air" }, Rubrics(w));
+			}
+			finally { Leave(w); }
+		}
+
+		[Fact]
+		public void ExcludedWordsAndAMinimumNumberOfRemediesDropHits()
+		{
+			MainWindow w = Rep("anxiety", f => f.txtExclude.StringValue = "bed");
+			string sExc = ModDeclare.sSearchExcWords;
+			try
+			{
+				Assert.Equal(new[] { "Anxiety", "Anxiety; evening", "Anxiety; morning" }, Rubrics(w));
+				Rep("anxiety", f =>
+				{
+					f.txtExclude.StringValue = "";
+					f.btnRemCount.PerformClick(null);
+					f.stepper.IntValue = 3;
+				});
+				Assert.Equal(new[] { "Anxiety" }, Rubrics(w));
+			}
+			finally
+			{
+				ModDeclare.sSearchExcWords = "";
+				Leave(w);
+			}
+		}
+
+		[Fact]
+		public void OrJoinsTheHitsOfTheWordsAroundIt()
+		{
+			MainWindow w = Rep("pain or sleepiness");
+			try
+			{
+				Assert.Equal(new[] { "Combined", "Head", "Sleep" }, Rows(w.vwBookView));
+			}
+			finally { Leave(w); }
+		}
+
+		[Fact]
+		public void TheWordsFieldSuggestsIndexWordsAndReturnTakesOneThenSearches()
+		{
+			MainWindow w = Gate.Main;
+			List<string> seen = new List<string>();
+			Later(() =>
+			{
+				FrmSearch f = (FrmSearch)NSApplication.SharedApplication.KeyWindow;
+				f.Text1.StringValue = "pain mor";
+				f.Text1.KeyUp(Key(31, 0, NSEventType.KeyUp));
+				seen.Add(f.PnlWords.Hidden + " " + string.Join(",", ((WordSource)f.LstWords.DataSource).Wd));
+				f.Text1.KeyUp(Key(125, 0, NSEventType.KeyUp));
+				f.Text1.KeyUp(Key(36, 0, NSEventType.KeyUp));
+				seen.Add(f.PnlWords.Hidden + " " + f.Text1.StringValue);
+				f.Text1.KeyUp(Key(36, 0, NSEventType.KeyUp));
 			});
-			foreach (var s in StandIn.Shown) o.WriteLine("shown " + s);
+			try
+			{
+				Menu(w, 5).PerformActionForItem(0);
+				Assert.Equal(new[] { "False morning", "True pain morning" }, seen);
+				Assert.Equal(new[] { "Pain; morning", "Pain; morning; on waking" }, Rubrics(w));
+			}
+			finally { Leave(w); }
+		}
+
+		[Fact]
+		public void QuickSearchOpenWithoutAChosenHitAsksForOne()
+		{
+			MainWindow w = Gate.Main;
+			bool bOpen = false;
+			StandIn.Shown.Clear();
+			Later(() =>
+			{
+				frmQSearch f = (frmQSearch)NSApplication.SharedApplication.KeyWindow;
+				f.tb.Subviews.OfType<NSButton>().First(b => b.Tag == 1).PerformClick(null);
+				bOpen = f.IsVisible;
+				f.tb.Subviews.OfType<NSButton>().First(b => b.Tag == 2).PerformClick(null);
+			});
+			try
+			{
+				Menu(w, 2).PerformActionForItem(8);
+				Assert.Contains("alert: Select a rubric | ", StandIn.Shown);
+				Assert.True(bOpen);
+				Assert.Null(ModDeclare.qsRubric);
+			}
+			finally { Leave(w); }
 		}
 	}
 }

@@ -17,6 +17,7 @@ namespace GalroVex.Tests
 			Directory.CreateDirectory(home);
 			var psi = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "GalroVex.dll")) { RedirectStandardOutput = true, UseShellExecute = false };
 			psi.Environment["HOME"] = home;
+			psi.Environment["TMPDIR"] = home;
 			psi.Environment["GALROVEX_BUNDLE"] = Path.Combine(home, "GalroVex.app");
 			Gate.Copy(Path.Combine(AppContext.BaseDirectory, "GalroVex.app"), Path.Combine(home, "GalroVex.app"));
 			using Process p = Process.Start(psi);
