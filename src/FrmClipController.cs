@@ -157,6 +157,28 @@ namespace GalroVex
 			((NSButton)w.tb.Subviews[14]).Title = ModLocal.GetLocalString(w.bShowClipNoRem ? "Show" : "Hide");
 		}
 
+		// The settings sheet opens on this clipboard's name, fonts and marks; its fields are left
+		// for the opener to fill.
+		void Preferences()
+		{
+			ClipLoginSheetController c = new ClipLoginSheetController();
+			ClipLoginSheet s = c.Window;
+			s.tName.StringValue = Window.Title;
+			NSComboBox[] fp = { s.fp1, s.fp2, s.fp3 };
+			NSStepper[] fs = { s.fs1, s.fs2, s.fs3 };
+			NSTextField[] ft = { s.ft1, s.ft2, s.ft3 };
+			for (int i = 0; i < 3; i++)
+			{
+				fp[i].Add(ModDeclare.StdFontList.ToArray());
+				fp[i].StringValue = fntClipStd[i].Name;
+				fs[i].DoubleValue = fntClipStd[i].Size;
+				ft[i].StringValue = fntClipStd[i].Size.ToString();
+			}
+			s.chb4.IntValue = Window.bShowClipNoRem ? 1 : 0;
+			s.chbDef.IntValue = ModDeclare.nDefaultCB.Contains(Index) ? 1 : 0;
+			c.ShowSheet(Window);
+		}
+
 		void Print()
 		{
 			if (aRubric == null || aRubric.Length == 0)

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
@@ -241,15 +240,18 @@ namespace GalroVex.Tests
 		public void ClipboardPreferencesRenameTheClipboard()
 		{
 			FrmClipController c = Open(1);
+			string name = ModDeclare.gaCBSet[1].Username, font = c.fntClipStd[0].Name;
+			bool hide = c.Window.bShowClipNoRem;
 			((NSButton)c.Window.tb.Subviews[8]).PerformClick(null);
 			ClipLoginSheet sheet = (ClipLoginSheet)NSApplication.SharedApplication.KeyWindow;
-			string name = ModDeclare.gaCBSet[1].Username;
 			try
 			{
+				Assert.Equal(c.Window.Title, sheet.tName.StringValue);
 				sheet.tName.StringValue = "Mind";
 				sheet.ContentView.Subviews.OfType<NSButton>().First(b => b.Title == "OK").PerformClick(null);
 				Assert.Equal("Mind", c.Window.Title);
 				Assert.Equal("Mind", ModDeclare.gaCBSet[1].Username);
+				Assert.Equal((font, hide), (c.fntClipStd[0].Name, c.Window.bShowClipNoRem));
 				Assert.False(sheet.IsVisible);
 			}
 			finally

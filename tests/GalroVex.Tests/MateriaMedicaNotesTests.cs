@@ -147,7 +147,9 @@ namespace GalroVex.Tests
 				NSEvent click = NSEvent.MouseEvent(NSEventType.LeftMouseDown, new CGPoint(5, 5), NSEventModifierMask.CommandKeyMask, 0, w.WindowNumber, null, 0, 1, 1);
 				w.vwBookView.MouseDown(click);
 				SelectChapter(w, "Sample Materia Medica", "Alpha herba");
+				StandIn.MenuAnswers.Enqueue("Close book");
 				w.vwBookView.MouseDown(click);
+				Assert.False(w.vwBookView.IsItemExpanded(Selected(w)?.bcParent ?? ModDeclare.dsMM.BookChaps.First(b => b.Name == "Sample Materia Medica")));
 				var menus = StandIn.Shown.Where(s => s.StartsWith("menu: ")).ToList();
 				Assert.Equal(2, menus.Count);
 				Assert.Equal("menu: New book | New chapter | Rename | Sort | Delete book | Delete chapter | Import | Reindex", menus[0]);
@@ -280,12 +282,14 @@ namespace GalroVex.Tests
 			finally { File.Delete(ModDeclare.sDocPath + "Index/MyNotes.db"); Leave(w); }
 		}
 
-		static void RubricClick(MainWindow w, int k)
+		// Clicks the first rubric the display shows and gives it back.
+		static Rubric RubricClick(MainWindow w)
 		{
 			w.rdv.Display();
-			RubricRect c = w.rdv.lc.First(x => x.NRubric == k);
+			RubricRect c = w.rdv.lc.First();
 			CGPoint p = w.rdv.ConvertPointToView(new CGPoint(c.RLocation.X + 2, c.RLocation.Y + c.RLocation.Height / 2), null);
 			w.rdv.MouseUp(NSEvent.MouseEvent(NSEventType.LeftMouseUp, p, 0, 0, w.WindowNumber, null, 0, 1, 1));
+			return w.lRubric[c.NRubric];
 		}
 
 		static NSView Find(NSView v, Func<NSView, bool> f) => f(v) ? v : v.Subviews.Select(s => Find(s, f)).FirstOrDefault(s => s != null);
@@ -304,11 +308,10 @@ namespace GalroVex.Tests
 		public void N7_ARubricNoteIsStoredAndShownAgainForTheRubric()
 		{
 			MainWindow w = Gate.Main;
-			Rubric r = w.lRubric[0];
+			Rubric r = RubricClick(w);
 			string brn = ModDeclare.sDocPath + "Data/Notes/SYN" + (r.lOrdRef / 1000000).ToString("00000") + ".brn";
 			try
 			{
-				RubricClick(w, 0);
 				Assert.True(r.bHighlight);
 				NoteWindow("Seen twice this winter", "Save");
 				w.Menu.ItemAt(2).Submenu.PerformActionForItem(21);
