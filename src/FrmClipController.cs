@@ -58,7 +58,7 @@ namespace GalroVex
 			EventHandler[] acts = {
 				(s, e) => SelectAll(), (s, e) => SelectNone(), (s, e) => DeleteRubric(), (s, e) => UndoAction(),
 				(s, e) => ModMain2.CopyToWClipboard(this), ModMain2.Paste, (s, e) => w.cbdv.OpenMenu(new CGPoint(0, w.cbdv.Frame.Height)),
-				(s, e) => Print(), (s, e) => new ClipLoginSheetController().ShowSheet(w),
+				(s, e) => Print(), (s, e) => Preferences(),
 				(s, e) => ModMain.ShowRepertorisation(Index, ModDeclare.mainWindowController.Window),
 				ModMain2.OpenSearchRep, ModMain2.OpenRxComp, ModMain2.DragBackToRubric, (s, e) => Close(), (s, e) => ShowHide(false) };
 			for (int i = 0; i < acts.Length; i++)

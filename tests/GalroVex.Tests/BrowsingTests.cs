@@ -23,11 +23,10 @@ namespace GalroVex.Tests
 		static string Text(NRichTextView v) => string.Join("\n", v.Content.Sections.SelectMany(s => s.Blocks).OfType<NParagraph>().Select(p => p.Text));
 		static BookChap Row(MainWindow w) => (BookChap)w.vwBookView.ItemAtRow(w.vwBookView.SelectedRow);
 
-		static void Click(NSView v, CGRect r, nint clicks = 1, bool up = false)
+		static void Click(NSView v, CGRect r, nint clicks = 1)
 		{
 			CGPoint p = v.ConvertPointToView(new CGPoint(r.X + r.Width / 2, r.Y + r.Height / 2), null);
-			NSEvent e = NSEvent.MouseEvent(up ? NSEventType.LeftMouseUp : NSEventType.LeftMouseDown, p, 0, 0, v.Window.WindowNumber, null, 0, clicks, 1);
-			if (up) v.MouseUp(e); else v.MouseDown(e);
+			v.MouseDown(NSEvent.MouseEvent(NSEventType.LeftMouseDown, p, 0, 0, v.Window.WindowNumber, null, 0, clicks, 1));
 		}
 
 		// Selects item in the tree as a click does (a click on the selected row selects it anew).

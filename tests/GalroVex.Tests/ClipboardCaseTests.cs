@@ -119,7 +119,7 @@ namespace GalroVex.Tests
 			Assert.True(c.Window.IsVisible);
 			Assert.Equal("C 1", c.Window.Title);
 			c.Window.cbdv.Display();
-			Assert.Contains("window: C 1", StandIn.Shown);
+			Assert.Equal(new long[] { 0, 1 }, c.Window.cbdv.lc.Where(r => r.OnRubric).Select(r => r.NRubric).ToArray());
 		}
 
 		static CGPoint Centre(CGRect r) => new CGPoint(r.X + r.Width / 2, r.Y + r.Height / 2);
@@ -348,6 +348,71 @@ namespace GalroVex.Tests
 			Assert.Equal(Directory.GetFiles(ModDeclare.sDocPath + "Colour").Length, Directory.GetFiles(Path.Combine(target, "Colour")).Length);
 		}
 
+		// The program ends without a save and starts again with no clipboards; answer is the
+		// user's reply to the offer of the autosaved case.
+		void Restart(nint answer)
+		{
+			foreach (FrmClipController c in ModDeclare.cClipform.Values)
+				c.Close();
+			ModDeclare.cClipform.Clear();
+			ModDeclare.anRubrictoClip.Clear();
+			w.Delegate = null;
+			w.Close();
+			StandIn.AlertAnswers.Enqueue(answer);
+			Gate.Reopen();
+		}
+
+		// Runs SQL on a patients database through the program's own SQLite library.
+		static object Sql(string db, string sql, string value = null)
+		{
+			using IDbConnection cn = (IDbConnection)Activator.CreateInstance(Type.GetType("Mono.Data.Sqlite.SqliteConnection, Mono.Data.Sqlite"), "Data Source=" + db + ";Version=3;");
+			cn.Open();
+			using IDbCommand cmd = cn.CreateCommand();
+			cmd.CommandText = sql;
+			IDbDataParameter p = cmd.CreateParameter();
+			p.ParameterName = "@v";
+			p.Value = value;
+			cmd.Parameters.Add(p);
+			return cmd.ExecuteScalar();
+		}
+
+		[Fact]
+		public void RestoreCopiesTheBackupBackAndFixesTheCasePaths()
+		{
+			w.CheckPatientsDatabase();
+			string db = ModDeclare.sDocPath + "cases.db", keep = db + ".keep", backup = Path.Combine(Gate.Home, "stick" + Guid.NewGuid().ToString("N"));
+			File.Copy(db, keep, true);
+			try
+			{
+				Directory.CreateDirectory(Path.Combine(backup, "Cases"));
+				File.WriteAllText(Path.Combine(backup, "Cases", "visit.cdt"), "case");
+				File.Copy(db, Path.Combine(backup, "cases.db"));
+				Sql(Path.Combine(backup, "cases.db"), "INSERT INTO Consultation ([Repertorisation File Name]) VALUES (@v)", "/Volumes/Stick/Vision/Cases/visit.cdt");
+				StandIn.PanelAnswers.Enqueue(backup);
+				Menu(1).PerformActionForItem(12);
+				Assert.Equal("case", File.ReadAllText(ModDeclare.sDocPath + "Cases/visit.cdt"));
+				Assert.Equal(ModDeclare.sDocPath + "Cases/visit.cdt", Sql(db, "SELECT [Repertorisation File Name] FROM Consultation WHERE [Repertorisation File Name] LIKE @v", "%visit.cdt"));
+			}
+			finally
+			{
+				File.Copy(keep, db, true);
+				File.Delete(keep);
+				File.Delete(ModDeclare.sDocPath + "Cases/visit.cdt");
+			}
+		}
+
+		[Fact]
+		public void TheAutosavedCaseIsOfferedAndRestoredAtTheNextStart()
+		{
+			Take(0, 4);
+			Assert.True(File.Exists(ModDeclare.TempSaveDir + ModDeclare.sTempFile));
+			Restart(1000);
+			Assert.Contains("alert: " + ModLocal.LocGetStr(ModLocal.ELocGuruStringID.Hardcode114_str) + " | ", StandIn.Shown);
+			Assert.Equal(new[] { "Anxiety", "Cheerfulness" }, Names(ModDeclare.cClipform[0]));
+			Assert.True(ModMain2.RubricOnClipboard(w.lRubric[4]));
+			Assert.False(ModMain2.RubricOnClipboard(w.lRubric[6]));
+		}
+
 		[Fact]
 		public void ACancelledSaveOrOpenChangesNothing()
 		{
@@ -397,76 +462,9 @@ namespace GalroVex.Tests
 		public void AnsweringNoAtTheStartDeletesTheAutosavedCase()
 		{
 			Take(0);
-			string tmp = ModDeclare.TempSaveDir + ModDeclare.sTempFile;
-			foreach (FrmClipController c in ModDeclare.cClipform.Values)
-				c.Close();
-			ModDeclare.cClipform.Clear();
-			ModDeclare.anRubrictoClip.Clear();
-			w.Delegate = null;
-			w.Close();
-			StandIn.AlertAnswers.Enqueue(1001);
-			Gate.Reopen();
-			Assert.False(File.Exists(tmp));
+			Restart(1001);
+			Assert.False(File.Exists(ModDeclare.TempSaveDir + ModDeclare.sTempFile));
 			Assert.Empty(ModDeclare.cClipform);
-		}
-
-		// Runs SQL on a patients database through the program's own SQLite library.
-		static object Sql(string db, string sql, string value = null)
-		{
-			using IDbConnection cn = (IDbConnection)Activator.CreateInstance(Type.GetType("Mono.Data.Sqlite.SqliteConnection, Mono.Data.Sqlite"), "Data Source=" + db + ";Version=3;");
-			cn.Open();
-			using IDbCommand cmd = cn.CreateCommand();
-			cmd.CommandText = sql;
-			IDbDataParameter p = cmd.CreateParameter();
-			p.ParameterName = "@v";
-			p.Value = value;
-			cmd.Parameters.Add(p);
-			return cmd.ExecuteScalar();
-		}
-
-		[Fact]
-		public void RestoreCopiesTheBackupBackAndFixesTheCasePaths()
-		{
-			w.CheckPatientsDatabase();
-			string db = ModDeclare.sDocPath + "cases.db", keep = db + ".keep", backup = Path.Combine(Gate.Home, "stick" + Guid.NewGuid().ToString("N"));
-			File.Copy(db, keep, true);
-			try
-			{
-				Directory.CreateDirectory(Path.Combine(backup, "Cases"));
-				File.WriteAllText(Path.Combine(backup, "Cases", "visit.cdt"), "case");
-				File.Copy(db, Path.Combine(backup, "cases.db"));
-				Sql(Path.Combine(backup, "cases.db"), "INSERT INTO Consultation ([Repertorisation File Name]) VALUES (@v)", "/Volumes/Stick/Vision/Cases/visit.cdt");
-				StandIn.PanelAnswers.Enqueue(backup);
-				Menu(1).PerformActionForItem(12);
-				Assert.Equal("case", File.ReadAllText(ModDeclare.sDocPath + "Cases/visit.cdt"));
-				Assert.Equal(ModDeclare.sDocPath + "Cases/visit.cdt", Sql(db, "SELECT [Repertorisation File Name] FROM Consultation WHERE [Repertorisation File Name] LIKE @v", "%visit.cdt"));
-			}
-			finally
-			{
-				File.Copy(keep, db, true);
-				File.Delete(keep);
-				File.Delete(ModDeclare.sDocPath + "Cases/visit.cdt");
-			}
-		}
-
-		[Fact]
-		public void TheAutosavedCaseIsOfferedAndRestoredAtTheNextStart()
-		{
-			Take(0, 4);
-			Assert.True(File.Exists(ModDeclare.TempSaveDir + ModDeclare.sTempFile));
-			// The program ends without a save; its next start begins with no clipboards.
-			foreach (FrmClipController c in ModDeclare.cClipform.Values)
-				c.Close();
-			ModDeclare.cClipform.Clear();
-			ModDeclare.anRubrictoClip.Clear();
-			w.Delegate = null;
-			w.Close();
-			StandIn.AlertAnswers.Enqueue(1000);
-			Gate.Reopen();
-			Assert.Contains("alert: " + ModLocal.LocGetStr(ModLocal.ELocGuruStringID.Hardcode114_str) + " | ", StandIn.Shown);
-			Assert.Equal(new[] { "Anxiety", "Cheerfulness" }, Names(ModDeclare.cClipform[0]));
-			Assert.True(ModMain2.RubricOnClipboard(w.lRubric[4]));
-			Assert.False(ModMain2.RubricOnClipboard(w.lRubric[6]));
 		}
 	}
 }

@@ -107,7 +107,7 @@ namespace GalroVex.Tests
 				var points = c.chartView.Surface.Charts[0].Series[0].DataPoints;
 				Assert.Equal("Kingdoms: Mind", c.Title);
 				Assert.Equal(new[] { "Animals", "Fungi", "Minerals", "Plants", "Viruses" }, points.Select(p => p.Label).OrderBy(s => s));
-				Assert.True(points.All(p => p.Value > 0));
+				Assert.Equal(Gate.Main.lRubric.Sum(r => r.oRem.Count), points.Sum(p => p.Value));
 			}
 			finally { c.Close(); }
 		}
@@ -274,17 +274,30 @@ namespace GalroVex.Tests
 		public void AColourThemeRecoloursTheMainWindow()
 		{
 			MainWindow w = Gate.Main;
-			Perform(6, 2);
-			ThemesSheet s = Win<ThemesSheet>();
-			ColourSelector[] rows = All<ColourSelector>(s.ContentView);
-			Assert.Equal(ModDeclare.MyColourThemes.Count, rows.Length);
-			ColourTheme evening = ModDeclare.MyColourThemes[1];
-			rows.First(r => r.nTag == 2).MouseDown(null);
-			Button(s, "OK").PerformClick(null);
-			Assert.False(s.IsVisible);
-			Assert.Same(evening.Colors[4], ModDeclare.cRepBackCol);
-			Assert.Same(evening.Colors[11], w.BVTitle.TextColor);
-			Assert.All(w.TabView1.Items, t => Assert.Same(evening.Colors[0], t.Color));
+			var files = Directory.GetFiles(ModDeclare.sColPath).ToDictionary(f => f, File.ReadAllBytes);
+			var colours = (ModDeclare.CTChosenColourTheme, ModDeclare.cRepBackCol, ModDeclare.cMMBackCol, ModDeclare.cRemBackCol, ModDeclare.cTreeBackCol, ModDeclare.cTreeForeCol, ModDeclare.cRepForeCol,
+				ModDeclare.cMMForeCol, ModDeclare.cForeColorLeft, ModDeclare.cForeColorRight, ModDeclare.cBackColorLeft, ModDeclare.cBackColorRight, ModDeclare.cDictBackCol);
+			try
+			{
+				Perform(6, 2);
+				ThemesSheet s = Win<ThemesSheet>();
+				ColourSelector[] rows = All<ColourSelector>(s.ContentView);
+				Assert.Equal(ModDeclare.MyColourThemes.Count, rows.Length);
+				ColourTheme evening = ModDeclare.MyColourThemes[1];
+				rows.First(r => r.nTag == 2).MouseDown(null);
+				Button(s, "OK").PerformClick(null);
+				Assert.False(s.IsVisible);
+				Assert.Same(evening.Colors[4], ModDeclare.cRepBackCol);
+				Assert.Same(evening.Colors[11], w.BVTitle.TextColor);
+				Assert.All(w.TabView1.Items, t => Assert.Same(evening.Colors[0], t.Color));
+			}
+			finally
+			{
+				foreach (var f in files) File.WriteAllBytes(f.Key, f.Value);
+				foreach (string f in Directory.GetFiles(ModDeclare.sColPath).Except(files.Keys)) File.Delete(f);
+				(ModDeclare.CTChosenColourTheme, ModDeclare.cRepBackCol, ModDeclare.cMMBackCol, ModDeclare.cRemBackCol, ModDeclare.cTreeBackCol, ModDeclare.cTreeForeCol, ModDeclare.cRepForeCol,
+					ModDeclare.cMMForeCol, ModDeclare.cForeColorLeft, ModDeclare.cForeColorRight, ModDeclare.cBackColorLeft, ModDeclare.cBackColorRight, ModDeclare.cDictBackCol) = colours;
+			}
 		}
 
 		[Fact]
@@ -366,6 +379,7 @@ namespace GalroVex.Tests
 				if (File.Exists(media)) File.Delete(media);
 				if (made) Directory.Delete(ModDeclare.sDocPath + "Media");
 				File.WriteAllText(ModDeclare.sIniFile, ini);
+				ModMain.LoadIniFile(ModDeclare.sIniFile);
 			}
 		}
 
@@ -461,6 +475,7 @@ namespace GalroVex.Tests
 
 				int n = StandIn.Shown.Count;
 				bool refused = false, accepted = false;
+				string masked = null;
 				Later(() =>
 				{
 					frmLogin l = Win<frmLogin>();
@@ -468,9 +483,9 @@ namespace GalroVex.Tests
 					l.bOK.PerformClick(null);
 					refused = l.IsVisible && !l.boolOK;
 					l.label1.StringValue = "";
-					l.label1.Value = "";
+					l.label1.TextDidChange(null);
 					Type(l.label1, "open sesame");
-					Assert.DoesNotContain("sesame", l.label1.StringValue);
+					masked = l.label1.StringValue;
 					l.bOK.PerformClick(null);
 					accepted = l.boolOK;
 				});
@@ -478,6 +493,7 @@ namespace GalroVex.Tests
 				ModMain.LoadConfiguration();
 				Assert.True(refused);
 				Assert.True(accepted);
+				Assert.Equal(new string('●', 11), masked);
 				Assert.Contains("alert: Incorrect password | ", ShownSince(n));
 			}
 			finally

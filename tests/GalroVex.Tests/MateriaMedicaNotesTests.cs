@@ -149,7 +149,7 @@ namespace GalroVex.Tests
 				SelectChapter(w, "Sample Materia Medica", "Alpha herba");
 				StandIn.MenuAnswers.Enqueue("Close book");
 				w.vwBookView.MouseDown(click);
-				Assert.False(w.vwBookView.IsItemExpanded(Selected(w)?.bcParent ?? ModDeclare.dsMM.BookChaps.First(b => b.Name == "Sample Materia Medica")));
+				Assert.False(w.vwBookView.IsItemExpanded(ModDeclare.dsMM.BookChaps.First(b => b.Name == "Sample Materia Medica")));
 				var menus = StandIn.Shown.Where(s => s.StartsWith("menu: ")).ToList();
 				Assert.Equal(2, menus.Count);
 				Assert.Equal("menu: New book | New chapter | Rename | Sort | Delete book | Delete chapter | Import | Reindex", menus[0]);
