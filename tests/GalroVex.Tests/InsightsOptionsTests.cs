@@ -419,31 +419,19 @@ namespace GalroVex.Tests
 		public void RefreshingTheLicenceIsRefusedWithTheProgramsMessage()
 		{
 			_ = Gate.Main;
-			TurboActivate ta = ModDeclare.ta;
-			ModDeclare.ta ??= new TurboActivate("YOUR_TURBOACTIVATE_VERSION_GUID", null);
 			int n = StandIn.Shown.Count;
-			try
-			{
-				Perform(8, 8);
-				Assert.Equal(new[] { "alert: DRAVIRIO has not been activated on this computer by a software product key and therefore the license cannot be refreshed. | " }, ShownSince(n));
-			}
-			finally { ModDeclare.ta = ta; }
+			Perform(8, 8);
+			Assert.Equal(new[] { "alert: DRAVIRIO has not been activated on this computer by a software product key and therefore the license cannot be refreshed. | " }, ShownSince(n));
 		}
 
 		[Fact]
 		public void DeactivatingANeverActivatedLicenceDoesNothing()
 		{
 			_ = Gate.Main;
-			TurboActivate ta = ModDeclare.ta;
-			ModDeclare.ta ??= new TurboActivate("YOUR_TURBOACTIVATE_VERSION_GUID", null);
 			int n = StandIn.Shown.Count;
-			try
-			{
-				Perform(8, 9);
-				Assert.Empty(ShownSince(n));
-				Assert.False(ModDeclare.ta.IsActivated());
-			}
-			finally { ModDeclare.ta = ta; }
+			Perform(8, 9);
+			Assert.Empty(ShownSince(n));
+			Assert.False(ModDeclare.ta.IsActivated());
 		}
 
 		static void Type(NSTextField f, string s)

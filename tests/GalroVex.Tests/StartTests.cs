@@ -31,6 +31,32 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
+		public void TheActivationWindowRefusesAKeyAndKeepsContinueOff()
+		{
+			_ = Gate.Main;
+			var trial = new TestTrialController();
+			TestTrial w = trial.Window;
+			var buttons = w.ContentView.Subviews.OfType<NSButton>().ToDictionary(b => b.Title);
+			Assert.False(buttons["Continue"].Enabled);
+			w.ContentView.Subviews.OfType<NSTextField>().First(t => t.Editable).StringValue = "AAAA-BBBB-CCCC";
+			StandIn.Shown.Clear();
+			buttons["Activate"].PerformClick(null);
+			Assert.Contains(StandIn.Shown, l => l.StartsWith("alert: Please enter a valid Product Key below"));
+			Assert.False(buttons["Continue"].Enabled);
+			w.Close();
+		}
+
+		[Fact]
+		public void TheReVerifyWindowNeverFindsTheLicenceGenuine()
+		{
+			_ = Gate.Main;
+			var revw = new ReVerifyNow(ModDeclare.ta, 14u, 7u);
+			Assert.False(revw.bDialogResult);
+			Assert.True(revw.noLongerActivated);
+			revw.Close();
+		}
+
+		[Fact]
 		public void BehindTheGateTheMainWindowHasItsBooksToolbarAndClipboardBar()
 		{
 			MainWindow w = Gate.Main;
