@@ -84,15 +84,11 @@ namespace GalroVex
 				pnlRight.AddSubview(v);
 
 			// The chart's toolbar sits in the top band of the settings. The code reaches only Undo,
-			// item 7 (RCRubricView.ReplaceRubric enables it there); Preferences opens the chart's
-			// preferences sheet, which nothing else opens. What items 1 to 6 were is not known.
+			// item 7 (RCRubricView.ReplaceRubric enables it there); what items 0 to 6 were is not known.
 			tb = new CVPanel(new CGRect(0, 0, 460, 30));
-			NSButton bPref = new NSButton(new CGRect(2, 3, 55, 24)) { Title = ModLocal.GetLocalString("Preferences"), BezelStyle = NSBezelStyle.RoundRect };
-			NSButton bUndo = new NSButton(new CGRect(59, 3, 55, 24)) { Title = ModLocal.GetLocalString("Undo"), BezelStyle = NSBezelStyle.RoundRect, Enabled = false };
-			bPref.Activated += ShowPreferences;
+			NSButton bUndo = new NSButton(new CGRect(2, 3, 55, 24)) { Title = ModLocal.GetLocalString("Undo"), BezelStyle = NSBezelStyle.RoundRect, Enabled = false };
 			bUndo.Activated += UndoClick;
-			tb.AddSubview(bPref);
-			for (int i = 1; i < 7; i++)
+			for (int i = 0; i < 7; i++)
 				tb.AddSubview(new NSView(new CGRect()));
 			tb.AddSubview(bUndo);
 			vwSettings.AddSubview(tb);
@@ -403,13 +399,6 @@ namespace GalroVex
 				if (v is LegendView)
 					v.RemoveFromSuperview();
 			ContentView.AddSubview(new LegendView(new CGRect(p.X, Math.Max(0, p.Y - 176), 130, 176)));
-		}
-
-		void ShowPreferences(object sender, EventArgs e)
-		{
-			RepChPrefSheetController p = new RepChPrefSheetController();
-			p.Window.MW = this;
-			p.ShowSheet(this);
 		}
 
 		// Takes back the last delete (nLoc minus the place) or substitution (nLoc the place) and

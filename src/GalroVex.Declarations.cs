@@ -492,7 +492,7 @@ namespace GalroVex
         internal static List<CBRubric> LCopyRubrics;
         internal static bool bRemOrder;
         internal static DataTable BookDataTable;
-        internal static int nMMSearchMethod; //Starts with, contains etc.
+        internal static int nMMSearchMethod; //Search part, set from nMMSrchPart
         // Same numbers as nMMSrchPart (0 section, 1 paragraph, 2 sentence, 3 expert).
         internal enum EMatMethod { emBySection = 0, emByParagraph = 1, emBySentence = 2, emFalk = 3 }
         // srchIndex: 1 repertory, 2 materia medica, 3 remedy, 4 dictionary.

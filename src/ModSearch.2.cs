@@ -567,9 +567,9 @@ namespace GalroVex
                     // kept. The comparison ignores case.
                     if (!ModDeclare.bFWC || ValidChapter(dvorder, r, schapter))
                     {
-                        // The remedy-count check runs only when the count button or a kingdom or family
-                        // filter is on and the slider is above zero. Otherwise every hit is taken as it is.
-                        if ((fs.btnRemCount.IntValue == 1 || bSearchFamilies | bSearchKingdoms) && fs.sldWord.IntValue > 0)
+                        // The remedy-count check runs only when the count button is on and the
+                        // slider is above zero. Otherwise every hit is taken as it is.
+                        if (fs.btnRemCount.IntValue == 1 && fs.sldWord.IntValue > 0)
                         {
                             // Each hit's rubric is loaded here, so this branch costs one repertory
                             // read per hit.

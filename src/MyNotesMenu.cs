@@ -10,16 +10,11 @@ namespace GalroVex
 	{
 		public MyNotesMenu(List<int> anOff) : base()
 		{
-			string[] asTitle = { "New book", "New chapter", "Rename", "Sort", "Delete book", "Delete chapter", "", "Import", "Reindex" };
+			string[] asTitle = { "New book", "New chapter", "Rename", "Sort", "Delete book", "Delete chapter" };
 			EventHandler[] aAction = { ModMain2.AddNewMyNotes, ModMain2.AddNewMyNChap, ModMain2.RenameMyNotes, ModMain2.ReloadMyNotes,
-				ModMain2.DeleteMyNotes, ModMain2.DeleteMyNotes, null, (s, e) => MyNotesFunctions.ImportMyNotes(), ModMain2.ReIndexMyNotes };
+				ModMain2.DeleteMyNotes, ModMain2.DeleteMyNotes };
 			for (int i = 0; i < asTitle.Length; i++)
 			{
-				if (aAction[i] == null)
-				{
-					AddItem(NSMenuItem.SeparatorItem);
-					continue;
-				}
 				var A = new NSMenuItem(ModLocal.GetLocalString(asTitle[i])) { Enabled = !anOff.Contains(i) };
 				A.Activated += aAction[i];
 				AddItem(A);

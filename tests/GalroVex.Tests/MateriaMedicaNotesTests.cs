@@ -152,7 +152,7 @@ namespace GalroVex.Tests
 				Assert.False(w.vwBookView.IsItemExpanded(ModDeclare.dsMM.BookChaps.First(b => b.Name == "Sample Materia Medica")));
 				var menus = StandIn.Shown.Where(s => s.StartsWith("menu: ")).ToList();
 				Assert.Equal(2, menus.Count);
-				Assert.Equal("menu: New book | New chapter | Rename | Sort | Delete book | Delete chapter | Import | Reindex", menus[0]);
+				Assert.Equal("menu: New book | New chapter | Rename | Sort | Delete book | Delete chapter", menus[0]);
 				Assert.Equal("menu: Close book | Order books", menus[1]);
 			}
 			finally { Leave(w); }

@@ -132,7 +132,7 @@ namespace GalroVex.Tests
 			Assert.Equal("paul@example.org", email);
 			Assert.Equal("Male", sex);
 			Assert.Equal("Headaches", diag);
-			Assert.Equal((Simulate.DateDiff(Simulate.DateInterval.Month, dob, DateTime.Now) / 12).ToString(), age);
+			Assert.Equal((((DateTime.Now.Year - dob.Year) * 12 + DateTime.Now.Month - dob.Month) / 12).ToString(), age);
 			Assert.Empty(alerts);
 		}
 

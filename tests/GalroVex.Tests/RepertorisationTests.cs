@@ -286,36 +286,6 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void TheChartPreferencesExpertWeightsReRankTheExpertTotalsAndAreSaved()
-		{
-			using Scene s = new Scene("Anxiety", "Anxiety; evening", "Restlessness");
-			Menu(6).PerformActionForItem(0);
-			FrmRepChart f = s.Chart.Window;
-			f.vwSettings.d1.PerformActionForItem(3);
-			f.vwSettings.d2.PerformActionForItem(1);
-			Assert.Equal("cerv:2/18 echo:2/12 alph:2/6 borf:1/3 iota:1/3 kapp:1/3 delt:1/2", Ranking(s.Chart.aRx));
-			nfloat old = ModDeclare.g_sngExpSig;
-			try
-			{
-				((NSButton)f.tb.Subviews[0]).PerformClick(null);
-				RepChPrefSheet p = (RepChPrefSheet)NSApplication.SharedApplication.KeyWindow;
-				Assert.Same(f, p.SheetParent);
-				NSStepper sig = p.vwExp.Subviews.OfType<NSStepper>().ElementAt(3);
-				sig.DoubleValue = 1;
-				sig.PerformClick(null);
-				p.ContentView.Subviews.OfType<NSButton>().Single(b => b.Title == "Close").PerformClick(null);
-				Assert.False(p.IsVisible);
-				Assert.Equal("echo:2/12 cerv:2/10 alph:2/4 borf:1/3 iota:1/3 kapp:1/3 delt:1/2", Ranking(s.Chart.aRx));
-				Assert.Contains("Significance", File.ReadAllText(ModDeclare.sIniFile));
-			}
-			finally
-			{
-				ModDeclare.g_sngExpSig = old;
-				ModMain.SetFloatValue("Expert", "Significance", (float)old, ModDeclare.sIniFile);
-			}
-		}
-
-		[Fact]
 		public void PrintingFromTheFileMenuPrintsTheChartOrAsksForARepertorisationFirst()
 		{
 			using Scene s = new Scene("Anxiety", "Restlessness");

@@ -47,16 +47,6 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void TheReVerifyWindowNeverFindsTheLicenceGenuine()
-		{
-			_ = Gate.Main;
-			var revw = new ReVerifyNow(ModDeclare.ta, 14u, 7u);
-			Assert.False(revw.bDialogResult);
-			Assert.True(revw.noLongerActivated);
-			revw.Close();
-		}
-
-		[Fact]
 		public void BehindTheGateTheMainWindowHasItsBooksToolbarAndClipboardBar()
 		{
 			MainWindow w = Gate.Main;

@@ -21,6 +21,7 @@ namespace GalroVex.Tests
 			w.Menu.ItemAt(3).Submenu.PerformActionForItem(0);
 			BookListView bv = w.vwBookView;
 			bv.SelectRow(Enumerable.Range(0, (int)bv.RowCount).First(r => ((BookChap)bv.ItemAtRow(r)).ChapCode == 1201), false);
+			w.LoadOVData(bv);
 			StandIn.Shown.Clear();
 		}
 
