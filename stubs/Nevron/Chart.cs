@@ -21,14 +21,12 @@ namespace Nevron.Nov.Chart
 		public NList<NSeries> Series { get; } = new NList<NSeries>();
 	}
 	public class NCartesianChart : NChart { }
-	public class NPieChart : NChart { }
 	public abstract class NSeries
 	{
 		public string Name { get; set; }
 		public NList<NDataPoint> DataPoints { get; } = new NList<NDataPoint>();
 	}
 	public class NBarSeries : NSeries { }
-	public class NPieSeries : NSeries { }
 	public class NDataPoint
 	{
 		public NDataPoint(double value, string label = null) { Value = value; Label = label; }
@@ -38,9 +36,5 @@ namespace Nevron.Nov.Chart
 	public class NBarDataPoint : NDataPoint
 	{
 		public NBarDataPoint(double value, string label = null) : base(value, label) { }
-	}
-	public class NPieDataPoint : NDataPoint
-	{
-		public NPieDataPoint(double value, string label = null) : base(value, label) { }
 	}
 }

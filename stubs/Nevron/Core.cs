@@ -16,19 +16,16 @@ namespace Nevron.Nov
 	}
 	public class NLicense
 	{
-		public NLicense(string key) { Key = key; }
-		public string Key { get; }
+		public NLicense(string key) { }
 	}
 	public class NLicenseManager
 	{
 		public static readonly NLicenseManager Instance = new NLicenseManager();
-		public NLicense License { get; private set; }
-		public void SetLicense(NLicense license) { License = license; }
+		public void SetLicense(NLicense license) { }
 	}
 	public class NUri
 	{
-		public NUri(string uri) { Uri = uri; }
-		public string Uri { get; }
+		public NUri(string uri) { }
 	}
 }
 
@@ -36,14 +33,12 @@ namespace Nevron.Nov.Globalization
 {
 	public class NCultureInfo
 	{
-		public string Name { get; private set; }
-		public static NCultureInfo GetCultureInfo(string name) => new NCultureInfo { Name = name };
+		public static NCultureInfo GetCultureInfo(string name) => new NCultureInfo();
 	}
 	public class NLocalizationDictionary
 	{
 		public static readonly NLocalizationDictionary Instance = new NLocalizationDictionary();
-		public string Source { get; private set; }
-		public void LoadFromStream(Stream stream) { Source = new StreamReader(stream).ReadToEnd(); }
+		public void LoadFromStream(Stream stream) { }
 	}
 }
 
@@ -110,18 +105,6 @@ namespace Nevron.Nov.Dom
 			node.Parent = owner;
 			owner?.OnChanged(new NInsertChildEventArgs(node));
 		}
-		public void RemoveAt(int index)
-		{
-			items[index].Parent = null;
-			items.RemoveAt(index);
-			owner?.OnChanged(new NEventArgs());
-		}
-		public bool Remove(T node)
-		{
-			int i = items.IndexOf(node);
-			if (i >= 0) RemoveAt(i);
-			return i >= 0;
-		}
 		public void Clear()
 		{
 			items.ForEach(n => n.Parent = null);
@@ -146,25 +129,19 @@ namespace Nevron.Nov.Dom
 	}
 	public class NInsertChildEventArgs : NEventArgs
 	{
-		public NInsertChildEventArgs(NNode child) { Child = child; }
-		public NNode Child { get; }
+		public NInsertChildEventArgs(NNode child) { }
 	}
 	public class NValueChangeEventArgs : NEventArgs
 	{
-		public NValueChangeEventArgs(object oldValue, object newValue) { OldValue = oldValue; NewValue = newValue; }
-		public object OldValue { get; }
 		public object NewValue { get; }
 	}
 	public class NProperty
 	{
-		public NProperty(string name) { Name = name; }
-		public string Name { get; }
+		public NProperty(string name) { }
 	}
 	public class NSchema
 	{
-		public Type Type { get; private set; }
-		public NSchema Base { get; private set; }
-		public static NSchema Create(Type type, NSchema baseSchema) => new NSchema { Type = type, Base = baseSchema };
+		public static NSchema Create(Type type, NSchema baseSchema) => new NSchema();
 	}
 
 	public abstract class NDataBinding

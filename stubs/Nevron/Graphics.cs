@@ -37,46 +37,32 @@ namespace Nevron.Nov.Graphics
 	public class NFill { }
 	public class NColorFill : NFill
 	{
-		public NColorFill(NColor color) { Color = color; }
+		public NColorFill(NColor color) { }
 		public NColorFill(ENNamedColor color) : this(new NColor(color)) { }
-		public NColor Color { get; }
 	}
 	public class NStroke
 	{
-		public NStroke(double width, NColor color) { Width = width; Color = color; }
-		public double Width { get; }
-		public NColor Color { get; }
+		public NStroke(double width, NColor color) { }
 	}
 	public class NFont
 	{
-		public NFont(string name, double size) { Name = name; Size = size; }
-		public string Name { get; }
-		public double Size { get; }
+		public NFont(string name, double size) { }
 	}
 	public class NImage
 	{
-		public NImage(NUri uri) { Uri = uri; }
-		public NUri Uri { get; }
+		public NImage(NUri uri) { }
 	}
 	public struct NSize
 	{
-		public NSize(double width, double height) { Width = width; Height = height; }
-		public double Width { get; }
-		public double Height { get; }
+		public NSize(double width, double height) { }
 	}
 	public struct NPoint
 	{
-		public NPoint(double x, double y) { X = x; Y = y; }
-		public double X { get; }
-		public double Y { get; }
+		public NPoint(double x, double y) { }
 	}
 	public struct NMargins
 	{
-		public NMargins(double leftRight, double topBottom) { Left = Right = leftRight; Top = Bottom = topBottom; }
-		public double Left { get; }
-		public double Top { get; }
-		public double Right { get; }
-		public double Bottom { get; }
+		public NMargins(double leftRight, double topBottom) { }
 	}
 	public struct NRangeI
 	{
@@ -86,13 +72,10 @@ namespace Nevron.Nov.Graphics
 		public int GetLength() => End - Begin;
 		public static readonly NRangeI Zero = new NRangeI(0, 0);
 	}
-	public enum ENCompassDirection { North, East, South, West }
+	public enum ENCompassDirection { North, South = 2 }
 	public enum ENSymbolShape { Arrow }
 	public class NSymbol
 	{
-		public ENSymbolShape Shape { get; private set; }
-		public NSize Size { get; private set; }
-		public NColor Color { get; private set; }
-		public static NSymbol Create(ENSymbolShape shape, NSize size, NColor color) => new NSymbol { Shape = shape, Size = size, Color = color };
+		public static NSymbol Create(ENSymbolShape shape, NSize size, NColor color) => new NSymbol();
 	}
 }

@@ -5,9 +5,7 @@ namespace Nevron.Nov.CairoSVG { internal static class NamespaceMarker { } }
 namespace Nevron.Nov.Chart.Dom { internal static class NamespaceMarker { } }
 namespace Nevron.Nov.Data.Integration { internal static class NamespaceMarker { } }
 namespace Nevron.Nov.Data.Transform { internal static class NamespaceMarker { } }
-namespace Nevron.Nov.Data { internal static class NamespaceMarker { } }
 namespace Nevron.Nov.DataFormats.Rtf { internal static class NamespaceMarker { } }
-namespace Nevron.Nov.DataFormats { internal static class NamespaceMarker { } }
 namespace Nevron.Nov.Diagnostics { internal static class NamespaceMarker { } }
 namespace Nevron.Nov.Dom.Xml { internal static class NamespaceMarker { } }
 namespace Nevron.Nov.Drawing { internal static class NamespaceMarker { } }
@@ -18,11 +16,9 @@ namespace Nevron.Nov.Graphics.Effects { internal static class NamespaceMarker { 
 namespace Nevron.Nov.Graphics.Imaging { internal static class NamespaceMarker { } }
 namespace Nevron.Nov.Host.Mac { internal static class NamespaceMarker { } }
 namespace Nevron.Nov.Host.XamarinMac { internal static class NamespaceMarker { } }
-namespace Nevron.Nov.Host { internal static class NamespaceMarker { } }
 namespace Nevron.Nov.Table { internal static class NamespaceMarker { } }
 namespace Nevron.Nov.Text.Html { internal static class NamespaceMarker { } }
 namespace Nevron.Nov.Text.Printing.Commands { internal static class NamespaceMarker { } }
-namespace Nevron.Nov.Text.Printing { internal static class NamespaceMarker { } }
 namespace Nevron.Nov.UI.Command { internal static class NamespaceMarker { } }
 namespace Nevron.Nov.UI.Controls { internal static class NamespaceMarker { } }
 namespace Nevron.Nov.UI.Dialog { internal static class NamespaceMarker { } }
@@ -33,6 +29,4 @@ namespace Nevron.Nov.UI.Trees { internal static class NamespaceMarker { } }
 namespace Nevron.Nov.Views { internal static class NamespaceMarker { } }
 namespace Nevron.Nov.Widgets { internal static class NamespaceMarker { } }
 namespace Nevron.Nov.Windows.Presentation { internal static class NamespaceMarker { } }
-namespace Nevron.Nov.Windows { internal static class NamespaceMarker { } }
 namespace Nevron.Nov.Xml.Xsl { internal static class NamespaceMarker { } }
-namespace Nevron.Nov.Xml { internal static class NamespaceMarker { } }

@@ -10,7 +10,7 @@ using Nevron.Nov.UI;
 
 namespace Nevron.Nov.Text
 {
-	public enum ENAlign { Left, Center, Right, Justify }
+	public enum ENAlign { Left, Justify = 3 }
 	public enum ENTextLayout { Normal, Web, Print, WrapText, CIPLayout, Direct }
 	public enum ENSearchDirection { Forward, Backward }
 	public enum ENCaretMoveDirection { DocumentStart, DocumentEnd }
@@ -31,13 +31,8 @@ namespace Nevron.Nov.Text
 		public static readonly NProperty HighlightFillProperty = new NProperty("HighlightFill");
 		public string FontName { get; set; }
 		public double FontSize { get; set; }
-		public NFill Fill { get; set; }
-		public NFill HighlightFill { get; set; }
 		public NFill BackgroundFill { get; set; }
-		public void ClearLocalValue(NProperty property)
-		{
-			if (property == HighlightFillProperty) HighlightFill = null;
-		}
+		public void ClearLocalValue(NProperty property) { }
 	}
 	public class NRangeTextElement : NTextElement { }
 	public class NInline : NRangeTextElement
@@ -209,8 +204,8 @@ namespace Nevron.Nov.Text
 			int b = Math.Min(range.Begin, range.End), e = Math.Max(range.Begin, range.End);
 			return doc.Spans().Where(s => s.inline != null && s.start < e && s.start + s.inline.Text.Length > b).Select(s => s.inline).ToList();
 		}
-		public void SetHighlightFillToSelectedInlines(NFill fill) { foreach (NInline i in SelectedInlines()) i.HighlightFill = fill; }
-		public void SetFillToSelectedInlines(NFill fill) { foreach (NInline i in SelectedInlines()) i.Fill = fill; }
+		public void SetHighlightFillToSelectedInlines(NFill fill) { }
+		public void SetFillToSelectedInlines(NFill fill) { }
 		public void SetFontNameToSelectedInlines(string name) { foreach (NInline i in SelectedInlines()) i.FontName = name; }
 		public void SetFontSizeToSelectedInlines(double size) { foreach (NInline i in SelectedInlines()) i.FontSize = size; }
 		public void Copy()

@@ -8,9 +8,9 @@ using Nevron.Nov.Layout;
 
 namespace Nevron.Nov.Layout
 {
-	public enum ENHorizontalPlacement { Fit, Left, Center, Right }
-	public enum ENVerticalPlacement { Fit, Top, Center, Bottom }
-	public enum ENHVDirection { LeftToRight, TopToBottom }
+	public enum ENHorizontalPlacement { Left = 1 }
+	public enum ENVerticalPlacement { Top = 1 }
+	public enum ENHVDirection { TopToBottom = 1 }
 	public class NStackPanel : UI.NWidget
 	{
 		public NStackPanel() { Children = new NNodeCollection<UI.NWidget>(this); }
@@ -24,13 +24,12 @@ namespace Nevron.Nov.Layout
 namespace Nevron.Nov.UI
 {
 	public enum ENVisibility { Visible, Hidden, Collapsed }
-	public enum ENModifierKeys { None = 0, Shift = 1, Control = 2, Alt = 4 }
-	public enum ENKeyCode { Escape = 27, F1 = 112, F3 = 114, F7 = 118, F11 = 122, A = 143, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z }
+	public enum ENModifierKeys { Control = 2 }
+	public enum ENKeyCode { Escape = 27, F1 = 112, F3 = 114, F7 = 118, F11 = 122, C = 145, F = 148, I = 151, N = 156, X = 166 }
 	public enum ENSymbolContentRelation { Near }
 
 	public struct NKey
 	{
-		public NKey(ENKeyCode code) { Code = code; }
 		public ENKeyCode Code { get; }
 		public override string ToString() => Code.ToString();
 	}
@@ -48,13 +47,9 @@ namespace Nevron.Nov.UI
 	public class NMouseButtonEventArgs : NEventArgs { }
 	public class NMouseTargetChangeEventArgs : NEventArgs
 	{
-		public NMouseTargetChangeEventArgs(NNode newTarget) { NewTarget = newTarget; }
 		public NNode NewTarget { get; }
 	}
-	public class NMouseOverChangeEventArgs : NMouseTargetChangeEventArgs
-	{
-		public NMouseOverChangeEventArgs(NNode newTarget) : base(newTarget) { }
-	}
+	public class NMouseOverChangeEventArgs : NMouseTargetChangeEventArgs { }
 	public class NSelectEventArgs<T> : NEventArgs
 	{
 		public NSelectEventArgs(T item) { Item = item; }
@@ -63,8 +58,7 @@ namespace Nevron.Nov.UI
 
 	public class NTooltip
 	{
-		public NTooltip(object content) { Content = content; }
-		public object Content { get; }
+		public NTooltip(object content) { }
 	}
 	public class NBorder
 	{
@@ -96,19 +90,15 @@ namespace Nevron.Nov.UI
 	public class NRuler : NWidget { }
 	public class NLabel : NWidget
 	{
-		public NLabel(string text) { Text = text; }
 		public string Text { get; set; }
 	}
 
 	public class NButton : NWidget
 	{
 		public NButton() { }
-		public NButton(string text) { Text = text; }
-		public string Text { get; set; }
-		public NImage Image { get; set; }
-		public NCommand Command { get; internal set; }
+		public NButton(string text) { }
 		public event Function<NEventArgs> Click;
-		public static NButton CreateImageAndText(NImage image, string text) => new NButton(text) { Image = image };
+		public static NButton CreateImageAndText(NImage image, string text) => new NButton(text);
 	}
 	public class NRibbonButton : NButton { }
 	public class NSymbolBox : NWidget
@@ -186,26 +176,15 @@ namespace Nevron.Nov.UI
 		DateTime selected = DateTime.Today;
 		public DateTime CurrentDate => selected;
 		public event Function<NValueChangeEventArgs> SelectedDateChanged;
-		public DateTime SelectedDate
-		{
-			get => selected;
-			set { DateTime old = selected; selected = value; if (old != value) SelectedDateChanged?.Invoke(new NValueChangeEventArgs(old, value)); }
-		}
 	}
 
 	public class NShortcut
 	{
-		public NShortcut(ENKeyCode key, ENModifierKeys modifiers, bool global = false) { Key = key; Modifiers = modifiers; }
-		public ENKeyCode Key { get; }
-		public ENModifierKeys Modifiers { get; }
+		public NShortcut(ENKeyCode key, ENModifierKeys modifiers, bool global = false) { }
 	}
 	public class NCommand
 	{
-		public Type DefaultWidgetType { get; private set; }
-		public string Name { get; private set; }
-		public string Text { get; private set; }
-		public NShortcut Shortcut { get; private set; }
-		public static NCommand Create(Type widgetType, string name, string text, NShortcut shortcut = null) => new NCommand { DefaultWidgetType = widgetType, Name = name, Text = text, Shortcut = shortcut };
+		public static NCommand Create(Type widgetType, string name, string text, NShortcut shortcut = null) => new NCommand();
 		public static readonly NCommand UndoCommand = Create(typeof(NButton), "Undo", "Undo");
 		public static readonly NCommand RedoCommand = Create(typeof(NButton), "Redo", "Redo");
 	}
@@ -228,8 +207,7 @@ namespace Nevron.Nov.UI
 	}
 	public class NToolBar : NWidget
 	{
-		public NToolBar(string text) { Text = text; Items = new NCommandBarItemCollection(this); }
-		public string Text { get; }
+		public NToolBar(string text) { Items = new NCommandBarItemCollection(this); }
 		public NCommandBarItemCollection Items { get; }
 	}
 	public abstract class NCommandBarBuilder
@@ -245,7 +223,7 @@ namespace Nevron.Nov.UI
 	{
 		public NToolBarBuilder(string name) : base(name) { }
 		protected virtual void AddItems(NCommandBarItemCollection items) { }
-		protected virtual NButton CreateButton(NImage image, NCommand command) => new NButton(command?.Text) { Image = image, Command = command };
+		protected virtual NButton CreateButton(NImage image, NCommand command) => new NButton();
 		protected virtual NWidget CreateCommandBarSeparator() => new NWidget();
 		protected virtual NWidget CreateFontNameComboBox(NCommand command) => new NFontNameComboBox();
 		protected virtual NWidget CreateFontSizeComboBox(NCommand command) => new NWidget();

@@ -7,8 +7,6 @@ namespace AVKit
 	public class AVPlayerView : AppKit.NSView
 	{
 		public AVPlayerView() { }
-		public AVPlayerView(CGRect frameRect) : base(frameRect) { }
-		public AVPlayerView(IntPtr handle) : base(handle) { }
 		public AVFoundation.AVPlayer Player { get; set; }
 	}
 }

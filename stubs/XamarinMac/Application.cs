@@ -46,12 +46,6 @@ namespace AppKit
 			terminated = true;
 		}
 
-		// NSWindow.Close calls this: the app may quit when its last window has closed.
-		internal void WindowClosed()
-		{
-			if (!NSWindow.all.Exists(w => w.IsVisible) && Delegate != null && Delegate.ApplicationShouldTerminateAfterLastWindowClosed(this)) Terminate(this);
-		}
-
 		public nint RunModalForWindow(NSWindow window)
 		{
 			var s = new ModalSession();
@@ -67,7 +61,6 @@ namespace AppKit
 
 		public void StopModalWithCode(nint code) { if (modals.Count > 0) modals.Peek().Code ??= code; }
 		public void StopModal() => StopModalWithCode((nint)(long)NSModalResponse.Stop);
-		public void AbortModal() => StopModalWithCode((nint)(long)NSModalResponse.Abort);
 
 		public void BeginSheet(NSWindow sheet, NSWindow docWindow) { sheet.SheetParent = docWindow; sheet.MakeKeyAndOrderFront(this); }
 		public void EndSheet(NSWindow sheet) => sheet.SheetParent = null;
@@ -80,7 +73,7 @@ namespace AppKit
 		public virtual bool ApplicationShouldTerminateAfterLastWindowClosed(NSApplication sender) => false;
 	}
 
-	public enum NSApplicationTerminateReply : ulong { Cancel = 0, Now = 1, Later = 2 }
+	public enum NSApplicationTerminateReply : ulong { Cancel = 0, Now = 1 }
 
 	public class NSScreen : NSObject
 	{
@@ -126,7 +119,7 @@ namespace AppKit
 	}
 
 	public enum NSAlertButtonReturn : long { First = 1000, Second = 1001, Third = 1002 }
-	public enum NSModalResponse : long { Cancel = 0, OK = 1, Stop = -1000, Abort = -1001, Continue = -1002 }
+	public enum NSModalResponse : long { Cancel = 0, OK = 1, Stop = -1000, Abort = -1001 }
 
 	public class NSSavePanel : NSPanel
 	{

@@ -8,27 +8,24 @@ using ObjCRuntime;
 
 namespace AppKit
 {
-	public enum NSTextAlignment : ulong { Left = 0, Right = 1, Center = 2, Justified = 3, Natural = 4 }
-	public enum NSLineBreakMode : ulong { ByWordWrapping = 0, CharWrapping = 1, Clipping = 2, TruncatingHead = 3, TruncatingTail = 4, TruncatingMiddle = 5 }
+	public enum NSTextAlignment : ulong { Left = 0, Right = 1, Center = 2 }
 	public enum NSCellStateValue : long { Mixed = -1, Off = 0, On = 1 }
 	public enum NSButtonType : ulong { MomentaryChange = 5, OnOff = 6, MomentaryPushIn = 7, Switch = 3, Radio = 4 }
 	public enum NSBezelStyle : ulong { Rounded = 1, RegularSquare = 2, ShadowlessSquare = 6, Circular = 7, TexturedRounded = 11, RoundRect = 12, RecessedDisclosure = 16 }
-	public enum NSCellImagePosition : ulong { NoImage = 0, ImageOnly = 1, ImageLeft = 2, ImageRight = 3, ImageBelow = 4, ImageAbove = 5, ImageOverlaps = 6 }
-	public enum NSImageScale : ulong { ProportionallyDown = 0, AxesIndependently = 1, None = 2, ProportionallyUpOrDown = 3 }
-	public enum NSImageAlignment : ulong { Center = 0, Top = 1, TopLeft = 2, TopRight = 3, Left = 4, Bottom = 5, BottomLeft = 6, BottomRight = 7, Right = 8 }
-	public enum NSSliderType : ulong { Linear = 0, Circular = 1 }
-	public enum NSDatePickerStyle : ulong { TextFieldAndStepper = 0, ClockAndCalendar = 1, TextField = 2 }
-	public enum NSDatePickerMode : ulong { Single = 0, Range = 1 }
+	public enum NSCellImagePosition : ulong { ImageAbove = 5 }
+	public enum NSImageScale : ulong { ProportionallyDown = 0, ProportionallyUpOrDown = 3 }
+	public enum NSImageAlignment : ulong { Center = 0 }
+	public enum NSSliderType : ulong { Linear = 0 }
+	public enum NSDatePickerStyle : ulong { TextFieldAndStepper = 0 }
+	public enum NSDatePickerMode : ulong { Single = 0 }
 	[Flags]
-	public enum NSDatePickerElementFlags : ulong { HourMinute = 0x000c, HourMinuteSecond = 0x000e, YearMonthDay = 0x00c0, YearMonthDateDay = 0x00e0 }
+	public enum NSDatePickerElementFlags : ulong { HourMinute = 0x000c, YearMonthDay = 0x00c0, YearMonthDateDay = 0x00e0 }
 
 	public class NSCell : NSObject
 	{
 		public string Title { get; set; } = "";
-		public virtual string StringValue { get; set; } = "";
 		public NSFont Font { get; set; }
 		public NSTextAlignment Alignment { get; set; }
-		public NSLineBreakMode LineBreakMode { get; set; }
 	}
 	public class NSActionCell : NSCell { }
 	public class NSButtonCell : NSActionCell { }
@@ -37,15 +34,12 @@ namespace AppKit
 	public class NSControl : NSView
 	{
 		string stringValue = "";
-		NSCell cell;
 		public NSControl() { }
 		public NSControl(CGRect frameRect) : base(frameRect) { }
 		public NSControl(IntPtr handle) : base(handle) { }
 		public NSControl(NSCoder coder) : base(coder) { }
 		public event EventHandler Activated;
-		public NSObject Target { get; set; }
 		public Selector Action { get; set; }
-		public virtual NSCell Cell { get => cell ??= new NSActionCell(); set => cell = value; }
 		public virtual string StringValue { get => stringValue; set => stringValue = value ?? ""; }
 		public virtual double DoubleValue
 		{
@@ -56,11 +50,9 @@ namespace AppKit
 		public virtual float FloatValue { get => (float)DoubleValue; set => DoubleValue = value; }
 		public virtual nint IntegerValue { get => (nint)DoubleValue; set => DoubleValue = value; }
 		public nint NIntValue { get => IntegerValue; set => IntegerValue = value; }
-		public virtual NSObject ObjectValue { get => new NSString(StringValue); set => StringValue = value?.ToString(); }
 		public virtual bool Enabled { get; set; } = true;
 		public virtual NSFont Font { get; set; } = NSFont.SystemFontOfSize(13);
 		public virtual NSTextAlignment Alignment { get; set; }
-		public virtual NSLineBreakMode LineBreakMode { get; set; }
 		public virtual void SizeToFit() { }
 		public virtual void PerformClick(NSObject sender) => OnActivated();
 		protected void OnActivated() => Activated?.Invoke(this, EventArgs.Empty);
@@ -72,13 +64,11 @@ namespace AppKit
 		NSCellStateValue state;
 		public NSButton() { }
 		public NSButton(CGRect frameRect) : base(frameRect) { }
-		public NSButton(IntPtr handle) : base(handle) { }
 		public NSButton(NSCoder coder) : base(coder) { }
 		public new NSButtonCell Cell => cell;
 		public NSButtonType ButtonType { get; private set; } = NSButtonType.MomentaryPushIn;
 		public void SetButtonType(NSButtonType aType) => ButtonType = aType;
 		public virtual string Title { get => cell.Title; set => cell.Title = value ?? ""; }
-		public virtual NSAttributedString AttributedTitle { get => new NSAttributedString(Title); set => Title = value?.Value; }
 		public virtual NSCellStateValue State
 		{
 			get => state;
@@ -97,7 +87,6 @@ namespace AppKit
 		public NSBezelStyle BezelStyle { get; set; }
 		public bool Bordered { get; set; } = true;
 		public NSImage Image { get; set; }
-		public NSImage AlternateImage { get; set; }
 		public NSCellImagePosition ImagePosition { get; set; }
 		public NSImageScale ImageScaling { get; set; }
 		public string KeyEquivalent { get; set; } = "";
@@ -118,8 +107,6 @@ namespace AppKit
 	public class NSTextFieldDelegate : NSObject
 	{
 		public virtual void Changed(NSNotification notification) { }
-		public virtual void EditingBegan(NSNotification notification) { }
-		public virtual void EditingEnded(NSNotification notification) { }
 	}
 
 	public class NSTextField : NSControl
@@ -129,28 +116,22 @@ namespace AppKit
 		public NSTextField(IntPtr handle) : base(handle) { }
 		public NSTextField(NSCoder coder) : base(coder) { }
 		public event EventHandler Changed;
-		public event EventHandler EditingBegan;
 		public event EventHandler EditingEnded;
 		public NSTextFieldDelegate Delegate { get; set; }
-		public NSObject WeakDelegate { get => Delegate; set => Delegate = value as NSTextFieldDelegate; }
 		public bool Editable { get; set; } = true;
 		public bool Selectable { get; set; } = true;
 		public bool Bordered { get; set; } = true;
-		public bool Bezeled { get; set; } = true;
 		public bool DrawsBackground { get; set; } = true;
 		public NSColor BackgroundColor { get; set; } = NSColor.White;
 		public NSColor TextColor { get; set; } = NSColor.Black;
 		public string PlaceholderString { get; set; }
 		public NSText CurrentEditor { get; } = new NSText();
 		public override void SizeToFit() => SetFrameSize(TextMetric.Size(StringValue, Font?.PointSize ?? 12));
-		public void SelectText(NSObject sender) { }
 		public virtual void TextDidChange(NSNotification notification) => Changed?.Invoke(this, EventArgs.Empty);
 	}
 
 	public class NSSecureTextField : NSTextField
 	{
-		public NSSecureTextField() { }
-		public NSSecureTextField(CGRect frameRect) : base(frameRect) { }
 		public NSSecureTextField(IntPtr handle) : base(handle) { }
 	}
 
@@ -172,7 +153,6 @@ namespace AppKit
 		readonly List<NSObject> items = new List<NSObject>();
 		public NSComboBox() { }
 		public NSComboBox(CGRect frameRect) : base(frameRect) { }
-		public NSComboBox(IntPtr handle) : base(handle) { }
 		public NSComboBox(NSCoder coder) : base(coder) { }
 		public event EventHandler SelectionChanged;
 		public bool UsesDataSource { get; set; }
@@ -183,12 +163,10 @@ namespace AppKit
 		public nint SelectedIndex { get; private set; } = -1;
 		bool FromSource => UsesDataSource && DataSource != null;
 		public nint Count => FromSource ? DataSource.ItemCount(this) : items.Count;
-		public NSObject[] Values => items.ToArray();
 		public NSObject GetItemObject(nint index) => FromSource ? DataSource.ObjectValueForItem(this, index) : items[(int)index];
 		public NSObject SelectedValue => SelectedIndex >= 0 && SelectedIndex < Count ? GetItemObject(SelectedIndex) : null;
 		public void Add(params NSObject[] items) => this.items.AddRange(items);
 		public void RemoveAll() { items.Clear(); SelectedIndex = -1; }
-		public void RemoveAt(nint index) => items.RemoveAt((int)index);
 		public nint IndexOf(NSObject obj)
 		{
 			if (FromSource)
@@ -209,10 +187,7 @@ namespace AppKit
 			Delegate?.SelectionChanged(NSNotification.FromName("NSComboBoxSelectionDidChangeNotification", this));
 			SelectionChanged?.Invoke(this, EventArgs.Empty);
 		}
-		public void DeselectItem(nint index) { if (index == SelectedIndex) SelectedIndex = -1; }
 		public void ScrollItemAtIndexToTop(nint index) { }
-		public void ScrollItemAtIndexToVisible(nint index) { }
-		public void ReloadData() { }
 	}
 
 	public class NSSlider : NSControl
@@ -220,12 +195,9 @@ namespace AppKit
 		double value;
 		public NSSlider() { }
 		public NSSlider(CGRect frameRect) : base(frameRect) { }
-		public NSSlider(IntPtr handle) : base(handle) { }
 		public NSSliderType SliderType { get; set; }
-		public bool IsVertical { get; set; }
 		public double MinValue { get; set; }
 		public double MaxValue { get; set; } = 1;
-		public double AltIncrementValue { get; set; }
 		public override double DoubleValue { get => Math.Max(MinValue, Math.Min(MaxValue, value)); set => this.value = value; }
 		public override string StringValue { get => DoubleValue.ToString(CultureInfo.InvariantCulture); set => DoubleValue = double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out double d) ? d : 0; }
 	}
@@ -235,30 +207,23 @@ namespace AppKit
 		double value;
 		public NSStepper() { }
 		public NSStepper(CGRect frameRect) : base(frameRect) { }
-		public NSStepper(IntPtr handle) : base(handle) { }
 		public double MinValue { get; set; }
 		public double MaxValue { get; set; } = 59;
 		public double Increment { get; set; } = 1;
 		public bool ValueWraps { get; set; } = true;
-		public bool Autorepeat { get; set; } = true;
 		public override double DoubleValue { get => Math.Max(MinValue, Math.Min(MaxValue, value)); set => this.value = value; }
 		public override string StringValue { get => DoubleValue.ToString(CultureInfo.InvariantCulture); set => DoubleValue = double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out double d) ? d : 0; }
 	}
 
 	public class NSColorWell : NSControl
 	{
-		public NSColorWell() { }
 		public NSColorWell(CGRect frameRect) : base(frameRect) { }
-		public NSColorWell(IntPtr handle) : base(handle) { }
 		public NSColor Color { get; set; } = NSColor.White;
-		public bool Bordered { get; set; } = true;
 	}
 
 	public class NSDatePicker : NSControl
 	{
-		public NSDatePicker() { }
 		public NSDatePicker(CGRect frameRect) : base(frameRect) { }
-		public NSDatePicker(IntPtr handle) : base(handle) { }
 		public NSDate DateValue { get; set; } = NSDate.Now;
 		public NSDatePickerStyle DatePickerStyle { get; set; }
 		public NSDatePickerMode DatePickerMode { get; set; }
@@ -266,8 +231,6 @@ namespace AppKit
 		public bool Bezeled { get; set; } = true;
 		public bool Bordered { get; set; }
 		public bool DrawsBackground { get; set; }
-		public NSColor BackgroundColor { get; set; }
-		public NSColor TextColor { get; set; }
 		public NSObject WeakDelegate { get; set; }
 	}
 
@@ -275,11 +238,9 @@ namespace AppKit
 	{
 		public NSImageView() { }
 		public NSImageView(CGRect frameRect) : base(frameRect) { }
-		public NSImageView(IntPtr handle) : base(handle) { }
 		public NSImage Image { get; set; }
 		public NSImageScale ImageScaling { get; set; }
 		public NSImageAlignment ImageAlignment { get; set; }
-		public bool Editable { get; set; }
 		public override void SizeToFit() { if (Image != null) SetFrameSize(Image.Size); }
 	}
 }

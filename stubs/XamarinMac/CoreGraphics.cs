@@ -35,7 +35,6 @@ namespace CoreGraphics
 		public CGRect(nfloat x, nfloat y, nfloat width, nfloat height) { X = x; Y = y; Width = width; Height = height; }
 		public CGRect(double x, double y, double width, double height) : this((nfloat)x, (nfloat)y, (nfloat)width, (nfloat)height) { }
 		public CGRect(CGPoint location, CGSize size) : this(location.X, location.Y, size.Width, size.Height) { }
-		public static readonly CGRect Empty;
 		public CGPoint Location { get => new CGPoint(X, Y); set { X = value.X; Y = value.Y; } }
 		public CGSize Size { get => new CGSize(Width, Height); set { Width = value.Width; Height = value.Height; } }
 		public nfloat Left => X;

@@ -8,12 +8,12 @@ using Foundation;
 
 namespace AppKit
 {
-	public enum NSUnderlineStyle : long { None = 0, Single = 1, Thick = 2, Double = 9, ByWord = 0x8000 }
-	public enum NSUnderlinePattern : long { Solid = 0, Dot = 0x100, Dash = 0x200 }
-	public enum NSTextLayoutOrientation : long { Horizontal = 0, Vertical = 1 }
-	public enum NSImageResizingMode : long { Tile = 0, Stretch = 1 }
+	public enum NSUnderlineStyle : long { None = 0, Single = 1, Thick = 2, ByWord = 0x8000 }
+	public enum NSUnderlinePattern : long { Solid = 0 }
+	public enum NSTextLayoutOrientation : long { Vertical = 1 }
+	public enum NSImageResizingMode : long { Tile = 0 }
 	[Flags]
-	public enum NSFontTraitMask : ulong { Italic = 1, Bold = 2, Unbold = 4, NonStandardCharacterSet = 8, Narrow = 0x10, Expanded = 0x20, Condensed = 0x40, SmallCaps = 0x80, Poster = 0x100, Compressed = 0x200, FixedPitch = 0x400, Unitalic = 0x1000000 }
+	public enum NSFontTraitMask : ulong { Unbold = 4 }
 
 	public class NSColor : NSObject
 	{
@@ -40,7 +40,6 @@ namespace AppKit
 		public static NSColor Red { get; } = FromRgb(255, 0, 0);
 		public static NSColor White { get; } = FromRgb(255, 255, 255);
 		public static NSColor Yellow { get; } = FromRgb(255, 255, 0);
-		public void Set() { }
 		public void SetFill() { }
 		public void SetStroke() { }
 		public void DrawSwatchInRect(CGRect rect) { }
@@ -53,16 +52,12 @@ namespace AppKit
 	{
 		NSFont(string name, nfloat size) { FontName = name; PointSize = size; }
 		public string FontName { get; }
-		public string FamilyName => FontName.Split('-')[0];
-		public string DisplayName => FontName.Replace('-', ' ');
 		public nfloat PointSize { get; }
 		public nfloat CapHeight => PointSize * 0.7f;
 		public nfloat XHeight => PointSize * 0.5f;
 		public static NSFont FromFontName(string fontName, nfloat fontSize) => new NSFont(string.IsNullOrEmpty(fontName) ? "Helvetica" : fontName, fontSize > 0 ? fontSize : 12);
 		public static NSFont SystemFontOfSize(nfloat fontSize) => FromFontName(".AppleSystemUIFont", fontSize);
 		public static NSFont BoldSystemFontOfSize(nfloat fontSize) => FromFontName(".AppleSystemUIFontBold", fontSize);
-		public static NSFont UserFontOfSize(nfloat fontSize) => FromFontName("Helvetica", fontSize);
-		public static NSFont LabelFontOfSize(nfloat fontSize) => SystemFontOfSize(fontSize);
 		public override string ToString() => FontName + " " + PointSize + "pt";
 	}
 
@@ -72,11 +67,9 @@ namespace AppKit
 		static NSFont selected;
 		public static NSFontManager SharedFontManager { get; } = new NSFontManager();
 		public string[] AvailableFonts => new[] { "Arial", "Courier", "Geneva", "Helvetica", "Helvetica-Bold", "Lucida Grande", "Times New Roman", "Verdana" };
-		public string[] AvailableFontFamilies => AvailableFonts;
 		public NSFontPanel FontPanel(bool create) => panel ??= create ? new NSFontPanel() : null;
 		public NSFont SelectedFont => selected;
 		public void SetSelectedFont(NSFont fontObj, bool isMultiple) => selected = fontObj;
-		public NSFont ConvertFont(NSFont fontObj) => fontObj;
 	}
 
 	public class NSFontPanel : NSPanel
@@ -88,24 +81,16 @@ namespace AppKit
 	{
 		readonly List<CGPoint> points = new List<CGPoint>();
 		public nfloat LineWidth { get; set; } = 1;
-		public static nfloat DefaultLineWidth { get; set; } = 1;
-		public static NSBezierPath FromRect(CGRect rect) { var p = new NSBezierPath(); p.AppendPathWithRect(rect); return p; }
-		public static NSBezierPath FromOvalInRect(CGRect rect) => FromRect(rect);
-		public static NSBezierPath FromRoundedRect(CGRect rect, nfloat xRadius, nfloat yRadius) => FromRect(rect);
 		public static void FillRect(CGRect rect) { }
 		public static void StrokeRect(CGRect rect) { }
 		public static void StrokeLine(CGPoint point1, CGPoint point2) { }
 		public void MoveTo(CGPoint point) => points.Add(point);
 		public void LineTo(CGPoint point) => points.Add(point);
-		public void CurveTo(CGPoint endPoint, CGPoint controlPoint1, CGPoint controlPoint2) => points.Add(endPoint);
-		public void ClosePath() { }
 		public void Append(CGPoint[] points) => this.points.AddRange(points);
-		public void AppendPath(NSBezierPath path) => points.AddRange(path.points);
 		public void AppendPathWithRect(CGRect rect) => points.AddRange(new[] { rect.Location, new CGPoint(rect.Right, rect.Bottom) });
 		public void AppendPathWithOvalInRect(CGRect rect) => AppendPathWithRect(rect);
 		public void AppendPathWithRoundedRect(CGRect rect, nfloat xRadius, nfloat yRadius) => AppendPathWithRect(rect);
 		public void RemoveAllPoints() => points.Clear();
-		public bool IsEmpty => points.Count == 0;
 		public CGRect Bounds
 		{
 			get
@@ -116,16 +101,13 @@ namespace AppKit
 				return new CGRect(x, y, points.Max(p => (double)p.X) - x, points.Max(p => (double)p.Y) - y);
 			}
 		}
-		public bool ContainsPoint(CGPoint point) => Bounds.Contains(point);
 		public void Fill() { }
 		public void Stroke() { }
 	}
 
 	public class NSGradient : NSObject
 	{
-		public NSGradient(NSColor startingColor, NSColor endingColor) { StartingColor = startingColor; EndingColor = endingColor; }
-		public NSColor StartingColor { get; }
-		public NSColor EndingColor { get; }
+		public NSGradient(NSColor startingColor, NSColor endingColor) { }
 		public void DrawInRect(CGRect rect, nfloat angle) { }
 	}
 
@@ -134,9 +116,6 @@ namespace AppKit
 	public class NSParagraphStyle : NSObject
 	{
 		public NSTextAlignment Alignment { get; set; }
-		public NSLineBreakMode LineBreakMode { get; set; }
-		public nfloat LineSpacing { get; set; }
-		public nfloat HeadIndent { get; set; }
 	}
 	public class NSMutableParagraphStyle : NSParagraphStyle {}
 
@@ -144,41 +123,33 @@ namespace AppKit
 	{
 		public NSFont Font { get; set; }
 		public NSColor ForegroundColor { get; set; }
-		public NSColor BackgroundColor { get; set; }
 		public NSColor StrokeColor { get; set; }
 		public float? StrokeWidth { get; set; }
 		public float? Obliqueness { get; set; }
 		public NSColor UnderlineColor { get; set; }
-		public NSUnderlineStyle UnderlineStyle { get; set; }
 		public NSParagraphStyle ParagraphStyle { get; set; }
 		public NSTextLayoutOrientation VerticalGlyphForm { get; set; }
-		public void SetUnderlineStyle(NSUnderlineStyle style, NSUnderlinePattern pattern, bool byWord) => UnderlineStyle = style | (NSUnderlineStyle)pattern | (byWord ? NSUnderlineStyle.ByWord : 0);
+		public void SetUnderlineStyle(NSUnderlineStyle style, NSUnderlinePattern pattern, bool byWord) { }
 	}
 
 	public static class NSStringAttributeKey
 	{
 		public static NSString Font { get; } = new NSString("NSFont");
 		public static NSString ForegroundColor { get; } = new NSString("NSColor");
-		public static NSString BackgroundColor { get; } = new NSString("NSBackgroundColor");
-		public static NSString ParagraphStyle { get; } = new NSString("NSParagraphStyle");
-		public static NSString UnderlineStyle { get; } = new NSString("NSUnderline");
 	}
 
 	public static class NSStringDrawing
 	{
 		public static CGSize StringSize(this string str, NSStringAttributes attributes) => new NSString(str).StringSize(attributes);
-		public static void DrawAtPoint(this string str, CGPoint point, NSStringAttributes attributes) { }
 		public static void DrawInRect(this string str, CGRect rect, NSStringAttributes attributes) { }
 	}
 
 	public static class NSStringDrawing_NSString
 	{
 		public static CGSize StringSize(this NSString str, NSStringAttributes attributes) => str.StringSize(attributes);
-		public static CGSize StringSize(this NSString str, NSDictionary attributes) => str.StringSize(attributes);
 		public static void DrawAtPoint(this NSString str, CGPoint point, NSStringAttributes attributes) { }
 		public static void DrawAtPoint(this NSString str, CGPoint point, NSDictionary attributes) { }
 		public static void DrawInRect(this NSString str, CGRect rect, NSStringAttributes attributes) { }
-		public static void DrawInRect(this NSString str, CGRect rect, NSDictionary attributes) { }
 	}
 
 	public class NSImage : NSObject
@@ -193,9 +164,7 @@ namespace AppKit
 				using (FileStream s = File.OpenRead(fileName))
 					Size = SizeOf(s);
 		}
-		public NSImage(NSData data) { using (var s = new MemoryStream(data.ToArray())) Size = SizeOf(s); }
 		public static NSImage FromStream(Stream stream) => new NSImage { Size = SizeOf(stream) };
-		public static NSImage ImageNamed(string name) => new NSImage { Name = name };
 		static CGSize SizeOf(Stream s)
 		{
 			var b = new byte[24];
@@ -206,11 +175,7 @@ namespace AppKit
 		public string Name { get; set; }
 		public CGSize Size { get; set; }
 		public NSImageResizingMode ResizingMode { get; set; }
-		public bool Template { get; set; }
-		public void LockFocus() { }
-		public void UnlockFocus() { }
 		public void Draw(CGRect rect) { }
-		public void DrawInRect(CGRect rect) { }
 		public NSData AsTiff() => NSData.FromArray(new byte[0]);
 		public NSImage Copy() => new NSImage { Name = Name, Size = Size, ResizingMode = ResizingMode };
 	}

@@ -8,22 +8,17 @@ namespace AppKit
 	[Flags]
 	public enum NSEventModifierMask : ulong
 	{
-		AlphaShiftKeyMask = 1 << 16, ShiftKeyMask = 1 << 17, ControlKeyMask = 1 << 18, AlternateKeyMask = 1 << 19,
-		CommandKeyMask = 1 << 20, NumericPadKeyMask = 1 << 21, HelpKeyMask = 1 << 22, FunctionKeyMask = 1 << 23,
+		ShiftKeyMask = 1 << 17, ControlKeyMask = 1 << 18, AlternateKeyMask = 1 << 19, CommandKeyMask = 1 << 20, FunctionKeyMask = 1 << 23,
 	}
 
 	public enum NSEventType : ulong
 	{
-		LeftMouseDown = 1, LeftMouseUp = 2, RightMouseDown = 3, RightMouseUp = 4, MouseMoved = 5, LeftMouseDragged = 6,
-		KeyDown = 10, KeyUp = 11, ScrollWheel = 22,
+		LeftMouseDown = 1, LeftMouseUp = 2, KeyDown = 10, KeyUp = 11,
 	}
 
 	public enum NSKey : ulong
 	{
-		A = 0x00, S = 0x01, D = 0x02, F = 0x03, H = 0x04, G = 0x05, Z = 0x06, X = 0x07, C = 0x08, V = 0x09, B = 0x0B,
-		Q = 0x0C, W = 0x0D, E = 0x0E, R = 0x0F, Y = 0x10, T = 0x11, O = 0x1F, U = 0x20, I = 0x22, P = 0x23, L = 0x25,
-		J = 0x26, K = 0x28, N = 0x2D, M = 0x2E, Return = 0x24, Tab = 0x30, Space = 0x31, Delete = 0x33, Escape = 0x35,
-		Enter = 0x4C, Home = 0x73, PageUp = 0x74, ForwardDelete = 0x75, End = 0x77, PageDown = 0x79,
+		S = 0x01, W = 0x0D, Return = 0x24, Escape = 0x35, Enter = 0x4C, Home = 0x73, PageUp = 0x74, End = 0x77, PageDown = 0x79,
 		LeftArrow = 0x7B, RightArrow = 0x7C, DownArrow = 0x7D, UpArrow = 0x7E,
 		Left = LeftArrow, Right = RightArrow, Down = DownArrow, Up = UpArrow,
 	}

@@ -13,21 +13,16 @@ namespace Foundation
 {
 	public class NSObject : IDisposable
 	{
-		static long lastHandle;
-		public IntPtr Handle { get; } = (IntPtr)System.Threading.Interlocked.Increment(ref lastHandle);
 		public NSObject() { }
 		public NSObject(IntPtr handle) { }
 		public NSObject(NSCoder coder) { }
-		public void Dispose() { Dispose(true); GC.SuppressFinalize(this); }
-		protected virtual void Dispose(bool disposing) { }
+		public void Dispose() => GC.SuppressFinalize(this);
 		public virtual void AwakeFromNib() { }
-		public virtual void WillChangeValue(string forKey) { }
 		public virtual void DidChangeValue(string forKey) { }
 		public virtual void DidChange(NSString forKey, NSKeyValueSetMutationKind mutationKind, NSSet objects) { }
 		public virtual void PerformSelector(Selector selector, NSThread onThread, NSObject withObject, bool waitUntilDone) { }
 		public static NSObject FromObject(object obj) => obj as NSObject ?? (obj == null ? null : new NSString(obj.ToString()));
 		public void BeginInvokeOnMainThread(Action action) => RunLoop.Post(action);
-		public void InvokeOnMainThread(Action action) => action();
 	}
 
 	public class NSCoder : NSObject { }
@@ -54,18 +49,15 @@ namespace Foundation
 			_ => Encoding.UTF8,
 		};
 		public CGSize StringSize(NSStringAttributes attributes) => TextMetric.Size(value, TextMetric.FontSize(attributes));
-		public CGSize StringSize(NSDictionary attributes) => TextMetric.Size(value, TextMetric.FontSize(attributes));
 		public void DrawAtPoint(CGPoint point, NSStringAttributes attributes) { }
 		public void DrawAtPoint(CGPoint point, NSDictionary attributes) { }
 		public void DrawInRect(CGRect rect, NSStringAttributes attributes) { }
-		public void DrawInRect(CGRect rect, NSDictionary attributes) { }
 		public void DrawString(CGPoint point, NSDictionary attributes) { }
 	}
 
 	static class TextMetric
 	{
 		public static nfloat FontSize(NSStringAttributes a) => a?.Font != null ? a.Font.PointSize : 12;
-		public static nfloat FontSize(NSDictionary d) => d?[NSStringAttributeKey.Font] is NSFont f ? f.PointSize : 12;
 		public static CGSize Size(string s, nfloat fontSize)
 		{
 			string[] lines = (s ?? "").Replace("\r\n", "\n").Split('\n', '\r');
@@ -85,7 +77,7 @@ namespace Foundation
 		}
 	}
 
-	public enum NSStringDrawingOptions : ulong { UsesLineFragmentOrigin = 1, UsesFontLeading = 2, TruncatesLastVisibleLine = 32 }
+	public enum NSStringDrawingOptions : ulong { UsesLineFragmentOrigin = 1 }
 
 	public class NSAttributedString : NSObject
 	{
@@ -95,10 +87,7 @@ namespace Foundation
 		public NSAttributedString(string str, NSStringAttributes attributes) : this(str) { this.attributes = attributes; }
 		public string Value => text;
 		public nint Length => text.Length;
-		public CGSize Size => TextMetric.Size(text, TextMetric.FontSize(attributes));
 		public CGRect BoundingRectWithSize(CGSize size, NSStringDrawingOptions options) => TextMetric.Bounds(text, TextMetric.FontSize(attributes), size.Width);
-		public void DrawString(CGPoint point) { }
-		public void DrawString(CGRect rect) { }
 		public override string ToString() => text;
 	}
 
@@ -147,9 +136,8 @@ namespace Foundation
 
 	public class NSNotification : NSObject
 	{
-		public string Name { get; private set; }
 		public NSObject Object { get; private set; }
-		public static NSNotification FromName(string name, NSObject obj) => new NSNotification { Name = name, Object = obj };
+		public static NSNotification FromName(string name, NSObject obj) => new NSNotification { Object = obj };
 	}
 
 	public class NSDictionary : NSObject
@@ -163,7 +151,6 @@ namespace Foundation
 			return d;
 		}
 		public NSObject this[NSObject key] => key != null && items.TryGetValue(key, out NSObject v) ? v : null;
-		public NSObject this[NSString key] => this[(NSObject)key];
 		public NSObject this[string key] => this[(NSObject)new NSString(key)];
 	}
 
@@ -273,8 +260,6 @@ namespace Foundation
 		}
 	}
 
-	public class NSArray : NSObject { }
-	public class NSNumber : NSObject { }
 	public class NSIndexSet : NSObject
 	{
 		nuint[] items;
@@ -282,8 +267,7 @@ namespace Foundation
 		public nuint Count => (nuint)items.Length;
 		public nuint[] ToArray() => (nuint[])items.Clone();
 	}
-	public class NSError : NSObject { }
-	public enum NSKeyValueSetMutationKind { UnionSet, MinusSet, IntersectSet, SetSet }
+	public enum NSKeyValueSetMutationKind { }
 	public enum NSStringEncoding : ulong { ASCIIStringEncoding = 1, UTF8 = 4, Unicode = 10, UTF16LittleEndian = 2483028224 }
 	public enum NSSearchPathDirectory : ulong { LibraryDirectory = 5, DocumentDirectory = 9, ApplicationSupportDirectory = 14 }
 	public enum NSSearchPathDomain : ulong { User = 1 }
@@ -292,16 +276,12 @@ namespace Foundation
 	public class RegisterAttribute : Attribute
 	{
 		public string Name { get; }
-		public bool IsWrapper { get; }
-		public RegisterAttribute() { }
 		public RegisterAttribute(string name) { Name = name; }
-		public RegisterAttribute(string name, bool isWrapper) { Name = name; IsWrapper = isWrapper; }
 	}
 
 	public class ExportAttribute : Attribute
 	{
 		public string Selector { get; }
-		public ExportAttribute() { }
 		public ExportAttribute(string selector) { Selector = selector; }
 	}
 
@@ -310,14 +290,11 @@ namespace Foundation
 	{
 		public string Name { get; }
 		public OutletAttribute() { }
-		public OutletAttribute(string name) { Name = name; }
 	}
 
 	[AttributeUsage(AttributeTargets.Method)]
 	public class ActionAttribute : Attribute
 	{
-		public string Selector { get; }
-		public ActionAttribute() { }
-		public ActionAttribute(string selector) { Selector = selector; }
+		public ActionAttribute(string selector) { }
 	}
 }

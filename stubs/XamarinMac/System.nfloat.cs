@@ -9,44 +9,19 @@ namespace System
 		public nfloat(double value) { v = value; }
 		public nfloat(float value) { v = value; }
 		public static readonly nfloat MaxValue = new nfloat(double.MaxValue);
-		public static readonly nfloat MinValue = new nfloat(double.MinValue);
-		public static implicit operator nfloat(sbyte x) => new nfloat(x);
-		public static implicit operator nfloat(byte x) => new nfloat(x);
-		public static implicit operator nfloat(short x) => new nfloat(x);
-		public static implicit operator nfloat(ushort x) => new nfloat(x);
-		public static implicit operator nfloat(char x) => new nfloat(x);
 		public static implicit operator nfloat(int x) => new nfloat(x);
-		public static implicit operator nfloat(uint x) => new nfloat(x);
-		public static implicit operator nfloat(long x) => new nfloat(x);
-		public static implicit operator nfloat(ulong x) => new nfloat(x);
 		public static implicit operator nfloat(nint x) => new nfloat((double)x);
-		public static implicit operator nfloat(nuint x) => new nfloat((double)x);
 		public static implicit operator nfloat(float x) => new nfloat(x);
 		public static explicit operator nfloat(double x) => new nfloat(x);
-		public static explicit operator nfloat(decimal x) => new nfloat((double)x);
 		public static implicit operator double(nfloat x) => x.v;
 		public static explicit operator float(nfloat x) => (float)x.v;
-		public static explicit operator decimal(nfloat x) => (decimal)x.v;
-		public static explicit operator sbyte(nfloat x) => (sbyte)x.v;
-		public static explicit operator byte(nfloat x) => (byte)x.v;
-		public static explicit operator short(nfloat x) => (short)x.v;
-		public static explicit operator ushort(nfloat x) => (ushort)x.v;
-		public static explicit operator char(nfloat x) => (char)x.v;
 		public static explicit operator int(nfloat x) => (int)x.v;
-		public static explicit operator uint(nfloat x) => (uint)x.v;
-		public static explicit operator long(nfloat x) => (long)x.v;
-		public static explicit operator ulong(nfloat x) => (ulong)x.v;
 		public static explicit operator nint(nfloat x) => (nint)x.v;
-		public static explicit operator nuint(nfloat x) => (nuint)x.v;
-		public static nfloat operator +(nfloat a) => a;
 		public static nfloat operator -(nfloat a) => new nfloat(-a.v);
-		public static nfloat operator ++(nfloat a) => new nfloat(a.v + 1);
-		public static nfloat operator --(nfloat a) => new nfloat(a.v - 1);
 		public static nfloat operator +(nfloat a, nfloat b) => new nfloat(a.v + b.v);
 		public static nfloat operator -(nfloat a, nfloat b) => new nfloat(a.v - b.v);
 		public static nfloat operator *(nfloat a, nfloat b) => new nfloat(a.v * b.v);
 		public static nfloat operator /(nfloat a, nfloat b) => new nfloat(a.v / b.v);
-		public static nfloat operator %(nfloat a, nfloat b) => new nfloat(a.v % b.v);
 		public static bool operator ==(nfloat a, nfloat b) => a.v == b.v;
 		public static bool operator !=(nfloat a, nfloat b) => a.v != b.v;
 		public static bool operator <(nfloat a, nfloat b) => a.v < b.v;
@@ -60,8 +35,6 @@ namespace System
 		public override bool Equals(object o) => o is nfloat f && v.Equals(f.v);
 		public override int GetHashCode() => v.GetHashCode();
 		public override string ToString() => v.ToString();
-		public string ToString(string format) => v.ToString(format);
-		public string ToString(IFormatProvider p) => v.ToString(p);
 		public string ToString(string format, IFormatProvider p) => v.ToString(format, p);
 	}
 }

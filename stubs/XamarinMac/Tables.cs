@@ -9,7 +9,7 @@ using Foundation;
 namespace AppKit
 {
 	public enum NSTableViewSelectionHighlightStyle : long { None = -1, Regular = 0, SourceList = 1 }
-	public enum NSTableViewColumnAutoresizingStyle : ulong { None, Uniform, Sequential, ReverseSequential, LastColumnOnly, FirstColumnOnly }
+	public enum NSTableViewColumnAutoresizingStyle : ulong { Uniform = 1, FirstColumnOnly = 5 }
 
 	public interface INSTableViewDataSource { }
 	public interface INSOutlineViewDataSource { }
@@ -23,8 +23,6 @@ namespace AppKit
 
 		public NSTableView() { }
 		public NSTableView(CGRect frameRect) : base(frameRect) { }
-		public NSTableView(IntPtr handle) : base(handle) { }
-		public NSTableView(NSCoder coder) : base(coder) { }
 
 		public INSTableViewDataSource DataSource { get => dataSource as INSTableViewDataSource; set { dataSource = value; ReloadData(); } }
 		public NSTableViewDelegate Delegate { get => tableDelegate as NSTableViewDelegate; set => tableDelegate = value; }
@@ -137,8 +135,6 @@ namespace AppKit
 		List<NSObject> rows;
 
 		public NSOutlineView() { }
-		public NSOutlineView(IntPtr handle) : base(handle) { }
-		public NSOutlineView(NSCoder coder) : base(coder) { }
 
 		public new INSOutlineViewDataSource DataSource { get => dataSource as INSOutlineViewDataSource; set { dataSource = value; ReloadData(); } }
 		public new NSOutlineViewDelegate Delegate { get => tableDelegate as NSOutlineViewDelegate; set => tableDelegate = value; }
@@ -224,10 +220,8 @@ namespace AppKit
 
 	public class NSTableColumn : NSObject
 	{
-		public NSTableColumn() { }
-		public NSTableColumn(string identifier) { Identifier = identifier; }
+		public NSTableColumn(string identifier) { }
 
-		public string Identifier { get; set; }
 		public string Title { get => HeaderCell.Title; set => HeaderCell.Title = value ?? ""; }
 		public NSTableHeaderCell HeaderCell { get; } = new NSTableHeaderCell();
 		public NSCell DataCell { get; set; } = new NSTextFieldCell();
@@ -276,7 +270,7 @@ namespace AppKit
 	}
 
 	[Flags]
-	public enum NSDragOperation : ulong { None = 0, Copy = 1, Link = 2, Generic = 4, Private = 8, Move = 16, Delete = 32 }
+	public enum NSDragOperation : ulong { None = 0, Copy = 1 }
 
 	public interface INSDraggingSource { }
 

@@ -11,10 +11,9 @@ namespace AppKit
 	{
 		public NSTextStorage() { }
 		public NSTextStorage(string str) : base(str) { }
-		internal NSLayoutManager LayoutManager { get; private set; }
 		internal void SetText(string s) => text = s ?? "";
 		internal nfloat FontSize => TextMetric.FontSize(attributes);
-		public void AddLayoutManager(NSLayoutManager obj) { LayoutManager = obj; obj.TextStorage = this; }
+		public void AddLayoutManager(NSLayoutManager obj) => obj.TextStorage = this;
 		public void AddAttribute(NSString attributeName, NSObject value, NSRange range)
 		{
 			if (value is NSFont f && attributeName.Equals(NSStringAttributeKey.Font))
@@ -24,7 +23,6 @@ namespace AppKit
 
 	public class NSTextContainer : NSObject
 	{
-		public NSTextContainer() { }
 		public NSTextContainer(CGSize size) { Size = size; }
 		public CGSize Size { get; set; }
 		public nfloat LineFragmentPadding { get; set; } = 5;
@@ -33,8 +31,7 @@ namespace AppKit
 	public class NSLayoutManager : NSObject
 	{
 		public NSTextStorage TextStorage { get; internal set; }
-		public NSTextContainer TextContainer { get; private set; }
-		public void AddTextContainer(NSTextContainer container) => TextContainer = container;
+		public void AddTextContainer(NSTextContainer container) { }
 		public CGRect GetUsedRectForTextContainer(NSTextContainer container)
 		{
 			nfloat w = container.Size.Width - 2 * container.LineFragmentPadding;
@@ -47,15 +44,12 @@ namespace AppKit
 	public class NSTextViewDelegate : NSObject
 	{
 		public virtual void TextDidBeginEditing(NSNotification notification) { }
-		public virtual void TextDidChange(NSNotification notification) { }
-		public virtual void TextDidEndEditing(NSNotification notification) { }
 	}
 
 	public class NSText : NSView
 	{
 		public NSText() { }
 		public NSText(CGRect frameRect) : base(frameRect) { }
-		public NSText(IntPtr handle) : base(handle) { }
 		public virtual NSRange SelectedRange { get; set; }
 	}
 
@@ -63,18 +57,11 @@ namespace AppKit
 	{
 		public NSTextView() { }
 		public NSTextView(CGRect frameRect) : base(frameRect) { }
-		public NSTextView(IntPtr handle) : base(handle) { }
 		public NSTextStorage TextStorage { get; } = new NSTextStorage();
 		public string Value { get => TextStorage.Value; set => TextStorage.SetText(value); }
-		public NSTextViewDelegate Delegate { get; set; }
 		public bool Editable { get; set; } = true;
-		public bool Selectable { get; set; } = true;
 		public bool RichText { get; set; } = true;
-		public bool DrawsBackground { get; set; } = true;
-		public NSFont Font { get; set; } = NSFont.UserFontOfSize(12);
-		public NSColor TextColor { get; set; } = NSColor.Black;
 		public NSColor BackgroundColor { get; set; } = NSColor.White;
-		public NSTextAlignment Alignment { get; set; }
 		public void InsertText(NSObject insertString, NSRange replacementRange)
 		{
 			string s = Value, add = insertString is NSAttributedString a ? a.Value : insertString?.ToString() ?? "";
@@ -84,7 +71,6 @@ namespace AppKit
 			SelectedRange = new NSRange(at + add.Length, 0);
 		}
 		public void SetNeedsDisplay(CGRect rect, bool avoidAdditionalLayout) => NeedsDisplay = true;
-		public void ScrollRangeToVisible(NSRange range) { }
 		public bool FromRtfdFile(string path)
 		{
 			if (Directory.Exists(path))

@@ -19,19 +19,17 @@ namespace AppKit
 		public virtual bool ResignFirstResponder() => true;
 		public virtual void KeyDown(NSEvent theEvent) => NextResponder?.KeyDown(theEvent);
 		public virtual void KeyUp(NSEvent theEvent) => NextResponder?.KeyUp(theEvent);
-		public virtual void FlagsChanged(NSEvent theEvent) => NextResponder?.FlagsChanged(theEvent);
 		public virtual void MouseDown(NSEvent theEvent) => NextResponder?.MouseDown(theEvent);
 		public virtual void MouseUp(NSEvent theEvent) => NextResponder?.MouseUp(theEvent);
 		public virtual void MouseDragged(NSEvent theEvent) => NextResponder?.MouseDragged(theEvent);
 		public virtual void MouseMoved(NSEvent theEvent) => NextResponder?.MouseMoved(theEvent);
 		public virtual void MouseEntered(NSEvent theEvent) => NextResponder?.MouseEntered(theEvent);
 		public virtual void MouseExited(NSEvent theEvent) => NextResponder?.MouseExited(theEvent);
-		public virtual void RightMouseDown(NSEvent theEvent) => NextResponder?.RightMouseDown(theEvent);
 		public virtual void ScrollWheel(NSEvent theEvent) => NextResponder?.ScrollWheel(theEvent);
 	}
 
 	[Flags]
-	public enum NSViewResizingMask : ulong { NotSizable = 0, MinXMargin = 1, WidthSizable = 2, MaxXMargin = 4, MinYMargin = 8, HeightSizable = 16, MaxYMargin = 32 }
+	public enum NSViewResizingMask : ulong { NotSizable = 0, MinXMargin = 1, WidthSizable = 2, MinYMargin = 8, HeightSizable = 16, MaxYMargin = 32 }
 
 	public class NSView : NSResponder
 	{
@@ -71,7 +69,6 @@ namespace AppKit
 		public virtual NSViewResizingMask AutoresizingMask { get; set; }
 		public virtual bool AutoresizesSubviews { get; set; } = true;
 		public virtual bool WantsLayer { get; set; }
-		public virtual NSAppearance Appearance { get; set; }
 		public virtual bool IsFlipped => false;
 		public virtual bool InLiveResize => false;
 		public virtual void ViewDidEndLiveResize() { }
@@ -85,7 +82,6 @@ namespace AppKit
 		public nfloat FrameRotation { get; set; }
 		public void RemoveAllToolTips() => ToolTip = null;
 		public void LockFocus() { }
-		public void UnlockFocus() { }
 		public virtual void DrawRect(CGRect dirtyRect) { }
 		public virtual void Display()
 		{
@@ -94,15 +90,6 @@ namespace AppKit
 			foreach (NSView v in subviews.ToArray())
 				if (!v.Hidden)
 					v.Display();
-		}
-		public void DisplayIfNeeded()
-		{
-			if (NeedsDisplay)
-				Display();
-			else
-				foreach (NSView v in subviews.ToArray())
-					if (!v.Hidden)
-						v.DisplayIfNeeded();
 		}
 		CGPoint ToSuperview(CGPoint p)
 		{
@@ -132,8 +119,7 @@ namespace AppKit
 		public CGPoint ConvertPointFromView(CGPoint aPoint, NSView aView) => FromWindow(aView == null ? aPoint : aView.ConvertPointToView(aPoint, null));
 		public void AddCursorRect(CGRect aRect, NSCursor cursor) { }
 		public void DiscardCursorRects() { }
-		public virtual void RegisterForDraggedTypes(string[] newTypes) => RegisteredDraggedTypes = newTypes;
-		public string[] RegisteredDraggedTypes { get; private set; } = new string[0];
+		public virtual void RegisterForDraggedTypes(string[] newTypes) { }
 		public virtual NSDragOperation DraggingEntered(NSDraggingInfo sender) => NSDragOperation.None;
 		public virtual NSDragOperation DraggingUpdated(NSDraggingInfo sender) => NSDragOperation.None;
 		public virtual void DraggingExited(NSDraggingInfo sender) { }
@@ -147,28 +133,22 @@ namespace AppKit
 
 	public class NSClipView : NSView
 	{
-		public NSClipView() { }
 		public NSClipView(CGRect frameRect) : base(frameRect) { }
 		public NSView DocumentView { get => Subviews.FirstOrDefault(); set { foreach (NSView v in Subviews) v.RemoveFromSuperview(); if (value != null) AddSubview(value); } }
-		public CGRect DocumentVisibleRect => Bounds;
-		public virtual void ScrollToPoint(CGPoint newOrigin) => Bounds = new CGRect(newOrigin, Bounds.Size);
 	}
 
-	public enum NSScrollerStyle : long { Legacy = 0, Overlay = 1 }
-	public enum NSBorderType : ulong { NoBorder = 0, LineBorder = 1, BezelBorder = 2, GrooveBorder = 3 }
+	public enum NSScrollerStyle : long { Legacy = 0 }
+	public enum NSBorderType : ulong { BezelBorder = 2 }
 
 	public class NSScroller : NSControl
 	{
 		public NSScroller() { }
-		public NSScroller(CGRect frameRect) : base(frameRect) { }
 	}
 
 	public class NSScrollView : NSView
 	{
 		NSClipView contentView;
-		public NSScrollView() : this(new CGRect()) { }
 		public NSScrollView(CGRect frameRect) : base(frameRect) { ContentView = new NSClipView(new CGRect(0, 0, frameRect.Width, frameRect.Height)); }
-		public NSScrollView(IntPtr handle) : base(handle) { ContentView = new NSClipView(); }
 		public override CGRect Frame { get => base.Frame; set { base.Frame = value; contentView?.SetFrameSize(value.Size); } }
 		public NSClipView ContentView
 		{
@@ -176,8 +156,6 @@ namespace AppKit
 			set { NSView doc = contentView?.DocumentView; contentView?.RemoveFromSuperview(); contentView = value; AddSubview(value); if (doc != null && value.DocumentView == null) value.DocumentView = doc; }
 		}
 		public NSView DocumentView { get => contentView.DocumentView; set => contentView.DocumentView = value; }
-		public CGRect DocumentVisibleRect => contentView.DocumentVisibleRect;
-		public CGSize ContentSize => contentView.Frame.Size;
 		public bool HasVerticalScroller { get; set; }
 		public bool HasHorizontalScroller { get; set; }
 		public bool HasVerticalRuler { get; set; }
@@ -186,33 +164,21 @@ namespace AppKit
 		public NSBorderType BorderType { get; set; }
 		public NSScrollerStyle ScrollerStyle { get; set; }
 		public NSColor BackgroundColor { get; set; }
-		public bool DrawsBackground { get; set; } = true;
 		public NSScroller VerticalScroller { get; set; } = new NSScroller();
-		public NSScroller HorizontalScroller { get; set; } = new NSScroller();
-		public void ReflectScrolledClipView(NSClipView cView) { }
 	}
-
-	public enum NSTitlePosition : ulong { NoTitle = 0, AboveTop = 1, AtTop = 2 }
 
 	public class NSBox : NSView
 	{
 		public NSBox() { }
 		public NSBox(CGRect frameRect) : base(frameRect) { }
-		public NSBox(IntPtr handle) : base(handle) { }
 		public string Title { get; set; } = "Title";
-		public NSTitlePosition TitlePosition { get; set; } = NSTitlePosition.AtTop;
 	}
-
-	public enum NSTabViewType : ulong { TopTabsBezelBorder = 0, NoTabsBezelBorder = 4, NoTabsNoBorder = 6 }
 
 	public class NSTabViewItem : NSObject
 	{
 		NSView view;
 		public NSTabViewItem() { }
-		public NSTabViewItem(NSObject identifier) { Identifier = identifier; }
 		public string Label { get; set; } = "";
-		public string ToolTip { get; set; }
-		public NSObject Identifier { get; set; }
 		public NSColor Color { get; set; }
 		public NSTabView TabView { get; internal set; }
 		public NSView View
@@ -225,7 +191,6 @@ namespace AppKit
 	public class NSTabViewDelegate : NSObject
 	{
 		public virtual bool ShouldSelectTabViewItem(NSTabView tabView, NSTabViewItem item) => true;
-		public virtual void WillSelect(NSTabView tabView, NSTabViewItem item) { }
 		public virtual void DidSelect(NSTabView tabView, NSTabViewItem item) { }
 	}
 
@@ -234,11 +199,8 @@ namespace AppKit
 		readonly List<NSTabViewItem> items = new List<NSTabViewItem>();
 		public NSTabView() { }
 		public NSTabView(CGRect frameRect) : base(frameRect) { }
-		public NSTabView(IntPtr handle) : base(handle) { }
 		public NSTabViewDelegate Delegate { get; set; }
-		public NSTabViewType TabViewType { get; set; }
 		public NSTabViewItem[] Items => items.ToArray();
-		public nint Count => items.Count;
 		public NSTabViewItem Selected { get; private set; }
 		public nint IndexOf(NSTabViewItem tabViewItem) => items.IndexOf(tabViewItem);
 		public NSTabViewItem Item(nint index) => items[(int)index];
@@ -250,23 +212,10 @@ namespace AppKit
 			if (Selected == null)
 				Select(tabViewItem);
 		}
-		public void Remove(NSTabViewItem tabViewItem)
-		{
-			items.Remove(tabViewItem);
-			tabViewItem.View?.RemoveFromSuperview();
-			tabViewItem.TabView = null;
-			if (Selected == tabViewItem)
-			{
-				Selected = null;
-				if (items.Count > 0)
-					Select(items[0]);
-			}
-		}
 		public void Select(NSTabViewItem tabViewItem)
 		{
 			if (tabViewItem == Selected || !items.Contains(tabViewItem) || !(Delegate?.ShouldSelectTabViewItem(this, tabViewItem) ?? true))
 				return;
-			Delegate?.WillSelect(this, tabViewItem);
 			Selected?.View?.RemoveFromSuperview();
 			Selected = tabViewItem;
 			if (tabViewItem.View != null)
@@ -278,18 +227,11 @@ namespace AppKit
 		public void SelectLast(NSObject sender) { if (items.Count > 0) Select(items[items.Count - 1]); }
 	}
 
-	public enum NSUserInterfaceLayoutOrientation : long { Horizontal = 0, Vertical = 1 }
-	public enum NSStackViewGravity : long { Top = 1, Leading = 1, Center = 2, Bottom = 3, Trailing = 3 }
+	public enum NSStackViewGravity : long { Leading = 1 }
 
 	public class NSStackView : NSView
 	{
 		public NSStackView() { }
-		public NSStackView(CGRect frameRect) : base(frameRect) { }
-		public NSStackView(IntPtr handle) : base(handle) { }
-		public NSUserInterfaceLayoutOrientation Orientation { get; set; }
-		public nfloat Spacing { get; set; } = 8;
-		public NSView[] Views => Subviews;
-		public NSView[] ArrangedSubviews => Subviews;
 		public void AddView(NSView view, NSStackViewGravity gravity) => AddSubview(view);
 		public void AddArrangedSubview(NSView view) => AddSubview(view);
 	}
@@ -301,7 +243,6 @@ namespace AppKit
 		public NSCollectionView(IntPtr handle) : base(handle) { }
 		public NSCollectionView(NSCoder coder) : base(coder) { }
 		public nint MaxNumberOfRows { get; set; }
-		public nint MaxNumberOfColumns { get; set; }
 	}
 
 	public class NSAppearance : NSObject
@@ -312,9 +253,6 @@ namespace AppKit
 
 	public class NSCursor : NSObject
 	{
-		public static NSCursor ArrowCursor { get; } = new NSCursor();
 		public static NSCursor PointingHandCursor { get; } = new NSCursor();
-		public static NSCursor CurrentCursor { get; private set; } = ArrowCursor;
-		public void Set() => CurrentCursor = this;
 	}
 }

@@ -138,7 +138,6 @@ namespace AppKit
 		NSWindow window;
 		bool loading;
 
-		public NSWindowController() { }
 		public NSWindowController(IntPtr handle) { }
 		public NSWindowController(NSCoder coder) { }
 		public NSWindowController(string windowNibName) { WindowNibName = windowNibName; }
