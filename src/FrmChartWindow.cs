@@ -8,10 +8,7 @@ using Nevron.Nov.Mac;
 
 namespace GalroVex
 {
-	/// <summary>
-	/// Window of frmChartController: a Nevron bar chart with one bar per kingdom, family or
-	/// remedy, filled by the MainWindow chart routines. It opens where the last one was closed.
-	/// </summary>
+	// Window of frmChartController: a bar chart; it opens where the last one was closed.
 	[Register("FrmChart")]
 	public class FrmChart : NSWindow
 	{

@@ -6,10 +6,7 @@ using Foundation;
 
 namespace GalroVex
 {
-	/// <summary>
-	/// Controller of one clipboard window (frmClip), kept in ModDeclare.cClipform under its Index
-	/// (0-9). It holds the clipboard's rubrics, fonts, print options and the one-step undo.
-	/// </summary>
+	// Controller of one clipboard window, kept in ModDeclare.cClipform under its Index.
 	[Register("FrmClipController")]
 	public class FrmClipController : NSWindowController
 	{
@@ -46,10 +43,6 @@ namespace GalroVex
 			get { return (frmClip)base.Window; }
 		}
 
-		/// <summary>
-		/// Wires the toolbar the nib lays out in tb (Subviews[14] is Show/Hide, as frmClip.KeyUp
-		/// expects) and shows the clipboard's saved remedy setting.
-		/// </summary>
 		public override void AwakeFromNib()
 		{
 			base.AwakeFromNib();
@@ -90,9 +83,7 @@ namespace GalroVex
 			Window.cbdv.SetNeedsDisplayInRect(Window.cbdv.Frame);
 		}
 
-		/// <summary>
-		/// Removes the highlighted rubrics; the list before is kept for UndoAction.
-		/// </summary>
+		// Removes the highlighted rubrics; UndoAction brings them back.
 		internal void DeleteRubric()
 		{
 			if (aRubric == null || !Array.Exists(aRubric, r => r != null && r.bHighlight))
@@ -101,10 +92,7 @@ namespace GalroVex
 			SetRubrics(Array.FindAll(aRubric, r => r != null && !r.bHighlight));
 		}
 
-		/// <summary>
-		/// One step back: a change made from outside since this controller last saw the list (a
-		/// paste), otherwise the last delete.
-		/// </summary>
+		// One step back: an outside change (a paste), else the last delete.
 		internal void UndoAction()
 		{
 			CBRubric[] prev = aRubric != aSeen ? aSeen : aUndo;

@@ -108,10 +108,10 @@ namespace GalroVex
 		// of the rubric), 4 expert, 5 eliminating (the grade total of the remedies that are in
 		// every rubric marked eliminative, else 0), 6 polarity difference (grade less the grade in
 		// the rubric's polar opposite), 7 top grade. The expert score multiplies each grade by the rubric weight
-		// times the Weighting factor, by the SRP factor in rubrics of at most 10 remedies, by
+		// times the Weighting and SRP ("Strange") factors (nothing marks a rubric strange), by
 		// Significance for grades of 3 and more, by Causative or Eliminative for so marked
 		// rubrics, and the total by the factor of the remedy's size (Sizes: Polychrest, Frequent,
-		// Infrequent; Small and Tiny by the Small Remedies weight of the preferences).
+		// Infrequent, Small, Tiny).
 		// hsKeep, when set, holds the remedy numbers that pass the chart's filters.
 		internal static Dictionary<int, double[]> RemTotals(CBRubric[] aRub, HashSet<int> hsKeep, Dictionary<int, Remedy> dRem)
 		{
@@ -133,9 +133,7 @@ namespace GalroVex
 						d[n] = t = new double[8];
 						dRem[n] = x;
 					}
-					double s = g * r.Weight * ModDeclare.g_sngExpWt;
-					if (r.oRem.Count <= 10)
-						s *= ModDeclare.g_sngExpSRP;
+					double s = g * r.Weight * ModDeclare.g_sngExpWt * ModDeclare.g_sngExpSRP;
 					if (g >= 3)
 						s *= ModDeclare.g_sngExpSig;
 					if (r.Caus)
@@ -163,7 +161,7 @@ namespace GalroVex
 			if (d.Count > 0)
 				foreach (DataRowView rv in ModGlobal.FillDataView("SELECT Remedy_Number, Size FROM Remedies", ModDeclare.SQLiteConnection1))
 					dSize[ModMain.NulltoZero(rv[0])] = ModMain.NulltoZero(rv[1]);
-			nfloat[] aSize = { 1, ModDeclare.g_sngSizePolychrest, ModDeclare.g_sngSizeFrequent, ModDeclare.g_sngSizeInfrequent, ModDeclare.g_sngExpSmall, ModDeclare.g_sngExpSmall };
+			nfloat[] aSize = { 1, ModDeclare.g_sngSizePolychrest, ModDeclare.g_sngSizeFrequent, ModDeclare.g_sngSizeInfrequent, ModDeclare.g_sngSizeSmall, ModDeclare.g_sngSizeTiny };
 			foreach (KeyValuePair<int, double[]> kv in d)
 			{
 				if (hsElim == null || hsElim.Contains(kv.Key))

@@ -7,12 +7,7 @@ using Foundation;
 
 namespace GalroVex
 {
-	/// <summary>
-	/// Remedy comparison: the rubrics holding the chosen remedies down the left (vwRubrics), one
-	/// column per remedy (names in vwRemedies, counts below them) and the grades in vwData.
-	/// l_aRSRem[remedy, rubric] is the remedy's entry in that rubric, or null. sl1 scrolls the
-	/// rubrics (0 down to minus the last index), sl2 the remedy columns.
-	/// </summary>
+	// Remedy comparison: rubrics down the left, one column per remedy, grades in vwData.
 	[Register("FrmRxComp")]
 	public class FrmRxComp : NSWindow
 	{
@@ -66,12 +61,7 @@ namespace GalroVex
 			MakeFirstResponder(vwRubrics);
 		}
 
-		/// <summary>
-		/// Reads the chosen chapters and keeps each rubric that holds at least nRxCompCount of the
-		/// remedies (all of them when fewer are chosen), and counts each remedy's rubrics and grades.
-		/// bSort puts the remedies in the first order of the Order menu; otherwise they keep the
-		/// order chosen.
-		/// </summary>
+		// Keeps each rubric of the chosen chapters holding at least nRxCompCount of the remedies.
 		internal void LoadRx(List<string> asRem, List<BookChap> aChap, bool bSort)
 		{
 			int nRem = asRem.Count, nMin = Math.Min(ModDeclare.nRxCompCount, nRem);
@@ -133,12 +123,7 @@ namespace GalroVex
 			PrepareRCRems();
 		}
 
-		/// <summary>
-		/// Puts the remedy columns in the order of the Order menu, with the chart's comparers
-		/// (rubrics, grades, alphabetical, rubrics and alpha; none before a choice when the results
-		/// are not sorted), sets the sliders' ranges and lays the views out again, for example
-		/// after a font change.
-		/// </summary>
+		// Orders the remedy columns as the Order menu says and lays the views out again.
 		internal void RsOrganize()
 		{
 			if (l_aRSSymp == null)
@@ -172,10 +157,7 @@ namespace GalroVex
 			Sliderchanged(sl1, EventArgs.Empty);
 		}
 
-		/// <summary>
-		/// Puts each remedy's name up as a column heading.
-		/// Columns are nRCRemSize + 4 wide, widened to fit three digits in the rubric font.
-		/// </summary>
+		// Puts each remedy's name up as a column heading.
 		internal void PrepareRCRems()
 		{
 			if (aRx == null)
@@ -195,9 +177,6 @@ namespace GalroVex
 
 		static nfloat NMax(nfloat a, nfloat b) => a > b ? a : b;
 
-		/// <summary>
-		/// Follows either slider: the remedy headings move with sl2 and every view is redrawn.
-		/// </summary>
 		internal void Sliderchanged(NSSlider sender, EventArgs e)
 		{
 			if (sl1.IntValue > 0)

@@ -5,16 +5,10 @@ using System.Linq;
 using AppKit;
 using CoreGraphics;
 using Foundation;
-using Mono.Data.Sqlite;
 
 namespace GalroVex
 {
-	/// <summary>
-	/// Remedy comparison picker. The lists are told apart by their Tag, as the shared delegates
-	/// expect: 0 books and 1 chosen chapters (RxCompOutlineDelegate), 2 previous comparisons,
-	/// 4 chosen categories, 5 remedies and 6 chosen remedies (RxSearchOutlineDelegate), 3 the
-	/// category tree. Compare opens the result in a FrmRxComp.
-	/// </summary>
+	// Remedy comparison picker; lists by Tag: 0 books, 1 chapters, 2 previous, 3 categories, 4 chosen categories, 5/6 remedies.
 	[Register("FrmRxSearch")]
 	public class FrmRxSearch : NSWindow
 	{
@@ -24,7 +18,7 @@ namespace GalroVex
 		BookChapOutlineDataSource dsRems = new BookChapOutlineDataSource(), dsPrev = new BookChapOutlineDataSource();
 		ClassDataSource dsCatList = new ClassDataSource();
 		NSOutlineView trePrev;
-		DataTable dtRem = new DataTable();
+		DataTable dtRem;
 		static int nComp;
 
 		public FrmRxSearch(IntPtr handle) : base(handle)
@@ -40,7 +34,7 @@ namespace GalroVex
 		{
 			base.AwakeFromNib();
 			Delegate = new RsSrchDelegate();
-			new SqliteDataAdapter(new SqliteCommand("SELECT * FROM Remedies Order By upper(Abbreviation)", ModDeclare.SQLiteConnection1)).Fill(dtRem);
+			dtRem = ModGlobal.FillDataView("SELECT * FROM Remedies Order By upper(Abbreviation)", ModDeclare.SQLiteConnection1).Table;
 			foreach (DataRow r in dtRem.Rows)
 				dsRems.BookChaps.Add(new BookChap(r["Abbreviation"].ToString(), Convert.ToInt32(r["Remedy_Number"])));
 			// Each category row carries its table in SParent, as the removal code (tag 4) reads it.
@@ -49,10 +43,9 @@ namespace GalroVex
 			for (int i = 0; i < 4; i++)
 			{
 				BookChap g = new BookChap(ModLocal.GetLocalString(aCat[i, 0]), -1);
-				DataTable dt = new DataTable();
 				try
 				{
-					new SqliteDataAdapter(new SqliteCommand("SELECT * FROM [" + aCat[i, 1] + "]", ModDeclare.SQLiteConnection1)).Fill(dt);
+					DataTable dt = ModGlobal.FillDataView("SELECT * FROM [" + aCat[i, 1] + "]", ModDeclare.SQLiteConnection1).Table;
 					foreach (DataRow r in dt.Rows)
 						if (r[asText[i]].ToString().Length > 0)
 							g.Chapters.Add(new BookChap(r[asText[i]].ToString(), Convert.ToInt32(r[aCat[i, 2]]), aCat[i, 3], g));
@@ -92,10 +85,7 @@ namespace GalroVex
 			return ov;
 		}
 
-		/// <summary>
-		/// The previous comparisons are read again each time the window comes up, because closing
-		/// it (RsSrchDelegate) saves the current choice among them.
-		/// </summary>
+		// The previous comparisons are read again each time, as closing (RsSrchDelegate) saves the choice among them.
 		public override void BecomeMainWindow()
 		{
 			base.BecomeMainWindow();
@@ -121,10 +111,7 @@ namespace GalroVex
 			}
 		}
 
-		/// <summary>
-		/// A chosen category adds its remedies that are not chosen yet; choosing it again does
-		/// nothing. Choosing it in the chosen-categories list (tag 4) takes them out again.
-		/// </summary>
+		// A chosen category adds its remedies not chosen yet; choosing it in list 4 takes them out.
 		internal void AddCategory(BookChap bc)
 		{
 			if (bc == null || bc.IsProductGroup || dsCats.BookChaps.Contains(bc))
@@ -143,10 +130,7 @@ namespace GalroVex
 			treRemSel.Delegate = new RxSearchOutlineDelegate(dsRemSel);
 		}
 
-		/// <summary>
-		/// Compares the chosen remedies over the chosen chapters, or over every repertory chapter
-		/// when none is chosen. With no remedy chosen nothing happens, as when the window closes.
-		/// </summary>
+		// Compares the chosen remedies over the chosen chapters (none: every repertory chapter).
 		void Compare(object sender, EventArgs e)
 		{
 			List<string> asRem = dsRemSel.BookChaps.Select(b => b.Name.Trim()).Where(s => s.Length > 0).Distinct(StringComparer.OrdinalIgnoreCase).ToList();
@@ -165,9 +149,7 @@ namespace GalroVex
 		}
 	}
 
-	/// <summary>
-	/// The category tree of FrmRxSearch: ClassDelegate's cells, but a choice adds the category.
-	/// </summary>
+	// The category tree of FrmRxSearch: ClassDelegate's cells, but a choice adds the category.
 	class RxClassDelegate : ClassDelegate
 	{
 		public RxClassDelegate(ClassDataSource ds) : base(ds)

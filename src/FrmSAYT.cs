@@ -7,9 +7,9 @@ using Foundation;
 
 namespace GalroVex
 {
-	// Search as you type (nib frmSAYT): the rubrics of the chosen chapter (or of all chapters of the
-	// open book) that hold every word typed into Text0 are listed while typing; Open, Return or a
-	// double click shows the chosen rubric in the main window.
+	// Search as you type (nib frmSAYT): the rubrics of the chosen chapter of the open book that hold
+	// every word typed into Text0 are listed while typing; Return or a double click shows the chosen
+	// rubric in the main window.
 	[Register("frmSAYT")]
 	public class FrmSAYT : NSWindow
 	{
@@ -42,41 +42,34 @@ namespace GalroVex
 				TV_TextChanged(Text0, e);
 			};
 			Text0 = new NSTextField(new CGRect(10, h - 64, w, 24)) { Tag = 0, Delegate = new TxtDelegate() };
-			NSScrollView sv = new NSScrollView(new CGRect(10, 44, w, h - 116)) { HasVerticalScroller = true };
+			NSScrollView sv = new NSScrollView(new CGRect(10, 10, w, h - 82)) { HasVerticalScroller = true };
 			tvRub = new NSTableView(sv.Bounds);
 			tvRub.AddColumn(new NSTableColumn("1") { Title = "Name", Width = w - 20 });
 			tvRub.DoubleClick += (s, e) => OpenRubric();
 			sv.DocumentView = tvRub;
-			NSButton bOpen = new NSButton(new CGRect(w - 190, 10, 100, 28)) { Title = ModLocal.GetLocalString("Open") };
-			NSButton bClose = new NSButton(new CGRect(w - 80, 10, 90, 28)) { Title = ModLocal.GetLocalString("Close") };
-			bOpen.Activated += (s, e) => OpenRubric();
-			bClose.Activated += (s, e) => Close();
-			foreach (NSView v in new NSView[] { cbBox, Text0, sv, bOpen, bClose })
+			foreach (NSView v in new NSView[] { cbBox, Text0, sv })
 				ContentView.AddSubview(v);
 		}
 
-		// The chapters of the open book, "All chapters" first; the open chapter is chosen.
+		// The chapters of the open book; the open chapter is chosen.
 		internal void LoadCBBox()
 		{
 			BookChap bc = ModMain.TVFindvalue(ModDeclare.dsRep, ModDeclare.nLoadedChapter, "ChapterCode");
 			lChap = (bc?.bcParent?.Chapters ?? new List<BookChap>()).FindAll(c => c.ChapCode > -1);
 			cbBox.RemoveAll();
-			cbBox.Add(new NSString(ModLocal.GetLocalString("All chapters")));
 			foreach (BookChap c in lChap)
 				cbBox.Add(new NSString(c.Name));
-			cbBox.SelectItem(lChap.FindIndex(c => c.ChapCode == ModDeclare.nLoadedChapter) + 1);
+			cbBox.SelectItem(lChap.FindIndex(c => c.ChapCode == ModDeclare.nLoadedChapter));
 		}
 
 		void ReadRubrics()
 		{
 			lRub = new List<Rubric>();
-			int n = (int)cbBox.SelectedIndex;
-			foreach (BookChap c in n > 0 ? lChap.GetRange(n - 1, 1) : lChap)
-			{
-				Rubric[] a = null;
-				ModMain.RepReader(c.ChapCode, ref a);
-				lRub.AddRange(a.Where(r => r != null && !string.IsNullOrEmpty(r.sRubric)));
-			}
+			if (cbBox.SelectedIndex < 0)
+				return;
+			Rubric[] a = null;
+			ModMain.RepReader(lChap[(int)cbBox.SelectedIndex].ChapCode, ref a);
+			lRub.AddRange(a.Where(r => r != null && !string.IsNullOrEmpty(r.sRubric)));
 		}
 
 		// Lists the rubrics holding every word typed (any case).

@@ -189,7 +189,7 @@ namespace GalroVex
 		static BookChap Node(string sName, int nCode, string sTable, string sCol, int nCol, int nBase)
 		{
 			BookChap g = new BookChap(ModLocal.GetLocalString(sName), nCode);
-			DataTable dt = ModSearch.Table("SELECT * FROM " + sTable + ";");
+			DataTable dt = ModGlobal.FillDataView("SELECT * FROM " + sTable + ";", ModDeclare.SQLiteConnection1).Table;
 			string s = sCol != null && dt.Columns.Contains(sCol) ? sCol : dt.Columns[Math.Min(nCol, dt.Columns.Count - 1)].ColumnName;
 			foreach (DataRow r in dt.Rows)
 				g.Chapters.Add(new BookChap(r[s].ToString(), nBase + Convert.ToInt32(r[0]), g.Name, g));
@@ -230,7 +230,7 @@ namespace GalroVex
 		{
 			kngData.BookChaps = On(btnKing) ? Node("", 0, "Classifications", ModDeclare.sClassText, 1, 5000).Chapters
 				: On(btnFam) ? Node("", 0, "Families", ModDeclare.sFamilyText, 1, 0).Chapters
-				: On(btnRem) ? ModSearch.Table("SELECT Abbreviation, Remedy_Number FROM Remedies ORDER BY upper(Abbreviation);").Rows.Cast<DataRow>().Select(r => new BookChap(r[0].ToString(), Convert.ToInt32(r[1]))).ToList()
+				: On(btnRem) ? ModGlobal.FillDataView("SELECT Abbreviation, Remedy_Number FROM Remedies ORDER BY upper(Abbreviation);", ModDeclare.SQLiteConnection1).Table.Rows.Cast<DataRow>().Select(r => new BookChap(r[0].ToString(), Convert.ToInt32(r[1]))).ToList()
 				: new List<BookChap>();
 			if (bClear)
 				kngSelData.BookChaps.Clear();

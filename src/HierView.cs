@@ -6,11 +6,7 @@ using Foundation;
 
 namespace GalroVex
 {
-	/// <summary>
-	/// The rubric pane in hierarchy form: one level of ModDeclare.aHD at a time (the path in
-	/// ddTag, shown as a header line that leads back up), each node with its rubric's remedies
-	/// and a drill mark when it has sub-nodes. Scrolls with sl2; alHier holds the nodes drawn.
-	/// </summary>
+	// The rubric pane in hierarchy form: one level of ModDeclare.aHD at a time (path in ddTag).
 	public class HierView : RepDisplayView
 	{
 		internal DrillDown ddTag;
@@ -85,9 +81,7 @@ namespace GalroVex
 			}
 		}
 
-		/// <summary>
-		/// Opens node i of the level shown: its sub-nodes become the list, from the top.
-		/// </summary>
+		// Opens node i of the level shown.
 		void Drill(int i)
 		{
 			List<HierData> l = Nodes();
@@ -98,9 +92,7 @@ namespace GalroVex
 			Show(0);
 		}
 
-		/// <summary>
-		/// Back to the parent level, scrolled to the node that was open.
-		/// </summary>
+		// Back to the parent level, scrolled to the node that was open.
 		void Up()
 		{
 			if (ddTag == null || ddTag.nNode == 0)
@@ -117,9 +109,7 @@ namespace GalroVex
 			Move(v);
 		}
 
-		/// <summary>
-		/// Opens the first highlighted node of the level shown that has sub-nodes.
-		/// </summary>
+		// Opens the first highlighted node with sub-nodes.
 		internal void PnlExpNode_MouseDown(MainWindow mw)
 		{
 			Drill(Nodes().FindIndex(h => h.nStart >= 0 && h.nStart < mw.lRubric.Length && mw.lRubric[h.nStart].bHighlight && h.aSubNode.Count > 0));

@@ -52,11 +52,7 @@ namespace GalroVex
 			return lRx;
 		}
 
-		/// <summary>
-		/// Counts the remedies by kingdom (nKind 0, Remedies.Classification), by family (1, each of
-		/// Family_1..n) or per remedy (2, the 50 most frequent) and opens a chart window with one bar
-		/// for each kingdom, family or remedy present, the largest first.
-		/// </summary>
+		// Charts the remedies by kingdom (nKind 0), family (1) or remedy (2), the largest first.
 		void ChartRemedies(List<Remedy> lRx, int nKind, string sName)
 		{
 			Dictionary<string, int> dCount = new Dictionary<string, int>();
@@ -98,18 +94,14 @@ namespace GalroVex
 				ModMain.ShowMessage(ModLocal.GetLocalString("No remedies"));
 				return;
 			}
-			List<KeyValuePair<string, int>> lPoints = dCount.OrderByDescending(p => p.Value).Take(nKind == 2 ? 50 : dCount.Count).ToList();
+			List<KeyValuePair<string, int>> lPoints = dCount.OrderByDescending(p => p.Value).ToList();
 			string sTitle = ModLocal.GetLocalString(nKind == 0 ? "Kingdoms" : nKind == 1 ? "Families" : "Remedies");
 			frmChartController fc = new frmChartController { header = sName.Length > 0 ? sTitle + ": " + sName : sTitle };
 			fc.Window.ShowChart(lPoints);
 			fc.ShowWindow(this);
 		}
 
-		/// <summary>
-		/// Makes sure the patients database exists in the documents folder before the patients
-		/// window opens: a missing one is made, without patients, from the schema shipped as
-		/// Resources/cases.sql.
-		/// </summary>
+		// Makes a missing patients database from Resources/cases.sql.
 		internal void CheckPatientsDatabase()
 		{
 			string sDb = ModDeclare.sDocPath + ModGlobal.defaultDatabaseName;

@@ -374,6 +374,7 @@ namespace GalroVex
   
             if (nSelected != -1)
             {
+                ModMain2.aRedo.Clear();
                 // Shifts slots 0..2 down to 1..3, moving from the top so that no slot is
                 // overwritten before it is copied.
                 for (int x = 3; x >= 1; x--)

@@ -39,10 +39,9 @@ namespace GalroVex
 						ModDeclare.anRubrictoClip.Add(new CBNums(r));
 		}
 
-		// Puts the rubric on the four-grade scale: its highest grade (1-4) becomes 4 and the others
-		// rise in proportion, so a rubric of a book with fewer grades weighs as much as the rest.
-		// Grades outside 1-4 stay. As the callers say, the list is adjusted in place, once it is
-		// complete; its entries get new remedies, as other lists may hold the old ones.
+		// Multiplies the grades 1-4 in rems by 4 / their highest (rounded), so the top grade becomes 4;
+		// other grades stay. The program gives no rule for the scale: 4 is an assumption. Changed
+		// entries are replaced by new Remedy objects in the list; false when nothing changed.
 		internal static bool RepEqualisation(CBRubric r, ref List<Remedy> rems)
 		{
 			int top = 0;
@@ -72,11 +71,7 @@ namespace GalroVex
 			p.Stroke();
 		}
 
-		/// <summary>
-		/// Reads a case file as MainWindow.SaveCase writes it (the counts, not the file end, say
-		/// where it stops) and replaces the clipboards and combined symptoms with its contents. A
-		/// file that cannot be read leaves the open case as it is.
-		/// </summary>
+		// Reads a case file as MainWindow.SaveCase writes it; an unreadable file leaves the open case.
 		internal static void LoadFile(string sFile)
 		{
 			Dictionary<int, FrmClipController> clips = new Dictionary<int, FrmClipController>();

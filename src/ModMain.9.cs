@@ -5,11 +5,7 @@ namespace GalroVex
 {
 	internal partial class ModMain
 	{
-		/// <summary>
-		/// Writes the My Repertory chapter to sDocPath/Data/SYM{ch}.bin the way GetRepertory reads the
-		/// document copy: 286-byte records (UTF-7 text in a 200-byte field), record i = aRubric[i]
-		/// with lOrdRef ch*1000000+i; element 0 is the placeholder record (null gives an empty one).
-		/// </summary>
+		// Writes chapter 38 to Data/SYM{ch}.bin in 286-byte records as GetRepertory reads them.
 		internal static void Write38Data(int nChCode, Rubric[] aRubric)
 		{
 			Directory.CreateDirectory(ModDeclare.sDocPath + "Data");
@@ -40,11 +36,7 @@ namespace GalroVex
 			}
 		}
 
-		/// <summary>
-		/// Writes the My Repertory remedies to sDocPath/Data/SDL{ch}.bin as 8-byte records
-		/// (Int32 code, Int32 source) in array order, so iNumRem / 8 indexes them; a null element
-		/// gives a record (-1, -1) that reads back as a nameless remedy.
-		/// </summary>
+		// Writes chapter 38's remedies to Data/SDL{ch}.bin as 8-byte records (code, source).
 		internal static void Write38Rem(int nChCode, Remedy[] aRemedy)
 		{
 			Directory.CreateDirectory(ModDeclare.sDocPath + "Data");

@@ -18,9 +18,10 @@ namespace GalroVex
         /// Repertory row is copied with no limits at all. LCopyRubrics is rebuilt from scratch on
         /// every call, so after a run it holds only the rubrics that passed the checks.
         /// </summary>
-        internal static void CopyToWClipboard(FrmClipController cc)
+        internal static void CopyToWClipboard(FrmClipController cc) => CopyToWClipboard(cc.aRubric, cc.Window.bShowClipNoRem);
+
+        internal static void CopyToWClipboard(CBRubric[] aRc, bool bShowClipNoRem)
         {
-            CBRubric[] aRc = cc.aRubric;
             ModDeclare.LCopyRubrics = new List<CBRubric>();
             ModDeclare.SQLiteCommand1 = new Mono.Data.Sqlite.SqliteCommand("SELECT * From Books WHERE [Book Type]='Repertory';", ModDeclare.SQLiteConnection1);
             DataTable dt = new DataTable();
@@ -133,7 +134,7 @@ namespace GalroVex
                                 // are excluded or missing from the remedy table below are still
                                 // counted.
                                 sb.Append((NSString)" (" + aRc[ir].oRem.Count.ToString() + ") ");
-                                if (!cc.Window.bShowClipNoRem)
+                                if (!bShowClipNoRem)
                                 {
                                     // The lOrdRef division is integer division before
                                     // Math.Truncate, so the file suffix is the chapter part of the
@@ -377,7 +378,7 @@ namespace GalroVex
                         sb.Append((NSString)pagetest);
                         sb.Append((NSString)ModMain.ApplyBoennFilter(aRc[ir].sRubric));
                         sb.Append((NSString)" (" + aRc[ir].oRem.Count.ToString() + ") ");
-                        if (!cc.Window.bShowClipNoRem)
+                        if (!bShowClipNoRem)
                         {
                             bool blnFound = FileExists(ModDeclare.sLibPath + "Data/SDA" + Math.Truncate((double)(aRc[ir].lOrdRef / 1000000)).ToString("00000"));
 

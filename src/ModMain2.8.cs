@@ -244,8 +244,8 @@ namespace GalroVex
 		}
 
 		// Where the main window was when Undo last went back along the cross-reference history;
-		// MainWindow.Undo keeps it, Redo goes there again.
-		static readonly List<ModDeclare.OldHLink> aRedo = new List<ModDeclare.OldHLink>();
+		// MainWindow.Undo keeps it, Redo goes there again; a new jump (MoveXRef) clears it.
+		internal static readonly List<ModDeclare.OldHLink> aRedo = new List<ModDeclare.OldHLink>();
 
 		static ModDeclare.OldHLink HyperPlace(MainWindow w)
 		{

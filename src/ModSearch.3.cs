@@ -5,6 +5,7 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using System.Text;
+using AppKit;
 using Mono.Data.Sqlite;
 
 namespace GalroVex
@@ -79,35 +80,12 @@ namespace GalroVex
 			return ModDeclare.sLibPath + "Data" + Path.DirectorySeparatorChar + "con" + nCh.ToString("00000");
 		}
 
-		// Fills acConnections from Data/con{ch}.bin (else .wcx), 544-byte records as LoadConnections reads
-		// CON{ch}.wcx: Int32 rubric index, 100 characters rubric, 11 x 40 characters connection words.
 		internal static void StreamReadConnections(int nCh)
 		{
-			string s = File.Exists(ConFile(nCh) + ".bin") ? ConFile(nCh) + ".bin" : File.Exists(ConFile(nCh) + ".wcx") ? ConFile(nCh) + ".wcx" : null;
-			if (s == null)
-			{
-				LoadConnections(ref nCh);
-				return;
-			}
-			byte[] b = File.ReadAllBytes(s);
-			ModDeclare.acConnections = new ModDeclare.Connection[b.Length / 544];
-			for (int i = 0; i < ModDeclare.acConnections.Length; i++)
-			{
-				ModDeclare.acConnections[i].Initialize();
-				ModDeclare.acConnections[i].nIndex = BitConverter.ToInt32(b, i * 544);
-				ModDeclare.acConnections[i].strRubric = Field(b, i * 544 + 4, 100);
-				for (int q = 0; q <= 10; q++)
-					ModDeclare.acConnections[i].sConnection[q] = Field(b, i * 544 + 104 + q * 40, 40);
-			}
+			LoadConnections(ref nCh);
 		}
 
-		static string Field(byte[] b, int nPos, int nLen)
-		{
-			string s = (ModDeclare.fEnc ?? Encoding.Latin1).GetString(b, nPos, nLen);
-			return s.IndexOf('\0') > -1 ? s.Substring(0, s.IndexOf('\0')) : s;
-		}
-
-		// Writes acConnections to Data/con{ch}.bin in the layout StreamReadConnections reads, NUL-padded.
+		// Writes acConnections to Data/con{ch}.bin in the 544-byte layout LoadConnections reads, NUL-padded.
 		internal static void StreamWriteConnections(int nCh)
 		{
 			using (BinaryWriter bw = new BinaryWriter(File.Create(ConFile(nCh) + ".bin")))
@@ -145,8 +123,13 @@ namespace GalroVex
 		internal static DataView RemedyFilter(List<BookChap> lSel)
 		{
 			StringBuilder sb = new StringBuilder();
-			ScanDataList(new DataView(Table("SELECT * FROM [Miasm Types];")) { Sort = "[Type Code]" }, ref lSel, ref sb);
-			return new DataView(Table("SELECT * FROM Remedies;")) { Sort = "Remedy_Number", RowFilter = sb.ToString() };
+			DataView dv = ModGlobal.FillDataView("SELECT * FROM [Miasm Types];", ModDeclare.SQLiteConnection1);
+			dv.Sort = "[Type Code]";
+			ScanDataList(dv, ref lSel, ref sb);
+			dv = ModGlobal.FillDataView("SELECT * FROM Remedies;", ModDeclare.SQLiteConnection1);
+			dv.Sort = "Remedy_Number";
+			dv.RowFilter = sb.ToString();
+			return dv;
 		}
 
 		// The remedy filter of the repertory search: the kingdoms and families chosen in the search window.
@@ -184,12 +167,21 @@ namespace GalroVex
 			ModDeclare.srchLookup = l;
 		}
 
-		// Puts on clipboard nClip one rubric that unites the rubrics: each remedy once at its highest grade
-		// (bAll) or only the remedies all of them share. Kept with the case's combined symptoms.
-		static void CombineToClipboard(List<Rubric> lRub, int nClip, bool bAll)
+		// The combine dialog, opened modally; null after Cancel.
+		static frmCboRubric AskCombine()
+		{
+			frmCboRubricController c = new frmCboRubricController();
+			NSApplication.SharedApplication.RunModalForWindow(c.Window);
+			return c.Window.strRubric.Length > 0 ? c.Window : null;
+		}
+
+		// Puts on clipboard nClip one rubric that unites the rubrics as the combine dialog chooses: its
+		// name, all or the common remedies, grade 1, highest or lowest. Kept with the case's combined symptoms.
+		static void CombineToClipboard(List<Rubric> lRub, int nClip)
 		{
 			lRub = lRub.FindAll(r => r != null && !string.IsNullOrEmpty(r.sRubric));
-			if (lRub.Count == 0)
+			frmCboRubric f = lRub.Count > 0 ? AskCombine() : null;
+			if (f == null)
 				return;
 			Dictionary<int, Remedy> d = new Dictionary<int, Remedy>();
 			Dictionary<int, int> dIn = new Dictionary<int, int>();
@@ -199,15 +191,14 @@ namespace GalroVex
 				foreach (Remedy m in lRem)
 				{
 					int k = m.ICodeRem % 10000;
-					if (!d.ContainsKey(k) || d[k].ICodeRem < m.ICodeRem)
+					if (!d.ContainsKey(k) || (f.nGrade == 2 ? d[k].ICodeRem > m.ICodeRem : d[k].ICodeRem < m.ICodeRem))
 						d[k] = m;
 				}
 				foreach (int k in lRem.Select(m => m.ICodeRem % 10000).Distinct())
 					dIn[k] = dIn.GetValueOrDefault(k) + 1;
 			}
-			string sName = string.Join(" / ", lRub.Select(r => r.sRubric));
-			Rubric c = new Rubric { lOrdRef = lRub[0].lOrdRef, sRubric = sName.Length > 200 ? sName.Substring(0, 200) : sName, combine = string.Join(",", lRub.Select(r => r.lOrdRef)) };
-			c.oRem = d.Where(kv => bAll || dIn[kv.Key] == lRub.Count).Select(kv => kv.Value).ToList();
+			Rubric c = new Rubric { lOrdRef = lRub[0].lOrdRef, sRubric = f.strRubric, combine = string.Join(",", lRub.Select(r => r.lOrdRef)) };
+			c.oRem = d.Where(kv => f.optCommonRx.IntValue == 0 || dIn[kv.Key] == lRub.Count).Select(kv => f.nGrade == 0 ? new Remedy(10000 + kv.Key, kv.Value.ICodeSrc) : kv.Value).ToList();
 			ToClipboard(c, nClip);
 		}
 
@@ -222,29 +213,30 @@ namespace GalroVex
 		}
 
 		// Combine: the search hits shown in the main window as one rubric on clipboard nClip.
-		internal static void CopySearchRep(MainWindow mw, int nClip, bool bAll)
+		internal static void CopySearchRep(MainWindow mw, int nClip, bool _)
 		{
-			CombineToClipboard(new List<Rubric>(mw.lRubric ?? new Rubric[0]), nClip, bAll);
+			CombineToClipboard(new List<Rubric>(mw.lRubric ?? new Rubric[0]), nClip);
 		}
 
-		// Combine: the remedies whose materia medica text the search found, as one rubric on clipboard
-		// nClip; a remedy found in more passages gets a higher grade (up to 3).
+		// Combine: the remedies whose materia medica text the search found, at grade 1, as one rubric
+		// named in the combine dialog on clipboard nClip.
 		internal static void CopySearchMM(MainWindow mw, int nClip)
 		{
-			Dictionary<int, int> d = new Dictionary<int, int>();
+			HashSet<int> d = new HashSet<int>();
 			foreach (BookChap b in ModDeclare.dsSrch.BookChaps.SelectMany(b => b.Chapters.Count > 0 ? b.Chapters : new List<BookChap> { b }))
 			{
 				// By book the chapter names the remedy, by remedy its parent does.
 				string sAbb = b.MD == null ? "" : MMAbbrev(b.MD.MMFP, b.Name == b.MD.SBook ? b.SParent : b.Name);
 				int n = ModDeclare.aRem.FirstOrDefault(kv => kv.Value == sAbb).Key is string s ? int.Parse(s) : -1;
 				if (n > -1)
-					d[n] = d.GetValueOrDefault(n) + b.MD.AlHits.Count;
+					d.Add(n);
 			}
-			if (d.Count == 0)
+			frmCboRubric f = d.Count > 0 ? AskCombine() : null;
+			if (f == null)
 				return;
-			Rubric c = new Rubric { sRubric = ModLocal.GetLocalString("Materia Medica") + ": " + string.Join(" ", ModDeclare.sMMSearchArray.Select(s => s.Word)) };
+			Rubric c = new Rubric { sRubric = f.strRubric };
 			c.combine = c.sRubric;
-			c.oRem = d.Select(kv => new Remedy(Math.Min(kv.Value, 3) * 10000 + kv.Key, -1)).ToList();
+			c.oRem = d.Select(n => new Remedy(10000 + n, -1)).ToList();
 			ToClipboard(c, nClip);
 		}
 
@@ -256,7 +248,7 @@ namespace GalroVex
 				l.AddRange(ModDeclare.dsXRL.XRL.Select(x => ModMain.GetRepertory(x.LOrdRef % 1000000 + 1, (int)(x.LOrdRef / 1000000), false)));
 			if (l[0] != null && string.IsNullOrEmpty(l[0].sRubric))
 				l[0].sRubric = sRubric;
-			CombineToClipboard(l, 0, true);
+			CombineToClipboard(l, 0);
 		}
 
 		// The lower-case abbreviation of the remedy a materia medica chapter is about, from [MM Browse]

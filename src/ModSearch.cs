@@ -734,7 +734,8 @@ namespace GalroVex
             string strTmp = null;
 			int iVN = 0;
 
-			if (!File.Exists(ModDeclare.sLibPath + "Data" + Path.DirectorySeparatorChar + "CON" + chCode.ToString("00000") + ".wcx"))
+			string sFile = File.Exists(ConFile(chCode) + ".bin") ? ConFile(chCode) + ".bin" : ModDeclare.sLibPath + "Data" + Path.DirectorySeparatorChar + "CON" + chCode.ToString("00000") + ".wcx";
+			if (!File.Exists(sFile))
 			{
 				ModDeclare.acConnections = new ModDeclare.Connection[1];
 				ModDeclare.acConnections[0].Initialize();
@@ -743,7 +744,7 @@ namespace GalroVex
 
 			try
 			{
-                using (FileStream fs = new FileStream(ModDeclare.sLibPath + "Data" + Path.DirectorySeparatorChar + "CON" + chCode.ToString("00000") + ".wcx", FileMode.Open))
+                using (FileStream fs = new FileStream(sFile, FileMode.Open))
                 {
                     using (BinaryReader br = new BinaryReader(fs, ModDeclare.fEnc))
                     {

@@ -28,13 +28,7 @@ namespace GalroVex
 		public MatMedMenu() : base()
 		{
 			var A = new NSMenuItem(ModLocal.GetLocalString("Close book"));
-			A.Activated += (s, e) =>
-			{
-				BookListView ov = ModDeclare.mainWindowController.Window.vwBookView;
-				var bc = (BookChap)ov.ItemAtRow(ov.SelectedRow);
-				if (bc != null)
-					ov.CollapseItem(bc.bcParent ?? bc);
-			};
+			A.Activated += ModMain.Collapse;
 			AddItem(A);
 
 			A = new NSMenuItem(ModLocal.GetLocalString("Order books"));

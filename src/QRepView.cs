@@ -5,10 +5,7 @@ using Nevron.Nov.Text;
 
 namespace GalroVex
 {
-	/// <summary>
-	/// The quick-repertory panel (chapter 1701): holds the QRep tiles and the note a tile's "i"
-	/// button shows (rtf in nhMyNote; nTag is the row of the tile whose note was loaded last).
-	/// </summary>
+	// The quick-repertory panel (chapter 1701) and the note a tile's "i" button shows.
 	public class QRepView : NSView
 	{
 		internal NRichTextView rtf = new NRichTextView();

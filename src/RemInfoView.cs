@@ -3,10 +3,7 @@ using CoreGraphics;
 
 namespace GalroVex
 {
-	/// <summary>
-	/// The remedy pane's list of related remedies: RemedyView fills tbView (through
-	/// RemInfoDelegate) and shows sv; choosing a row opens that remedy.
-	/// </summary>
+	// The remedy pane's list of related remedies, filled by RemedyView.
 	public class RemInfoView : NSView
 	{
 		internal NSScrollView sv;

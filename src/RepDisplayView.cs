@@ -1,19 +1,13 @@
 using System;
 using System.Collections.Generic;
-using System.Data;
 using System.Linq;
 using AppKit;
 using CoreGraphics;
 using Foundation;
-using Mono.Data.Sqlite;
 
 namespace GalroVex
 {
-	/// <summary>
-	/// The main window's rubric pane: lRubric from the slider position on, in one or two columns,
-	/// each rubric indented by its level with its graded remedies. Every draw rebuilds lc (rubric
-	/// text rectangles) and rhs (remedy hot spots), in view coordinates.
-	/// </summary>
+	// The main window's rubric pane: lRubric from the slider on, with graded remedies; lc and rhs are rebuilt on every draw.
 	public class RepDisplayView : NSView, INSDraggingSource
 	{
 		internal RemPopUpView rpuv;
@@ -23,8 +17,6 @@ namespace GalroVex
 		protected NSStringAttributes aPri, aSec, aSup;
 		protected NSStringAttributes[] aRx = new NSStringAttributes[5];
 		protected nfloat lh = 16;
-		CGPoint msedn;
-		nfloat popX;
 		int sdaChap = -1;
 		bool sdaHas;
 		Dictionary<long, int> xrN;
@@ -43,10 +35,7 @@ namespace GalroVex
 		protected virtual int Last() => Rubrics.Length - 1;
 		protected virtual int Cols() => Math.Max(1, ModDeclare.nTabCtlIndex == 5 ? ModDeclare.nRepSrchColumns : ModDeclare.nRepColumns);
 
-		/// <summary>
-		/// Rubric fonts (Primary, Symptom), the remedy font in the five grade styles of the
-		/// clipboard view, and the row height. Grade colours already in fntCol are kept.
-		/// </summary>
+		// Rubric and remedy fonts (five grade styles) and the row height.
 		internal void LoadFonts()
 		{
 			var f = new ModDeclare.MyFont[3];
@@ -127,11 +116,7 @@ namespace GalroVex
 			}
 		}
 
-		/// <summary>
-		/// Lays out rubric r (index k) as text t from x to right, top at y: the text, the remedy
-		/// count, a cross-reference mark, then the remedies wrapping under the text. Draws and
-		/// records hit areas only when draw is set; returns the y under the block.
-		/// </summary>
+		// Lays out rubric r at y (draws and records hit areas only when draw); returns the y under it.
 		protected nfloat Lay(Rubric r, long k, string t, NSStringAttributes at, nfloat x, nfloat right, nfloat y, bool draw)
 		{
 			nfloat xi = x + 12, cx, cy = y;
@@ -192,9 +177,9 @@ namespace GalroVex
 				bool first = true;
 				foreach (Remedy m in ModDeclare.bRemOrder ? r.oRem.OrderByDescending(o => o.ICodeRem / 10000).ToList() : r.oRem)
 				{
-					string au = "";
-					if (m == null || Excluded(m, chap, sdaHas, ref au))
+					if (m == null || !ModMain2.NotExcludedAuthor(m))
 						continue;
+					string au = Author(m, chap, sdaHas);
 					if (!first)
 						Put(", ", aRx[0]);
 					first = false;
@@ -211,50 +196,22 @@ namespace GalroVex
 			return cy - lh;
 		}
 
-		/// <summary>
-		/// True when every author of remedy m is excluded (asAuthEx). au gets the author number
-		/// to show, or "-1" for several. With an SDA file the authors come from IAuNum/IAuCt (via
-		/// GetAuthor), otherwise the source code is the author; the same rules as the clipboard.
-		/// </summary>
-		static bool Excluded(Remedy m, int chap, bool sda, ref string au)
+		// The author shown after remedy m, "-1" for several: from IAuNum/IAuCt with an SDA file, else the source code.
+		static string Author(Remedy m, int chap, bool sda)
 		{
-			var ex = ModDeclare.asAuthEx;
-			int a;
+			var l = new List<int>();
 			if (!sda)
-				a = m.ICodeSrc;
+				l.Add(m.ICodeSrc);
 			else if (m.ICodeSrc == -3 || m.IAuCt < 2 && ModDeclare.nLoadedBook == 26)
-				a = m.IAuNum;
-			else if (m.IAuNum == -1)
-				return false;
-			else if (m.IAuCt < 2)
-			{
-				if (m.IAuNum > 8999)
-					return ex.Contains(m.IAuNum);
-				a = ModMain2.GetAuthor(m.IAuNum, chap);
-			}
-			else
-			{
-				int n = 0;
-				for (int i = 0; i < m.IAuCt; i++)
-				{
-					int b = ModMain2.GetAuthor(m.IAuNum + i, chap);
-					if (b > -1 && !ex.Contains(b))
-						au = ++n > 1 ? "-1" : b.ToString();
-				}
-				return n == 0;
-			}
-			if (a < 0)
-				return false;
-			if (ex.Contains(a))
-				return true;
-			au = a.ToString();
-			return false;
+				l.Add(m.IAuNum);
+			else if (m.IAuNum != -1 && (m.IAuCt > 1 || m.IAuNum < 9000))
+				for (int i = 0; i < Math.Max(1, m.IAuCt); i++)
+					l.Add(ModMain2.GetAuthor(m.IAuNum + i, chap));
+			l.RemoveAll(a => a < 0 || ModDeclare.asAuthEx.Contains(a));
+			return l.Count > 1 ? "-1" : l.Count == 1 ? l[0].ToString() : "";
 		}
 
-		/// <summary>
-		/// Number of cross references of rubric r: tXRefData records whose source (nRecNo) is r,
-		/// when r belongs to the loaded book.
-		/// </summary>
+		// Number of cross references of r in tXRefData when r belongs to the loaded book.
 		int XRefEntries(Rubric r)
 		{
 			var t = ModDeclare.tXRefData;
@@ -270,10 +227,7 @@ namespace GalroVex
 			return xrN.TryGetValue(r.lOrdRef % 100000000L, out int n) ? n : 0;
 		}
 
-		/// <summary>
-		/// Lists the cross references of r in the cross-reference window; Find on a row jumps there
-		/// through MainWindow.MoveXRef (which keeps the back history).
-		/// </summary>
+		// Lists the cross references of r; Find jumps there through MainWindow.MoveXRef.
 		void ShowXRef(Rubric r)
 		{
 			ModMain.GetXRef(r.lOrdRef, XRefEntries(r), ref ModDeclare.tXRefData);
@@ -340,15 +294,10 @@ namespace GalroVex
 
 		protected static bool In(CGPoint p, CGRect r) => p.X > r.X && p.X < r.X + r.Width && p.Y > r.Y && p.Y < r.Y + r.Height;
 
-		/// <summary>
-		/// A remedy shows its popup (and becomes the one ShowAuthorSource shows); a cross-reference
-		/// mark opens the references; Command on a rubric highlights it (alone unless Control) and
-		/// opens the rubric menu.
-		/// </summary>
+		// A remedy shows its popup, a cross-reference mark opens the references, Command on a rubric opens the rubric menu.
 		public override void MouseDown(NSEvent theEvent)
 		{
 			CGPoint p = Pt(theEvent);
-			msedn = p;
 			Rubric[] lr = Rubrics;
 			foreach (RemedyHotSpot h in rhs)
 			{
@@ -357,13 +306,7 @@ namespace GalroVex
 					ModDeclare.RemHotSpot = h;
 					foreach (RemedyHotSpot o in rhs)
 						o.rRem.BHighLight = o == h;
-					popX = h.R.X;
-					rpuv.nPopUpValue = 1;
-					rpuv.Rx = h.rRem;
-					rpuv.nCounter = h.nCtr;
-					rpuv.lOrdRef = h.lOrdref;
-					rpuv.sTitle = lr[h.nCtr].sRubric;
-					TmrPopup_Tick();
+					ModMain2.ShowRemData(this, EventArgs.Empty);
 					return;
 				}
 			}
@@ -394,10 +337,7 @@ namespace GalroVex
 			f.PopUpMenu(f.ItemAt(0), p, this);
 		}
 
-		/// <summary>
-		/// A click on a rubric toggles its highlight and clears the others (Control keeps them);
-		/// Shift highlights the range from the first highlighted rubric.
-		/// </summary>
+		// A click toggles a rubric's highlight (Control keeps the others, Shift highlights a range).
 		public override void MouseUp(NSEvent theEvent)
 		{
 			CGPoint p = Pt(theEvent);
@@ -427,10 +367,7 @@ namespace GalroVex
 			SetNeedsDisplayInRect(Frame);
 		}
 
-		/// <summary>
-		/// Drags the rubric under the mouse and the highlighted ones (ModDeclare.dragRubric) to a
-		/// clipboard button or the book tree.
-		/// </summary>
+		// Drags the rubric under the mouse and the highlighted ones.
 		public override void MouseDragged(NSEvent theEvent)
 		{
 			CGPoint p = Pt(theEvent);
@@ -452,42 +389,14 @@ namespace GalroVex
 			SetNeedsDisplayInRect(Frame);
 		}
 
-		/// <summary>
-		/// Shows the popup for the remedy set in rpuv: its names from the Remedies table in sTag,
-		/// one column wide, at the height of the last click.
-		/// </summary>
+		// Shows the popup for the remedy set in rpuv (ShowAuthorSource) through ShowRemData.
 		internal void TmrPopup_Tick()
 		{
-			try
-			{
-				if (rpuv.nPopUpValue != 1)
-					return;
-				rpuv.sTag = rpuv.nCounter.ToString();
-				ModDeclare.SQLiteCommand1 = new SqliteCommand("SELECT * FROM Remedies WHERE lower(Abbreviation)=@abbr;", ModDeclare.SQLiteConnection1);
-				ModDeclare.SQLiteCommand1.Parameters.AddWithValue("@abbr", rpuv.Rx.SRem.ToLower());
-				var dt = new DataTable();
-				ModDeclare.SQLiteDataAdapter1 = new SqliteDataAdapter(ModDeclare.SQLiteCommand1);
-				ModDeclare.SQLiteDataAdapter1.Fill(dt);
-				if (dt.Rows.Count > 0)
-					rpuv.sTag += "|" + dt.Rows[0]["Long_name"] + "#" + dt.Rows[0]["Common name"];
-				dt.Dispose();
-				nfloat w = Frame.Width / Cols(), h = CalcWindowHeight() * ModDeclare.nDPIy;
-				nfloat t = msedn.Y + h > Frame.Height ? Frame.Height - h : msedn.Y - 2;
-				rpuv.SetFrameOrigin(new CGPoint((int)(popX / w) * w, t < 0 ? 0 : t));
-				rpuv.SetFrameSize(new CGSize(w, h));
-				rpuv.Hidden = false;
-				rpuv.SetNeedsDisplayInRect(rpuv.Frame);
-			}
-			catch (Exception ex)
-			{
-				ModMain2.WriteLog(ex.Message, "RepDisplayView, TmrPopup_Tick");
-			}
+			ModDeclare.RemHotSpot = rhs.Find(h => h.rRem == rpuv.Rx) ?? ModDeclare.RemHotSpot;
+			ModMain2.ShowRemData(this, EventArgs.Empty);
 		}
 
-		/// <summary>
-		/// Height the popup needs for what RemPopUpView draws: title, remedy, names from sTag, and
-		/// a line per source (four per publication, two per author); at most the view's height.
-		/// </summary>
+		// Height the popup needs for what RemPopUpView draws, at most the view's height.
 		internal float CalcWindowHeight()
 		{
 			try

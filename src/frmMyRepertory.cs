@@ -6,11 +6,7 @@ using Foundation;
 
 namespace GalroVex
 {
-	/// <summary>
-	/// My Repertory editor: one rubric's text and its remedies with grades, saved into chapter 38.
-	/// nIndex is the rubric's index in its source list (clipboard, rubric view or search hits; in
-	/// edit mode the My Repertory record itself), -1 for a new rubric.
-	/// </summary>
+	// My Repertory editor: one rubric and its graded remedies, saved into chapter 38; nIndex -1 is a new rubric.
 	[Register("frmMyRepertory")]
 	public class frmMyRepertory : NSWindow
 	{
@@ -94,10 +90,7 @@ namespace GalroVex
 			return nIndex < a.Length ? a [nIndex] : null;
 		}
 
-		/// <summary>
-		/// Lists all remedies to choose from and, as selected, the source rubric's remedies with
-		/// their grades (XRefList: SName name, NCount grade, LOrdRef remedy number, NIndex source).
-		/// </summary>
+		// Lists all remedies and, as selected, the source rubric's remedies with their grades.
 		internal void frmMyRepertory_Load ()
 		{
 			dsSrcRemedy.XRL.Clear ();

@@ -433,6 +433,35 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
+		public void R14_CombiningACrossReferencePutsOneRubricNamedInTheCombineDialogOnClipboardOne()
+		{
+			MainWindow w = Open(1202);
+			CBRubric[] clip = ModDeclare.cClipform[0].aRubric;
+			int nCombined = ModDeclare.aCombinedSymp.Count;
+			try
+			{
+				w.rdv.Display();
+				Later(() => ((frmXRef)NSApplication.SharedApplication.KeyWindow).Button1.PerformClick(null));
+				Later(() =>
+				{
+					frmCboRubric f = (frmCboRubric)NSApplication.SharedApplication.KeyWindow;
+					f.txtRubric.Value = "Head and sleep";
+					f.ContentView.Subviews.SelectMany(v => v.Subviews).OfType<NSButton>().First(b => b.Title == "OK").PerformClick(null);
+				});
+				Click(w.rdv, w.lRubric[2].rXRef);
+				CBRubric r = ModDeclare.cClipform[0].aRubric.Last();
+				Assert.Equal("Head and sleep", r.sRubric);
+				Assert.Equal("alph:1 heli:1 iota:1", string.Join(" ", r.oRem.Select(m => m.SRem.ToLower() + ":" + m.ICodeRem / 10000).OrderBy(x => x)));
+			}
+			finally
+			{
+				ModDeclare.cClipform[0].aRubric = clip;
+				ModDeclare.aCombinedSymp.RemoveRange(nCombined, ModDeclare.aCombinedSymp.Count - nCombined);
+				Home();
+			}
+		}
+
+		[Fact]
 		public void R15_ADoubleClickedQuickRepertoryTileGoesOnAndOffTheClipboard()
 		{
 			MainWindow w = Open(1701);

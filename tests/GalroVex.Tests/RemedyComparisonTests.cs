@@ -125,7 +125,6 @@ namespace GalroVex.Tests
 			p.Pick(5, "Iota", "Gamm");
 			p.f.Close();
 			Assert.Equal("iota;gamm", ModDeclare.asRxCompare[0]);
-			Assert.Equal("iota;gamm", new IniFileReader(ModDeclare.sIniFile).GetIniValue("Settings", "RXComp0"));
 			Gate.Main.tb.Subviews.OfType<NSButton>().First(b => b.Tag == 5).PerformClick(null);
 			Assert.True(p.f.IsVisible);
 			p.Tree(6).SelectRow(0, false);

@@ -171,9 +171,16 @@ namespace GalroVex.Tests
 			MainWindow w = Rep("sleep");
 			try
 			{
+				Later(() =>
+				{
+					frmCboRubric f = (frmCboRubric)NSApplication.SharedApplication.KeyWindow;
+					f.txtRubric.Value = "Sleep";
+					f.optHigh.PerformClick(null);
+					All(f.ContentView).OfType<NSButton>().First(b => b.Title == "OK").PerformClick(null);
+				});
 				Tool(w, 16).PerformClick(null);
 				CBRubric r = ModDeclare.cClipform[0].aRubric.Last();
-				Assert.Equal("Sleeplessness / Sleeplessness; after midnight / Sleepiness / Sleepiness; daytime", r.sRubric);
+				Assert.Equal("Sleep", r.sRubric);
 				Assert.Equal("alph:1 cerv:3 fulg:3 gamm:2 heli:2 iota:3 kapp:2", string.Join(" ", r.oRem.Select(m => m.SRem.ToLower() + ":" + m.ICodeRem / 10000).OrderBy(s => s)));
 			}
 			finally { Leave(w); }
