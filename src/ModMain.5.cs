@@ -150,6 +150,8 @@ namespace GalroVex
 		{
 			try
 			{
+				if (ModDeclare.SQLiteConnection1.State != System.Data.ConnectionState.Open)
+					ModDeclare.SQLiteConnection1.Open();
 				using (SqliteCommand cmd = new SqliteCommand("SELECT [" + sColumn + "] FROM [" + sTable + "] WHERE [" + sKeyColumn + "]=@value;", ModDeclare.SQLiteConnection1))
 				{
 					cmd.Parameters.AddWithValue("@value", nValue);

@@ -488,6 +488,7 @@ namespace GalroVex
 					
 					// Every file with the same "r#########" stem is removed first, whatever its
 					// extension, so a rubric keeps a single media file.
+					if (!Directory.Exists(ModDeclare.sDocPath + "Media")) Directory.CreateDirectory(ModDeclare.sDocPath + "Media");
 					foreach (string fname in Directory.GetFiles(ModDeclare.sDocPath, "Media/" + path1)) 
 					{
 						File.Delete(fname);
@@ -527,6 +528,7 @@ namespace GalroVex
 			// If the user declines, j stays -1 and nothing is deleted.
 			if (j > owner.lRubric.GetUpperBound(0) || j == -1) return;
 			string path1 = "r" + owner.lRubric[j].lOrdRef.ToString().PadLeft(9, '0') + ".*";
+			if (!Directory.Exists(ModDeclare.sDocPath + "Media")) Directory.CreateDirectory(ModDeclare.sDocPath + "Media");
 			foreach (string fname in Directory.GetFiles(ModDeclare.sDocPath + "Media/", path1)) 
 			{
 				File.Delete(fname);

@@ -337,7 +337,7 @@ namespace GalroVex
                         case 5:    // Select
 							// The same item instance is never added twice. Contains uses reference
 							// equality unless BookChap overrides Equals.
-							if (!thisRlw.dsRemSel.BookChaps.Contains((BookChap)outlineView.ItemAtRow(outlineView.SelectedRow)))
+							if (outlineView.SelectedRow > -1 && !thisRlw.dsRemSel.BookChaps.Contains((BookChap)outlineView.ItemAtRow(outlineView.SelectedRow)))
                                 {
                                 thisRlw.treRemSel.DataSource = null;
                                 thisRlw.dsRemSel.BookChaps.Add((BookChap)outlineView.ItemAtRow(outlineView.SelectedRow));

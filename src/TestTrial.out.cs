@@ -115,7 +115,7 @@ namespace GalroVex
 	
 		void LblMessage_Activated (object sender, EventArgs e)
 		{
-			System.Diagnostics.Process.Start ((sender as NSButton).ToolTip);
+			NSWorkspace.SharedWorkspace.OpenUrl (new NSUrl ((sender as NSButton).ToolTip));
 		}
 
 		void BtnActivate_Click (object sender, EventArgs e)
@@ -147,7 +147,7 @@ namespace GalroVex
 		void BtnBuy_Click (object sender, EventArgs e)
 		{
 			var v = ModDeclare.sResPath + "VisionWeb.ini";
-			Process.Start (ModMain.GetStringValue("Settings", "Buylink", "http://www.shop.draleza.example/ourshop/cat_713843-DRAVIRIO.html", v));
+			NSWorkspace.SharedWorkspace.OpenUrl (new NSUrl (ModMain.GetStringValue("Settings", "Buylink", "http://www.shop.draleza.example/ourshop/cat_713843-DRAVIRIO.html", v)));
 		}
 
 		void BtnClose_Click (object sender, EventArgs e)

@@ -81,7 +81,7 @@ namespace GalroVex
             szIniFile = ModDeclare.sResPath + "VisionWeb.ini";
             // The purchase link is read from the Buylink key under Settings in VisionWeb.ini, with
             // the shop address as the default.
-            System.Diagnostics.Process.Start(ModMain.GetStringValue("Settings", "Buylink", "http://www.shop.draleza.com/ourshop/cat_713843-DRAVIRIO.html", szIniFile));
+            NSWorkspace.SharedWorkspace.OpenUrl(new NSUrl(ModMain.GetStringValue("Settings", "Buylink", "http://www.shop.draleza.com/ourshop/cat_713843-DRAVIRIO.html", szIniFile)));
         }
 
         private void btnClose_Click(object sender, EventArgs e)
@@ -94,7 +94,7 @@ namespace GalroVex
         {
             // The tooltip holds the mailto or http target, so both link buttons share this
             // handler.
-            System.Diagnostics.Process.Start(((NSButton)sender).ToolTip);
+            NSWorkspace.SharedWorkspace.OpenUrl(new NSUrl(((NSButton)sender).ToolTip));
         }
 
     }

@@ -159,10 +159,10 @@ namespace GalroVex
       // The form opens only when some media file was found. With none, the click does nothing.
       if (sPicture.Length > 0 || sSound.Length > 0 || sMovie.Length > 0)
       {
-        imageForm.Window.Title = ru.sRubric;
         imageForm.sPicture = sPicture;
         imageForm.sSound = sSound;
         imageForm.sMovie = sMovie;
+        imageForm.Window.Title = ru.sRubric;
         // This blocks until the modal session for the image window is stopped. The lines after it
         // run only once that window is done.
         NSApplication.SharedApplication.RunModalForWindow(imageForm.Window);
@@ -255,10 +255,10 @@ namespace GalroVex
 
       if (sPicture.Length > 0 || sSound.Length > 0 || sMovie.Length > 0)
       {
-        imageForm.Window.Title = ru.sRubric;
         imageForm.sPicture = sPicture;
         imageForm.sSound = sSound;
         imageForm.sMovie = sMovie;
+        imageForm.Window.Title = ru.sRubric;
         NSApplication.SharedApplication.RunModalForWindow(imageForm.Window);
         try
         {

@@ -133,6 +133,8 @@ namespace Nevron.Nov.Dom
 	}
 	public class NValueChangeEventArgs : NEventArgs
 	{
+		public NValueChangeEventArgs(object oldValue, object newValue) { OldValue = oldValue; NewValue = newValue; }
+		public object OldValue { get; }
 		public object NewValue { get; }
 	}
 	public class NProperty

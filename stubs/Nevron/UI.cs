@@ -176,6 +176,17 @@ namespace Nevron.Nov.UI
 		DateTime selected = DateTime.Today;
 		public DateTime CurrentDate => selected;
 		public event Function<NValueChangeEventArgs> SelectedDateChanged;
+		// What a click on a day sets: the selected date, which raises SelectedDateChanged.
+		public DateTime SelectedDate
+		{
+			get => selected;
+			set
+			{
+				object old = selected;
+				selected = value;
+				SelectedDateChanged?.Invoke(new NValueChangeEventArgs(old, value));
+			}
+		}
 	}
 
 	public class NShortcut

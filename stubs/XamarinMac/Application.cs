@@ -12,7 +12,10 @@ namespace AppKit
 	{
 		class ModalSession { public nint? Code; }
 		readonly Stack<ModalSession> modals = new Stack<ModalSession>();
-		bool inMain, terminated;
+		bool inMain, launching, terminated;
+
+		// The last window closing ends the program only once it has finished launching and no modal session is open.
+		internal bool Running => !launching && modals.Count == 0;
 
 		public static NSApplication SharedApplication { get; } = new NSApplication();
 		public static void Init() { }
@@ -34,12 +37,15 @@ namespace AppKit
 			app.inMain = true;
 			try
 			{
-				app.Delegate?.DidFinishLaunching(NSNotification.FromName("NSApplicationDidFinishLaunchingNotification", app));
+				app.launching = true;
+				try { app.Delegate?.DidFinishLaunching(NSNotification.FromName("NSApplicationDidFinishLaunchingNotification", app)); }
+				finally { app.launching = false; }
 				RunLoop.Run(() => app.terminated, () => app.KeyWindow ?? app.MainWindow);
 			}
 			finally { app.inMain = false; }
 		}
 
+		[Export("terminate:")]
 		public void Terminate(NSObject sender)
 		{
 			if (Delegate != null && Delegate.ApplicationShouldTerminate(this) == NSApplicationTerminateReply.Cancel) return;

@@ -115,6 +115,7 @@ namespace Foundation
 		public static NSDate Now => new NSDate(DateTime.UtcNow);
 		public static explicit operator NSDate(DateTime dt) => new NSDate(dt);
 		public static explicit operator DateTime(NSDate d) => d.utc;
+		public override string ToString() => utc.ToString("yyyy-MM-dd HH:mm:ss +0000", System.Globalization.CultureInfo.InvariantCulture);
 	}
 
 	public class NSUrl : NSObject

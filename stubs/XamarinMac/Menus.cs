@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using CoreGraphics;
 using Foundation;
 
@@ -58,6 +59,15 @@ namespace AppKit
 		public bool IsSeparatorItem { get; private set; }
 		public NSMenu Menu { get; internal set; }
 
-		internal void Activate() => Activated?.Invoke(this, EventArgs.Empty);
+		public string KeyEquivalent { get; set; } = "";
+		// The nib's action: without an Activated handler, the item sends this selector to its target.
+		internal string Action;
+		internal NSObject Target;
+
+		internal void Activate()
+		{
+			if (Activated != null) Activated(this, EventArgs.Empty);
+			else Target?.GetType().GetMethods().FirstOrDefault(m => m.GetCustomAttribute<ExportAttribute>()?.Selector == Action)?.Invoke(Target, new object[] { this });
+		}
 	}
 }

@@ -33,8 +33,17 @@ namespace Foundation
 				if (Build(e, ids, created, links) is NSObject o) top.Add(o);
 			}
 			foreach (var (obj, conns) in links)
+			{
 				foreach (XElement c in conns.Elements("outlet"))
 					if (ids.TryGetValue((string)c.Attribute("destination") ?? "", out object dest)) SetMember(obj, (string)c.Attribute("property"), dest);
+				// An action for the first responder ("-1") ends at the application, the last responder.
+				foreach (XElement c in conns.Elements("action"))
+					if (obj is AppKit.NSMenuItem item)
+					{
+						item.Action = (string)c.Attribute("selector");
+						item.Target = (string)c.Attribute("target") == "-1" ? AppKit.NSApplication.SharedApplication : ids[(string)c.Attribute("target")] as NSObject;
+					}
+			}
 			foreach (NSObject o in created) o.AwakeFromNib();
 			owner?.AwakeFromNib();
 			return top;

@@ -111,7 +111,7 @@ namespace AppKit
 			all.Remove(this);
 			closing = false;
 			NSApplication app = NSApplication.SharedApplication;
-			if (wasVisible && app?.Delegate != null && !all.Exists(w => w.IsVisible) && app.Delegate.ApplicationShouldTerminateAfterLastWindowClosed(app)) app.Terminate(this);
+			if (wasVisible && app?.Delegate != null && app.Running && !all.Exists(w => w.IsVisible) && app.Delegate.ApplicationShouldTerminateAfterLastWindowClosed(app)) app.Terminate(this);
 		}
 
 		public void Miniaturize(NSObject sender) { IsMiniaturized = true; LoseKey(); }

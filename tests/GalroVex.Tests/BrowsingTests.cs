@@ -10,9 +10,9 @@ using Xunit;
 
 namespace GalroVex.Tests
 {
-	// Jobs R1-R16 and Rx1-Rx6: browsing the repertory (book tree, rubric pane, hierarchy,
-	// cross references) and the remedy pages, on the sample book Combined (chapters 1201 Mind,
-	// 1202 Head, 1203 Sleep) and the quick repertory Sherr Qrep (1701).
+	// Jobs R1-R16, Rx1-Rx6 and T4: browsing the repertory (book tree, rubric pane, hierarchy,
+	// cross references), the remedy pages and their family and kingdom texts, on the sample book
+	// Combined (chapters 1201 Mind, 1202 Head, 1203 Sleep) and the quick repertory Sherr Qrep (1701).
 	public class BrowsingTests
 	{
 		static void Later(Action a) => NSApplication.SharedApplication.BeginInvokeOnMainThread(a);
@@ -236,7 +236,7 @@ namespace GalroVex.Tests
 			try
 			{
 				Menu(w, 4).PerformActionForItem(4);
-				Assert.Equal(new[] { "Combined", "Sherr Qrep" }, Enumerable.Range(0, (int)w.vwBookView.RowCount).Select(i => ((BookChap)w.vwBookView.ItemAtRow(i)).Name));
+				Assert.Equal(new[] { "Combined", "Sherr Qrep", "Meditative" }, Enumerable.Range(0, (int)w.vwBookView.RowCount).Select(i => ((BookChap)w.vwBookView.ItemAtRow(i)).Name));
 				Select(w, ModDeclare.dsRep.BookChaps[0]);
 				Assert.Equal(ModDeclare.dsRep.BookChaps[0].Chapters[0].ChapCode, ModDeclare.nLoadedChapter);
 				w.vwBookView.KeyDown(Key(45, NSEventModifierMask.AlternateKeyMask));
@@ -285,19 +285,19 @@ namespace GalroVex.Tests
 		[Fact]
 		public void R9_TheChapterGridJumpsToATypedChapter()
 		{
-			MainWindow w = Open(1202);
+			MainWindow w = Open(1203);
 			try
 			{
 				Later(() =>
 				{
 					var f = (FrmBCFind)NSApplication.SharedApplication.KeyWindow;
 					Assert.Equal(ModDeclare.dsRep.BookChaps[0].Chapters.Select(c => c.Name), f.lstFind.Subviews.Cast<ImgView>().Select(i => i.sValue));
-					f.KeyDown(Key((ushort)NSKey.S));
+					f.KeyDown(Key((ushort)NSKey.H));
 					f.KeyDown(Key((ushort)NSKey.Return));
 				});
 				w.vwBookView.KeyDown(Key(14, NSEventModifierMask.ShiftKeyMask));
-				Assert.Equal(1203, ModDeclare.nLoadedChapter);
-				Assert.Equal("Sleep", Row(w).Name);
+				Assert.Equal(1202, ModDeclare.nLoadedChapter);
+				Assert.Equal("Head", Row(w).Name);
 			}
 			finally { Home(); }
 		}
@@ -462,7 +462,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void R15_ADoubleClickedQuickRepertoryTileGoesOnAndOffTheClipboard()
+		public void R15_ADoubleClickedQuickRepertoryTileGoesOnAndOffTheClipboardAndItsInfoButtonShowsItsNote()
 		{
 			MainWindow w = Open(1701);
 			bool changed = ModDeclare.bChangedClipboards, check = ModDeclare.bSaveCheck;
@@ -479,6 +479,12 @@ namespace GalroVex.Tests
 				Click(q, new CGRect(0, 0, 10, 10), 2);
 				Assert.False(q.Selected);
 				Assert.DoesNotContain(ModDeclare.cClipform[0].aRubric, r => r.sRubric == "Irritability");
+				NSButton info = q.Subviews.OfType<NSButton>().Single(b => b.Title == "i");
+				info.PerformClick(null);
+				Assert.False(w.pnlQRep.nhMyNote.Hidden);
+				Assert.Contains("Made-up sample note", Text(w.pnlQRep.rtf));
+				info.PerformClick(null);
+				Assert.True(w.pnlQRep.nhMyNote.Hidden);
 			}
 			finally
 			{
@@ -524,7 +530,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void Rx1_TheRemedyPageShowsKeynotesRelationshipsAndClassificationLinks()
+		public void Rx1_TheRemedyPageShowsKeynotesRelationshipsAndClassificationLinksWithEveryFamily()
 		{
 			MainWindow w = Remedy("Cerv");
 			try
@@ -533,6 +539,9 @@ namespace GalroVex.Tests
 				Assert.Contains("Compare: Delt (Delta radix).", Text(w.rxdv.tvRel));
 				w.rxdv.Display();
 				Assert.Equal(new[] { "Cervus imaginarius", "Dream deer", "Animals", "Land animals", "Deer", "Shore family" }, ModDeclare.arrRemedy.Take(6).Select(h => h.hypertext));
+				Remedy("Iota");
+				w.rxdv.Display();
+				Assert.Equal(new[] { "Meadow family", "Shore family" }, ModDeclare.arrRemedy.Select(h => h.hypertext).Where(s => s.EndsWith(" family")));
 				Remedy("Alph");
 				Assert.NotNull(w.rxdv.imView.Image);
 			}
@@ -647,6 +656,25 @@ namespace GalroVex.Tests
 				w.RIView.tbView.SelectRow(1, false);
 				Assert.Equal("Echo", Row(w).Name);
 				Assert.Equal("Echo", ModDeclare.sRemedy);
+			}
+			finally
+			{
+				Gate.Main.RIView.sv.Hidden = true;
+				Home();
+			}
+		}
+
+		[Fact]
+		public void T4_AKingdomLinkOpensItsDescription()
+		{
+			MainWindow w = Remedy("Cerv");
+			try
+			{
+				StandIn.Shown.Clear();
+				w.rxdv.Display();
+				Click(w.rxdv, ModDeclare.arrRemedy.First(h => h.hypertext == "Animals").Rect);
+				Assert.Contains("window: Animals", StandIn.Shown);
+				NSApplication.SharedApplication.KeyWindow.Close();
 			}
 			finally
 			{

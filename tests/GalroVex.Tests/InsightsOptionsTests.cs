@@ -359,10 +359,6 @@ namespace GalroVex.Tests
 			string picture = Path.Combine(Gate.Home, "picture.png");
 			File.Copy(ModDeclare.sLibPath + "media/p0000001.png", picture, true);
 			string ini = File.ReadAllText(ModDeclare.sIniFile);
-			// The user's media folder, which the program expects to be there (on the Mac's
-			// case-insensitive volume it is also the "media" folder of the remedy pictures).
-			bool made = !Directory.Exists(ModDeclare.sDocPath + "Media");
-			Directory.CreateDirectory(ModDeclare.sDocPath + "Media");
 			try
 			{
 				StandIn.PanelAnswers.Enqueue(picture);
@@ -381,7 +377,6 @@ namespace GalroVex.Tests
 			finally
 			{
 				if (File.Exists(media)) File.Delete(media);
-				if (made) Directory.Delete(ModDeclare.sDocPath + "Media");
 				File.WriteAllText(ModDeclare.sIniFile, ini);
 				ModMain.LoadIniFile(ModDeclare.sIniFile);
 			}
@@ -447,17 +442,9 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void AStartUpPasswordIsAskedForAtTheNextStartAndAWrongOneIsRefused()
+		public void AStartUpPasswordIsAskedForAtTheNextStartWhichAWrongOneDoesNotPassAndTheRightOneOpens()
 		{
-			_ = Gate.Main;
-			Later(() =>
-			{
-				frmPassword p = Win<frmPassword>();
-				p.label1.StringValue = "open sesame";
-				p.label3.StringValue = "open sesame";
-				p.bOK.PerformClick(null);
-			});
-			Perform(8, 10);
+			StartTests.SetPassword("open sesame");
 			try
 			{
 				string stored = new IniFileReader(ModDeclare.sIniFile).GetIniValue("Settings", "Standard font style");
@@ -465,11 +452,10 @@ namespace GalroVex.Tests
 				Assert.DoesNotContain("sesame", stored);
 
 				int n = StandIn.Shown.Count;
-				bool refused = false, accepted = false;
+				bool refused = false;
 				string masked = null;
-				Later(() =>
+				StartTests.Restart(l =>
 				{
-					frmLogin l = Win<frmLogin>();
 					Type(l.label1, "open sesam");
 					l.bOK.PerformClick(null);
 					refused = l.IsVisible && !l.boolOK;
@@ -478,19 +464,16 @@ namespace GalroVex.Tests
 					Type(l.label1, "open sesame");
 					masked = l.label1.StringValue;
 					l.bOK.PerformClick(null);
-					accepted = l.boolOK;
 				});
-				ModMain.LoadIniFile(ModDeclare.sIniFile);
-				ModMain.LoadConfiguration();
 				Assert.True(refused);
-				Assert.True(accepted);
+				Assert.True(Gate.Main.IsVisible);
+				Assert.True(Gate.Main.vwBookView.RowCount > 0);
 				Assert.Equal(new string('●', 11), masked);
 				Assert.Contains("alert: Incorrect password | ", ShownSince(n));
 			}
 			finally
 			{
-				Later(() => Win<frmPassword>().bOK.PerformClick(null));
-				Perform(8, 10);
+				StartTests.SetPassword("");
 				ModMain.LoadIniFile(ModDeclare.sIniFile);
 			}
 		}

@@ -44,11 +44,12 @@ namespace GalroVex.Tests
 			return alerts;
 		}
 
-		static void NewPatient(FrmPatients f, string last, string first, string phone = "")
+		static void NewPatient(FrmPatients f, string last, string first, string phone = "", DateTime? born = null)
 		{
 			Later(() =>
 			{
 				FrmNewPatient n = Top<FrmNewPatient>();
+				if (born != null) n.m_Calendar.SelectedDate = born.Value;
 				n.txtLastName.StringValue = last;
 				n.txtFirstName.StringValue = first;
 				n.txtPhone.StringValue = phone;
@@ -92,15 +93,17 @@ namespace GalroVex.Tests
 		[Fact]
 		public void P2_ANewPatientIsCreatedListedAndSelected()
 		{
-			string last = null, first = null, phone = null; int rows = 0;
+			string last = null, first = null, phone = null; int rows = 0; DateTime born = default;
 			var alerts = Patients(f =>
 			{
-				NewPatient(f, "Zeller", "Anna", "01 234-56");
+				NewPatient(f, "Zeller", "Anna", "01 234-56", new DateTime(1975, 2, 3));
 				rows = (int)f.lvPatient.RowCount;
 				last = Cell(f.lvPatient, 0, (int)f.lvPatient.SelectedRow);
 				first = f.txtFirstName.StringValue;
 				phone = f.txtPhone.StringValue;
+				born = ((DateTime)f.UcDate1.DateValue).ToLocalTime();
 			});
+			Assert.Equal(new DateTime(1975, 2, 3), born);
 			Assert.Equal(1, rows);
 			Assert.Equal("Zeller", last);
 			Assert.Equal("Anna", first);
@@ -218,7 +221,7 @@ namespace GalroVex.Tests
 				f.lvConsultation.SelectRow(0, false);
 				Visit(f.btnEditConsultation, c => stored = new[] { ((DateTime)c.UcDateCtl1.DateValue).ToString("yyyy-MM-dd"), c.txtRx1.StringValue, c.cmbPotency.StringValue, c.cmbFrequency.StringValue, c.txtWeight.StringValue });
 			});
-			Assert.StartsWith("Cerv 30c ", row);
+			Assert.Equal("Cerv 30c " + new DateTime(2024, 5, 6).ToUniversalTime().ToString("yyyy-MM-dd HH:mm:ss +0000"), row);
 			Assert.Equal(new[] { "2024-05-06", "Cerv", "30c", "Daily", "150" }, stored);
 			Assert.Empty(alerts);
 		}
@@ -270,7 +273,7 @@ namespace GalroVex.Tests
 				for (int i = 0; i < f.lvConsultation.RowCount; i++) left.Add(Cell(f.lvConsultation, 0, i));
 			});
 			Assert.Equal(new[] { "Alph" }, left);
-			Assert.Single(alerts, a => a.Contains("Are you sure you want to delete"));
+			Assert.Single(alerts, a => a.Contains("Are you sure you want to delete " + new DateTime(2024, 3, 1).ToUniversalTime().ToString("yyyy-MM-dd HH:mm:ss +0000") + " from database?"));
 		}
 
 		[Fact]

@@ -1,4 +1,5 @@
 using System;
+using AppKit;
 
 namespace GalroVex.Tests
 {
@@ -8,12 +9,28 @@ namespace GalroVex.Tests
 	{
 		public static void Main(string[] args)
 		{
-			if (args.Length > 0 && args[0] == "quit")
+			if (args.Length > 0 && (args[0] == "quit" || args[0] == "cmdq"))
 			{
 				MainWindow w = Gate.Main;
 				Console.WriteLine("home: " + Gate.Home);
 				w.SetFrame(new CoreGraphics.CGRect(40, 50, 1100, 720), true);
-				w.PerformClose(w);
+				if (args[0] == "quit")
+					w.PerformClose(w);
+				else
+				{
+					// Cmd+Q with a rubric taken to clipboard 1; No to the save prompt.
+					w.lRubric[0].bHighlight = true;
+					((NSButton)w.tb.Subviews[6]).PerformClick(null);
+					StandIn.AlertAnswers.Enqueue(1001);
+					Console.WriteLine("key: " + w.Menu.ItemAt(0).Submenu.ItemAt(0).KeyEquivalent);
+					w.Menu.ItemAt(0).Submenu.PerformActionForItem(0);
+				}
+			}
+			if (args.Length > 0 && args[0] == "login")
+			{
+				StartTests.SetPassword("open sesame");
+				StartTests.Restart(l => { Console.WriteLine("login window"); l.bCancel.PerformClick(null); });
+				Console.WriteLine("main window");
 			}
 		}
 	}

@@ -207,11 +207,20 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void CommandClickingAChartRubricFindsItInTheMateriaMedica()
+		public void CommandClickingAChartRubricShowsItsPictureAndFindsItInTheMateriaMedica()
 		{
 			using Scene s = new Scene(1203, "Sleeplessness; after midnight");
 			Menu(6).PerformActionForItem(0);
 			FrmRepChart f = s.Chart.Window;
+			string picture = ModDeclare.sResPath + "Media/r" + s.Chart.aRubric[0].lOrdRef.ToString("0000000") + ".png";
+			Directory.CreateDirectory(ModDeclare.sResPath + "Media");
+			File.Copy(ModDeclare.sLibPath + "media/p0000001.png", picture, true);
+			NSImage shown = null;
+			StandIn.MenuAnswers.Enqueue("Multimedia");
+			NSApplication.SharedApplication.BeginInvokeOnMainThread(() => { FrmImage i = NSApplication.SharedApplication.Windows.OfType<FrmImage>().Last(w => w.IsVisible); shown = i.imgRemedy.Image; i.Close(); });
+			f.vwRubrics.MouseDown(Click(RubricAt(f, 0), NSEventModifierMask.CommandKeyMask));
+			File.Delete(picture);
+			Assert.NotNull(shown);
 			StandIn.MenuAnswers.Enqueue("Find in Materia Medica");
 			NSApplication.SharedApplication.BeginInvokeOnMainThread(() =>
 			{
@@ -229,12 +238,19 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void TheRemedyMenuOfAChartColumnShowsTheRemedysMateriaMedica()
+		public void TheRemedyMenuOfAChartColumnShowsTheRemedysPageAndMateriaMedica()
 		{
 			using Scene s = new Scene("Anxiety", "Restlessness");
 			Menu(6).PerformActionForItem(0);
 			FrmRepChart f = s.Chart.Window;
 			RCRemVertView v = f.vwRemedies.Subviews.Cast<RCRemVertView>().Single(x => x.rRem.SRem == "cerv");
+			StandIn.MenuAnswers.Enqueue("Remedy Information");
+			v.MouseUp(Click(new CGPoint(), NSEventModifierMask.CommandKeyMask));
+			Assert.False(s.w.rxdv.Hidden);
+			// The page reads its size and state lines from the database; a failed read is logged.
+			s.w.rxdv.Display();
+			using (StreamReader log = new StreamReader(new FileStream(ModDeclare.sDocPath + "Isislog.log", FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+				Assert.DoesNotContain("GetFieldString", log.ReadToEnd());
 			StandIn.MenuAnswers.Enqueue("View materia medica");
 			v.MouseUp(Click(new CGPoint(), NSEventModifierMask.CommandKeyMask));
 			Assert.Contains("menu: Remedy Information | Family members | View materia medica", StandIn.Shown);

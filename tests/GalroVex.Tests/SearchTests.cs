@@ -9,10 +9,11 @@ using Xunit;
 
 namespace GalroVex.Tests
 {
-	// Jobs X1-X10: the search window (repertory, materia medica, remedies, dictionary, connections),
-	// work with the hits, quick search, search as you type, find in the MM text, MM search from a
-	// chart rubric; on the sample book Combined (1201 Mind, 1202 Head, 1203 Sleep), the sample
-	// materia medica and dictionary. X11 (XrefSheet) has no opener in the program.
+	// Jobs X1-X10: the search window (repertory, materia medica, remedies, dictionary, connections,
+	// themes), work with the hits, quick search, search as you type, find in the MM text, MM search
+	// from a chart rubric; on the sample book Combined (1201 Mind, 1202 Head, 1203 Sleep), the theme
+	// chapter 66 (book Meditative), the sample materia medica and dictionary. X11 (XrefSheet) has no
+	// opener in the program.
 	public class SearchTests
 	{
 		static void Later(Action a) => NSApplication.SharedApplication.BeginInvokeOnMainThread(a);
@@ -147,19 +148,25 @@ namespace GalroVex.Tests
 			finally { Leave(w); }
 		}
 
-		[Fact]
-		public void X5_SearchingByConnectionsListsTheRubricsLinkedToTheChosenWord()
+		// The repertory search by connections or by themes (sMode), for the word or theme chosen.
+		static MainWindow Linked(string sMode, string sWord) => Rep("", f =>
 		{
-			MainWindow w = Rep("", f =>
-			{
-				All(f.vwRep).OfType<NSButton>().First(b => b.Title == "Connections").PerformClick(null);
-				NSOutlineView words = All(f.vwRep).OfType<NSOutlineView>().First(v => v.Tag == 0 && v.TableColumns()[0].Title == "Themes");
-				words.SelectRow(Array.IndexOf(Rows(words), "Hunted"), false);
-			});
+			All(f.vwRep).OfType<NSButton>().First(b => b.Title == sMode).PerformClick(null);
+			NSOutlineView words = All(f.vwRep).OfType<NSOutlineView>().First(v => v.Tag == 0 && v.TableColumns()[0].Title == "Themes");
+			words.SelectRow(Array.IndexOf(Rows(words), sWord), false);
+		});
+
+		[Fact]
+		public void X5_SearchingByConnectionsOrThemesListsTheRubricsLinkedToTheChosenWord()
+		{
+			MainWindow w = Linked("Connections", "Hunted");
 			try
 			{
 				Assert.Equal(new[] { "Combined", "Mind", "Sleep" }, Rows(w.vwBookView));
 				Assert.Equal(new[] { "Anxiety", "Restlessness" }, Rubrics(w));
+				Linked("Themes", "Shore theme");
+				Assert.Equal(new[] { "Meditative", "Themes" }, Rows(w.vwBookView));
+				Assert.Equal(new[] { "Coming and going like waves", "Withdrawn into a shell" }, Rubrics(w));
 			}
 			finally { Leave(w); }
 		}

@@ -43,6 +43,11 @@ namespace GalroVex.Tests
 			buttons["Activate"].PerformClick(null);
 			Assert.Contains(StandIn.Shown, l => l.StartsWith("alert: Please enter a valid Product Key below"));
 			Assert.False(buttons["Continue"].Enabled);
+			StandIn.Shown.Clear();
+			buttons["Buy"].PerformClick(null);
+			foreach (URLButton link in w.ContentView.Subviews.SelectMany(v => v.Subviews).OfType<URLButton>())
+				link.PerformClick(null);
+			Assert.Equal(new[] { "open url: " + ModMain.GetStringValue("Settings", "Buylink", "", ModDeclare.sResPath + "VisionWeb.ini"), "open url: mailto:support@draleza.example", "open url: http://www.draleza.example" }, StandIn.Shown);
 			w.Close();
 		}
 
@@ -78,6 +83,54 @@ namespace GalroVex.Tests
 			}
 			Assert.True(menu.ItemAt(2).Submenu.ItemAt(2).Hidden);
 			Assert.True(menu.ItemAt(8).Submenu.ItemAt(7).Hidden);
+		}
+
+		// Help > Password stores the start-up password (an empty one takes it away).
+		internal static void SetPassword(string password)
+		{
+			NSApplication.SharedApplication.BeginInvokeOnMainThread(() =>
+			{
+				frmPassword p = NSApplication.SharedApplication.Windows.OfType<frmPassword>().Last(w => w.IsVisible);
+				p.label1.StringValue = p.label3.StringValue = password;
+				p.bOK.PerformClick(null);
+			});
+			Gate.Main.Menu.ItemAt(8).Submenu.PerformActionForItem(10);
+		}
+
+		// The program ends without a save and starts again; atLogin acts in the login window.
+		internal static void Restart(Action<frmLogin> atLogin)
+		{
+			MainWindow w = Gate.Main;
+			w.Delegate = null;
+			w.Close();
+			ModMain.LoadIniFile(ModDeclare.sIniFile);
+			NSApplication.SharedApplication.BeginInvokeOnMainThread(() => atLogin(NSApplication.SharedApplication.Windows.OfType<frmLogin>().Last(l => l.IsVisible)));
+			Gate.Reopen();
+		}
+
+		[Fact]
+		public void CancellingTheStartUpPasswordEndsTheProgram()
+		{
+			var psi = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "GalroVex.Tests.dll") + " login") { RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
+			using Process p = Process.Start(psi);
+			string output = p.StandardOutput.ReadToEnd() + p.StandardError.ReadToEnd();
+			Assert.True(p.WaitForExit(60000));
+			Assert.Equal(1, p.ExitCode);
+			Assert.Contains("login window", output);
+			Assert.DoesNotContain("main window", output);
+		}
+
+		[Fact]
+		public void CommandQAsksToSaveTheChangedCaseThenClosesTheMainWindowAndEnds()
+		{
+			var psi = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "GalroVex.Tests.dll") + " cmdq") { RedirectStandardOutput = true, UseShellExecute = false };
+			using Process p = Process.Start(psi);
+			string output = p.StandardOutput.ReadToEnd();
+			Assert.True(p.WaitForExit(60000));
+			Assert.Contains("key: q", output);
+			Assert.Contains("| Save Current Case", output);
+			string home = output.Split('\n').First(l => l.StartsWith("home: ")).Substring(6).Trim();
+			Assert.Equal("{X=40,Y=50,Width=1100,Height=720}", new IniFileReader(home + "/Documents/Vision/Vision.ini").GetIniValue("Settings", "Main Window"));
 		}
 
 		[Fact]
