@@ -542,6 +542,7 @@ namespace GalroVex.Tests
 				Remedy("Iota");
 				w.rxdv.Display();
 				Assert.Equal(new[] { "Meadow family", "Shore family" }, ModDeclare.arrRemedy.Select(h => h.hypertext).Where(s => s.EndsWith(" family")));
+				Assert.Contains("Worse from cold", ModDeclare.arrRemedy.Select(h => h.hypertext));
 				Remedy("Alph");
 				Assert.NotNull(w.rxdv.imView.Image);
 			}
