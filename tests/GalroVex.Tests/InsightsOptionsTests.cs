@@ -358,7 +358,7 @@ namespace GalroVex.Tests
 			string media = ModDeclare.sDocPath + "Media/r" + r.lOrdRef.ToString().PadLeft(9, '0') + ".png";
 			string picture = Path.Combine(Gate.Home, "picture.png");
 			File.Copy(ModDeclare.sLibPath + "media/p0000001.png", picture, true);
-			string ini = File.ReadAllText(ModDeclare.sIniFile);
+			string ini = File.Exists(ModDeclare.sIniFile) ? File.ReadAllText(ModDeclare.sIniFile) : "";
 			try
 			{
 				StandIn.PanelAnswers.Enqueue(picture);
