@@ -356,10 +356,8 @@ namespace GalroVex.Tests
 				c.Close();
 			ModDeclare.cClipform.Clear();
 			ModDeclare.anRubrictoClip.Clear();
-			w.Delegate = null;
-			w.Close();
 			StandIn.AlertAnswers.Enqueue(answer);
-			Gate.Reopen();
+			Gate.Restart();
 		}
 
 		// Runs SQL on a patients database through the program's own SQLite library.

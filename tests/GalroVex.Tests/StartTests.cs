@@ -100,22 +100,25 @@ namespace GalroVex.Tests
 		// The program ends without a save and starts again; atLogin acts in the login window.
 		internal static void Restart(Action<frmLogin> atLogin)
 		{
-			MainWindow w = Gate.Main;
-			w.Delegate = null;
-			w.Close();
-			ModMain.LoadIniFile(ModDeclare.sIniFile);
 			NSApplication.SharedApplication.BeginInvokeOnMainThread(() => atLogin(NSApplication.SharedApplication.Windows.OfType<frmLogin>().Last(l => l.IsVisible)));
-			Gate.Reopen();
+			Gate.Restart();
+		}
+
+		// Runs the test program in a process of its own (Program.cs), as the program ends its process.
+		static (string output, int code) OwnProcess(string mode)
+		{
+			var psi = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "GalroVex.Tests.dll") + " " + mode) { RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
+			using Process p = Process.Start(psi);
+			string output = p.StandardOutput.ReadToEnd() + p.StandardError.ReadToEnd();
+			Assert.True(p.WaitForExit(60000));
+			return (output, p.ExitCode);
 		}
 
 		[Fact]
 		public void CancellingTheStartUpPasswordEndsTheProgram()
 		{
-			var psi = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "GalroVex.Tests.dll") + " login") { RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
-			using Process p = Process.Start(psi);
-			string output = p.StandardOutput.ReadToEnd() + p.StandardError.ReadToEnd();
-			Assert.True(p.WaitForExit(60000));
-			Assert.Equal(1, p.ExitCode);
+			(string output, int code) = OwnProcess("login");
+			Assert.Equal(1, code);
 			Assert.Contains("login window", output);
 			Assert.DoesNotContain("main window", output);
 		}
@@ -123,10 +126,7 @@ namespace GalroVex.Tests
 		[Fact]
 		public void CommandQAsksToSaveTheChangedCaseThenClosesTheMainWindowAndEnds()
 		{
-			var psi = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "GalroVex.Tests.dll") + " cmdq") { RedirectStandardOutput = true, UseShellExecute = false };
-			using Process p = Process.Start(psi);
-			string output = p.StandardOutput.ReadToEnd();
-			Assert.True(p.WaitForExit(60000));
+			(string output, _) = OwnProcess("cmdq");
 			Assert.Contains("key: q", output);
 			Assert.Contains("| Save Current Case", output);
 			string home = output.Split('\n').First(l => l.StartsWith("home: ")).Substring(6).Trim();
@@ -136,10 +136,7 @@ namespace GalroVex.Tests
 		[Fact]
 		public void ClosingTheMainWindowWritesItsLayoutToTheIniAndEnds()
 		{
-			var psi = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "GalroVex.Tests.dll") + " quit") { RedirectStandardOutput = true, UseShellExecute = false };
-			using Process p = Process.Start(psi);
-			string output = p.StandardOutput.ReadToEnd();
-			Assert.True(p.WaitForExit(60000));
+			(string output, _) = OwnProcess("quit");
 			string home = output.Split('\n').First(l => l.StartsWith("home: ")).Substring(6).Trim();
 			var ini = new IniFileReader(home + "/Documents/Vision/Vision.ini");
 			Assert.Equal("{X=40,Y=50,Width=1100,Height=720}", ini.GetIniValue("Settings", "Main Window"));
