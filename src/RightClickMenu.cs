@@ -506,8 +506,9 @@ namespace GalroVex
 			}
 			// The panel's folder is written back to the ini file even when the dialog was
 			// cancelled.
-			ModDeclare.sMultiMediaPath = fol.DirectoryUrl.ToString();
+			ModDeclare.sMultiMediaPath = fol.DirectoryUrl.Path;
 			myFile.SetIniValue("Settings", "MM Folder", ModDeclare.sMultiMediaPath );
+			myFile.XmlDoc.Save(ModDeclare.sIniFile);
 		}
 		void DeleteMM(object sender, EventArgs e)
 		{

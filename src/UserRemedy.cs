@@ -115,6 +115,17 @@ namespace GalroVex
 
 	class UDelegate : NSWindowDelegate
 		{
+		// The close button of a changed user rubric window asks to save first; the prompt closes it.
+		public override bool WindowShouldClose(Foundation.NSObject sender)
+			{
+			if (sender is FrmUserRubric f && f.bChanged)
+				{
+				f.FrmUserRubricClosing(sender, EventArgs.Empty);
+				return false;
+				}
+			return true;
+			}
+
 		public override void WillClose(Foundation.NSNotification notification)
 			{
 

@@ -110,7 +110,8 @@ namespace GalroVex
                 // that treChSel reloads from the updated BookChaps.
                 wn.treChSel.DataSource = null; 
                 // The same BookChap can be added more than once. No check for duplicates is made.
-                wn.dsChSel.BookChaps.Add((BookChap)dat.ItemAtRow(dat.SelectedRow));
+                if (dat.SelectedRow > -1)
+                    wn.dsChSel.BookChaps.Add((BookChap)dat.ItemAtRow(dat.SelectedRow));
                 wn.treChSel.DataSource = wn.dsChSel;
                 // A new delegate is built over dsChSel, because each delegate keeps its own
                 // DataSource reference for type-select.

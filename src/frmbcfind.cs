@@ -21,7 +21,7 @@ namespace GalroVex
         /// </summary>
         internal int[] nLoc = {-1, -1};
         /// <summary>
-        /// Last valid column and row index, taken from the grid size the constructor computes.
+        /// Last valid column and row index, taken from the grid size the constructor or AwakeFromNib computes.
         /// </summary>
         internal int[] nMax = {-1, -1};
         private string sSearch = "";
@@ -115,6 +115,7 @@ namespace GalroVex
             {
                 nHeight = (int) ContentView.Frame.Height;
             }
+            nMax = new int[2] { (int)(ContentView.Frame.Width / 90) - 1, nHeight / 90 - 1 };
 
             lstFind = new NSStackView
             {

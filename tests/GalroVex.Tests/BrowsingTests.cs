@@ -298,6 +298,17 @@ namespace GalroVex.Tests
 				w.vwBookView.KeyDown(Key(14, NSEventModifierMask.ShiftKeyMask));
 				Assert.Equal(1202, ModDeclare.nLoadedChapter);
 				Assert.Equal("Head", Row(w).Name);
+				// Right and Down stop at the last tile of the grid.
+				Later(() =>
+				{
+					var f = (FrmBCFind)NSApplication.SharedApplication.KeyWindow;
+					foreach (ImgView i in f.lstFind.Subviews)
+						f.KeyDown(Key((ushort)NSKey.Right));
+					f.KeyDown(Key((ushort)NSKey.Down));
+					f.KeyDown(Key((ushort)NSKey.Return));
+				});
+				w.vwBookView.KeyDown(Key(14, NSEventModifierMask.ShiftKeyMask));
+				Assert.Equal(ModDeclare.dsRep.BookChaps[0].Chapters.Last().Name, Row(w).Name);
 			}
 			finally { Home(); }
 		}

@@ -364,6 +364,9 @@ namespace GalroVex.Tests
 				StandIn.PanelAnswers.Enqueue(picture);
 				RubricMenu(1, "Multimedia > Add");
 				Assert.True(File.Exists(media));
+				// The panel's folder is stored; the next Add's panel starts there and, cancelled, stores it again.
+				RubricMenu(1, "Multimedia > Add");
+				Assert.Equal(Path.GetDirectoryName(picture), new IniFileReader(ModDeclare.sIniFile).GetIniValue("Settings", "MM Folder"));
 
 				NSImage shown = null;
 				Later(() => { FrmImage f = Win<FrmImage>(); shown = f.imgRemedy.Image; f.Close(); });

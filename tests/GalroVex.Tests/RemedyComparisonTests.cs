@@ -74,6 +74,7 @@ namespace GalroVex.Tests
 			// A click on empty space of the list deselects its row.
 			p.Tree(5).DeselectAll(null);
 			p.Pick(0, "Mind");
+			p.Tree(0).DeselectAll(null);
 			FrmRxComp c = p.Compare();
 			Assert.NotNull(c);
 			Assert.Equal("Cerv Echo | Anxiety: 1 2 | Restlessness: 3 2", Table(c));
@@ -84,19 +85,15 @@ namespace GalroVex.Tests
 		public void TheMultimediaOfAComparedRubricShowsItsPicture()
 		{
 			using Picker p = new Picker();
-			p.Pick(5, "Cerv", "Echo");
-			p.Pick(0, "Mind");
+			p.Pick(5, "Fulg");
+			p.Pick(0, "Sleep");
 			FrmRxComp c = p.Compare();
 			c.Display();
-			RubricRect r = ((System.Collections.Generic.List<RubricRect>)typeof(RxCompRubricView).GetField("l", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(c.vwRubrics))[0];
-			string picture = ModDeclare.sResPath + "Media/r" + c.l_aRSSymp[r.NRubric].lOrdRef.ToString("0000000") + ".png";
-			Directory.CreateDirectory(ModDeclare.sResPath + "Media");
-			File.Copy(ModDeclare.sLibPath + "media/p0000001.png", picture, true);
+			RubricRect r = ((System.Collections.Generic.List<RubricRect>)typeof(RxCompRubricView).GetField("l", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(c.vwRubrics)).Single(x => c.l_aRSSymp[x.NRubric].sRubric == "Sleeplessness; after midnight");
 			NSImage shown = null;
 			StandIn.MenuAnswers.Enqueue("Multimedia");
 			NSApplication.SharedApplication.BeginInvokeOnMainThread(() => { FrmImage i = NSApplication.SharedApplication.Windows.OfType<FrmImage>().Last(w => w.IsVisible); shown = i.imgRemedy.Image; i.Close(); });
 			c.vwRubrics.MouseDown(NSEvent.MouseEvent(NSEventType.LeftMouseDown, new CoreGraphics.CGPoint(r.RLocation.X + r.RLocation.Width / 2, r.RLocation.Y + r.RLocation.Height / 2), NSEventModifierMask.CommandKeyMask, 0, 0, null, 0, 1, 1));
-			File.Delete(picture);
 			Assert.NotNull(shown);
 		}
 

@@ -212,14 +212,10 @@ namespace GalroVex.Tests
 			using Scene s = new Scene(1203, "Sleeplessness; after midnight");
 			Menu(6).PerformActionForItem(0);
 			FrmRepChart f = s.Chart.Window;
-			string picture = ModDeclare.sResPath + "Media/r" + s.Chart.aRubric[0].lOrdRef.ToString("0000000") + ".png";
-			Directory.CreateDirectory(ModDeclare.sResPath + "Media");
-			File.Copy(ModDeclare.sLibPath + "media/p0000001.png", picture, true);
 			NSImage shown = null;
 			StandIn.MenuAnswers.Enqueue("Multimedia");
 			NSApplication.SharedApplication.BeginInvokeOnMainThread(() => { FrmImage i = NSApplication.SharedApplication.Windows.OfType<FrmImage>().Last(w => w.IsVisible); shown = i.imgRemedy.Image; i.Close(); });
 			f.vwRubrics.MouseDown(Click(RubricAt(f, 0), NSEventModifierMask.CommandKeyMask));
-			File.Delete(picture);
 			Assert.NotNull(shown);
 			StandIn.MenuAnswers.Enqueue("Find in Materia Medica");
 			NSApplication.SharedApplication.BeginInvokeOnMainThread(() =>

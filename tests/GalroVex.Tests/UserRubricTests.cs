@@ -97,6 +97,27 @@ namespace GalroVex.Tests
 			Assert.Equal(Row("Anxiety; evening") + 1, Row("Anxiety; evening; alone"));
 			Assert.Equal(8, w.lRubric.Length);
 			Assert.True(File.Exists(ModDeclare.sDocPath + "USER/UserSym01201.bin"));
+
+			// Closing the changed rubric window with its close button asks to save; Yes stores it.
+			Click("Anxiety; evening; alone");
+			Later(() =>
+			{
+				FrmUserRubric f = Key<FrmUserRubric>();
+				foreach (int n in new[] { 7, 9 })
+				{
+					f.LBRemedies.SelectRow(f.lb1.Rx.FindIndex(r => r.ICodeRem == n), false);
+					f.Button5.PerformClick(null);
+					Press(Key<UserRemEdit>(), "Save");
+				}
+				f.ListView1.SelectRow(f.lv.Rx.FindIndex(r => r.ICodeRem % 10000 == 7), false);
+				StandIn.AlertAnswers.Enqueue(Yes);
+				f.Button7.PerformClick(null);
+				StandIn.AlertAnswers.Enqueue(Yes);
+				f.PerformClose(null);
+			});
+			Menu(18);
+			Assert.Contains(StandIn.Shown, s => s.StartsWith("alert: Do you want to save your changes?"));
+			Assert.Equal(new[] { 9 }, Shown("Anxiety; evening; alone").oRem.Select(r => r.ICodeRem % 10000));
 		}
 
 		[Fact]
