@@ -176,6 +176,8 @@ namespace GalroVex.Tests
 		{
 			MainWindow w = Open(1202);
 			bool was = ModDeclare.bShowNoRem;
+			// The toolbar button stores its state in the ini file, which a later restart reads.
+			string ini = File.ReadAllText(ModDeclare.sIniFile);
 			try
 			{
 				Assert.False(was);
@@ -195,6 +197,7 @@ namespace GalroVex.Tests
 			{
 				if (ModDeclare.bShowNoRem != was)
 					Tool(Gate.Main, 8).PerformClick(null);
+				File.WriteAllText(ModDeclare.sIniFile, ini);
 				Home();
 			}
 		}
