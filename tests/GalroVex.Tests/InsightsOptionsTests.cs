@@ -118,48 +118,30 @@ namespace GalroVex.Tests
 			MainWindow w = Gate.Main;
 			using Keep keep = new Keep();
 			Chapter("Mind");
-			var clips = ModDeclare.cClipform.ToDictionary(kv => kv.Key, kv => kv.Value.aRubric);
-			var charts = ModDeclare.cRepertForm.Keys.ToList();
+			using Clips kept = new Clips();
 			string[] groups = null, members = null;
-			try
+			foreach (FrmClipController c in ModDeclare.cClipform.Values) c.aRubric = new CBRubric[0];
+			foreach (Rubric r in w.lRubric) r.bHighlight = r.sRubric == "Anxiety";
+			Toolbar("Take to CB");
+			foreach (Rubric r in w.lRubric) r.bHighlight = false;
+			Toolbar("Repertorise");
+			FrmRepChart chart = ModDeclare.cRepertForm[0].Window;
+			Later(() =>
 			{
-				foreach (FrmClipController c in ModDeclare.cClipform.Values) c.aRubric = new CBRubric[0];
-				foreach (Rubric r in w.lRubric) r.bHighlight = r.sRubric == "Anxiety";
-				Toolbar("Take to CB");
-				foreach (Rubric r in w.lRubric) r.bHighlight = false;
-				Toolbar("Repertorise");
-				FrmRepChart chart = ModDeclare.cRepertForm[0].Window;
-				Later(() =>
-				{
-					frmFamily f = Win<frmFamily>();
-					groups = All<NSButton>(f.ContentView).Where(b => !b.Hidden && b.Title != "Close").Select(b => b.Title).ToArray();
-					All<NSButton>(f.ContentView).First(b => b.Title == "Meadow family").PerformClick(null);
-					FamButton[] m = All<FamButton>(f.ContentView);
-					members = m.Select(b => b.Title).ToArray();
-					m.First(b => b.Title == "Gamm").MouseDown(NSEvent.MouseEvent(NSEventType.LeftMouseDown, new CGPoint(), 0, 0, f.WindowNumber, null, 0, 2, 1));
-				});
-				StandIn.MenuAnswers.Enqueue("Family members");
-				chart.vwRemedies.Subviews.OfType<RCRemVertView>().First(v => v.rRem.SRem.ToLower() == "alph").MouseUp(NSEvent.MouseEvent(NSEventType.LeftMouseUp, new CGPoint(), NSEventModifierMask.CommandKeyMask, 0, chart.WindowNumber, null, 0, 1, 1));
-				Assert.Equal(new[] { "Meadow herbs", "Meadow family", "Worse from cold", "Worse in the evening" }, groups);
-				Assert.Equal(new[] { "Alph", "Delt", "Gamm", "Iota" }, members);
-				Assert.Equal(3, ModDeclare.nTabCtlIndex);
-				Assert.Equal("Gamm", ((BookChap)w.vwBookView.ItemAtRow(w.vwBookView.SelectedRow)).Name);
-				Assert.False(chart.IsVisible);
-			}
-			finally
-			{
-				foreach (int k in ModDeclare.cRepertForm.Keys.ToArray())
-				{
-					ModDeclare.cRepertForm[k].Window.Close();
-					if (!charts.Contains(k)) ModDeclare.cRepertForm.Remove(k);
-				}
-				foreach (int k in ModDeclare.cClipform.Keys.ToArray())
-				{
-					ModDeclare.cClipform[k].Window.Close();
-					if (clips.TryGetValue(k, out CBRubric[] a)) ModDeclare.cClipform[k].aRubric = a;
-					else ModDeclare.cClipform.Remove(k);
-				}
-			}
+				frmFamily f = Win<frmFamily>();
+				groups = All<NSButton>(f.ContentView).Where(b => !b.Hidden && b.Title != "Close").Select(b => b.Title).ToArray();
+				All<NSButton>(f.ContentView).First(b => b.Title == "Meadow family").PerformClick(null);
+				FamButton[] m = All<FamButton>(f.ContentView);
+				members = m.Select(b => b.Title).ToArray();
+				m.First(b => b.Title == "Gamm").MouseDown(NSEvent.MouseEvent(NSEventType.LeftMouseDown, new CGPoint(), 0, 0, f.WindowNumber, null, 0, 2, 1));
+			});
+			StandIn.MenuAnswers.Enqueue("Family members");
+			chart.vwRemedies.Subviews.OfType<RCRemVertView>().First(v => v.rRem.SRem.ToLower() == "alph").MouseUp(NSEvent.MouseEvent(NSEventType.LeftMouseUp, new CGPoint(), NSEventModifierMask.CommandKeyMask, 0, chart.WindowNumber, null, 0, 1, 1));
+			Assert.Equal(new[] { "Meadow herbs", "Meadow family", "Worse from cold", "Worse in the evening" }, groups);
+			Assert.Equal(new[] { "Alph", "Delt", "Gamm", "Iota" }, members);
+			Assert.Equal(3, ModDeclare.nTabCtlIndex);
+			Assert.Equal("Gamm", ((BookChap)w.vwBookView.ItemAtRow(w.vwBookView.SelectedRow)).Name);
+			Assert.False(chart.IsVisible);
 		}
 
 		[Fact]

@@ -63,32 +63,6 @@ namespace GalroVex.Tests
 			StandIn.MenuAnswers.Clear();
 		}
 
-		// Clipboards and charts as they were before a test put rubrics on them.
-		sealed class Clips : IDisposable
-		{
-			readonly Dictionary<int, CBRubric[]> clips = ModDeclare.cClipform.ToDictionary(kv => kv.Key, kv => kv.Value.aRubric);
-			readonly HashSet<int> charts = new HashSet<int>(ModDeclare.cRepertForm.Keys);
-			readonly int nCombined = ModDeclare.aCombinedSymp.Count;
-			readonly bool bChanged = ModDeclare.bChangedClipboards;
-
-			public void Dispose()
-			{
-				foreach (int k in ModDeclare.cRepertForm.Keys.ToArray())
-				{
-					ModDeclare.cRepertForm[k].Window.Close();
-					if (!charts.Contains(k)) ModDeclare.cRepertForm.Remove(k);
-				}
-				foreach (int k in ModDeclare.cClipform.Keys.ToArray())
-				{
-					ModDeclare.cClipform[k].Window.Close();
-					if (clips.TryGetValue(k, out CBRubric[] a)) ModDeclare.cClipform[k].aRubric = a;
-					else ModDeclare.cClipform.Remove(k);
-				}
-				ModDeclare.aCombinedSymp.RemoveRange(nCombined, ModDeclare.aCombinedSymp.Count - nCombined);
-				ModDeclare.bChangedClipboards = bChanged;
-			}
-		}
-
 		[Fact]
 		public void X1_SearchingTheRepertoryForWordsListsTheChaptersAndRubricsHoldingThemOnTheSearchTab()
 		{
