@@ -22,37 +22,43 @@ namespace GalroVex
 
         /// <summary>
         /// Offers to save only when there is a temp file, at least one clip entry and the save
-        /// check flag is set. Any exception while asking or saving is swallowed so quitting is
-        /// never blocked.
+        /// check flag is set. Cancel keeps the program running; any exception while asking or
+        /// saving is swallowed and the quit goes on.
         /// </summary>
         public override NSApplicationTerminateReply ApplicationShouldTerminate(NSApplication sender)
         {
             MainWindow mainWindow = ModDeclare.mainWindowController.Window;
             try
             {
-                // The conditions short-circuit, so the Yes/No/Cancel prompt is shown only when all
-                // three checks pass. 1000 is the first button's response; any other answer quits
-                // without saving.
-                if (ModDeclare.sTempFile.Length > 0 && ModDeclare.cClipform.Count > 0 && ModDeclare.bSaveCheck
-                    && ModMain.AskYNC(ModLocal.LocGetStr(ModLocal.ELocGuruStringID.Hardcode86_str), ModLocal.GetLocalString("Save Current Case")) == 1000)
+                // The Yes/No/Cancel prompt is shown only when all three checks pass. 1000 is the
+                // first button's response and saves; 1002 (the third button) cancels the quit;
+                // any other answer quits without saving.
+                if (ModDeclare.sTempFile.Length > 0 && ModDeclare.cClipform.Count > 0 && ModDeclare.bSaveCheck)
                 {
-                    // With a known file name the case is saved in place; otherwise SaveCase gets
-                    // an empty name and a last argument of true.
-                    if (ModDeclare.SaveFileName != null)
+                    var answer = ModMain.AskYNC(ModLocal.LocGetStr(ModLocal.ELocGuruStringID.Hardcode86_str), ModLocal.GetLocalString("Save Current Case"));
+                    if (answer == 1002)
                     {
-                        mainWindow.SaveCase(false, ModDeclare.SaveFileName, true, false);
+                        return NSApplicationTerminateReply.Cancel;
                     }
-                    else
+                    if (answer == 1000)
                     {
-                        mainWindow.SaveCase(false, "", true, true);
+                        // With a known file name the case is saved in place; otherwise SaveCase gets
+                        // an empty name and a last argument of true.
+                        if (ModDeclare.SaveFileName != null)
+                        {
+                            mainWindow.SaveCase(false, ModDeclare.SaveFileName, true, false);
+                        }
+                        else
+                        {
+                            mainWindow.SaveCase(false, "", true, true);
+                        }
                     }
                 }
             }
             catch (Exception)
             {
             }
-            // The window is closed and Now returned whatever the prompt answered, so choosing
-            // Cancel does not stop the quit.
+            // Unless the prompt was cancelled, the window is closed and Now returned.
             mainWindow.Close();
             return NSApplicationTerminateReply.Now;
         }
