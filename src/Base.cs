@@ -567,6 +567,7 @@ namespace GalroVex
                         aForm.Window.cbdv.SetNeedsDisplayInRect(aForm.Window.cbdv.Frame);
                         aForm.ShowWindow(this.Window);
                         ModDeclare.mainWindowController.Window.vwBookView.LockFocus();
+                        ModDeclare.mainWindowController.Window.vwBookView.UnlockFocus();
                     }
                 }
             }
@@ -612,11 +613,11 @@ namespace GalroVex
             // of 64 gives 60-point squares every 64 points.
             nfloat w, h, x, y, mTop;
 
-            w = dirtyRect.Width - 4;
+            w = Bounds.Width - 4;
             if (w < 30) { w = 30; }
             h = w;
-            x = dirtyRect.Left + 2;
-            y = dirtyRect.Bottom - 2 - h;
+            x = Bounds.Left + 2;
+            y = Bounds.Bottom - 2 - h;
             nfloat dL = Superview.Frame.Left;
             nfloat dT = Superview.Frame.Top;
             nfloat dw = Superview.Frame.Width;
@@ -710,7 +711,7 @@ namespace GalroVex
             {
                 // x is fixed at 50 so that a click anywhere across the row finds that row by its
                 // height alone.
-                CGPoint p = new CGPoint(50, this.ConvertPointToView(theEvent.LocationInWindow, null).Y);
+                CGPoint p = new CGPoint(50, this.ConvertPointFromView(theEvent.LocationInWindow, null).Y);
                 if (theEvent.ClickCount == 1)
                 {
                     if (this.SelectedRow != -1)

@@ -82,6 +82,7 @@ namespace AppKit
 		public nfloat FrameRotation { get; set; }
 		public void RemoveAllToolTips() => ToolTip = null;
 		public void LockFocus() { }
+		public void UnlockFocus() { }
 		public virtual void DrawRect(CGRect dirtyRect) { }
 		public virtual void Display()
 		{
