@@ -107,7 +107,7 @@ namespace GalroVex
                     }
                     // The slider position comes from the dragged rubric's Counter. The rubric list
                     // is zero-based while Counter is one-based, hence the minus one below.
-                    if (ModDeclare.mainWindowController.Window.sl1.MaxValue >= ModDeclare.dragCBRubric[0].Counter) // BUGZILLA 414 - The search results appear in the Repertory above and the Materia Medica below.  When you drag a rubric over, it goes one rubric up from what is looked for in Reference?
+                    if (ModDeclare.mainWindowController.Window.lRubric.GetUpperBound(0) >= ModDeclare.dragCBRubric[0].Counter - 1) // BUGZILLA 414 - The search results appear in the Repertory above and the Materia Medica below.  When you drag a rubric over, it goes one rubric up from what is looked for in Reference?
                     {
                         iEvent = ModDeclare.dragCBRubric[0].Counter - 1; // BUGZILLA 414 - The search results appear in the Repertory above and the Materia Medica below.  When you drag a rubric over, it goes one rubric up from what is looked for in Reference?
                         // The name at the expected slot is compared case-insensitively. If it
@@ -128,7 +128,7 @@ namespace GalroVex
                     }
                     else
                     {
-                        // Counter is beyond the slider range, so the position cannot be trusted.
+                        // Counter is beyond the rubric list, so the position cannot be trusted.
                         // The rubric is found by name alone. If nothing matches, iEvent stays 0.
                         for (int counter = 0; counter <= ModDeclare.mainWindowController.Window.lRubric.GetUpperBound(0); counter++)
                         {
@@ -165,9 +165,9 @@ namespace GalroVex
             }
             else if (source.DraggingSource.GetType().ToString() == "GalroVex.RCRubricView")
             {
-                     // Unlike the branch above, only null is checked here. An empty list would
-                     // fail on element 0.
-                     if (ModDeclare.dragCBRubric == null)
+                     // As in the branch above, an empty buffer is ignored because element 0 is
+                     // read on later lines.
+                     if (ModDeclare.dragCBRubric == null || ModDeclare.dragCBRubric.Count == 0)
                     return;
                 ModDeclare.mainWindowController.Window.TabView1.SelectAt(0);
                 TempBook = ModMain.TVFindvalue(ModDeclare.dsRep, Convert.ToInt32(ModDeclare.dragCBRubric[0].lOrdRef / 1000000), "ChapterCode");
@@ -187,9 +187,9 @@ namespace GalroVex
                         ModDeclare.mainWindowController.Window.rdv.SetNeedsDisplayInRect(ModDeclare.mainWindowController.Window.rdv.Frame);
 
                     }
-                    // The slider is set straight from Counter, with no minus one and no search by
-                    // name, unlike the CBDisplayView branch.
-                    ModDeclare.mainWindowController.Window.sl1.IntValue = ModDeclare.dragCBRubric[0].Counter;
+                    // The slider is set from Counter minus one, with no search by name, unlike
+                    // the CBDisplayView branch.
+                    ModDeclare.mainWindowController.Window.sl1.IntValue = ModDeclare.dragCBRubric[0].Counter - 1;
                     ModDeclare.mainWindowController.Window.sl1.ChangeSlider();
                     ModMain2.CheckMatch(ModDeclare.dragCBRubric[0]);
                     if (ModDeclare.bShowHier == true)
@@ -247,9 +247,9 @@ namespace GalroVex
                         }
                     }
                     // lOrdRef % 1000000 is the position inside the chapter, so 12000345 gives 345.
-                    // The name is checked at that slot only when the position is above MaxValue.
+                    // The name is checked at that slot only when the position is inside the rubric list.
                     // Otherwise the list is searched by name.
-                    if (ModDeclare.mainWindowController.Window.sl1.MaxValue < (int)(ModDeclare.dragRubric[0].lOrdRef % 1000000)) // BUGZILLA 414 - The search results appear in the Repertory above and the Materia Medica below.  When you drag a rubric over, it goes one rubric up from what is looked for in Reference?
+                    if (ModDeclare.mainWindowController.Window.lRubric.GetUpperBound(0) >= (int)(ModDeclare.dragRubric[0].lOrdRef % 1000000)) // BUGZILLA 414 - The search results appear in the Repertory above and the Materia Medica below.  When you drag a rubric over, it goes one rubric up from what is looked for in Reference?
                     {
                         iEvent = (int)(ModDeclare.dragRubric[0].lOrdRef % 1000000); // BUGZILLA 414 - The search results appear in the Repertory above and the Materia Medica below.  When you drag a rubric over, it goes one rubric up from what is looked for in Reference?
                         if (string.Compare(ModDeclare.mainWindowController.Window.lRubric[iEvent].sRubric, ModDeclare.dragRubric[0].sRubric, true) != 0)
@@ -536,6 +536,10 @@ namespace GalroVex
                         {
                             // quick search find
                             var parent = (BookChap)window.vwBookView.ItemAtRow(window.vwBookView.SelectedRow);
+                            if (parent == null)
+                            {
+                                break;
+                            }
                             string curTitle;
                             if (parent.SParent != null)
                             {
