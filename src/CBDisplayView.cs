@@ -1279,10 +1279,9 @@ namespace GalroVex
             {
                 if (IsInRect(theEvent, rr.RLocation))
                 {
+                    // The entry under the mouse goes first. If it is already highlighted, the
+                    // loop over highlights below gives it its drag item but does not add it again.
                     ModDeclare.dragCBRubric.Add(((FrmClipController)Window.WindowController).aRubric[rr.NRubric]);
-                    // If the entry under the mouse is already highlighted, the loop over
-                    // highlights below adds it, so it gets no drag item of its own here. It does
-                    // still appear twice in dragCBRubric.
                     if (((FrmClipController)Window.WindowController).aRubric[rr.NRubric].bHighlight)
                         break;
 
@@ -1303,7 +1302,8 @@ namespace GalroVex
                         continue;
                     if (r.bHighlight)
                     {
-                        ModDeclare.dragCBRubric.Add(r);
+                        if (!ModDeclare.dragCBRubric.Contains(r))
+                            ModDeclare.dragCBRubric.Add(r);
                         nsdis.Add(new NSDraggingItem(img));
                         nsdis[nsdis.Count - 1].DraggingFrame = new CGRect(0, 0, 10, 10);
                     }
@@ -1612,6 +1612,7 @@ namespace GalroVex
                                     // booExc hides the remedy when every one of its authors is in
                                     // the excluded list.
                                     auti = "";
+                                    booExc = false;
                                     int chap = (int)(rb.lOrdRef / 1000000L);
                                     if (ModDeclare.bShowAuthors)
                                     {
