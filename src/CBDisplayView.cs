@@ -1350,14 +1350,14 @@ namespace GalroVex
         // Updated 16/03/2019
         public override void DrawRect(CGRect dirtyRect)
         {
-            base.DrawRect(Frame);
+            base.DrawRect(dirtyRect);
 
 
             NSColor z = ModDeclare.cCBBackCol;
             z.SetFill();
             // Clears the whole frame with the background colour before drawing; z is reused below
             // as the highlight fill.
-            z.DrawSwatchInRect(Frame);
+            z.DrawSwatchInRect(Bounds);
             z = NSColor.FromRgb(255, 127, 127);
 
             // With no symptom data loaded, only the background is drawn.

@@ -31,8 +31,8 @@ namespace GalroVex
 
         public override void DrawRect(CGRect dirtyRect)
         {
-            base.DrawRect(Frame);
-			ModDeclare.cBackColorLeft.DrawSwatchInRect(Frame);
+            base.DrawRect(Bounds);
+			ModDeclare.cBackColorLeft.DrawSwatchInRect(Bounds);
         }
         public override bool InLiveResize
         {

@@ -189,7 +189,7 @@ namespace GalroVex
             NSFont ft = NSFont.FromFontName(ModDeclare.fRepAnFont.Name, (System.nfloat)ModDeclare.fRepAnFont.Size);
             try
             {
-                NSColor.LightGray.DrawSwatchInRect(Frame);
+                NSColor.LightGray.DrawSwatchInRect(Bounds);
                 NSColor.White.SetFill();
                 for (i = 0; i <= 5; i++)
                 {

@@ -32,8 +32,8 @@ namespace GalroVex
 			NSColor SumColor = ModDeclare.fntCol[12];
 
 			NSBezierPath nsBP = new NSBezierPath();
-			nsBP.AppendPathWithRect(Frame);
-			NSColor.White.DrawSwatchInRect(Frame);
+			nsBP.AppendPathWithRect(Bounds);
+			NSColor.White.DrawSwatchInRect(Bounds);
 			nsBP.Fill();
 			
 			FrmRxComp window = (FrmRxComp)Window;

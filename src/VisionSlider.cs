@@ -127,11 +127,11 @@ namespace GalroVex
 		{
 			base.DrawRect(dirtyRect);
 
-			NSColor.FromRgb (104, 141, 252).DrawSwatchInRect(Frame);
+			NSColor.FromRgb (104, 141, 252).DrawSwatchInRect(Bounds);
 
 			// The marker line sits at Height - Height*IntValue/(Max-Min). With a height of 240 and
 			// range 0..24, a value of 6 puts it at 180. Max equal to Min divides by zero.
-			NSColor.Yellow.DrawSwatchInRect(new CGRect(Frame.Left, Frame.Height - (Frame.Height * IntValue) / (MaxValue - MinValue), Frame.Width, 3));
+			NSColor.Yellow.DrawSwatchInRect(new CGRect(0, Bounds.Height - (Bounds.Height * IntValue) / (MaxValue - MinValue), Bounds.Width, 3));
 		}
 
 		public override void MouseDown(NSEvent theEvent)
