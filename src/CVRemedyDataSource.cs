@@ -63,8 +63,11 @@ namespace GalroVex
 		// We've also to handle Sorting by Header Clicks
 		public override void SortDescriptorsChanged(NSOutlineView outlineView, NSSortDescriptor[] oldDescriptors)
 		{
-			// Sorts with the old descriptor, not the new one, and then reloads the view.
-			Sort(oldDescriptors[0].Key, oldDescriptors[0].Ascending);
+			// Sorts with the new descriptor and then reloads the view.
+			var descriptors = outlineView.SortDescriptors;
+			if (descriptors == null || descriptors.Length == 0)
+				return;
+			Sort(descriptors[0].Key, descriptors[0].Ascending);
 			outlineView.ReloadData();
 		}
 	}

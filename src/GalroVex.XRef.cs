@@ -80,9 +80,11 @@ namespace GalroVex
 
         public override void SortDescriptorsChanged(NSOutlineView outlineView, NSSortDescriptor[] oldDescriptors)
         {
-            // This sorts by the first of the previous descriptors. An empty descriptor array
-            // throws IndexOutOfRangeException.
-            Sort(oldDescriptors[0].Key, oldDescriptors[0].Ascending);
+            // This sorts by the first of the new descriptors.
+            var descriptors = outlineView.SortDescriptors;
+            if (descriptors == null || descriptors.Length == 0)
+                return;
+            Sort(descriptors[0].Key, descriptors[0].Ascending);
             // Reloading is needed so the view shows the reordered list.
             outlineView.ReloadData();
         }

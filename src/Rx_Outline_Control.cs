@@ -640,11 +640,14 @@ namespace GalroVex
                 return ((BookChap)item).IsProductGroup;
         }
         /// <summary>
-        /// Sorts by the first of the previous descriptors, not the new ones. An empty array throws.
+        /// Sorts by the first of the new descriptors.
         /// </summary>
         public override void SortDescriptorsChanged(NSOutlineView outlineView,NSSortDescriptor[] oldDescriptors)
         {
-            Sort(oldDescriptors[0].Key, oldDescriptors[0].Ascending);
+            var descriptors = outlineView.SortDescriptors;
+            if (descriptors == null || descriptors.Length == 0)
+                return;
+            Sort(descriptors[0].Key, descriptors[0].Ascending);
             outlineView.ReloadData();
         }
         #endregion
