@@ -22,9 +22,9 @@ namespace GalroVex
             NSBezierPath roundedRect = new NSBezierPath();
             // A corner radius of half the width and height turns the frame into a circle or
             // ellipse.
-            roundedRect.AppendPathWithRoundedRect(Frame, Frame.Width/2,Frame.Height/2);
+            roundedRect.AppendPathWithRoundedRect(Bounds, Bounds.Width/2,Bounds.Height/2);
             roundedRect.Fill();
-            ((NSString)Title).DrawAtPoint(new CoreGraphics.CGPoint(Frame.Left+1,Frame.Top), new NSStringAttributes());
+            ((NSString)Title).DrawAtPoint(new CoreGraphics.CGPoint(Bounds.Left+1,Bounds.Top), new NSStringAttributes());
         }
 
     }
