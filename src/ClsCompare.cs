@@ -280,7 +280,7 @@ namespace GalroVex
             {
                 // we want to be a prefix match so should only check to what 
                 // the prefix matches
-                string[] a = ((Rubric)x).sNode;
+                string[] a = (string[])((Rubric)x).sNode.Clone();
                 string[] b = Convert.ToString(y).Split(("|").ToCharArray());
                 int i = 0;
                 int d = 0;
@@ -295,8 +295,8 @@ namespace GalroVex
                 {
                     if (a[i].Length > b[i].Length)
                     {
-                        // This writes the shortened text back into the rubric's own sNode array,
-                        // so the stored node names are cut down after the compare.
+                        // This shortens the text in a copy of the rubric's sNode array,
+                        // so the stored node names stay whole after the compare.
                         a[i] = a[i].Substring(0, b[i].Length);
                     }
                     if (String.Compare(a[i].ToLower(), b[i].ToLower(), System.StringComparison.CurrentCultureIgnoreCase) != 0)
