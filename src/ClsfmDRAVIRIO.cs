@@ -189,17 +189,24 @@ internal class ClsfmDRAVIRIO
                                         if (myNoteBc.Chapters.Count == 0)
                                             myNoteBc.Chapters.Add(new BookChap(sb.sFolder, myNoteBc.Chapters.Count, ModDeclare.sDocPath + "My Notes" + Path.DirectorySeparatorChar + sb.sFolder + Path.DirectorySeparatorChar, null));
                                         files = Directory.GetFiles(ModDeclare.sDocPath + "My Notes" + Path.DirectorySeparatorChar + sb.sFolder + Path.DirectorySeparatorChar, sb.sFile + ".*");
-                                        // nChInd ends at the matching chapter, or at the last
-                                        // chapter when none matches, so the note is then added
-                                        // under the last folder entry.
+                                        // nChInd ends at the chapter named after the note's
+                                        // folder; when none matches, a folder entry is added
+                                        // and the note goes under it.
                                         int nChInd = -1;
+                                        bool bFolderFound = false;
                                         foreach(var myChap in myNoteBc.Chapters)
                                         {
                                             ++nChInd;
-                                            if (myChap.Name == sb.sFile)
+                                            if (myChap.Name == sb.sFolder)
                                             {
+                                                bFolderFound = true;
                                                 break;
                                             }
+                                        }
+                                        if (!bFolderFound)
+                                        {
+                                            myNoteBc.Chapters.Add(new BookChap(sb.sFolder, myNoteBc.Chapters.Count, ModDeclare.sDocPath + "My Notes" + Path.DirectorySeparatorChar + sb.sFolder + Path.DirectorySeparatorChar, null));
+                                            nChInd = myNoteBc.Chapters.Count - 1;
                                         }
                                         if (files.GetLength(0) > 0)
                                             myNoteBc.Chapters[nChInd].Chapters.Add(new BookChap(sb.sFile, -1, files[0], null));
