@@ -28,7 +28,8 @@ namespace GalroVex
 				v.Selectable = false;
 				v.Editable = false;
 			}
-			// Rows past the list end get a blank or reused cell and no lookup, which avoids an
+			v.StringValue = "";
+			// Rows past the list end get a blank cell and no lookup, which avoids an
 			// index error.
 			if (row < DataSource.XRL.Count)
 			{

@@ -167,8 +167,8 @@ namespace GalroVex
                 view.Selectable = false;
                 view.Editable = false;
             }
-            // Rows beyond the data source's count are returned with whatever text the reused view
-            // already held.
+            view.StringValue = "";
+            // Rows beyond the data source's count get a blank cell.
             if (row < DataSource.XRL.Count)
             {
                 XRefList xl = DataSource.XRL[(int)row];

@@ -682,7 +682,8 @@ namespace GalroVex
 				view.Editable = false;
 			}
 			
-			// Rows past the end of the list get the reused view with its old text left in place.
+			view.StringValue = "";
+			// Rows past the end of the list get a blank cell.
 			if (row < DataSource.Book.Count)
 			{
 				string t = DataSource.Book[(int)row];
