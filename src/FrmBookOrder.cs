@@ -706,7 +706,7 @@ namespace GalroVex
 				// prefixes here and not names.
 				dv1.Sort = "[MatMedFilePrefix]";
 				foreach (string sFile in ModDeclare.gsMMType) {
-					if (!DSContains (dsMM, sFile)) {
+					if ((k = dv1.Find (sFile)) > -1 && !DSContains (dsMM, dv1 [k] ["Book Name"].ToString ())) {
 						k = dv1.Find (sFile);
 						if (k > -1) {
 							xRef = new XRefList {
@@ -723,8 +723,8 @@ namespace GalroVex
 			tvBO3.DataSource = dsMM;
 			tvBO3.Delegate = new OrderDataDelegate (dsMM);
 			tvBO3.SetNeedsDisplayInRect (tvBO3.Frame);
-			// Find uses whatever Sort key the view has at this point, which depends on whether the
-			// fill-up pass ran.
+			// The view is sorted by name again so Find looks up the excluded book names.
+			dv1.Sort = "[Book Name]";//BOOK Code Lookup
 			foreach (string s in ModDeclare.asMMExcl) {
 				k = dv1.Find (s);
 				if (k > -1) {
@@ -784,7 +784,7 @@ namespace GalroVex
 			if (dsMMS.XRL.Count < ModDeclare.gsMMType.Count) {
 				dv1.Sort = "[MatMedFilePrefix]";
 				foreach (string sFile in ModDeclare.gsMMType) {
-					if (!DSContains (dsMMS, sFile)) {
+					if ((k = dv1.Find (sFile)) > -1 && !DSContains (dsMMS, dv1 [k] ["Book Name"].ToString ())) {
 						k = dv1.Find (sFile);
 						if (k > -1) {
 							xRef = new XRefList {
@@ -801,6 +801,7 @@ namespace GalroVex
 			tvBO5.DataSource = dsMMS;
 			tvBO5.Delegate = new OrderDataDelegate (dsMMS);
 			tvBO5.SetNeedsDisplayInRect (tvBO5.Frame);
+			dv1.Sort = "[Book Name]";//BOOK Code Lookup
 			foreach (string s in ModDeclare.asMMSrchExcl) {
 				k = dv1.Find (s);
 				if (k > -1) {
