@@ -73,7 +73,7 @@ namespace GalroVex
 			// existing setting as it is.
 			if (bDoNotShow.IntValue == 1)
 			{
-				ModMain.SetBoolValue("Settings", "Do not ask new setting", bDoNotShow.ToString(), ModDeclare.sIniFile);
+				ModMain.SetBoolValue("Settings", "Do not ask new setting", (bDoNotShow.IntValue == 1).ToString(), ModDeclare.sIniFile);
 			}
 			
 			((FrmMessageController) WindowController).IsAdded = true;
