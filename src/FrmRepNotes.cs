@@ -101,10 +101,11 @@ namespace GalroVex
                 // The chapter is the millions part of the order reference, e.g. 12003456 / 1000000
                 // = 12.
                 nChap = Convert.ToInt32((windowCont.lSymp.lOrdRef) / 1000000);
-				// The note list is shared; it is loaded only when empty, so a list from another
-				// chapter is kept as loaded.
-				if (aRNList.Count == 0)
+				// The note list is shared; it is loaded when empty or when it holds another
+				// chapter's notes.
+				if (aRNList.Count == 0 || Convert.ToInt32(((RepNotes)aRNList[0]).nRubNumber / 1000000) != nChap)
 				{
+					aRNList.Clear();
                     LoadRepNotes(nChap);
 				}
 
@@ -184,7 +185,7 @@ namespace GalroVex
 			lFontPanel.Delegate = new FPanelDelegate();
 			lFontPanel.MakeFirstResponder(lFontPanel);
 			NSApplication.SharedApplication.RunModalForWindow(lFontPanel);
-			lFont = lFontMgr.SelectedFont;
+			lFont = lFontPanel.PanelConvertFont(lFontMgr.SelectedFont);
 			TextBox1.Font = lFont;
 			SaveFontSettings("RepNotes", this.lFont);
 			// Reload the settings file so the font just saved is seen by the rest of the program.
