@@ -436,6 +436,7 @@ namespace GalroVex
 				aRub.Initialize();
 				aRub.lOrdRef = 0;
 				aRub.bHighlight = true;
+				this.alRemedies = new System.Collections.Generic.List<Remedy>();
 			}
 			lb1 = new UserRemedyDataSource();
 			ModDeclare.RemedyTable.Sort(new ClsCompare.RLSorterAlpha());
@@ -579,9 +580,8 @@ namespace GalroVex
 									break;
 								}
 							}
+							this.lv.Rx.Add(curRem);
 						}
-
-						this.lv.Rx.Add(curRem);
 					}
 					else if (dv.Find(therem.ICodeRem % 10000) > -1)
 					{
@@ -652,6 +652,10 @@ namespace GalroVex
 				{
 					rem = new Remedy(10000 + ModUser.aURem[i].nRemNo, -1);
 				}
+			}
+			if (rem is null)
+			{
+				return;
 			}
 			var UserRem = new UserRemEditController();
 			UserRem.Window.FParent = this;
