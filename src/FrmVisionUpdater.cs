@@ -222,6 +222,7 @@ namespace GalroVex
 													{
 														string s = errr.Message;
 														myLog.WriteLine(entry.FullName + ": " + s);
+														throw;
 													}
 													i++;
 												}
@@ -277,6 +278,9 @@ namespace GalroVex
 												{
 													string s = err2.Message;
 													myLog.WriteLine(entry.FullName + ": " + s);
+													string sOld = (ModDeclare.sLibPath + sDir + entry.FullName).Replace(".enm", ".zzz").Replace(".bnu", ".zzz");
+													if (sOld.EndsWith("zzz") == true && System.IO.File.Exists(sOld) == true)		//alte Datei wiederherstellen
+														System.IO.File.Move(sOld, (ModDeclare.sLibPath + sDir + entry.FullName).Replace(".enm", ".enc").Replace(".bnu", ".bin"), true);
 												}
 												try
 												{
