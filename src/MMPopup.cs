@@ -21,6 +21,8 @@ namespace GalroVex
 
 		internal NRichTextView rtv;
 
+		NRangeI m_FoundRange = NRangeI.Zero;
+
 		#region Constructors
 
 		// Called when created from unmanaged code
@@ -53,7 +55,7 @@ namespace GalroVex
 				Title = ModLocal.GetLocalString ("Find"),
 				BezelStyle = NSBezelStyle.Rounded
 			};
-			// Find and Find next share one handler, and each search starts from an empty range, so
+			// Find and Find next share one handler, and each search continues from the last match, so
 			// both behave identically.
 			bFind0.Activated += FindButton_Click;
 			ContentView.AddSubview (bFind0);
@@ -115,30 +117,28 @@ namespace GalroVex
 
 		internal void FindButton_Click (object sender, EventArgs e)
 		{
-			// Search starts from NRangeI.Zero on every click rather than the previous match.
-			NRangeI foundRange = NRangeI.Zero;
+			// Search continues from the previous match rather than the document start.
 			NRichTextDocument doc = rtv.Content;
 			NFindSettings fs = new NFindSettings() { FindWhat = m_FindTextBox.StringValue,
 				SearchDirection = ENSearchDirection.Forward };
-			doc.FindNext (fs, ref foundRange);
+			doc.FindNext (fs, ref m_FoundRange);
 
-			rtv.Selection.SelectRange(foundRange);
+			rtv.Selection.SelectRange(m_FoundRange);
 			rtv.Selection.MoveCaretTo (rtv.Selection.Position, true);
 			rtv.EnsureCaretVisible ();
 		}
 
 		internal void FindPrevious_Click (object sender, EventArgs e)
 		{
-			NRangeI foundRange = NRangeI.Zero;
 			NRichTextDocument doc = rtv.Content;
 			NFindSettings fs = new NFindSettings()
 			{
 				FindWhat = m_FindTextBox.StringValue,
 				SearchDirection = ENSearchDirection.Backward
 			};
-			doc.FindNext(fs, ref foundRange);
+			doc.FindNext(fs, ref m_FoundRange);
 
-			rtv.Selection.SelectRange(foundRange);
+			rtv.Selection.SelectRange(m_FoundRange);
 			rtv.Selection.MoveCaretTo(rtv.Selection.Position, true);
 			rtv.EnsureCaretVisible();
 		}
