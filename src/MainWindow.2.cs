@@ -709,9 +709,9 @@ namespace GalroVex
 
         void BtnFont_Activated(object sender, EventArgs e)
         {
-            // Seeds the font panel with the current explorer font and runs it modally. Whatever
-            // font the manager holds afterwards is saved as the explorer font and applied to
-            // vwBookView.
+            // Seeds the font panel with the current explorer font and runs it modally. The font
+            // the panel converts the manager's selection to is saved as the explorer font and
+            // applied to vwBookView.
             NSFontManager fm = new NSFontManager();
             fm.SetSelectedFont(NSFont.FromFontName(fntExplorer.Name, (nfloat)fntExplorer.Size), false);
             NSFontPanel oP = fm.FontPanel(true);
@@ -719,7 +719,7 @@ namespace GalroVex
             oP.MakeFirstResponder(oP);
             NSApplication.SharedApplication.RunModalForWindow(oP);
             NSFont temp = fm.SelectedFont;
-            oP.PanelConvertFont(temp);
+            temp = oP.PanelConvertFont(temp);
 
             fntExplorer.Name = temp.FontName;
             fntExplorer.Size = (float)temp.PointSize;
