@@ -393,6 +393,9 @@ namespace GalroVex {
 		}
         internal void AddtoClipboard()
         {
+			if (lRubric == null) {
+				return;
+			}
 			if (rhv.Hidden) {
 				foreach (Rubric r in lRubric) {
 					if (r.bHighlight) {

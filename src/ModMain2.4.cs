@@ -919,6 +919,8 @@ namespace GalroVex
         /// </summary>
         internal static void AddEditDelete(Rubric[] rb)
         {
+            if (rb == null)
+                return;
             int n = 0;
             int nSel = 0;
             int nLast = 0;
