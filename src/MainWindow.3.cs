@@ -62,13 +62,12 @@ namespace GalroVex
 				// Book-management buttons appear only when a row is selected and its node has no
 				// MD. Otherwise they stay parked at -50.
 				if (vwBookView.SelectedRow > -1) {
-					using(BookChap BNode = (BookChap)vwBookView.ItemAtRow (vwBookView.SelectedRow)){
-						if (BNode.MD == null) {
-							BtnAddBook.SetFrameOrigin (new CGPoint (btnWidth, 0));
-							BtnRemoveBook.SetFrameOrigin (new CGPoint (btnWidth * 2, 0));
-							BtnRename.SetFrameOrigin (new CGPoint (btnWidth * 3, 0));
-							BtnSort.SetFrameOrigin (new CGPoint (btnWidth * 4, 0));
-						}
+					BookChap BNode = (BookChap)vwBookView.ItemAtRow (vwBookView.SelectedRow);
+					if (BNode.MD == null) {
+						BtnAddBook.SetFrameOrigin (new CGPoint (btnWidth, 0));
+						BtnRemoveBook.SetFrameOrigin (new CGPoint (btnWidth * 2, 0));
+						BtnRename.SetFrameOrigin (new CGPoint (btnWidth * 3, 0));
+						BtnSort.SetFrameOrigin (new CGPoint (btnWidth * 4, 0));
 					}
 				}
 				BtnNormal.SetFrameOrigin (new CGPoint (fullWidth - btnWidth * 4, 0));
@@ -117,15 +116,13 @@ namespace GalroVex
                         BtnFont.SetFrameOrigin(new CGPoint(0, 0));
                         if (vwBookView.SelectedRow > -1)
                         {
-                            using (BookChap BNode = (BookChap)vwBookView.ItemAtRow(vwBookView.SelectedRow))
+                            BookChap BNode = (BookChap)vwBookView.ItemAtRow(vwBookView.SelectedRow);
+                            if (BNode.MD == null)
                             {
-                                if (BNode.MD == null)
-                                {
-                                    BtnAddBook.SetFrameOrigin(new CGPoint(btnWidth, 0));
-                                    BtnRemoveBook.SetFrameOrigin(new CGPoint(btnWidth * 2, 0));
-                                    BtnRename.SetFrameOrigin(new CGPoint(btnWidth * 3, 0));
-                                    BtnSort.SetFrameOrigin(new CGPoint(btnWidth * 4, 0));
-                                }
+                                BtnAddBook.SetFrameOrigin(new CGPoint(btnWidth, 0));
+                                BtnRemoveBook.SetFrameOrigin(new CGPoint(btnWidth * 2, 0));
+                                BtnRename.SetFrameOrigin(new CGPoint(btnWidth * 3, 0));
+                                BtnSort.SetFrameOrigin(new CGPoint(btnWidth * 4, 0));
                             }
                         }
                         BtnNormal.SetFrameOrigin(new CGPoint(fullWidth - btnWidth * 4, 0));
@@ -133,8 +130,9 @@ namespace GalroVex
                         BtnMMFont.SetFrameOrigin(new CGPoint(fullWidth - btnWidth * 2, 0));
                         BtnOriginal.SetFrameOrigin(new CGPoint(fullWidth - btnWidth, 0));
                         BtnUserFormat.SetFrameOrigin(new CGPoint(fullWidth - btnWidth, 0));
-                        BtnOriginal.Hidden = ModDeclare.bReformatRTF;
-                        BtnUserFormat.Hidden = !ModDeclare.bReformatRTF;
+                        BtnOriginal.Hidden = !ModDeclare.bReformatRTF;
+                        BtnUserFormat.Hidden = ModDeclare.bReformatRTF;
+                        BtnMMFont.Enabled = ModDeclare.bReformatRTF;
                         BVTitle.SetFrameSize(new CGSize(fullWidth - BtnNormal.Frame.Left, BVTitle.Frame.Height));
                         break;
                     case 3:     //Remedies
@@ -194,7 +192,7 @@ namespace GalroVex
 				OptionsDataView.RowFilter = "";
 				OptionsDataView.Sort = sOrder;
 				// The list is cleared and the view detached before it is refilled. Both are
-				// reattached after the switch.
+				// reattached after the switch, or in the catch below when the refill fails.
 				ModDeclare.dsRx.BookChaps.Clear();
 				vwBookView.DataSource = null;
 				vwBookView.Delegate = new BookChapOutlineDelegate(ModDeclare.dsRx);
@@ -267,6 +265,8 @@ namespace GalroVex
 			catch (Exception ex)
 			{
 				string sMsg = ex.Message;
+				vwBookView.DataSource = ModDeclare.dsRx;
+				vwBookView.Delegate = new BookChapOutlineDelegate(ModDeclare.dsRx);
 			}
 			finally
 			{
