@@ -146,10 +146,10 @@ namespace GalroVex
 										{
 											// choose the section using the SectionName value
 											string sCase;
-											// Section text is taken from table1[0] unless this hit
-											// has the same section as the previous one, so the
-											// first hit of each section reads piece 0.
-											if (nit != sv3.NSection || sv3.NSection == -1)
+											// Section text is taken from table1[0] when the hit
+											// has no section (-1), otherwise from the hit's own
+											// section.
+											if (sv3.NSection == -1)
 											{
 												sCase = Cleantext(table1[0]);
 											}
@@ -179,7 +179,7 @@ namespace GalroVex
 
 													if (!CheckContainsMMSearchWord(ref sFoundText, table2, sv3, 1, ref lFound))
 													{
-														sFoundText = table1[sv3.NSection] + @"\b0\line\line ";
+														sFoundText = table1[sv3.NSection == -1 ? 0 : sv3.NSection] + @"\b0\line\line ";
 													}
 												}
 											}
@@ -190,7 +190,7 @@ namespace GalroVex
 												// A sentence index beyond the split sentences falls
 												// back to the paragraph, then to the first
 												// paragraph, when no search word is found.
-												if (sv3.NSentence - 1 > tempList.GetUpperBound(0)) // NSentence has a max of 214, Array out of bounds time
+												if (sv3.NSentence > tempList.GetUpperBound(0)) // NSentence has a max of 214, Array out of bounds time
 												{
 													sFoundText = table2[sv3.NPara] + @"\b0\line\line ";
 
@@ -212,7 +212,7 @@ namespace GalroVex
 
 														if (!CheckContainsMMSearchWord(ref sFoundText, table2, sv3, 1, ref lFound))
 														{
-															sFoundText = table1[sv3.NSection] + @"\b0\line\line ";
+															sFoundText = table1[sv3.NSection == -1 ? 0 : sv3.NSection] + @"\b0\line\line ";
 														}
 													}
 												}
@@ -405,19 +405,19 @@ namespace GalroVex
 				nTempi = sv.NSentence - 2;
 			}
 
-			if (nTempi < 0)
+			if (nTempi < 0 || nTempi > table.GetUpperBound(0))
 			{
 				nTempi = 0;
 			}
 			while (true)
 			{
+				sFoundText = table[nTempi] + @"\b0\line\line ";
+
 				if (ContainsMMWd(sFoundText) && !lFound.Contains(nTempi))
 				{
 					lFound.Add(nTempi);
 					return true;
 				}
-
-				sFoundText = table[nTempi] + @"\b0\line\line ";
 
 				nTempi++;
 				if (nTempi > table.GetUpperBound(0))
