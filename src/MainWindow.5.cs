@@ -109,8 +109,9 @@ namespace GalroVex
 					if (!bTemp) 
 						msg += Environment.NewLine + "Save folder = " + ModDeclare.SaveDir;
 					ModMain.ShowMessage (msg);
+					return;
 				} //Cancelled
-				Output = new FileStream (sFilename, FileMode.OpenOrCreate);
+				Output = new FileStream (sFilename, FileMode.Create);
 				wrt = new BinaryWriter (Output, ModDeclare.fEnc);
 				// Case file layout, written in this order: header string, clip count, each clip's
 				// Index, each clip's rubric block, then the combined-symptom block. Strings are
@@ -428,7 +429,8 @@ namespace GalroVex
 				MainWindow mvc = ModDeclare.mainWindowController.Window as MainWindow;
 				BookListView Bkvc = mvc.vwBookView;
 				var BCItem = (BookChap)Bkvc.ItemAtRow(Bkvc.SelectedRow);
-				ModMain2.ShowQuickSearch(mvc,BCItem.Name);
+				if (BCItem != null)
+					ModMain2.ShowQuickSearch(mvc,BCItem.Name);
 			} else if (theEvent.KeyCode == (ushort)VKeys.SPACE) 
 				ShowHide(new object(), new EventArgs());
 		} 

@@ -437,7 +437,7 @@ namespace GalroVex.Tests
 			Take(4);
 			StandIn.PanelAnswers.Enqueue(Case("overwritten"));
 			Menu(1).PerformActionForItem(2);
-			Assert.Equal(longer, new FileInfo(Case("overwritten")).Length);
+			Assert.True(new FileInfo(Case("overwritten")).Length < longer);
 			Reset();
 			StandIn.PanelAnswers.Enqueue(Case("overwritten"));
 			Menu(1).PerformActionForItem(1);
