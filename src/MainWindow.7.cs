@@ -398,7 +398,7 @@ namespace GalroVex
                 if (dlg.RunModal() == (int)NSModalResponse.OK)
                 {
                     dlg.Close();
-                    var sSource = dlg.DirectoryUrl.Path + Path.DirectorySeparatorChar;
+                    var sSource = dlg.Url.Path + Path.DirectorySeparatorChar;
                     RestoreFiles(sSource, ModDeclare.sDocPath);
 
                     ModMain.ShowMessage(ModLocal.GetLocalString("Updating your Cases database to reflect location changes."));
