@@ -89,7 +89,7 @@ namespace GalroVex
         public ClipBdView(CGRect rect)
         {
             this.SetFrameSize(new CGSize(rect.Width, rect.Height));
-            this.RegisterForDraggedTypes(new string[] { "NSFilenamesPBoardType" });
+            this.RegisterForDraggedTypes(new string[] { "NSFilenamesPboardType" });
         }
 
         public override bool AcceptsFirstMouse(NSEvent theEvent)

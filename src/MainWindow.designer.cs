@@ -63,7 +63,7 @@ private void LoadMainForm()
 			ViewsNeedDisplay = true;
 			 cv = new ClipBdView(ContentView.Subviews[0].Subviews[1].Frame);
 			cv.AutoresizingMask = NSViewResizingMask.WidthSizable | NSViewResizingMask.HeightSizable;
-			cv.RegisterForDraggedTypes(new string[] { "NSFilenamesPBoardType" });
+			cv.RegisterForDraggedTypes(new string[] { "NSFilenamesPboardType" });
 			
 			ContentView.Subviews[0].Subviews[1].AddSubview(cv);
 			nLoadCount += 1;
