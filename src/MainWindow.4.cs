@@ -49,9 +49,9 @@ namespace GalroVex
 						string[] text = sText.Split(new string[] { "<END>", "<End>", "<end>" }, StringSplitOptions.None);
 
 						// Everything before the first "REMEDY" becomes the head of the result; if
-						// "REMEDY" is absent IndexOf gives -1, Substring throws and the method
-						// returns "".
-						string sMasterList = sText.Substring(0, sText.IndexOf("REMEDY", StringComparison.InvariantCulture));
+						// "REMEDY" is absent there is no head.
+						int nRem = sText.IndexOf("REMEDY", StringComparison.InvariantCulture);
+						string sMasterList = nRem > -1 ? sText.Substring(0, nRem) : "";
 
 						List<string> foundtext = new List<string>();
 						List<int> lFound = new List<int>();
@@ -279,7 +279,8 @@ namespace GalroVex
 						string sText = Encoding.UTF8.GetString(data, 0, data.Length -1);
 						string[] text = sText.Split(new string[] { "<END>", "<End>", "<end>" }, StringSplitOptions.None);
 
-						string sMasterList = sText.Substring(0, sText.IndexOf("REMEDY", StringComparison.InvariantCulture));
+						int nRem = sText.IndexOf("REMEDY", StringComparison.InvariantCulture);
+						string sMasterList = nRem > -1 ? sText.Substring(0, nRem) : "";
 
 						List<string> foundtext = new List<string>();
 						List<int> lFound = new List<int>();

@@ -242,11 +242,10 @@ namespace GalroVex
                         sBody = "{" + sBody;
 
                     // A body that starts with a paragraph break is cut forward to its REMEDY
-                    // marker. If there is no marker, IndexOf returns -1, Substring throws, and the
-                    // outer catch turns the result into "".
-                    if (sBody.StartsWith("\\par\r\n", StringComparison.InvariantCulture) ||
+                    // marker. If there is no marker, the body is kept as it is.
+                    if ((sBody.StartsWith("\\par\r\n", StringComparison.InvariantCulture) ||
                         sBody.StartsWith(" \\par\r\n", StringComparison.InvariantCulture) || sBody.StartsWith(" \\par\r\n\\par\r\n", StringComparison.InvariantCulture) ||
-                        sBody.StartsWith("\\par\r\n\\par\r\n", StringComparison.InvariantCulture))
+                        sBody.StartsWith("\\par\r\n\\par\r\n", StringComparison.InvariantCulture)) && sBody.IndexOf("REMEDY", StringComparison.InvariantCulture) > -1)
                         sBody = sBody.Substring(sBody.IndexOf("REMEDY", StringComparison.InvariantCulture));
 
                     // The "REMEDY NAME:" labels are removed from the text that is shown.
@@ -576,7 +575,7 @@ namespace GalroVex
                             if (ips >= 0)
                                 FindRubricinHierarchXRef(lRubric[ips]);
                             else
-                                FindRubricinHierarchXRef(lRubric[ModDeclare.tXRefData[ModDeclare.dsXRL.XRL[nSelected].NIndex].nSymRef]);
+                                FindRubricinHierarchXRef(lRubric[Math.Min(~ips, lRubric.GetUpperBound(0))]);
                         }
                     }
                     rhv.SetNeedsDisplayInRect(rhv.Frame);
