@@ -352,6 +352,7 @@ namespace GalroVex
                             // nothing matches it stays empty.
                             dKey = dv[0][1].ToString();
                         }
+                        dv.RowFilter = sql;
 
                         ModDeclare.lngPos.Add(new RxHyperLink(new CGRect(0, 0, 0, 0), 0, dKey, s, nChapCode, 0, cKey));
 
