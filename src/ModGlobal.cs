@@ -120,7 +120,7 @@ namespace GalroVex
                     {
                         returnKey = 0;
                     }
-                    if (KeyNum == 51 & ignoreBackspace == true)
+                    if (KeyNum == 8 & ignoreBackspace == true)
                     {
                         returnKey = (byte)(KeyNum);
                     }
@@ -630,10 +630,12 @@ namespace GalroVex
             finally
             {
                 cnn.Close();
-                // If the query failed before the view was built, myDataView is null here and
-                // Dispose throws inside the finally block.
-                myDataView.Dispose();
-                myDataTable.Dispose();
+                // If the query failed before the view was built, myDataView is null here, so
+                // each object is disposed only when it was created.
+                if (myDataView != null)
+                    myDataView.Dispose();
+                if (myDataTable != null)
+                    myDataTable.Dispose();
                 if (cmd != null)
                     cmd.Dispose();
                 if (dataAdapter != null)
@@ -665,9 +667,13 @@ namespace GalroVex
                 ModMain.ShowMessage(exc.Message, "Amending structure");
             }
             int i = 0;
+            SqliteDataAdapter dataAdapter = null;
+            DataTable myDataTable = null;
+            try
+            {
             cmd = new SqliteCommand("SELECT * FROM [" + table_name + "];", cnn);
-            SqliteDataAdapter dataAdapter = new SqliteDataAdapter(cmd);
-            DataTable myDataTable = new DataTable();
+            dataAdapter = new SqliteDataAdapter(cmd);
+            myDataTable = new DataTable();
             dataAdapter.Fill(myDataTable);
             DataView myDataView = new DataView(myDataTable);
             for (i = 0; i < myDataView.Count; i++)
@@ -679,8 +685,6 @@ namespace GalroVex
                 cmd.Parameters.AddWithValue("@uid", myDataView[i][UID]);
                 cmd.ExecuteNonQuery();
             }
-            try
-            {
                 cmd = new SqliteCommand("ALTER TABLE [" + table_name + "] DROP Column [" + oldfield + "]", cnn);
                 cmd.ExecuteNonQuery();
             }
@@ -692,8 +696,10 @@ namespace GalroVex
             {
                 cnn.Close();
                 cmd.Dispose();
-                myDataTable.Dispose();
-                dataAdapter.Dispose();
+                if (myDataTable != null)
+                    myDataTable.Dispose();
+                if (dataAdapter != null)
+                    dataAdapter.Dispose();
             }
         }
 
@@ -732,12 +738,24 @@ namespace GalroVex
             //COULD NOT ADD DEFAULT CONSTRAINTS TO THE COLS
             try
             {
-                // This multi-column ALTER TABLE form is not SQLite syntax. If it throws, none of
+                // SQLite adds one column per ALTER TABLE statement. If any step throws, none of
                 // the later steps run, because they share one try block.
-                cmd = new SqliteCommand("ALTER TABLE [Patient] ADD [Occupation] varchar(50) NULL, [SSID] varchar(20) NULL, [Diagnosis1] memo, [Diagnosis2] memo, [Diagnosis3] memo", cnn);
+                cmd = new SqliteCommand("ALTER TABLE [Patient] ADD [Occupation] varchar(50) NULL", cnn);
+                cmd.ExecuteNonQuery();
+                cmd = new SqliteCommand("ALTER TABLE [Patient] ADD [SSID] varchar(20) NULL", cnn);
+                cmd.ExecuteNonQuery();
+                cmd = new SqliteCommand("ALTER TABLE [Patient] ADD [Diagnosis1] memo", cnn);
+                cmd.ExecuteNonQuery();
+                cmd = new SqliteCommand("ALTER TABLE [Patient] ADD [Diagnosis2] memo", cnn);
+                cmd.ExecuteNonQuery();
+                cmd = new SqliteCommand("ALTER TABLE [Patient] ADD [Diagnosis3] memo", cnn);
                 cmd.ExecuteNonQuery();
 
-                cmd = new SqliteCommand("ALTER TABLE [Consultation] ADD [Confidence] varchar(20) NULL, [RepCImage] varchar(255), [Hering] INT", cnn);
+                cmd = new SqliteCommand("ALTER TABLE [Consultation] ADD [Confidence] varchar(20) NULL", cnn);
+                cmd.ExecuteNonQuery();
+                cmd = new SqliteCommand("ALTER TABLE [Consultation] ADD [RepCImage] varchar(255)", cnn);
+                cmd.ExecuteNonQuery();
+                cmd = new SqliteCommand("ALTER TABLE [Consultation] ADD [Hering] INT", cnn);
                 cmd.ExecuteNonQuery();
 
                 cmd = new SqliteCommand("CREATE TABLE [Confidence] ([Confidence] varchar(20) NULL)", cnn);
