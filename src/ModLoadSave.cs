@@ -541,15 +541,12 @@ namespace GalroVex
 
 
         /// <summary>
-        /// Runs SaveINIFile on a background thread so the caller is not held up. As a background
-        /// thread, it does not keep the process alive at exit.
+        /// Queues SaveINIFile on the main thread, which owns the windows and views it reads, so
+        /// the caller is not held up.
         /// </summary>
         internal static void RunSaveINIFile()
         {
-            System.Threading.Thread tmpThread = new System.Threading.Thread(SaveINIFile);
-            tmpThread.IsBackground = true;
-            tmpThread.Priority = System.Threading.ThreadPriority.AboveNormal;
-            tmpThread.Start();
+            NSApplication.SharedApplication.BeginInvokeOnMainThread(SaveINIFile);
         }
 
         /// <summary>
