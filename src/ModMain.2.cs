@@ -38,11 +38,13 @@ namespace GalroVex
 			{
 				try
 				{
-					// Values written with a "." decimal separator fail under locales that use ",".
-					// The catch takes the separator from the current culture's rendering of 0.5
-					// (for example "0,5" gives ",") and retries. A second failure propagates to
-					// the caller.
-					return Convert.ToSingle(sReturn);
+					// Values written with a "." decimal separator are misread under locales that
+					// use ",", so the "." is first replaced with the separator from the current
+					// culture's rendering of 0.5 (for example "0,5" gives ","). The catch retries
+					// the same way. A second failure propagates to the caller.
+					return Convert.ToSingle(
+						sReturn.Replace(".", 0.5.ToString().Substring(1, 1))
+						);
 				}
 				catch
 				{
@@ -432,12 +434,12 @@ namespace GalroVex
 								nWordOffset = br.ReadInt32();
 								//  Extract Indexed Word
 								int nPosition = sWord.IndexOf('\0');
-								// Substring(0, nPosition - 1) drops the character before the first
-								// NUL as well as the NUL. For example, "Head\0\0..." becomes
-								// "Hea". A NUL at position 0 is not cut here.
+								// Substring(0, nPosition) cuts the word at the first NUL. For
+								// example, "Head\0\0..." becomes "Head". A NUL at position 0 is
+								// not cut here.
 								if (nPosition > 0)
 								{
-									sWord = sWord.Substring(0, nPosition - 1);
+									sWord = sWord.Substring(0, nPosition);
 								}
 								// This second check only finds a NUL that the cut above did not
 								// remove, which means one at position 0. Such a word is stripped
@@ -496,9 +498,8 @@ namespace GalroVex
 					ModDeclare.sLibPath + "Index32" + Path.DirectorySeparatorChar.ToString(),
 					"*.1"
 					);
-				// If Index32 is empty, the method returns here. bSearchLoaded then stays unset,
-				// and the Search button is never enabled by this call.
-				if (saInd.Length == 0) { return; }
+				// If Index32 is empty, the loops below do nothing, and bSearchLoaded is still set
+				// for the primary indexes.
 
 				// Every Index32 file name not already known as a key or value is registered as its
 				// own key and value. This lets the gsRepType tests below match it by name.
@@ -550,7 +551,7 @@ namespace GalroVex
 								int nPosition = sWord.IndexOf('\0');
 								if (nPosition > 0)
 								{
-									sWord = sWord.Substring(0, nPosition - 1);
+									sWord = sWord.Substring(0, nPosition);
 								}
 								nPosition = sWord.IndexOf("\0", StringComparison.Ordinal);
 								if (nPosition > 0)
@@ -859,6 +860,7 @@ namespace GalroVex
             {
                 ModDeclare.asMMBook.Clear();
                 ModDeclare.asMMExcl.Clear();
+                ModDeclare.asMMSrchBook.Clear();
                 if (File.Exists(ModDeclare.sDocPath + "MMOrder.dta"))
                 {
                     FileStream fileStream = new FileStream(ModDeclare.sDocPath + "MMOrder.dta", FileMode.Open);
@@ -876,8 +878,8 @@ namespace GalroVex
                     BinaryReader br = new BinaryReader(fileStream, ModDeclare.fEncU);
                     while (br.BaseStream.Position < br.BaseStream.Length)
                     {
-                        // asMMSrchBook is not cleared before this, so calling the method again
-                        // appends the file's entries a second time.
+                        // asMMSrchBook is cleared at the start, so calling the method again
+                        // does not append the file's entries a second time.
                         ModDeclare.asMMSrchBook.Add(br.ReadString());
                     }
                     br.Close();
