@@ -201,12 +201,12 @@ namespace GalroVex
 								}
 							}
 						}
-						// If the second piece begins with "(" and is not a "(see " reference, it
+						// If the second piece begins with "(" and is not a "(see" reference, it
 						// is folded into the first level. Pieces up to one containing ")" are
 						// folded in too, so a parenthesised note is not split across levels. After
 						// that, the emptied slots are compacted again.
 						if (aL.GetUpperBound(0) > 0) {
-							if (aL[1].IndexOf("(", StringComparison.CurrentCultureIgnoreCase) == 0 && aL[1].ToLower().IndexOf("(see ", StringComparison.CurrentCultureIgnoreCase) == -1) {
+							if (aL[1].IndexOf("(", StringComparison.CurrentCultureIgnoreCase) == 0 && aL[1].ToLower().IndexOf("(see", StringComparison.CurrentCultureIgnoreCase) == -1) {
 								aL[0] = aL[0] + " " + aL[1];
 								aL[1] = "";
 								for (nn = 2; nn <= aL.GetUpperBound(0); nn++) {
@@ -332,7 +332,7 @@ namespace GalroVex
 							}
 						}
 						if (aL.GetUpperBound(0) > 0) {
-							if (aL[1].IndexOf("(", StringComparison.CurrentCultureIgnoreCase) == 0 && aL[1].ToLower().IndexOf("(see ", StringComparison.CurrentCultureIgnoreCase) == -1) {
+							if (aL[1].IndexOf("(", StringComparison.CurrentCultureIgnoreCase) == 0 && aL[1].ToLower().IndexOf("(see", StringComparison.CurrentCultureIgnoreCase) == -1) {
 								aL[0] = aL[0] + " " + aL[1];
 								aL[1] = "";
 								for (nn = 2; nn <= aL.GetUpperBound(0); nn++) {
@@ -425,7 +425,7 @@ namespace GalroVex
 								sRet[3] = s[3].Trim();
 								sRet[2] = s[2].Trim();
 								sRet[1] = s[1].Trim();
-								sRet[0] = sRet[0].Trim();
+								sRet[0] = s[0].Trim();
 								goto Done;
 							} else if (string.Compare(sRet[1], sRet[1], true) == 0) {
 								if (txtString.Length == sRet[1].Length || (StrNotLike(txtString.Substring(txtString.IndexOf(sRet[1], StringComparison.CurrentCultureIgnoreCase) + 1 + sRet[1].Length - 1, 1), ModDeclare.sAllLetters + " '"))) {
