@@ -978,8 +978,8 @@ namespace GalroVex
             catch
             {
                 // If reading fails, VisionDefault.ini in the documents folder is loaded instead;
-                // if that file also fails to read, this retries without end.
-                if (System.IO.File.Exists(ModDeclare.sDocPath + "VisionDefault.ini"))
+                // if that file itself fails to read, the settings are left empty.
+                if (System.IO.File.Exists(ModDeclare.sDocPath + "VisionDefault.ini") && !string.Equals(sInifile, ModDeclare.sDocPath + "VisionDefault.ini", StringComparison.Ordinal))
                 {
                     LoadIniFile(ModDeclare.sDocPath + "VisionDefault.ini");
                 }
