@@ -95,12 +95,12 @@ namespace GalroVex
                                 }
 
                                 ModDeclare.LCopyRubrics.Add(aRc[ir]);
-                                // pagetest is declared once outside the loop and is only reset
-                                // here when the book flag is on. With only the chapter option on,
-                                // the previous rubric's prefix is kept and the new chapter is
-                                // appended to it.
+                                // pagetest is declared once outside the loop and is cleared here
+                                // before each prefix is built, so each line carries only its own
+                                // book and chapter.
                                 if (ModDeclare.bShowBkCb || ModDeclare.bShowChapCb)
                                 {
+                                    pagetest = "";
                                     if (ModDeclare.bShowBkCb)
                                     {
                                         pagetest = aRc[ir].Book;
@@ -350,6 +350,7 @@ namespace GalroVex
 
                         if (ModDeclare.bShowBkCb || ModDeclare.bShowChapCb)
                         {
+                            pagetest = "";
                             if (ModDeclare.bShowBkCb)
                             {
                                 pagetest = aRc[ir].Book;
@@ -542,6 +543,10 @@ namespace GalroVex
                             }
                             sb.AppendLine();
                         }
+                        else
+                        {
+                            sb.AppendLine();
+                        }
                     }
                 }
             // ClearContents must run before WriteObjects, otherwise the general pasteboard keeps
@@ -693,6 +698,7 @@ namespace GalroVex
                 return;
             var sMO = ModDeclare.mainWindowController.Window;
             NSButton lbl = null;
+            ModDeclare.bShowHier = !ModDeclare.bShowHier;
             // The foreach casts each subview to NSButton, so any other kind of view in tb throws.
             foreach (NSButton cc in sMO.tb.Subviews)
             {
@@ -702,9 +708,6 @@ namespace GalroVex
                     lbl = (NSButton)cc;
                 }
 
-                // This toggle sits inside the loop over toolbar subviews, so it runs once per
-                // subview. With an even number of subviews the mode ends up unchanged.
-                ModDeclare.bShowHier = !ModDeclare.bShowHier;
                 if (ModDeclare.bShowHier)
                 {
                     sMO.pnlQRep.Hidden = true;
