@@ -441,14 +441,10 @@ namespace GalroVex
 
             string ret = string.Empty;
 
-            dialog.BeginSheet(sender, (result) =>
+            if (dialog.RunModal() == 1 && dialog.Url != null)
             {
-                if (dialog.Url != null)
-                {
-                    ret = dialog.Url.Path;
-                    return;
-                }
-            });
+                ret = dialog.Url.Path;
+            }
 
             return ret;
         }
@@ -486,14 +482,17 @@ namespace GalroVex
             }
             foreach (string sPath in Directory.GetDirectories(ModDeclare.sDocPath + "My Notes"))
             {
-                // In subfolders, only files that match ".rtf*" are examined.
-                aFiles = Directory.GetFiles(sPath, ".rtf*");
+                // In subfolders, only files that match "*.rtf*" are examined.
+                aFiles = Directory.GetFiles(sPath, "*.rtf*");
                 for (nCount = 0; nCount <= aFiles.GetUpperBound(0); nCount++)
                 {
                     sTemp = Path.GetFileNameWithoutExtension(aFiles[nCount]);
                     while (sTemp.IndexOfAny(sX) > -1)
                     {
                         sTemp = sTemp.Replace(sTemp.Substring(sTemp.IndexOfAny(sX), 1), " ");
+                    }
+                    if (sTemp != Path.GetFileNameWithoutExtension(aFiles[nCount]))
+                    {
                         ef.sFile = Path.GetFileNameWithoutExtension(aFiles[nCount]);
                         ef.sFolder = sPath;
                         nIndex = ModDeclare.g_asBook.IndexOf(ef);
@@ -503,6 +502,8 @@ namespace GalroVex
                         }
                         if (nIndex > -1)
                         {
+                            ef.sFile = sTemp;
+                            ef.sFolder = "";
                             ModDeclare.g_asBook[nIndex] = ef;
                         }
                         // The file is moved up into the top "My Notes" folder under its sanitised
