@@ -992,8 +992,12 @@ namespace GalroVex
             if (nClarke < 0)
             {
                 // As a last resort the low four digits of lOrdRef are used as a list index. For
-                // example, 1230045 gives 45. The index is not checked against aNRDList.Count.
+                // example, 1230045 gives 45. An index outside aNRDList shows nothing.
                 nClarke = (int)(rb.lOrdRef % 10000);
+            }
+            if (nClarke < 0 || nClarke >= ModDeclare.aNRDList.Count)
+            {
+                return;
             }
             string sFile = System.IO.Path.GetTempFileName();
             // GetTempFileName creates the file, so it is renamed to .htm. Replace changes every
