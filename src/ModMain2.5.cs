@@ -453,7 +453,7 @@ namespace GalroVex
                 // displayed.
                 if (Rb.sRubric.Contains(Convert.ToChar(0)))
                 {
-                    sRubric += ModMain.ApplyBoennFilter(Rb.sRubric.Substring(0, Rb.sRubric.IndexOf(Convert.ToChar(0)) - 1));
+                    sRubric += ModMain.ApplyBoennFilter(Rb.sRubric.Substring(0, Rb.sRubric.IndexOf(Convert.ToChar(0))));
                 }
                 else
                 {
