@@ -633,7 +633,7 @@ namespace GalroVex
                         {
                             MainWindow sMo = ModDeclare.mainWindowController.Window;
                             BookListView dgv = sMo.vwBookView;
-                            if (sMo.mmdv1.Selection.CaretInline == null)
+                            if (sMo.mmdv1.Selection.CaretInline == null || dgv.SelectedRow < 0)
                                 return;
                             // A ChapCode of -1 selects the whole of mmdv1. Any other chapter
                             // selects all of mmdv2. The caret check above looks only at mmdv1.

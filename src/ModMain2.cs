@@ -160,8 +160,12 @@ namespace GalroVex
                     BookListView blv = ModDeclare.mainWindowController.Window.vwBookView;
                     String sStart;
                     // A chapter row carries its parent book name in SParent, and a book row has
-                    // none. Quick search therefore always starts from the book. This assumes a row
-                    // is selected.
+                    // none. Quick search therefore always starts from the book. Nothing happens
+                    // when no row is selected.
+                    if (blv.SelectedRow < 0)
+                    {
+                        break;
+                    }
                     if (((BookChap)blv.ItemAtRow(blv.SelectedRow)).SParent != null)
                     {
                         sStart = ((BookChap)blv.ItemAtRow(blv.SelectedRow)).SParent;
