@@ -258,7 +258,7 @@ namespace GalroVex
                                                             }
                                                         }
 													}
-													else if (ModDeclare.SrchSympStore[(int)ModDeclare.lColFList[ModDeclare.asFList[iSyn] + ":" + i]].lOrdRef / 1000000L != Convert.ToInt32(dv[l]["ChapterCode"]))
+													else if (ModDeclare.SrchSympStore[iSyn].lOrdRef / 1000000L != Convert.ToInt32(dv[l]["Chapter Code"]))
 													{
 														o++;
 														Array.Resize<string>(ref ModDeclare.asFList, o + 1);
@@ -373,11 +373,10 @@ namespace GalroVex
 						{
 							strTemp = new string(br.ReadChars(40));
 							// Only a NUL after the first character triggers this branch. The text
-							// kept starts at the NUL, and is then shown to the user.
+							// kept ends before the NUL.
 							if (strTemp.IndexOf('\0') > 0)
 							{
-								strTemp = strTemp.Substring(strTemp.IndexOf('\0'));
-								ModMain.ShowMessage(strTemp);
+								strTemp = strTemp.Substring(0, strTemp.IndexOf('\0'));
 							}
 							if (strTemp.Length > 0)
 							{
@@ -400,8 +399,7 @@ namespace GalroVex
 							strTemp = new string(br1.ReadChars(40));
 							if (strTemp.IndexOf('\0') > 0)
 							{
-								strTemp = strTemp.Substring(strTemp.IndexOf('\0'));
-								ModMain.ShowMessage(strTemp);
+								strTemp = strTemp.Substring(0, strTemp.IndexOf('\0'));
 							}
 							if (strTemp.Length > 0)
 							{
@@ -538,10 +536,10 @@ namespace GalroVex
                                                                 break ;
                                                             }
                                                         }
-                                                        if (!bFnd)
+                                                        if (!bFnd && w == u)
                                                         {
-                                                            // When the text is not found, the record takes the
-                                                            // text of the rubric at the old index instead.
+                                                            // When record u's text is not found, it takes the
+                                                            // text of the rubric at its old index instead.
                                                             ModDeclare.acConnections[w].strRubric = srTmp.sRubric;
                                                         }
                                                     }
@@ -557,6 +555,7 @@ namespace GalroVex
                                                     // back, so the loop goes on with the file as stored.
                                                     ModSearch.StreamWriteConnections(k);
                                                     ModSearch.StreamReadConnections(k);
+                                                    srTmp = ModMain.GetRepertory(ModDeclare.acConnections[u].nIndex + 1, k, true);
                                                 }
                                             }
 
@@ -624,16 +623,19 @@ namespace GalroVex
                                                             // remedies are added.
                                                             if (srTmp.lOrdRef == 0)
                                                             {
-                                                                srTmp = ModMain.GetRepertory(ModDeclare.SrchSympStore[o].isrch + 1, (int)dv[l]["Chapter Code"], true);
+                                                                srTmp = ModMain.GetRepertory(ModDeclare.SrchSympStore[o].isrch + 1, Convert.ToInt32(dv[l]["Chapter Code"]), true);
                                                             }
                                                             for (int ii = 0; ii < srTmp.lCrossRef; ii++)
                                                             {
                                                                 srTmp.oRem.Add(ModMain.GetRemedies(srTmp.iNumRem, ii, (int)(srTmp.lOrdRef / 1000000L)));
                                                             }
                                                             // srTmp replaces the fresh entry, so sRubric, isrch
-                                                            // and iBkPt set above do not survive. The same holds
+                                                            // and iBkPt are set again on it. The same holds
                                                             // in the branch below.
                                                             ModDeclare.SrchSympStore[o] = srTmp;
+                                                            ModDeclare.SrchSympStore[o].sRubric = strTmp.Trim(' ');
+                                                            ModDeclare.SrchSympStore[o].isrch = (int)ModDeclare.acConnections[u].nIndex;
+                                                            ModDeclare.SrchSympStore[o].iBkPt = bc[1].ChapCode;
                                                         }
                                                         else if (ModDeclare.SrchSympStore[iLastInd].lOrdRef / 1000000L != Convert.ToInt32(dv[l]["Chapter Code"]))
                                                         {
@@ -648,12 +650,15 @@ namespace GalroVex
                                                             ModDeclare.SrchSympStore[o].isrch = (int)ModDeclare.acConnections[u].nIndex;
                                                             ModDeclare.SrchSympStore[o].iNumRem = iRepInd;
                                                             ModDeclare.SrchSympStore[o].iBkPt = bc[1].ChapCode;
-                                                            srTmp = ModMain.GetRepertory(ModDeclare.SrchSympStore[o].isrch + 1, (int)dv[l]["ChapterCode"], true);
+                                                            srTmp = ModMain.GetRepertory(ModDeclare.SrchSympStore[o].isrch + 1, Convert.ToInt32(dv[l]["Chapter Code"]), true);
                                                             for (int ii = 0; ii < srTmp.lCrossRef; ii++)
                                                             {
                                                                 srTmp.oRem.Add(ModMain.GetRemedies(srTmp.iNumRem, ii, (int)(srTmp.lOrdRef / 1000000L)));
                                                             }
                                                             ModDeclare.SrchSympStore[o] = srTmp;
+                                                            ModDeclare.SrchSympStore[o].sRubric = strTmp;
+                                                            ModDeclare.SrchSympStore[o].isrch = (int)ModDeclare.acConnections[u].nIndex;
+                                                            ModDeclare.SrchSympStore[o].iBkPt = bc[1].ChapCode;
                                                         }
                                                     }
                                                 }
