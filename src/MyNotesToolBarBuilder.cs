@@ -16,12 +16,12 @@ namespace GalroVex
 	public class MyNotesToolBarBuilder : NToolBarBuilder
 	{
 		/// <summary>
-		/// Shortcut keys are set here; Control+X on RemoveCommand is the usual cut key.
+		/// Shortcut keys are set here; they avoid the usual cut and copy keys.
 		/// </summary>
 		public readonly static NCommand NewCommand = NCommand.Create(typeof(NRibbonButton), "New", "New", new NShortcut(ENKeyCode.N, ENModifierKeys.Control));
-		public readonly static NCommand RemoveCommand = NCommand.Create(typeof(NRibbonButton), "Removebook", "Remove book", new NShortcut(ENKeyCode.X, ENModifierKeys.Control));
+		public readonly static NCommand RemoveCommand = NCommand.Create(typeof(NRibbonButton), "Removebook", "Remove book", new NShortcut(ENKeyCode.X, ENModifierKeys.Control | ENModifierKeys.Shift));
         public readonly static NCommand ImportCommand = NCommand.Create(typeof(NRibbonButton), "Import", "Import", new NShortcut(ENKeyCode.I, ENModifierKeys.Control));
-		public readonly static NCommand NewChapCommand = NCommand.Create(typeof(NRibbonButton), "NewChapCommand", "New Chapter", new NShortcut(ENKeyCode.C, ENModifierKeys.Control));
+		public readonly static NCommand NewChapCommand = NCommand.Create(typeof(NRibbonButton), "NewChapCommand", "New Chapter", new NShortcut(ENKeyCode.C, ENModifierKeys.Control | ENModifierKeys.Shift));
 
 		public MyNotesToolBarBuilder()
 			: base("My Notes Toolbar")

@@ -24,7 +24,7 @@ namespace Nevron.Nov.Layout
 namespace Nevron.Nov.UI
 {
 	public enum ENVisibility { Visible, Hidden, Collapsed }
-	public enum ENModifierKeys { Control = 2 }
+	public enum ENModifierKeys { Shift = 1, Control = 2 }
 	public enum ENKeyCode { Escape = 27, F1 = 112, F3 = 114, F7 = 118, F11 = 122, C = 145, F = 148, I = 151, N = 156, X = 166 }
 	public enum ENSymbolContentRelation { Near }
 
