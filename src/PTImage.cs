@@ -672,6 +672,11 @@ namespace GalroVex
 
 
 
+				if (row > Element.GetUpperBound(0) || col > Element.GetUpperBound(1))
+				{
+					return;
+				}
+
 				FrmPT f = (FrmPT)this.Window;
 				// A click on something already selected removes it. The method returns right after
 				// Remove, so the enumeration does not continue over the changed list.
