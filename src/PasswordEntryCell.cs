@@ -29,7 +29,18 @@ namespace GalroVex
 		}
 		private void setStars()
 		{
-				StringValue = starFiller(StringValue.Length);
+				StringValue = starFiller(Value.Length);
+		}
+
+		private string mergeTyped(string shown, string old)
+		{
+			int head = 0;
+			while (head < shown.Length && head < old.Length && shown[head] == '●')
+				head++;
+			int tail = 0;
+			while (tail < shown.Length - head && tail < old.Length - head && shown[shown.Length - 1 - tail] == '●')
+				tail++;
+			return old.Substring(0, head) + shown.Substring(head, shown.Length - head - tail) + old.Substring(old.Length - tail);
 		}
 
 		public PasswordEntryCell()
@@ -45,11 +56,11 @@ namespace GalroVex
 			int xLen = Value.Length;
 			if (StarLength==0 && xLen==0)
 			{
-				Value+= tmp.Substring(StarLength - 1);
+				Value+= tmp;
 			}
 			else if (StarLength >= xLen)
 			{
-				Value += tmp.Substring(StarLength - 1);
+				Value = mergeTyped(tmp, Value);
 			}
 			else
 			{
