@@ -203,9 +203,8 @@ namespace GalroVex
         // This is where the price is right!
         public override void SelectionDidChange(NSNotification notification)
         {
-            // The using block disposes the window wrapper when this handler returns, including the
-            // early returns.
-            using (FrmPatients formP = (FrmPatients)((NSTableView)notification.Object).Window)
+            // The window wrapper is owned by the table and is not disposed by this handler.
+            FrmPatients formP = (FrmPatients)((NSTableView)notification.Object).Window;
             {
                 if (formP.lvPatient.SelectedRow == -1)
                 {
@@ -242,7 +241,6 @@ namespace GalroVex
                     newC = new Consultation((NSDate)dt1, localRowView["Remedy"].ToString(), localRowView["Potency"].ToString(), Convert.ToInt32(localRowView["ID"]));
                     Consultations.Add(newC);
                 }
-                Cons.Dispose();		// Get rid of the connection as soon as we are finished to prevent memory leaks
                 formP.dsConsult.Consults.AddRange(Consultations);
                 // Newest consultation first.
                 formP.dsConsult.Sort("AppDate", false);
@@ -402,6 +400,10 @@ namespace GalroVex
                     // Any failure while filling the form is shown to the user instead of escaping
                     // the table callback.
                     ModMain.ShowMessage(ex.Message + " (in Patient Click function)");
+                }
+                finally
+                {
+                    Cons.Dispose();		// Get rid of the connection as soon as we are finished to prevent memory leaks
                 }
 
             }
