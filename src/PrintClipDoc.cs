@@ -164,9 +164,9 @@ namespace GalroVex
 
                 // This strips a trailing ".cdt" only when it begins four characters from the end.
                 // For "case.cdt" (length 8), IndexOf gives 4, and 4+1 equals 8-3, so the result is
-                // "case". If ".cdt" is absent, IndexOf gives -1 and the test fails unless the name
-                // is exactly 3 characters long.
-                if (draw_str.IndexOf(".cdt", StringComparison.CurrentCultureIgnoreCase) + 1 == draw_str.Length - 3)
+                // "case". If ".cdt" is absent, IndexOf gives -1 and the test fails, since names of
+                // 3 characters or fewer are skipped.
+                if (draw_str.Length > 3 && draw_str.IndexOf(".cdt", StringComparison.CurrentCultureIgnoreCase) + 1 == draw_str.Length - 3)
                     draw_str = draw_str.Substring(0, draw_str.Length - 4);
 
                 r2.X = r.Left + leftMargin;
@@ -437,7 +437,7 @@ namespace GalroVex
                 else
                     draw_str = "";
 
-                if (draw_str.IndexOf(".cdt", StringComparison.CurrentCultureIgnoreCase) + 1 == draw_str.Length - 3)
+                if (draw_str.Length > 3 && draw_str.IndexOf(".cdt", StringComparison.CurrentCultureIgnoreCase) + 1 == draw_str.Length - 3)
                     draw_str = draw_str.Substring(0, draw_str.Length - 4);
 
                 r.X = dirtyRect.Left + leftMargin;
