@@ -711,10 +711,9 @@ namespace GalroVex
                                                 {
                                                     sRx += "E";
                                                 }
-                                                rectText.X -= ((NSString)sRx).StringSize(stRpStrAttrib).Width / 2;
+                                                rectText.X = xt + (i - ro) * cco + (cco - 4) / 2 - ((NSString)sRx).StringSize(stPolStrAttrib).Width / 2;
                                                 if (rectText.Width > ((NSString)sRx).StringSize(stPolStrAttrib).Width)
                                                 {
-                                                    rectText.X += cco;
                                                     ((NSString)sRx).DrawAtPoint(rectText.Location, stPolStrAttrib);
                                                     break;
                                                 }
