@@ -147,11 +147,8 @@ namespace GalroVex
 			}
 
 			// draw notes. take notes from txtNotes
-			r.Y -= 100;
+			r.Y -= ModMain.TextHeight(new NSAttributedString(nstr.ToString(), attrs), r.Width);
 			NSStringDrawing_NSString.DrawInRect((NSString)s.GetSelectedText(), r, attrs);
-			var rv = new Nevron.Nov.Text.NRichTextView();
-
-            rv.Print(new NPrintDialog());
 		}
 
 		private void _PrintText(string sText)
