@@ -446,8 +446,8 @@ namespace GalroVex
 								} else {
 									int RowNum = ModDeclare.dvChapter.Find(aSymptom.lOrdRef / 1000000);
 									if (RowNum == -1) {
-										FormClip.aRubric [y].Chapter = sa [2];
-										FormClip.aRubric [y].Book = sa [1];
+										FormClip.aRubric [y].Chapter = sa [sa.GetUpperBound (0)];
+										FormClip.aRubric [y].Book = sa [0];
 									} else {
 										FormClip.aRubric [y].Chapter =ModDeclare.dvChapter[RowNum][2].ToString() ;
 										FormClip.aRubric [y].Book = ModDeclare.dvChapter [RowNum] [1].ToString () ;
@@ -456,8 +456,10 @@ namespace GalroVex
 								}
 							} else {
 								int RowNum = ModDeclare.dvChapter.Find(aSymptom.lOrdRef / 1000000);
-								FormClip.aRubric [y].Chapter = ModDeclare.dvChapter [RowNum] [2].ToString () ;
-								FormClip.aRubric [y].Book =ModDeclare.dvChapter[RowNum][1].ToString();
+								if (RowNum > -1) {
+									FormClip.aRubric [y].Chapter = ModDeclare.dvChapter [RowNum] [2].ToString () ;
+									FormClip.aRubric [y].Book =ModDeclare.dvChapter[RowNum][1].ToString();
+								}
 							}
 							for (i = 0; i < aSymptom.lCrossRef; i++) {
 								FormClip.aRubric [y].oRem.Add (ModMain.GetRemedies (aSymptom.iNumRem, i, 1701));
