@@ -25,8 +25,7 @@ namespace GalroVex
             // Cleared before the chart is prepared, so GalroVex rebuilds with a fresh height
             // value.
             ModDeclare.nRemHt = 0;
-            // With an empty registry the new controller is added at once; only this branch copies
-            // lRubric into it.
+            // With an empty registry the new controller is added at once and given lRubric.
             if (ModDeclare.cRepertForm.Count == 0)
             {
                 hForm = new frmRepChartController();
@@ -49,6 +48,7 @@ namespace GalroVex
                     hForm = new frmRepChartController();
                     hForm.Index = ((FrmRepAnalyse)Window).clipindex;
                     ModDeclare.cRepertForm.Add(hForm.Index, hForm);
+                    hForm.aRubric = ((FrmRepAnalyse)Window).lRubric;
                 }
             }
             // Every item in both menus is switched off first, so only the preset chosen below
