@@ -85,15 +85,15 @@ namespace GalroVex
         }
         
         /// <summary>
-        /// Hit test for the top strip, 12 points high, at the right edge, 15 points wide. It
-        /// compares window coordinates with the view's own size, so it matches only when the
-        /// pop-up's frame origin is near the window origin.
+        /// Hit test for the top strip, 12 points high, at the left edge, 15 points wide, where the
+        /// close mark is drawn. The click is converted into the view's own coordinates first.
         /// </summary>
         public override void MouseDown(NSEvent theEvent)
         {
-            if (Frame.Height - theEvent.LocationInWindow.Y < 12)
+            CGPoint p = ConvertPointFromView(theEvent.LocationInWindow, null);
+            if (Frame.Height - p.Y < 12)
             {
-                if (theEvent.LocationInWindow.X > Frame.Width - 15)
+                if (p.X < 15)
                 {
                     Hidden = true;
                     Rx = new Remedy();
@@ -117,9 +117,10 @@ namespace GalroVex
             // and redraws the remedy info view.
             if (booCBDisplay == false)
             {
-                if (Frame.Height - theEvent.LocationInWindow.Y < 12)
+                CGPoint p = ConvertPointFromView(theEvent.LocationInWindow, null);
+                if (Frame.Height - p.Y < 12)
                 {
-                    if (theEvent.LocationInWindow.X > Frame.Width - 15)
+                    if (p.X < 15)
                     {
                         Hidden = true;
                         Rx = new Remedy();
@@ -127,10 +128,11 @@ namespace GalroVex
                         if (bShowHier == true)
                         {
                             ((MainWindow)Window).rhv.SetNeedsDisplayInRect(((MainWindow)Window).rhv.Frame);
-                            // Returning here skips the selection below. In the non-hierarchy case
-                            // the flow falls through and sets sRemedy from the already-emptied Rx.
+                            // Returning here skips the selection below. The non-hierarchy case
+                            // returns just after this block.
                             return;
                         }
+                        return;
                     }
                 }
                 sRemedy = Rx.SRem;
@@ -194,7 +196,7 @@ namespace GalroVex
                 NSColor.Red.SetFill();
                 NSBezierPath roundedRect = new NSBezierPath();
                 // Red rounded square, 15 by 15, with a 7-point corner radius, in the top-left
-                // corner. It is drawn independently of the hit test in MouseDown and MouseUp.
+                // corner; a click in this square closes the pop-up (MouseDown and MouseUp).
                 roundedRect.AppendPathWithRoundedRect(new CGRect(0, Frame.Height-15, 15, 15), 7, 7);
                 roundedRect.Fill();
                 ((NSString)"X").DrawAtPoint(new CoreGraphics.CGPoint(2, Frame.Height - 14), new NSStringAttributes());
@@ -394,7 +396,7 @@ namespace GalroVex
                                 {
                                     ReadUserAuthors();
                                 }
-                                hitID = dvPub.Find(aAuth[myrem.IAuNum]);
+                                hitID = dvAuth.Find(aAuth[myrem.IAuNum]);
                                 // A hit with code -3 falls through to the user-author list.
                                 if (hitID > -1 && myrem.ICodeSrc != -3)
                                 {
