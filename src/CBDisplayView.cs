@@ -929,7 +929,7 @@ namespace GalroVex
                                 // author looked up through aAuth.
                                 if (lsr.ICodeRem % 10000 > 8999)
                                 {
-                                    i = ModDeclare.dvPub.Find(ModDeclare.aAuth[lsr.IAuNum]);
+                                    i = ModDeclare.dvAuth.Find(ModDeclare.aAuth[lsr.IAuNum]);
                                     if (i > -1 && ModDeclare.asAuthEx.IndexOf(ModDeclare.aAuth[lsr.IAuNum]) == -1)
                                     {
                                         s = ModLocal.LocGetStr(ModLocal.ELocGuruStringID.HardCode36_str);

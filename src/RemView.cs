@@ -256,9 +256,8 @@ namespace GalroVex
 							sTemp = ns.StringSize (sa);
 							break;
 						}
-						// The pen advances by the plain-style width rather than the width of the
-						// drawn style, so upper-case remedies can crowd the text that follows.
-						w += ns.StringSize (sa).Width;
+						// The pen advances by the width of the drawn style.
+						w += sTemp.Width;
 						if (ModDeclare.bShowAuthors) {
 							ns = (NSString)sAuthors;
 							if (sAuthors == "-1") {
@@ -518,7 +517,7 @@ namespace GalroVex
 										// them and they are not loaded yet.
 										ModUser.ReadUserAuthors();
 									}
-									nn = ModDeclare.dvPub.Find(ModDeclare.aAuth[rxx.IAuNum]);
+									nn = ModDeclare.dvAuth.Find(ModDeclare.aAuth[rxx.IAuNum]);
 									if (nn > -1 && rxx.ICodeSrc != -3) {
 										if (ModDeclare.asAuthEx.IndexOf(ModDeclare.aAuth[rxx.IAuNum]) == -1) {
 											// author
