@@ -105,7 +105,7 @@ namespace GalroVex
             avPlayer.AutoresizesSubviews = true;
             avPlayer.Hidden = true;
             imView = new ClickImageView();            
-            imView.Frame = r;
+            imView.Frame = new CGRect(Frame.Left + Frame.Width / 2, 0, Frame.Width / 2, Frame.Height / 2 - 24);
             imView.AutoresizesSubviews = true;
             imView.AddSubview(avPlayer);
             imView.Activated += ImView_Activated;
@@ -844,7 +844,7 @@ namespace GalroVex
                         ModDeclare.SQLiteDataAdapter1 = new Mono.Data.Sqlite.SqliteDataAdapter(ModDeclare.SQLiteCommand1);
                         ModDeclare.SQLiteDataAdapter1.Fill(dta);
                         dv = new System.Data.DataView(dta);
-                        dv.RowFilter = "[Long_Name]='" + ModDeclare.arrRemedy[n].hypertext + "'";
+                        dv.RowFilter = "[Long_Name]='" + ModDeclare.arrRemedy[n].hypertext.Replace("'", "''") + "'";
                         dv.Sort = "Abbreviation";                        
                         return;
                     }
@@ -862,7 +862,7 @@ namespace GalroVex
                         ModDeclare.SQLiteDataAdapter1 = new Mono.Data.Sqlite.SqliteDataAdapter(ModDeclare.SQLiteCommand1);
                         ModDeclare.SQLiteDataAdapter1.Fill(dta);
                         dv = new System.Data.DataView(dta);
-                        dv.RowFilter = "[" + ModDeclare.sClassText + "]='" + ModDeclare.arrRemedy[n].hypertext + "'";
+                        dv.RowFilter = "[" + ModDeclare.sClassText + "]='" + ModDeclare.arrRemedy[n].hypertext.Replace("'", "''") + "'";
                         if (dv.Count>0) tr = System.Convert.ToInt32(dv[0]["Class Code"]);                        
                         ss="SELECT Remedies.[Long_Name], Remedies.Abbreviation, Classification, Remedies.[Sub-Class 1], Remedies.[Sub-Class 2], Remedies.Family_1, Remedies.Family_2 From Remedies;";
                         t="Classification=" + tr.ToString();
@@ -875,7 +875,7 @@ namespace GalroVex
                         ModDeclare.SQLiteDataAdapter1 = new Mono.Data.Sqlite.SqliteDataAdapter(ModDeclare.SQLiteCommand1);
                         ModDeclare.SQLiteDataAdapter1.Fill(dta);
                         dv = new System.Data.DataView(dta);
-                        dv.RowFilter = "[" + ModDeclare.sSubClass1Name + "]='" + ModDeclare.arrRemedy[n].hypertext + "'";
+                        dv.RowFilter = "[" + ModDeclare.sSubClass1Name + "]='" + ModDeclare.arrRemedy[n].hypertext.Replace("'", "''") + "'";
                         if (dv.Count > 0) tr = System.Convert.ToInt32(dv[0]["Sub Class 1 Ref"]);
                         ss="SELECT Remedies.[Long_Name], Remedies.Abbreviation, Remedies.[Sub-Class 1], Remedies.Family_1, Remedies.Family_2 From Remedies;";
                         t="[Sub-Class 1]=" + tr.ToString();
@@ -888,7 +888,7 @@ namespace GalroVex
                         ModDeclare.SQLiteDataAdapter1 = new Mono.Data.Sqlite.SqliteDataAdapter(ModDeclare.SQLiteCommand1);
                         ModDeclare.SQLiteDataAdapter1.Fill(dta);
                         dv = new System.Data.DataView(dta);
-                        dv.RowFilter = "[" + ModDeclare.sSubClass2Name + "]='" + ModDeclare.arrRemedy[n].hypertext + "'";
+                        dv.RowFilter = "[" + ModDeclare.sSubClass2Name + "]='" + ModDeclare.arrRemedy[n].hypertext.Replace("'", "''") + "'";
                         if (dv.Count > 0) tr = System.Convert.ToInt32(dv[0]["Sub-Class 2 Ref"]);
                         ss="SELECT Remedies.[Long_Name], Remedies.Abbreviation, Remedies.[Sub-Class 2], Remedies.Family_1, Remedies.Family_2 From Remedies;";
                         t="[Sub-Class 2]=" + tr.ToString();
@@ -901,7 +901,7 @@ namespace GalroVex
                         ModDeclare.SQLiteDataAdapter1 = new Mono.Data.Sqlite.SqliteDataAdapter(ModDeclare.SQLiteCommand1);
                         ModDeclare.SQLiteDataAdapter1.Fill(dta);
                         dv = new System.Data.DataView(dta);
-                        dv.RowFilter = "[" + ModDeclare.sFamilyText + "]='" + ModDeclare.arrRemedy[n].hypertext + "'";
+                        dv.RowFilter = "[" + ModDeclare.sFamilyText + "]='" + ModDeclare.arrRemedy[n].hypertext.Replace("'", "''") + "'";
                         if (dv.Count > 0)
                         {
                             tr = System.Convert.ToInt32(dv[0]["Family Code"]);
@@ -919,7 +919,7 @@ namespace GalroVex
                             ModDeclare.SQLiteDataAdapter1 = new Mono.Data.Sqlite.SqliteDataAdapter(ModDeclare.SQLiteCommand1);
                             ModDeclare.SQLiteDataAdapter1.Fill(dta);
                             dv = new System.Data.DataView(dta);
-                            dv.RowFilter = "[" + ModDeclare.sGeneralsText + "]='" + ModDeclare.arrRemedy[n].hypertext + "'";
+                            dv.RowFilter = "[" + ModDeclare.sGeneralsText + "]='" + ModDeclare.arrRemedy[n].hypertext.Replace("'", "''") + "'";
                             if (dv.Count > 0) tr = System.Convert.ToInt32(dv[0]["Generals Code"]);
                             ss = "SELECT Remedies.[Long_Name], Remedies.Abbreviation, Remedies.[Sub-Class 2], Remedies.General_1, Remedies.General_2, Remedies.General_3, Remedies.General_4 , Remedies.General_5 From Remedies;";
                             t="(General_1) = " + tr.ToString() + " OR (General_2) = " + tr.ToString() + " OR (General_3) = " + tr.ToString() + " OR (General_4) = " + tr.ToString() + " OR (General_5) = " + tr.ToString() + "";
