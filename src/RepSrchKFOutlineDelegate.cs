@@ -82,7 +82,8 @@ namespace GalroVex
                 BookChap bc = outlineView.ItemAtRow(outlineView.SelectedRow) as BookChap;
                 // Adds a copy built from Name and ChapCode, so the selection list holds its own
                 // objects. Duplicates are allowed.
-                thisLws.dsRepSearch.BookChaps.Add(new BookChap(bc.Name, bc.ChapCode));
+                if (bc != null)
+                    thisLws.dsRepSearch.BookChaps.Add(new BookChap(bc.Name, bc.ChapCode));
                 thisLws.lstRepSearch.DataSource = thisLws.dsRepSearch;
                 thisLws.lstRepSearch.Delegate = new RepSrchKFOutlineDelegate(thisLws.dsRepSearch);
             }
@@ -90,10 +91,11 @@ namespace GalroVex
             {
                 FrmSearch thisLwisrch = (FrmSearch)((NSView)outlineView).Window;
                 // The selected row indexes directly into dsRepSearch. With no selection the row is
-                // -1 and RemoveAt throws.
+                // -1 and nothing is removed.
                 int iRow = (int)outlineView.SelectedRow;
                 outlineView.DataSource = null;
-                thisLwisrch.dsRepSearch.BookChaps.RemoveAt(iRow);
+                if (iRow >= 0)
+                    thisLwisrch.dsRepSearch.BookChaps.RemoveAt(iRow);
                 outlineView.DataSource = thisLwisrch.dsRepSearch;
                 outlineView.Delegate = new RepSrchKFOutlineDelegate(thisLwisrch.dsRepSearch);
             }
