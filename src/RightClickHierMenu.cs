@@ -182,12 +182,12 @@ namespace GalroVex
 			// toggles between hierarch/full
 
 			ModDeclare.bShowHier = !ModDeclare.bShowHier;
-			// The slider is set twice and the second assignment wins, so sl1 ends up shown only in
-			// hierarchical mode.
+			// The hierarchical and classic views are shown alternately; the slider belongs to the
+			// classic view.
 			owner.rdv.Hidden = ModDeclare.bShowHier;
 			owner.sl1.Hidden = ModDeclare.bShowHier;
 			owner.rhv.Hidden = !ModDeclare.bShowHier;
-			owner.sl1.Hidden = !ModDeclare.bShowHier;
+			owner.sl1.Hidden = ModDeclare.bShowHier;
 			if (!ModDeclare.bShowHier)
 			{
 				((NSButton)owner.tb.Subviews[9]).Title = "Hierarch";

@@ -204,7 +204,7 @@ namespace GalroVex
 			this.owner.rdv.Hidden = ModDeclare.bShowHier;
 			this.owner.sl1.Hidden = ModDeclare.bShowHier;
 			this.owner.rhv.Hidden = !ModDeclare.bShowHier;
-			this.owner.sl1.Hidden = !ModDeclare.bShowHier;
+			this.owner.sl1.Hidden = ModDeclare.bShowHier;
 			((NSControl) this.owner.Btn1Col).Enabled = !ModDeclare.bShowHier;
 			((NSControl) this.owner.Btn2Col).Enabled = !ModDeclare.bShowHier;
 			((NSControl) this.owner.BtnIncInd).Enabled = !ModDeclare.bShowHier;
@@ -346,7 +346,7 @@ namespace GalroVex
 				this.owner.sl1.IntValue = ModDeclare.oldHyperC[i].topMarker;
 			}
 			else {
-				this.owner.sl1.IntValue = this.owner.sl1.MinValue;
+				this.owner.sl1.IntValue = (int)this.owner.sl1.MinValue;
 			}
 			if (ModDeclare.oldHyperC[i].rub != null) {
 				
