@@ -239,8 +239,13 @@ namespace GalroVex
 				RowFilter = "Abbreviation='" + aRem.SRem + "'"
 			};
 
-			// dv[0] assumes the remedy exists in Remedies; with no matching row this throws. The
+			// A remedy absent from Remedies ends here with the same message as above. The
 			// LEFT JOINs keep remedies that lack classification data.
+			if (dv.Count == 0)
+			{
+				ModMain.ShowMessage(ModLocal.GetLocalString("User remedy - no information"), ModLocal.GetLocalString("Vision"));
+				return;
+			}
 			ModDeclare.lngPos.Add(new RxHyperLink(new CGRect(0f, 0f, 0f, 0f), 0, ModMain.NulltoBlank(dv[0]["Long_Name"]), ModMain.NulltoBlank(dv[0]["Common Name"]), 0, 0, ModMain.UpperLower(dv[0]["Abbreviation"].ToString())));
 
 			// switch to book outline tab
