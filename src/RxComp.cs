@@ -567,7 +567,7 @@ namespace GalroVex
                     rectDisplay = new CGRect(new CGPoint(dirtyRect.Width - temp.StringSize(attr).Width - 4, ((FrmRepChart)Window).rDisplay[1] + 2), temp.StringSize(attr));
                     temp.DrawInRect(rectDisplay, attr);
                 }
-                else
+                else if (bRepChart)
                 {
                     temp = ModLocal.GetLocalString("Count of Rubrics");
                     rectDisplay = new CGRect(new CGPoint(dirtyRect.Width - temp.StringSize(attr).Width - 4, ((FrmRepChart)Window).rDisplay[0] + 2), temp.StringSize(attr));
