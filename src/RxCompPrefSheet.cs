@@ -540,9 +540,8 @@ namespace GalroVex
 
         private void C1_Activated(object sender, EventArgs e)
         {
-            // Only the face changes. The size comes from the current remedy font, which must
-            // already be non-null here.
-            ModDeclare.RXCompRemFont = NSFont.FromFontName(((NSAttributedString)c1.SelectedValue).Value, ModDeclare.RXCompRemFont.PointSize);
+            // Only the face changes. The size comes from the remedy size stepper.
+            ModDeclare.RXCompRemFont = NSFont.FromFontName(((NSAttributedString)c1.SelectedValue).Value, st2.FloatValue);
 
             RefreshRVV();
         }
@@ -552,8 +551,8 @@ namespace GalroVex
             // Changing the rubric face also moves the remedy list to the matching entry.
             RubSelectionChanged();
 
-            ModDeclare.RXCompRubFont = NSFont.FromFontName(((NSAttributedString)c2.SelectedValue).Value, ModDeclare.RXCompRubFont.PointSize);
-            owner.localfntRep.Size = (float)ModDeclare.RXCompRubFont.PointSize;
+            ModDeclare.RXCompRubFont = NSFont.FromFontName(((NSAttributedString)c2.SelectedValue).Value, st1.FloatValue);
+            owner.localfntRep.Size = st1.FloatValue;
             RefreshRVV();
         }
 
