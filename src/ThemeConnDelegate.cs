@@ -63,9 +63,9 @@ namespace GalroVex
 		}
 		public override void SelectionDidChange(NSNotification notification)
 		{
-			// Disposing here releases the managed wrapper of the outline view when the handler
-			// ends.
-			using (var outlineView = (NSOutlineView)notification.Object)
+			// The managed wrapper of the outline view is shared with the form and stays alive
+			// after the handler ends.
+			var outlineView = (NSOutlineView)notification.Object;
 			{
 				var index = (int)outlineView.SelectedRow;
 				if (index < 0)
