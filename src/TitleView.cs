@@ -23,9 +23,9 @@ namespace GalroVex
             base.DrawRect(Frame);
             NSColor.Green.SetFill();
             NSColor.Black.SetStroke();
-            // Uses the frame's origin in the view's own drawing space, so a view not placed at the
-            // origin draws its bar shifted.
-            CGRect frame = new CGRect(20, Frame.Top, Frame.Width-20, Frame.Height);
+            // Uses the view's bounds, so the bar is drawn in the view's own drawing space wherever
+            // the view is placed.
+            CGRect frame = new CGRect(20, Bounds.Top, Bounds.Width-20, Bounds.Height);
             NSBezierPath.FillRect(frame);
             NSBezierPath.StrokeRect(frame);
             ((NSString)sRubric).DrawAtPoint(new CGPoint((nfloat)20.0, frame.Top), new NSStringAttributes());
