@@ -324,7 +324,7 @@ namespace GalroVex
 						if (ModDeclare.bVersion2) {
 							break;
 						}
-						ModDeclare.SQLiteCommand1 = new Mono.Data.Sqlite.SqliteCommand("SELECT [AuthorNumber], [AuthorName] From [Authors & Books];", ModDeclare.SQLiteConnection1);
+						ModDeclare.SQLiteCommand1 = new Mono.Data.Sqlite.SqliteCommand("SELECT [Author Number], [Author Name] From [Authors & Books];", ModDeclare.SQLiteConnection1);
 						DataTable d = new DataTable();
 						ModDeclare.SQLiteDataAdapter1 = new Mono.Data.Sqlite.SqliteDataAdapter(ModDeclare.SQLiteCommand1);
 						ModDeclare.SQLiteDataAdapter1.Fill(d);
@@ -369,7 +369,7 @@ namespace GalroVex
 					if (ModUser.aUAuth != null) {
 						System.Array.Sort(ModUser.aUAuth, new AuthorSorter());
 						index = System.Array.BinarySearch(ModUser.aUAuth, CbAuthor.StringValue, new AuthorFinder());
-						bAdd = (index == -1);
+						bAdd = (index < 0);
 					} else {
 						bAdd = true;
 					}
