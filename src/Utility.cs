@@ -470,6 +470,8 @@ namespace GalroVex
       };
       // With no matching remedy, strSC1, strSC2 and strfam stay empty and only the blank "L0"
       // button is added below.
+      strSC1 = "";
+      strSC2 = "";
       if (loRemsdv.Count > 0)
       {
         strSC1 = ModMain.NulltoBlank(loRemsdv[0][ModDeclare.sSubClass1Name]);
@@ -598,8 +600,8 @@ namespace GalroVex
       }
       // The window grows so that at least 64 points remain below the lowest row. It never shrinks
       // here.
-      if ((Frame.Height < nPosY + 64))
-        SetFrame(new CGRect(Frame.Left, Frame.Top, Frame.Width, (nPosY + 64)), true);
+      if ((nPosY < 64))
+        SetFrame(new CGRect(Frame.Left, Frame.Top, Frame.Width, Frame.Height + (64 - nPosY)), true);
       // 4x20 pixel cushion at bottom of form
 
       nPosY = (int)(ContentView.Frame.Bottom) - 80;
