@@ -88,9 +88,9 @@ namespace GalroVex
 		void BUp_Activated(object sender, EventArgs e)
 		{
 			if (IntValue < MaxValue) {
-				// A step moves by nBigMove and is not clamped, so IntValue can end up past
-				// MaxValue. For example, 23 + 5 gives 28 with the default 24.
-				IntValue += ((MainWindow)this.Window).nBigMove;
+				// A step moves by nBigMove and is clamped, so IntValue stops at
+				// MaxValue. For example, 23 + 10 gives 24 with the default 24.
+				IntValue = Math.Min(IntValue + ((MainWindow)this.Window).nBigMove, MaxValue);
 			}
 			((MainWindow)this.Window).Sliderchanged(this, new EventArgs());
 			ChangeSlider ();
@@ -99,7 +99,7 @@ namespace GalroVex
 		void BDn_Activated(object sender, EventArgs e)
 		{
 			if (IntValue > MinValue) {
-				IntValue -= ((MainWindow)this.Window).nBigMove;
+				IntValue = Math.Max(IntValue - ((MainWindow)this.Window).nBigMove, MinValue);
 			}
 			((MainWindow)this.Window).Sliderchanged(this, new EventArgs());
 			ChangeSlider ();
@@ -136,13 +136,10 @@ namespace GalroVex
 
 		public override void MouseDown(NSEvent theEvent)
 		{
-			// A click maps linearly from the window Y position to 0..MaxValue. The window
-			// coordinate is compared with the view height, so this is exact only when the view is
-			// at the window's bottom.
-			IntValue = (int)((float)MaxValue * (Frame.Height - theEvent.LocationInWindow.Y) / Frame.Height);
+			// A click maps linearly from the Y position in the view to 0..MaxValue.
+			IntValue = (int)((float)MaxValue * (Frame.Height - ConvertPointFromView(theEvent.LocationInWindow, null).Y) / Frame.Height);
 			((MainWindow)this.Window).Sliderchanged(this, new EventArgs());
-			DrawRect(Frame);
-			NSColor.Yellow.DrawSwatchInRect(new CGRect(Frame.Left, Frame.Height - (Frame.Height * IntValue) / (MaxValue - MinValue), Frame.Width, 3));
+			NeedsDisplay = true;
 		}
 
 		public override void ViewDidEndLiveResize()
