@@ -75,9 +75,9 @@ namespace GalroVex
 					}
 					else if (yesno == (int)NSAlertButtonReturn.Third)
 					{
-						// bSaveCheck is cleared on Cancel too, so a second close attempt will not
-						// prompt.
-						ModDeclare.bSaveCheck = false;
+						// bSaveCheck stays set on Cancel, so a second close attempt will prompt
+						// again.
+						ModDeclare.bSaveCheck = true;
 						return false;
 					}
 				}
