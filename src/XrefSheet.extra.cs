@@ -402,7 +402,7 @@ namespace GalroVex
 
 		private void BtnEditSyn_Activated(object sender, EventArgs e)
 		{
-            if (LstSyn.SelectedRow == -1) { return; }
+            if (LstSyn.SelectedRow == -1 || LstSyn.SelectedRow >= lb2.Wd.Count) { return; }
             string sSyn = lb2.Wd[(int)LstSyn.SelectedRow];
             if (!ModMain2.ShowInputDialog(ModLocal.GetLocalString("Edit synonym"), ref sSyn)) { return; }
 		    // Assumes a word is still selected; with SelectedRow at -1 the indexer throws.
@@ -418,7 +418,7 @@ namespace GalroVex
 
 		private void BtnDelSyn_Activated(object sender, EventArgs e)
 		{
-			if (LstSyn.SelectedRow==-1) return;
+			if (LstSyn.SelectedRow==-1 || LstSyn.SelectedRow >= lb2.Wd.Count) return;
             string sSyn = lb2.Wd[(int)LstSyn.SelectedRow];
 			if (ModMain.AskYN(ModLocal.GetLocalString("Are you sure you want to remove ") + lb2.Wd[(int) LstSyn.SelectedRow] + ModLocal.GetLocalString(" from the synonyms?"), ModLocal.GetLocalString("Delete synonym")) != 1000) return;
 
