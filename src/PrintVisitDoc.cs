@@ -87,8 +87,8 @@ namespace GalroVex
             sb.Append(ModLocal.GetLocalString("Visit") + Environment.NewLine);
             // Date comes from the date control and the time from the second picker; they are
             // printed on separate lines.
-            sb.Append(((DateTime)f.UcDateCtl1.DateValue).ToShortDateString() + Environment.NewLine);
-            sb.Append(((DateTime)f.DateTimePicker2.DateValue).ToShortTimeString() + Environment.NewLine);
+            sb.Append(((DateTime)f.UcDateCtl1.DateValue).ToLocalTime().ToShortDateString() + Environment.NewLine);
+            sb.Append(((DateTime)f.DateTimePicker2.DateValue).ToLocalTime().ToShortTimeString() + Environment.NewLine);
             sb.Append(ModLocal.GetLocalString("Setting") + ":" + Environment.NewLine);
 			sb.Append(f.cmbSetting.StringValue + Environment.NewLine);
 			sb.Append(ModLocal.GetLocalString("Height") + ":" + Environment.NewLine);

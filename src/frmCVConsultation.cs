@@ -84,6 +84,7 @@ namespace GalroVex
 		bool bHasRemedyTable;
 		int FirstID;
 		int LastID;
+		bool bSaveFailed;
 		internal string sNewrem = "";
 		/// <summary>
 		/// One shared connection to cases.db in the documents folder. ModGlobal helpers and
@@ -853,8 +854,8 @@ namespace GalroVex
 						txtRx2.StringValue = dv[0]["Rx Prescribed 2"].ToString();
 					}
 				}
-				// Unlike the first remedy's fields, a DBNull in the second and third potency and
-				// frequency leaves the previous visit's value in the combo.
+				// As with the first remedy's fields, a DBNull in the second and third potency and
+				// frequency clears the combo.
 				if (!Convert.IsDBNull(dv[0]["Potency 2"]))
 				{
 					if (dv[0]["Potency 2"].ToString().Length>0)
@@ -866,6 +867,10 @@ namespace GalroVex
 						cmbPot2.StringValue="";
 					}
 				}
+				else
+				{
+					cmbPot2.StringValue="";
+				}
 				if (!Convert.IsDBNull(dv[0]["Frequency 2"]))
 				{
 					if (dv[0]["Frequency 2"].ToString().Length>0)
@@ -876,6 +881,10 @@ namespace GalroVex
 					{
 						cmbFre2.StringValue="";
 					}
+				}
+				else
+				{
+					cmbFre2.StringValue="";
 				}
                 if (cmbRx3.SelectedRow > -1)
                 {
@@ -911,6 +920,10 @@ namespace GalroVex
 						cmbPot3.StringValue="";
 					}
 				}
+				else
+				{
+					cmbPot3.StringValue="";
+				}
 				if (!Convert.IsDBNull(dv[0]["Frequency 3"]))
 				{
 					if (dv[0]["Frequency 3"].ToString().Length>0)
@@ -921,6 +934,10 @@ namespace GalroVex
 					{
 						cmbFre3.StringValue="";
 					}
+				}
+				else
+				{
+					cmbFre3.StringValue="";
 				}
 				if (!Convert.IsDBNull(dv[0]["Confidence"]))
 				{
@@ -1019,13 +1036,14 @@ namespace GalroVex
 				s1 = dv[0]["Time"].ToString().Split(':');
 				if (s1.GetLength(0) == 3)
 				{
-					// Only the time of day matters here. Year 1 is used as the date part, and a
-					// value without seconds gets minute 1 and second 1.
-					dt = new DateTime(1, 1, 1,Convert.ToInt32(s1[0]), Convert.ToInt32(s1[1]), Convert.ToInt32(s1[2]), DateTimeKind.Local);
+					// Only the time of day matters here. 1 Jan 2000 is used as the date part, which
+					// keeps the zone conversion in range, and a value without seconds gets minute 1
+					// and second 1.
+					dt = new DateTime(2000, 1, 1,Convert.ToInt32(s1[0]), Convert.ToInt32(s1[1]), Convert.ToInt32(s1[2]), DateTimeKind.Local);
 				}
 				else
 				{
-					dt = new DateTime(1, 1, 1,Convert.ToInt32(s1[0]), 1, 1, DateTimeKind.Local);
+					dt = new DateTime(2000, 1, 1,Convert.ToInt32(s1[0]), 1, 1, DateTimeKind.Local);
 				}
 				DateTimePicker2.DateValue = (NSDate)dt;
 			}
@@ -1169,8 +1187,8 @@ namespace GalroVex
 				{
 					txt.TextStorage.Append(new NSAttributedString(ModLocal.GetLocalString ("Name").ToUpper() + " " + textName.StringValue + "\r\n"));
 					txt.TextStorage.Append(new NSAttributedString(ModLocal.GetLocalString ("Consultation").ToUpper() + "\r\n"));
-					s = ((DateTime)UcDateCtl1.DateValue).ToString ("dd.MMM.yyyy");
-					s = s + " " + ((DateTime)DateTimePicker2.DateValue).ToString ("HH:mm");
+					s = ((DateTime)UcDateCtl1.DateValue).ToLocalTime().ToString ("dd.MMM.yyyy");
+					s = s + " " + ((DateTime)DateTimePicker2.DateValue).ToLocalTime().ToString ("HH:mm");
 					txt.TextStorage.Append(new NSAttributedString(ModLocal.GetLocalString ("Date") + "\t" + s + "\r\n"));
 					txt.TextStorage.Append(new NSAttributedString(ModLocal.GetLocalString ("Remedies") + "\r\n"));
                   
@@ -1281,6 +1299,10 @@ namespace GalroVex
 					if ((int)result==1000)
 					{
 						SaveVisit();
+						if (bSaveFailed)
+						{
+							return;
+						}
 					}
 					else if ((int)result == 1001)
 					{
@@ -1301,8 +1323,9 @@ namespace GalroVex
 				if (i<dv.Count-1)
 					{
 					
-						Display(Convert.ToInt32(dv[i+1]["ID"]));
+						fC.IsNewEntry = false;
 						fC.CurrentID = Convert.ToInt32(dv[i+1]["ID"]);
+						Display(Convert.ToInt32(dv[i+1]["ID"]));
 						btnPrevious.Enabled = true;
 						RecordChanged=false;
 					}
@@ -1330,6 +1353,10 @@ namespace GalroVex
 					if ((int)result==1000)
 					{
 						SaveVisit();
+						if (bSaveFailed)
+						{
+							return;
+						}
 					}
 					else if ((int)result == 1001)
 					{
@@ -1348,8 +1375,9 @@ namespace GalroVex
 				if (i>0)
 					{
 					
-						Display(Convert.ToInt32(dv[i-1]["ID"]));
+						fC.IsNewEntry = false;
 						fC.CurrentID = Convert.ToInt32(dv[i-1]["ID"]);
+						Display(Convert.ToInt32(dv[i-1]["ID"]));
 						btnNextVisit.Enabled = true;
 						RecordChanged=false;
 					}
@@ -1377,6 +1405,10 @@ namespace GalroVex
                 string sDBFile = "";
                 frmCVConsultationController fC = (frmCVConsultationController)WindowController;
                 SaveVisit();
+                if (bSaveFailed)
+                {
+                    return;
+                }
                 fC.IsNewEntry = false;
                 RecordChanged = false;
                 DataView dv = ModGlobal.FillDataView("select [Repertorisation File Name] from Consultation where [Unique Id]=" + fC.CurrentID.ToString(), db);
@@ -1387,7 +1419,7 @@ namespace GalroVex
                 // [Current Patient] is emptied first, so it always holds at most one row.
                 ModGlobal.ExecuteNonQuery("Delete from [Current patient]", db);
                 System.Text.StringBuilder sb = new System.Text.StringBuilder();
-                DateTime dt = (DateTime)UcDateCtl1.DateValue;
+                DateTime dt = ((DateTime)UcDateCtl1.DateValue).ToLocalTime();
                 if (sDBFile != null)
                 {
 
@@ -1442,6 +1474,10 @@ namespace GalroVex
 		void BtnSaveVisit_Click (object eventSender, EventArgs eventArgs)
 		{
 			SaveVisit();
+			if (bSaveFailed)
+			{
+				return;
+			}
 			frmCVConsultationController fC = (frmCVConsultationController)WindowController;
 			fC.IsNewEntry = false;
 			RecordChanged = false;
@@ -1592,9 +1628,9 @@ namespace GalroVex
 				sb.Append("#" + txtPID.StringValue + Environment.NewLine);
 				sb.Append(ModLocal.GetLocalString("Visit") + ": ");
 
-				DateTime dt = (DateTime)UcDateCtl1.DateValue;
+				DateTime dt = ((DateTime)UcDateCtl1.DateValue).ToLocalTime();
 				sb.Append(dt.ToShortDateString () + ", ");
-				dt = (DateTime)DateTimePicker2.DateValue;
+				dt = ((DateTime)DateTimePicker2.DateValue).ToLocalTime();
 				sb.Append(dt.ToShortTimeString() + Environment.NewLine);
 				sb.Append(ModLocal.GetLocalString("Setting") + ": ");
 				sb.Append(cmbSetting.StringValue + Environment.NewLine);
@@ -1930,10 +1966,11 @@ namespace GalroVex
 		/// Writes the form back to the Consultation table. A new entry is INSERTed and then given a
 		/// notes path. An existing one is UPDATEd with every column rewritten, so cleared fields
 		/// are stored as empty strings or Null. Any exception is reported in a message and
-		/// swallowed, so callers carry on as if the save worked.
+		/// swallowed, and bSaveFailed is set so callers can tell the save did not complete.
 		/// </summary>
 		internal void SaveVisit()
 		{
+			bSaveFailed = false;
 			try
 			{
 				BookChap bc;
@@ -2017,10 +2054,10 @@ namespace GalroVex
 						sb.Append(", [Repertorisation File Name]");
 					}
 					sb.Append(") VALUES (");
-					DateTime dt = (DateTime)UcDateCtl1.DateValue;
+					DateTime dt = ((DateTime)UcDateCtl1.DateValue).ToLocalTime();
 					// Date is stored as yyyy-MM-dd and time as HH:mm:ss, the exact shapes Display
 					// splits on '-' and ':' when reading a visit back.
-					sb.Append("'" + dt.ToString("yyyy-MM-dd") + "', '" + ((DateTime)DateTimePicker2.DateValue).ToString("HH:mm:ss") + "' ");
+					sb.Append("'" + dt.ToString("yyyy-MM-dd") + "', '" + ((DateTime)DateTimePicker2.DateValue).ToLocalTime().ToString("HH:mm:ss") + "' ");
 					if (txtOtherRx.StringValue.Length>0)
 					{
 						sb.Append(", \"" + EscDouble(txtOtherRx.StringValue) + "\"");
@@ -2372,14 +2409,14 @@ namespace GalroVex
 					{
 						sb.Append("[Repertorisation File Name]='', ");
 					}
-					sb.Append("[Date]='" + ((DateTime)UcDateCtl1.DateValue).ToString("yyyy-MM-dd") + "', ");
-					sb.Append("[Time]='" + ((DateTime)DateTimePicker2.DateValue).ToString("HH:mm:ss") + "'");
+					sb.Append("[Date]='" + ((DateTime)UcDateCtl1.DateValue).ToLocalTime().ToString("yyyy-MM-dd") + "', ");
+					sb.Append("[Time]='" + ((DateTime)DateTimePicker2.DateValue).ToLocalTime().ToString("HH:mm:ss") + "'");
 					sb.Append(" where [unique id]=" + fC.CurrentID.ToString());
 					ModGlobal.ExecuteNonQuery(sb.ToString(), db);
 				}
 				RecordChanged = false;
-				// A new visit is also recorded in [athena active patient]. IsNewEntry is still
-				// true here because callers clear it only after SaveVisit returns.
+				// A new visit is also recorded in [athena active patient]; after that it is no
+				// longer new, so a later save updates it.
 				if (fC.IsNewEntry)
 				{
 					sb = new System.Text.StringBuilder();
@@ -2387,10 +2424,12 @@ namespace GalroVex
 					sb.Append(" VALUES (");
 					sb.Append(fC.PatientID + ", " + fC.CurrentID + ")");
 					ModGlobal.ExecuteNonQuery(sb.ToString(), db);
+					fC.IsNewEntry = false;
 				}
 			}
 			catch  (Exception ex)
 			{
+				bSaveFailed = true;
 				ModMain.ShowMessage(ex.Message + " (in Save Visit function)");
 			}
 		}
