@@ -70,7 +70,7 @@ namespace GalroVex {
 			tmpBox = new CGRect (8, 56, 184, 24);
 			RadioButton2 = new NSButton (tmpBox);
 			RadioButton2.SetButtonType (NSButtonType.Radio);
-			RadioButton2.IntValue = 1;
+			RadioButton2.IntValue = 0;
 			RadioButton2.Title = ModLocal.GetLocalString ("Last name");
 			RadioButton2.Activated += RadioClick;
 
