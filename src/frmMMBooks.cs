@@ -357,13 +357,13 @@ namespace GalroVex
 								// strings and NULL.
 								if ((option.Title).Length == 0 || option.Title == "Others")
 								{
-									ModDeclare.sMMFilter += "MMType=\"\" OR IsNull(MMType)";
+									ModDeclare.sMMFilter += "MMType='' OR MMType IS NULL";
 								}
 								else
 								{
-									// Double quotes inside the title are doubled, per SQL quoting.
-									// Example: a title containing a single " is written as "".
-									ModDeclare.sMMFilter = ModDeclare.sMMFilter + "MMType=\"" + option.Title.Replace("\"", "\"\"") + "\"";
+									// Single quotes inside the title are doubled, as a DataView filter
+									// quotes strings. Example: a title containing a single ' is written as ''.
+									ModDeclare.sMMFilter = ModDeclare.sMMFilter + "MMType='" + option.Title.Replace("'", "''") + "'";
 								}
 							}
 						}
