@@ -570,7 +570,7 @@ namespace GalroVex
 
 				ModGlobal.ExecuteNonQuery( SQLi , cn );
 				SQLi = "select [unique id] from patient where [Last name]='" + SqlLiteral( txtLastName.StringValue ) + "' and [Date of birth]=";
-                SQLi = SQLi + "'" + dtime.ToString("yyyy-MM-dd") + "';";
+                SQLi = SQLi + "'" + dtime.ToString("yyyy-MM-dd") + "' order by [unique id] desc;";
                 ModDeclare.NewPatientID = Convert.ToInt32( ModGlobal.FillDataView( SQLi , cn )[0][0] );
 				cn.Close();
 				( ( frmNewPatientController )WindowController ).IsAdded = true;
