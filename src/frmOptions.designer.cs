@@ -460,6 +460,7 @@ namespace GalroVex
 			var BRestore = new NSButton(rr1);
 			BRestore.BezelStyle = NSBezelStyle.RoundRect;
 			BRestore.Title = ModLocal.GetLocalString("Restore");
+			BRestore.Activated += new System.EventHandler(this.BRestore_Activated);
 			this.ContentView.AddSubview(BRestore);
 
 			var rr2 = new CGRect(this.Frame.Width / 2, 20, 80, 24);
@@ -577,7 +578,7 @@ namespace GalroVex
 
 		void BInc_Activated(object sender, System.EventArgs e) 
 		{
-			switch (this.tbBO.Selected.Label)
+			switch (new string[] { "Repertories", "Mat Med (browse)", "Mat Med (search)" }[(int)this.tbBO.IndexOf(this.tbBO.Selected)])
 			{
 				case "Repertories":
 					if (tvBO2.SelectedRow > -1)
@@ -608,7 +609,7 @@ namespace GalroVex
 
 		void BExc_Activated(object sender, System.EventArgs e) 
 		{
-			switch (this.tbBO.Selected.Label)
+			switch (new string[] { "Repertories", "Mat Med (browse)", "Mat Med (search)" }[(int)this.tbBO.IndexOf(this.tbBO.Selected)])
 			{
 				case "Repertories":
 					if (tvBO1.SelectedRow > -1)
@@ -643,6 +644,7 @@ namespace GalroVex
 		void BRestore_Activated(object sender, System.EventArgs e) 
 		{
 			ModDeclare.sIniFile = ModDeclare.sDocPath + "VisionDefault.ini";
+			ModMain.LoadIniFile(ModDeclare.sIniFile);
 			ModMain.LoadSettings();
 			ModDeclare.sIniFile = ModDeclare.sDocPath + "Vision.ini";
 			ModDeclare.mainWindowController.Window.ContentView.SetNeedsDisplayInRect(ModDeclare.mainWindowController.Window.ContentView.Frame);

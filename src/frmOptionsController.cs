@@ -29,9 +29,8 @@ namespace GalroVex
 				return;
 			}
 
-			// The match is on the tab's label text, so renaming or localizing a tab label stops
-			// its panels from switching.
-			switch (item.Label) {
+			// The tab's label is matched in English, whatever language it is shown in.
+			switch (ModLocal.GetLocalString(item.Label, 1)) {
 			case ("Display"):
 				f.pnlExpert.Hidden= true;
 				f.pnlDisplay.Hidden = false;
