@@ -227,9 +227,8 @@ namespace GalroVex
 
                         case 13: sText = ModLocal.GetLocalString("Date of Birth");
                             // DateValue is an NSDate; the explicit cast to DateTime yields a UTC
-                            // value, so the printed short date can differ from the local calendar
-                            // day near midnight.
-                            sText2 = ((DateTime)f.UcDate1.DateValue).ToShortDateString();
+                            // value, so it is converted to local time before printing the short date.
+                            sText2 = ((DateTime)f.UcDate1.DateValue).ToLocalTime().ToShortDateString();
                             break;
 
                         case 14: sText = ModLocal.GetLocalString("Number");

@@ -443,7 +443,7 @@ namespace GalroVex
               sPrompt = ModLocal.GetLocalString("Date of Birth");
               // Personal details come from the on-screen fields, not from the database, so unsaved
               // edits appear in the printout.
-              sText = ((DateTime)UcDate1.DateValue).ToString("dd-MM-yyyy");
+              sText = ((DateTime)UcDate1.DateValue).ToLocalTime().ToString("dd-MM-yyyy");
               break;
 
             case 14:
@@ -836,7 +836,7 @@ namespace GalroVex
             sb.Append("[last name]=Null, ");
           }
 
-          DateTime dDate = (DateTime)UcDate1.DateValue;
+          DateTime dDate = ((DateTime)UcDate1.DateValue).ToLocalTime();
           // The date is written as yyyy-MM-dd text; the consultation list parsing below splits
           // stored dates on '-' and reads year, month and day in that order.
           sb.Append("[date of birth]='" + dDate.ToString("yyyy-MM-dd") + "'");
