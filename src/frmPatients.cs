@@ -351,8 +351,9 @@ namespace GalroVex
       String sQuery = "SELECT Patient.*, Consultation.* FROM Consultation INNER JOIN (Patient INNER JOIN [athena active patient] ON Patient.[unique id] = [athena active patient].[patient id]) ON Consultation.[Unique Id] = [athena active patient].[consultation id];";
       dv = ModGlobal.FillDataView(sQuery, cnPrint);
       // The view is filtered to the selected patient's ID and sorted by visit date and time, so
-      // numbering starts at 1 with the oldest visit. A missing selection makes the index -1 and
-      // throws outside the try block below.
+      // numbering starts at 1 with the oldest visit. With no selection nothing is printed.
+      if (lvPatient.SelectedRow < 0)
+        return;
       dv.RowFilter = "[Unique ID] = "+ dsNames.Patients[(int)lvPatient.SelectedRow].ID.ToString();
       dv.Sort = "[Date], [Time]";
       j = 0;
@@ -1024,9 +1025,9 @@ namespace GalroVex
     }
     internal bool CheckSave()
     {
-      // With exactly one patient in the list, pending edits are discarded without a prompt, so a
-      // change made while only one record exists is never offered for saving here.
-      if (lvPatient.RowCount == 1)
+      // With no patient selected there is no record to save, so pending edits are not offered
+      // for saving here.
+      if (lvPatient.SelectedRowCount == 0)
       {
         RecordChanged = false;
       }
@@ -1035,16 +1036,11 @@ namespace GalroVex
         nint lReply = 0;
         lReply = AskMessageYN(ModLocal.GetLocalString("Patient Record Changed. Do you want to save it?"),ModLocal.GetLocalString("Patient Record"));
         // AskMessageYN returns the NSAlert button code: 1000 is the first button added ("Yes") and
-        // 1001 the second ("No"). Here "No" saves the record and continues, and "Yes" returns
-        // false so the caller stops; a failed alert returns -1, which does neither and carries on
-        // without saving.
-        if (lReply == 1001)
+        // 1001 the second ("No"). Here "Yes" saves the record and continues; "No", or a failed
+        // alert (-1), carries on without saving, as the patient list's own prompt does.
+        if (lReply == 1000)
         {
           SaveRecord();
-        }
-        else if (lReply == 1000)
-        {
-          return false;
         }
       }
       // The flag is cleared on every path that continues, including the one where the user's
@@ -1401,15 +1397,23 @@ namespace GalroVex
 		{
 			if (lvPatient.SelectedRowCount == 1) {
 				var i = (int)lvPatient.SelectedRow;
+				var savedID = dsNames.Patients[i].ID;
 				SaveRecord();
 				RecordChanged = false;
 				// These assignments are overwritten at once, because LoadPatient builds a new list
-				// from the database. The selection is then restored by row index, and that can
-				// point to a different patient if the saved last name changes the sort order.
+				// from the database. The selection is then restored by patient ID, since the saved
+				// last name can change the sort order.
 				dsNames.Patients[(int)i].LastName = txtLastName.StringValue;
 				dsNames.Patients[(int)i].FirstName = txtFirstName.StringValue;
         LoadPatient();
-				lvPatient.SelectRow(i, true);
+				for (i = 0; i < dsNames.Patients.Count; i++)
+				{
+					if (dsNames.Patients[i].ID == savedID)
+					{
+						lvPatient.SelectRow(i, true);
+						break;
+					}
+				}
 			} else {
 				ModMain.ShowMessage(ModLocal.GetLocalString("Use 'Create new Patient' to add a new patient"));
 			}
