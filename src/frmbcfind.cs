@@ -99,12 +99,11 @@ namespace GalroVex
             sv.HasVerticalRuler = false;
 
             // Height of the document view in whole 90-point rows at the current content width.
-            // Example: 30 chapters at 360 points wide give 4 columns and 7 rows, or 630 points.
-            // 7.5 rounds to 8, which differs from 7, so a row is added, giving 720.
+            // Example: 30 chapters at 360 points wide give 4 columns and 7 full rows, or 630
+            // points; the 2 left over need one more row, giving 720.
             int nHeight = (((FrmBCFindController)WindowController).nCount/((int)(ContentView.Frame.Width/90)))*90;
 
-            if (((FrmBCFindController) WindowController).nCount/ (int) (ContentView.Frame.Width/90) != 
-                Convert.ToInt32((double) (((FrmBCFindController) WindowController).nCount/(ContentView.Frame.Width/90))))
+            if (((FrmBCFindController) WindowController).nCount % (int) (ContentView.Frame.Width/90) != 0)
             {
                 nHeight += 90;
             }
