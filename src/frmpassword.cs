@@ -37,13 +37,13 @@ namespace GalroVex
             label2 = new NSTextView(new CoreGraphics.CGRect(0, 125, 200, 25))
             {Editable = false, BackgroundColor = NSColor.Clear};
             label2.Value = ModLocal.GetLocalString("Password");
-            label1 = new NSTextField(new CoreGraphics.CGRect(0, 100, 200, 25))
+            label1 = new NSSecureTextField(new CoreGraphics.CGRect(0, 100, 200, 25))
                 {Editable = true, BackgroundColor = NSColor.White};
 
             label4 = new NSTextView(new CoreGraphics.CGRect(0, 75, 200, 25))
             {Editable = false, BackgroundColor = NSColor.Clear};
             label4.Value = ModLocal.GetLocalString("Retype password");
-            label3 = new NSTextField(new CoreGraphics.CGRect(0, 50, 200, 25))
+            label3 = new NSSecureTextField(new CoreGraphics.CGRect(0, 50, 200, 25))
                 {Editable = true, BackgroundColor = NSColor.White};
 
             bOK = new NSButton(new CoreGraphics.CGRect(40, 24, 80, 24))

@@ -133,6 +133,7 @@ namespace AppKit
 	public class NSSecureTextField : NSTextField
 	{
 		public NSSecureTextField(IntPtr handle) : base(handle) { }
+		public NSSecureTextField(CGRect frameRect) : base(frameRect) { }
 	}
 
 	public class NSComboBoxDataSource : NSObject
