@@ -1,92 +1,47 @@
 using System;
+using System.Linq;
 using AppKit;
 using Foundation;
+using ObjCRuntime;
 
 namespace GalroVex
 {
-	[Register("FrmMessage")]
-	public class FrmMessage : NSWindow
+	[Register ("FrmMessageController")]
+	public class FrmMessageController : NSWindowController
 	{
-		internal NSTextView label1;
-		internal NSButton bOK;
-		internal NSButton bNo;
-		internal NSButton bCancel;
-		internal NSButton bDoNotShow;
+		internal bool IsAdded;
+		internal string sKeyName = "";
 		
 		// Called when created from unmanaged code
-		public FrmMessage(IntPtr handle) : base (handle)
+		public FrmMessageController (IntPtr handle) : base (handle)
 		{
 		}
 		// Called when created directly from a XIB file
-		[Export("initWithCoder:")]
-		public FrmMessage(NSCoder coder) : base (coder)
+		[Export ("initWithCoder:")]
+		public FrmMessageController (NSCoder coder) : base (coder)
 		{
 		}
-
+		// Call to load from the XIB/NIB file
+		public FrmMessageController () : base ("FrmMessage")
+		{
+		}
+		
+		/// <summary>
+		/// The label is filled from sKeyName, so a caller has to set sKeyName before the nib is
+		/// loaded; otherwise the label shows an empty string.
+		/// </summary>
 		public override void AwakeFromNib()
 		{
 			base.AwakeFromNib();
-		
-			// The delegate must be attached before any button can close the window, or the modal
-			// loop is never stopped.
-			Delegate = new FrmMsgDelegate();
-		
-			label1 = new NSTextView(new CoreGraphics.CGRect(0, 75, 314, 75));
-			label1.Editable = false;
-			label1.BackgroundColor = NSColor.Clear;
-		
-			bOK = new NSButton(new CoreGraphics.CGRect(40, 24, 80, 24));
-			bOK.Title = ModLocal.GetLocalString("Yes");
-		
-			bNo = new NSButton(new CoreGraphics.CGRect(120, 24, 80, 24));
-			bNo.Title = ModLocal.GetLocalString("No");
-		
-			bCancel = new NSButton(new CoreGraphics.CGRect(200, 24, 80, 24));
-			bCancel.Title = ModLocal.GetLocalString("Cancel");
-		
-			bDoNotShow = new NSButton(new CoreGraphics.CGRect(10, 50, 314, 24));
-			bDoNotShow.Title = ModLocal.GetLocalString("Do not display this message again");
-			bDoNotShow.SetButtonType(NSButtonType.Switch);
 			
-			ContentView.AddSubview(label1);
-			ContentView.AddSubview(bOK);
-			ContentView.AddSubview(bNo);
-			ContentView.AddSubview(bCancel);
-			ContentView.AddSubview(bDoNotShow);
-			ContentView.AddSubview(bOK);
-			
-			bCancel.Activated += BtnCancel_Click;
-			// No shares the Cancel handler, so it closes without marking the action accepted and
-			// leaves IsAdded unchanged.
-			bNo.Activated += BtnCancel_Click;
-			bOK.Activated += BtnOK_Click;
+			Window.label1.Value = sKeyName;
 		}
 		
-		private void BtnCancel_Click(System.Object eventSender, System.EventArgs eventArgs)
-		{
-			base.Close();
-		}
-		
-		private void BtnOK_Click(System.Object eventSender, System.EventArgs eventArgs)
-		{
-			// The choice is stored only when the box is ticked; an unticked box leaves the
-			// existing setting as it is.
-			if (bDoNotShow.IntValue == 1)
-			{
-				ModMain.SetBoolValue("Settings", "Do not ask new setting", (bDoNotShow.IntValue == 1).ToString(), ModDeclare.sIniFile);
-			}
-			
-			((FrmMessageController) WindowController).IsAdded = true;
-			
-			base.Close();
-		}
-	}
-	
-	class FrmMsgDelegate : NSWindowDelegate
-	{
-		public override void WillClose(Foundation.NSNotification notification)
-		{
-			NSApplication.SharedApplication.StopModal();
+		/// <summary>
+		/// Hides the base property so callers reach the typed buttons and label without casting.
+		/// </summary>
+		public new FrmMessage Window {
+			get { return (FrmMessage) base.Window; }
 		}
 	}
 }
