@@ -107,9 +107,9 @@ namespace GalroVex
                     }
                     // The slider position comes from the dragged rubric's Counter. The rubric list
                     // is zero-based while Counter is one-based, hence the minus one below.
-                    if (ModDeclare.mainWindowController.Window.lRubric.GetUpperBound(0) >= ModDeclare.dragCBRubric[0].Counter - 1) // BUGZILLA 414 - The search results appear in the Repertory above and the Materia Medica below.  When you drag a rubric over, it goes one rubric up from what is looked for in Reference?
+                    if (ModDeclare.mainWindowController.Window.lRubric.GetUpperBound(0) >= ModDeclare.dragCBRubric[0].Counter - 1)
                     {
-                        iEvent = ModDeclare.dragCBRubric[0].Counter - 1; // BUGZILLA 414 - The search results appear in the Repertory above and the Materia Medica below.  When you drag a rubric over, it goes one rubric up from what is looked for in Reference?
+                        iEvent = ModDeclare.dragCBRubric[0].Counter - 1;
                         // The name at the expected slot is compared case-insensitively. If it
                         // differs, the whole list is scanned for the first rubric with the same
                         // name. If no name matches, iEvent keeps its first value.
@@ -197,7 +197,7 @@ namespace GalroVex
                         ModMain2.FindRubricinHierarch(ModDeclare.dragCBRubric[0].sNode, ModDeclare.dragCBRubric[0].sRubric);
                         // Expanding the highlighted node after the search keeps the hierarchy from
                         // opening a different branch when the rubric is in the second position.
-                        ModDeclare.mainWindowController.Window.rhv.PnlExpNode_MouseDown(ModDeclare.mainWindowController.Window); // BUGZILLA 726 - Dragging a rubric from the Master Repertory panel to the highlighted rubric in the second position in the Hierarchy Panel expands the second branch.
+                        ModDeclare.mainWindowController.Window.rhv.PnlExpNode_MouseDown(ModDeclare.mainWindowController.Window);
                         ModDeclare.mainWindowController.Window.rhv.SetNeedsDisplayInRect(ModDeclare.mainWindowController.Window.rhv.Frame);
                     }
 
@@ -249,9 +249,9 @@ namespace GalroVex
                     // lOrdRef % 1000000 is the position inside the chapter, so 12000345 gives 345.
                     // The name is checked at that slot only when the position is inside the rubric list.
                     // Otherwise the list is searched by name.
-                    if (ModDeclare.mainWindowController.Window.lRubric.GetUpperBound(0) >= (int)(ModDeclare.dragRubric[0].lOrdRef % 1000000)) // BUGZILLA 414 - The search results appear in the Repertory above and the Materia Medica below.  When you drag a rubric over, it goes one rubric up from what is looked for in Reference?
+                    if (ModDeclare.mainWindowController.Window.lRubric.GetUpperBound(0) >= (int)(ModDeclare.dragRubric[0].lOrdRef % 1000000))
                     {
-                        iEvent = (int)(ModDeclare.dragRubric[0].lOrdRef % 1000000); // BUGZILLA 414 - The search results appear in the Repertory above and the Materia Medica below.  When you drag a rubric over, it goes one rubric up from what is looked for in Reference?
+                        iEvent = (int)(ModDeclare.dragRubric[0].lOrdRef % 1000000);
                         if (string.Compare(ModDeclare.mainWindowController.Window.lRubric[iEvent].sRubric, ModDeclare.dragRubric[0].sRubric, true) != 0)
                         {
                             for (int counter = 0, loopTo = ModDeclare.mainWindowController.Window.lRubric.GetUpperBound(0); counter <= loopTo; counter++)
