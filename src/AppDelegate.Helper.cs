@@ -501,7 +501,7 @@ namespace GalroVex
                     ModDeclare.mainWindowController.Window.LoadOVData(ModDeclare.mainWindowController.Window.vwBookView);
 
                 }
-                else if (ModMain.AskMessage(ModLocal.GetLocalString("You have highlighted several rubrics. Do you really want to copy all of them to My Repertory?"), "") == 1000)
+                else if (ModMain.AskMessage(ModLocal.GetLocalString("You have highlighted several rubrics. Do you really want to copy all of them to My Repertory?"), "") == (int)NSAlertButtonReturn.First)
                 {
                     Rubric[] iSymptom = null;
                     Remedy[] iRemedy = null;

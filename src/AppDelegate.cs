@@ -36,11 +36,11 @@ namespace GalroVex
                 if (ModDeclare.sTempFile.Length > 0 && ModDeclare.cClipform.Count > 0 && ModDeclare.bSaveCheck)
                 {
                     var answer = ModMain.AskYNC(ModLocal.LocGetStr(ModLocal.ELocGuruStringID.Hardcode86_str), ModLocal.GetLocalString("Save Current Case"));
-                    if (answer == 1002)
+                    if (answer == (int)NSAlertButtonReturn.Third)
                     {
                         return NSApplicationTerminateReply.Cancel;
                     }
-                    if (answer == 1000)
+                    if (answer == (int)NSAlertButtonReturn.First)
                     {
                         // With a known file name the case is saved in place; otherwise SaveCase gets
                         // an empty name and a last argument of true.

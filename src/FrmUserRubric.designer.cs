@@ -391,7 +391,7 @@ namespace GalroVex
 		{
 			if (bChanged)
 			{
-			   if (ModMain.AskYN(ModLocal.GetLocalString("Do you want to save your changes?"), ModLocal.GetLocalString("User rubrics")) == 1000)
+			   if (ModMain.AskYN(ModLocal.GetLocalString("Do you want to save your changes?"), ModLocal.GetLocalString("User rubrics")) == (int)NSAlertButtonReturn.First)
 				{
 					bAccept = true;
 					BtnSaveRubricClick(sender, e);
@@ -761,7 +761,7 @@ namespace GalroVex
 				}
 				if (!ContainsRemedy(arubric.oRem, rem))
 				{
-					if (ModMain.AskYN(rem.SRem + Environment.NewLine + ModLocal.GetLocalString("Are you sure you want to delete this remedy from this rubric?"), ModLocal.GetLocalString("Remove remedy")) == 1001)
+					if (ModMain.AskYN(rem.SRem + Environment.NewLine + ModLocal.GetLocalString("Are you sure you want to delete this remedy from this rubric?"), ModLocal.GetLocalString("Remove remedy")) == (int)NSAlertButtonReturn.Second)
 					{
 						return;
 					}
@@ -878,7 +878,7 @@ namespace GalroVex
 
 		private void Button12Click(object sender, EventArgs e)
 		{
-			if (ModMain.AskYN(ModLocal.GetLocalString("Are you sure you wish to delete this rubric?"), ModLocal.GetLocalString("Delete rubric")) == 1000)
+			if (ModMain.AskYN(ModLocal.GetLocalString("Are you sure you wish to delete this rubric?"), ModLocal.GetLocalString("Delete rubric")) == (int)NSAlertButtonReturn.First)
 			{
 				int i = 0;
 				int j = 0;
@@ -920,7 +920,7 @@ namespace GalroVex
 		internal void Button13Click(object sender, EventArgs e)
 		{
 			var BC = (BookChap)ModDeclare.mainWindowController.Window.vwBookView.ItemAtRow(ModDeclare.mainWindowController.Window.vwBookView.SelectedRow);
-			if (ModMain.AskYN(ModLocal.GetLocalString("This action is unrecoverable!  Are you really sure you wish to reset this chapter back to its original state?") + Environment.NewLine + Environment.NewLine + ModLocal.GetLocalString("All rubrics you have added yourself will be discarded and all rubrics you have modified will be reset back to their original values. If you proceed you cannot recover your changes - they will be discarded.") + Environment.NewLine + Environment.NewLine + ModLocal.GetLocalString("Do you wish to proceed?"), ModLocal.GetLocalString("Reset entire chapter") + ": " + BC.Name) == 1000)
+			if (ModMain.AskYN(ModLocal.GetLocalString("This action is unrecoverable!  Are you really sure you wish to reset this chapter back to its original state?") + Environment.NewLine + Environment.NewLine + ModLocal.GetLocalString("All rubrics you have added yourself will be discarded and all rubrics you have modified will be reset back to their original values. If you proceed you cannot recover your changes - they will be discarded.") + Environment.NewLine + Environment.NewLine + ModLocal.GetLocalString("Do you wish to proceed?"), ModLocal.GetLocalString("Reset entire chapter") + ": " + BC.Name) == (int)NSAlertButtonReturn.First)
 			{
 				int nChapNo = Convert.ToInt32(aRub.lOrdRef / 1000000);
 				if (File.Exists(ModDeclare.sDocPath + "USER" + Path.DirectorySeparatorChar + "UserSym" + nChapNo.ToString("00000") + ".bin"))

@@ -159,7 +159,7 @@ namespace GalroVex
                 {
                     MainWindow w = ModDeclare.mainWindowController.Window;
                     nint sRtn = ModMain.AskYNC(ModLocal.LocGetStr(ModLocal.ELocGuruStringID.Hardcode86_str), ModLocal.GetLocalString("Save Current Case"));
-                    if (sRtn == 1000)
+                    if (sRtn == (int)AppKit.NSAlertButtonReturn.First)
                     { //Yes=1000,No=1001,Cancel=1002
                         // With no file name yet, SaveCase is called with an empty name and a
                         // different final flag than for a known file name.

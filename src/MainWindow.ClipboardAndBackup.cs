@@ -334,7 +334,7 @@ namespace GalroVex
         {
             // 1000 is the return value for the first button of an NSAlert, which is "OK" in
             // AskMessage.
-            if (AskMessage(ModLocal.GetLocalString("Insert your storage device and then click OK"), ModLocal.GetLocalString("Backup")) == (nint)1000)
+            if (AskMessage(ModLocal.GetLocalString("Insert your storage device and then click OK"), ModLocal.GetLocalString("Backup")) == (int)NSAlertButtonReturn.First)
             {
                 var dlg = new NSSavePanel()
                 {
@@ -382,7 +382,7 @@ namespace GalroVex
 
         internal void Restore(object sender, EventArgs e)
         {
-            if (AskMessage(ModLocal.GetLocalString("Insert your storage device and then click OK"), ModLocal.GetLocalString("Backup")) == (nint)1000)
+            if (AskMessage(ModLocal.GetLocalString("Insert your storage device and then click OK"), ModLocal.GetLocalString("Backup")) == (int)NSAlertButtonReturn.First)
             {
                 var dlg = new NSOpenPanel()
                 {
@@ -557,7 +557,7 @@ namespace GalroVex
             {
                 if (ModDeclare.bChangedClipboards == true && ModDeclare.cClipform.Count > 0)
                 {
-                    if (ModMain.AskYN(ModLocal.GetLocalString("You already have a case open.  Do you want to save it?"), ModLocal.GetLocalString("Save")) == (nint)1000)
+                    if (ModMain.AskYN(ModLocal.GetLocalString("You already have a case open.  Do you want to save it?"), ModLocal.GetLocalString("Save")) == (int)NSAlertButtonReturn.First)
                     {
                         SaveCase(false, "", true, true);
                     }

@@ -516,7 +516,7 @@ namespace GalroVex
 					sayYesNo.AddButton (ModLocal.GetLocalString ("No"));
 					sayYesNo.MessageText = ModLocal.LocGetStr(ModLocal.ELocGuruStringID.Hardcode86_str);
 					// 1000 is the response of the first button added, "Yes".
-					if ((int)sayYesNo.RunModal () == 1000)
+					if ((int)sayYesNo.RunModal () == (int)NSAlertButtonReturn.First)
 					{
 						if (ModDeclare.SaveFileName != null)  // were using an existing case
 						{

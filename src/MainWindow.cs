@@ -170,7 +170,7 @@ namespace GalroVex
 				try {
 					// 1000 is the value AskYN returns for the first (yes) button; any other answer
 					// deletes the file.
-					if (ModMain.AskYN (ModLocal.LocGetStr (ModLocal.ELocGuruStringID.Hardcode114_str)) == 1000) {
+					if (ModMain.AskYN (ModLocal.LocGetStr (ModLocal.ELocGuruStringID.Hardcode114_str)) == (int)NSAlertButtonReturn.First) {
 						ModMain.LoadFile (fileEntries [0]);
 						// Rebuilds the rubric-to-clipboard lookup from the restored clipboards,
 						// adding each rubric once.

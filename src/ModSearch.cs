@@ -510,7 +510,7 @@ namespace GalroVex
                                             // user comes before any change is written.
                                             if (string.CompareOrdinal(srTmp.sRubric, strTmp) != 0)
                                             {
-                                                if (ModMain.AskYN(ModLocal.LocGetStr(ModLocal.ELocGuruStringID.Hardcode113_str), string.Empty) == 1000)
+                                                if (ModMain.AskYN(ModLocal.LocGetStr(ModLocal.ELocGuruStringID.Hardcode113_str), string.Empty) == (int)NSAlertButtonReturn.First)
                                                 {
                                                     ModMain.RepReader(k, ref symptmp);
                                                     for (w = 0; w <= ModDeclare.acConnections.GetUpperBound(0); w++)

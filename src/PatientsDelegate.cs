@@ -190,7 +190,7 @@ namespace GalroVex
                 nint intRespons = formP.AskMessageYN(ModLocal.GetLocalString("Patient Record Changed. Do you want to save it?"), ModLocal.GetLocalString("Patients"));
                 // 1000 is the first-button response of the Yes/No prompt; any other answer
                 // discards the edits.
-                if (intRespons == 1000)
+                if (intRespons == (int)NSAlertButtonReturn.First)
                 {
                     formP.SaveRecord();
                 }

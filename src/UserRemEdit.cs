@@ -377,7 +377,7 @@ namespace GalroVex
 				if (bAdd) {
 					// 1000 is AppKit's return code for the first button of an alert, so the author
 					// sheet opens only on that answer.
-					if (ModMain.AskYN(CbAuthor.StringValue + Environment.NewLine + ModLocal.GetLocalString("Do you want to add this name to the Authors list?"), ModLocal.GetLocalString("Author list")) == 1000) {
+					if (ModMain.AskYN(CbAuthor.StringValue + Environment.NewLine + ModLocal.GetLocalString("Do you want to add this name to the Authors list?"), ModLocal.GetLocalString("Author list")) == (int)NSAlertButtonReturn.First) {
 						UserAuthorController w = new UserAuthorController();
 						w.Window.bAdd = true;
 						w.Window.TextBox1.StringValue = CbAuthor.StringValue;

@@ -222,7 +222,7 @@ namespace GalroVex
         private void BtnClear_Activated(object sender, EventArgs e)
         {
             // 1000 is the value AskYN returns for the affirmative button; anything else cancels.
-            if (ModMain.AskYN(ModLocal.GetLocalString("Are you sure you want to remove all words and synonyms?"), ModLocal.GetLocalString("Remove all word and synonyms")) != 1000) return;
+            if (ModMain.AskYN(ModLocal.GetLocalString("Are you sure you want to remove all words and synonyms?"), ModLocal.GetLocalString("Remove all word and synonyms")) != (int)NSAlertButtonReturn.First) return;
 
             // Only the in-memory list is emptied; the data file is untouched until Save is
             // pressed.
@@ -306,7 +306,7 @@ namespace GalroVex
 
 		private void BtnRestore_Activated(object sender, EventArgs e)
 		{
-			if (ModMain.AskYN(ModLocal.GetLocalString("Are you sure you want to restore the original synonyms?"),ModLocal.GetLocalString("Restore word and synonyms"))!=1000) return;
+			if (ModMain.AskYN(ModLocal.GetLocalString("Are you sure you want to restore the original synonyms?"),ModLocal.GetLocalString("Restore word and synonyms"))!=(int)NSAlertButtonReturn.First) return;
 
 			// The user's file is deleted first so that LoadSynonyms falls back to the shipped
 			// defaults when it rebuilds aCross.
@@ -373,7 +373,7 @@ namespace GalroVex
 			if (LstWords.SelectedRow==-1) return;
 			try
 			{
-				if (ModMain.AskYN(ModLocal.GetLocalString("Are you sure you want to remove ") + lb1.Wd[(int) LstWords.SelectedRow] + ModLocal.GetLocalString(" and all synonyms?"), ModLocal.GetLocalString("Delete word and synonyms")) != 1000) return;
+				if (ModMain.AskYN(ModLocal.GetLocalString("Are you sure you want to remove ") + lb1.Wd[(int) LstWords.SelectedRow] + ModLocal.GetLocalString(" and all synonyms?"), ModLocal.GetLocalString("Delete word and synonyms")) != (int)NSAlertButtonReturn.First) return;
 
 				int p = Wordindex (lb1.Wd[(int) LstWords.SelectedRow]);
                 if (p <= -1) return;
@@ -420,7 +420,7 @@ namespace GalroVex
 		{
 			if (LstSyn.SelectedRow==-1 || LstSyn.SelectedRow >= lb2.Wd.Count) return;
             string sSyn = lb2.Wd[(int)LstSyn.SelectedRow];
-			if (ModMain.AskYN(ModLocal.GetLocalString("Are you sure you want to remove ") + lb2.Wd[(int) LstSyn.SelectedRow] + ModLocal.GetLocalString(" from the synonyms?"), ModLocal.GetLocalString("Delete synonym")) != 1000) return;
+			if (ModMain.AskYN(ModLocal.GetLocalString("Are you sure you want to remove ") + lb2.Wd[(int) LstSyn.SelectedRow] + ModLocal.GetLocalString(" from the synonyms?"), ModLocal.GetLocalString("Delete synonym")) != (int)NSAlertButtonReturn.First) return;
 
 			// Assumes a word is still selected in LstWords; with none, the indexer throws.
 			int p = Wordindex (lb1.Wd[(int) LstWords.SelectedRow]);
@@ -461,7 +461,7 @@ namespace GalroVex
 		private void BtnClose_Activated(object sender, EventArgs e)
 		{
             // Prompts only when there are unsaved edits; OK (1000) saves first, Cancel discards.
-            if (bEdited && ModMain.AskOKC(ModLocal.GetLocalString("Save"), ModLocal.GetLocalString("Click OK to save the changes you made or Cancel to discard")) == 1000)
+            if (bEdited && ModMain.AskOKC(ModLocal.GetLocalString("Save"), ModLocal.GetLocalString("Click OK to save the changes you made or Cancel to discard")) == (int)NSAlertButtonReturn.First)
             {
                 BtnApply_Activated(sender, e);
             }

@@ -1296,7 +1296,7 @@ namespace GalroVex
 				if (RecordChanged || txtNotes.Document.Modified)
 				{
 					result = fC.fM.AskMessageYN(ModLocal.GetLocalString("Current Record Changed. Do you want to save it?"),string.Empty);
-					if ((int)result==1000)
+					if ((int)result==(int)NSAlertButtonReturn.First)
 					{
 						SaveVisit();
 						if (bSaveFailed)
@@ -1304,7 +1304,7 @@ namespace GalroVex
 							return;
 						}
 					}
-					else if ((int)result == 1001)
+					else if ((int)result == (int)NSAlertButtonReturn.Second)
 					{
 						return;
 					}
@@ -1350,7 +1350,7 @@ namespace GalroVex
 				if (RecordChanged || txtNotes.Document.Modified)
 				{
 					result = fC.fM.AskMessageYN(ModLocal.GetLocalString("Current Record Changed. Do you want to save it?"),string.Empty);
-					if ((int)result==1000)
+					if ((int)result==(int)NSAlertButtonReturn.First)
 					{
 						SaveVisit();
 						if (bSaveFailed)
@@ -1358,7 +1358,7 @@ namespace GalroVex
 							return;
 						}
 					}
-					else if ((int)result == 1001)
+					else if ((int)result == (int)NSAlertButtonReturn.Second)
 					{
 						return;
 					}
@@ -1599,7 +1599,7 @@ namespace GalroVex
 			if (RecordChanged || txtNotes.Document.Modified)
 			{
 				result = fC.fM.AskMessageYN(ModLocal.GetLocalString("Do you want to save your changes?"),ModLocal.GetLocalString("Closing"));
-				if ((int)result==1001)
+				if ((int)result==(int)NSAlertButtonReturn.Second)
 				{
 					SaveVisit();
 				}
@@ -1740,7 +1740,7 @@ namespace GalroVex
 			txtFeeCharged.StringValue = "";
 			if (txtCaseFile.StringValue.Length > 0)
 			{
-				if (fC.fM.AskMessageYN(ModLocal.GetLocalString("Do you want your previous consultation rubrics copied to this consultation?"), ModLocal.GetLocalString("New consultation")) == 1000)
+				if (fC.fM.AskMessageYN(ModLocal.GetLocalString("Do you want your previous consultation rubrics copied to this consultation?"), ModLocal.GetLocalString("New consultation")) == (int)NSAlertButtonReturn.First)
 				{
 					if (File.Exists(txtCaseFile.StringValue))
 					{

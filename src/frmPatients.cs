@@ -891,7 +891,7 @@ namespace GalroVex
       {
         if (lvConsultation.RowCount > 0)
         {
-          if (AskMessageYN(ModLocal.GetLocalString("Are you sure you want to delete") + " " + dsConsult.Consults[(int)lvConsultation.SelectedRow].AppDate.ToString() + " " + ModLocal.GetLocalString("from database") + "?",ModLocal.GetLocalString("Delete consultation")) == 1000)
+          if (AskMessageYN(ModLocal.GetLocalString("Are you sure you want to delete") + " " + dsConsult.Consults[(int)lvConsultation.SelectedRow].AppDate.ToString() + " " + ModLocal.GetLocalString("from database") + "?",ModLocal.GetLocalString("Delete consultation")) == (int)NSAlertButtonReturn.First)
           {
             SqliteConnection cnDelConsult=new SqliteConnection("Data source=" + ModDeclare.sDocPath + "cases.db;Version=3;");
             ModGlobal.ExecuteNonQuery("delete from consultation where [unique id]=" + dsConsult.Consults[(int)lvConsultation.SelectedRow].ID.ToString(), cnDelConsult);
@@ -945,7 +945,7 @@ namespace GalroVex
         {
           if (AskMessageYN(ModLocal.GetLocalString("Are you sure you want to delete") +
             " " + dsNames.Patients[(int)lvPatient.SelectedRow].FirstName.ToUpper() + " " + dsNames.Patients[(int)lvPatient.SelectedRow].LastName.ToUpper() +
-            " " + ModLocal.GetLocalString("from database"), ModLocal.GetLocalString("Delete patient")) == 1000)
+            " " + ModLocal.GetLocalString("from database"), ModLocal.GetLocalString("Delete patient")) == (int)NSAlertButtonReturn.First)
           {
 
             SqliteConnection cnDelPat=new SqliteConnection("Data source=" + ModDeclare.sDocPath + "cases.db;Version=3;");
@@ -1038,7 +1038,7 @@ namespace GalroVex
         // AskMessageYN returns the NSAlert button code: 1000 is the first button added ("Yes") and
         // 1001 the second ("No"). Here "Yes" saves the record and continues; "No", or a failed
         // alert (-1), carries on without saving, as the patient list's own prompt does.
-        if (lReply == 1000)
+        if (lReply == (int)NSAlertButtonReturn.First)
         {
           SaveRecord();
         }
@@ -1156,7 +1156,7 @@ namespace GalroVex
             {
               if (File.Exists(dv[0]["Repertorisation File Name"].ToString()))
               {
-                if (AskMessageYN(ModLocal.GetLocalString("Do you want your previous consultation rubrics copied to this consultation?"), ModLocal.GetLocalString("New consultation")) == 1000)
+                if (AskMessageYN(ModLocal.GetLocalString("Do you want your previous consultation rubrics copied to this consultation?"), ModLocal.GetLocalString("New consultation")) == (int)NSAlertButtonReturn.First)
                 {
                   String sFile = null;
                   String sFilename = null;

@@ -49,14 +49,14 @@ namespace GalroVex
 				nint result = GalroVex.ModMain.AskYNC( GalroVex.ModLocal.GetLocalString("Do you want to save your changes?") , GalroVex.ModLocal.GetLocalString("Patients"));
 				// AskYNC is taken to return the first button (1000) for save and the second (1001)
 				// for discard; any other value, including cancel, keeps the window open.
-				if(result == 1000)
+				if(result == (int)NSAlertButtonReturn.First)
 				{
 					// The save runs before returning true, so the record is written while the
 					// form's controls still exist.
 					frm.SaveRecord();
 					return true;
 				}
-				else if(result == 1001)
+				else if(result == (int)NSAlertButtonReturn.Second)
 				{
 					return true;
 				}
