@@ -187,7 +187,6 @@ namespace GalroVex
 			owner.rdv.Hidden = ModDeclare.bShowHier;
 			owner.sl1.Hidden = ModDeclare.bShowHier;
 			owner.rhv.Hidden = !ModDeclare.bShowHier;
-			owner.sl1.Hidden = ModDeclare.bShowHier;
 			if (!ModDeclare.bShowHier)
 			{
 				((NSButton)owner.tb.Subviews[9]).Title = "Hierarch";

@@ -204,7 +204,6 @@ namespace GalroVex
 			this.owner.rdv.Hidden = ModDeclare.bShowHier;
 			this.owner.sl1.Hidden = ModDeclare.bShowHier;
 			this.owner.rhv.Hidden = !ModDeclare.bShowHier;
-			this.owner.sl1.Hidden = ModDeclare.bShowHier;
 			((NSControl) this.owner.Btn1Col).Enabled = !ModDeclare.bShowHier;
 			((NSControl) this.owner.Btn2Col).Enabled = !ModDeclare.bShowHier;
 			((NSControl) this.owner.BtnIncInd).Enabled = !ModDeclare.bShowHier;
