@@ -105,7 +105,6 @@ namespace GalroVex
 				// chapter's notes.
 				if (aRNList.Count == 0 || Convert.ToInt32(((RepNotes)aRNList[0]).nRubNumber / 1000000) != nChap)
 				{
-					aRNList.Clear();
                     LoadRepNotes(nChap);
 				}
 
