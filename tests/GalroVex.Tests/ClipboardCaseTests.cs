@@ -45,7 +45,7 @@ namespace GalroVex.Tests
 				m.vwBookView.SelectRow(m.vwBookView.RowForItem(bc), false);
 		}
 
-		// The program's own reset of the case (Delete all), and nothing highlighted or unsaved.
+		// The program's own reset of the case (Delete all), and nothing highlighted, dragged or unsaved.
 		void Reset()
 		{
 			Gate.Main.Newcase(false, false);
@@ -54,6 +54,7 @@ namespace GalroVex.Tests
 			ModDeclare.aCPHL.Clear();
 			ModDeclare.aCombinedSymp.Clear();
 			ModDeclare.LCopyRubrics = null;
+			ModDeclare.dragCBRubric = null;
 			ModDeclare.bChangedClipboards = ModDeclare.bSaveCheck = false;
 			ModDeclare.SaveDir = saveDir;
 		}
@@ -109,6 +110,27 @@ namespace GalroVex.Tests
 			w.cv.DraggingEnded(new NSDraggingInfo { DraggingLocation = Button(w.cv, 2), DraggingSource = w.rdv });
 			Assert.Equal(new[] { "Restlessness" }, Names(ModDeclare.cClipform[2]));
 			Assert.Equal(new[] { "Restlessness" }, Names(ModDeclare.cClipform[0]));
+		}
+
+		// Seven Mind rubrics and one Sleep rubric: the Sleep entry's place on the clipboard lies past
+		// the end of its chapter.
+		[Fact]
+		public void DraggingAClipboardEntryBackToTheBookTreeOpensItsRubric()
+		{
+			Take(0, 1, 2, 3, 4, 5, 6);
+			Show(w, 1203);
+			FrmClipController c = Take(0);
+			string sleep = c.aRubric[7].sRubric;
+			Show(w, 1201);
+			c.ShowWindow(w);
+			CBDisplayView v = c.Window.cbdv;
+			v.Display();
+			c.aRubric[0].bHighlight = c.aRubric[7].bHighlight = true;
+			v.MouseDragged(Click(Centre(v.lc.First(r => r.NRubric == 7 && r.OnRubric).RLocation), c.Window));
+			Assert.Equal(new[] { sleep, "Anxiety" }, ModDeclare.dragCBRubric.Select(r => r.sRubric));
+			w.vwBookView.DraggingEnded(new NSDraggingInfo { DraggingSource = v });
+			Assert.Equal(1203, ModDeclare.nLoadedChapter);
+			Assert.Equal(sleep, w.lRubric[w.sl1.IntValue].sRubric);
 		}
 
 		[Fact]
@@ -207,6 +229,20 @@ namespace GalroVex.Tests
 			Assert.StartsWith("Anxiety (4) ", text);
 			Assert.Equal(4, text.Split(',').Length);
 			Assert.Single(ModDeclare.LCopyRubrics);
+			// With the chapter shown, each line carries its own chapter once.
+			bool chap = ModDeclare.bShowChapCb;
+			ModDeclare.bShowChapCb = true;
+			try
+			{
+				w.lRubric[6].bHighlight = true;
+				Menu(2).PerformActionForItem(1);
+				string[] lines = NSPasteboard.GeneralPasteboard.GetStringForType("public.utf8-plain-text").Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries);
+				Assert.Equal(new[] { "Mind; Anxiety", "Mind; Restlessness" }, lines.Select(l => l.Substring(0, l.IndexOf(" ("))));
+			}
+			finally
+			{
+				ModDeclare.bShowChapCb = chap;
+			}
 		}
 
 		[Fact]
@@ -268,6 +304,10 @@ namespace GalroVex.Tests
 			c.ShowWindow(w);
 			((NSButton)c.Window.tb.Subviews[7]).PerformClick(null);
 			Assert.Contains("print: PrintClipDoc", StandIn.Shown);
+			// A case name of 3 characters still gives its pages.
+			ModDeclare.SaveFileName = Path.Combine(Gate.Home, "abc");
+			((NSButton)c.Window.tb.Subviews[7]).PerformClick(null);
+			Assert.DoesNotContain(StandIn.Shown, s => s.Contains("CalculatePages"));
 		}
 
 		[Fact]
@@ -294,6 +334,22 @@ namespace GalroVex.Tests
 			Assert.Empty(ModDeclare.anRubrictoClip);
 			Assert.False(c.Window.IsVisible);
 			Assert.Equal("Main", w.Title);
+		}
+
+		[Fact]
+		public void CancelAtTheSaveOfferKeepsTheProgramRunningAtEachCloseAndAtQuit()
+		{
+			Take(0);
+			for (int i = 0; i < 2; i++)
+			{
+				StandIn.AlertAnswers.Enqueue(1002);
+				Assert.False(w.Delegate.WindowShouldClose(w));
+			}
+			StandIn.AlertAnswers.Enqueue(1002);
+			w.Menu.ItemAt(0).Submenu.PerformActionForItem(0);
+			Assert.Equal(3, StandIn.Shown.Count(s => s.StartsWith("alert: " + ModLocal.LocGetStr(ModLocal.ELocGuruStringID.Hardcode86_str))));
+			Assert.True(w.IsVisible);
+			Assert.Equal(new[] { "Anxiety" }, Names(ModDeclare.cClipform[0]));
 		}
 
 		[Fact]
