@@ -67,16 +67,28 @@ namespace GalroVex.Tests
 			opener.PerformClick(null);
 		}
 
-		static void NewVisit(FrmPatients f, string rx, string potency, string height, int month = 3)
+		static void NewVisit(FrmPatients f, string rx, string potency, string height, int month = 3, string potency2 = "")
 		{
 			Visit(f.btnNewConsultation, c =>
 			{
 				c.UcDateCtl1.DateValue = (NSDate)new DateTime(2024, month, 1);
 				c.txtRx1.StringValue = rx;
 				c.cmbPotency.StringValue = potency;
+				c.cmbPot2.StringValue = potency2;
 				c.txtHeight.StringValue = height;
 				c.btnSaveVisit.PerformClick(null);
 			});
+		}
+
+		// Runs the steps with the program's clock in Tokyo (UTC+9), then gives the zone back.
+		static void InTokyo(Action act)
+		{
+			_ = Gate.Main;
+			string tz = Environment.GetEnvironmentVariable("TZ");
+			Environment.SetEnvironmentVariable("TZ", "Asia/Tokyo");
+			TimeZoneInfo.ClearCachedData();
+			try { act(); }
+			finally { Environment.SetEnvironmentVariable("TZ", tz); TimeZoneInfo.ClearCachedData(); }
 		}
 
 		[Fact]
@@ -93,7 +105,7 @@ namespace GalroVex.Tests
 		[Fact]
 		public void P2_ANewPatientIsCreatedListedAndSelected()
 		{
-			string last = null, first = null, phone = null; int rows = 0; DateTime born = default;
+			string last = null, first = null, phone = null, second = null; int rows = 0; DateTime born = default;
 			var alerts = Patients(f =>
 			{
 				NewPatient(f, "Zeller", "Anna", "01 234-56", new DateTime(1975, 2, 3));
@@ -102,7 +114,11 @@ namespace GalroVex.Tests
 				first = f.txtFirstName.StringValue;
 				phone = f.txtPhone.StringValue;
 				born = ((DateTime)f.UcDate1.DateValue).ToLocalTime();
+				// A second patient of the same last name and birth date is the one selected.
+				NewPatient(f, "Zeller", "Max", "", new DateTime(1975, 2, 3));
+				second = f.txtFirstName.StringValue;
 			});
+			Assert.Equal("Max", second);
 			Assert.Equal(new DateTime(1975, 2, 3), born);
 			Assert.Equal(1, rows);
 			Assert.Equal("Zeller", last);
@@ -137,6 +153,39 @@ namespace GalroVex.Tests
 			Assert.Equal("Headaches", diag);
 			Assert.Equal((((DateTime.Now.Year - dob.Year) * 12 + DateTime.Now.Month - dob.Month) / 12).ToString(), age);
 			Assert.Empty(alerts);
+		}
+
+		[Fact]
+		public void ARenamedPatientStaysSelectedWhenTheSortOrderChanges()
+		{
+			string last = null, first = null;
+			var alerts = Patients(f =>
+			{
+				NewPatient(f, "Adler", "Eva");
+				NewPatient(f, "Brun", "Max");
+				f.lvPatient.SelectRow(0, false);
+				f.txtLastName.StringValue = "Zed";
+				f.btnSavePatient.PerformClick(null);
+				last = Cell(f.lvPatient, 0, (int)f.lvPatient.SelectedRow);
+				first = f.txtFirstName.StringValue;
+			});
+			Assert.Equal("Zed", last);
+			Assert.Equal("Eva", first);
+			Assert.Empty(alerts);
+		}
+
+		[Fact]
+		public void ADateOfBirthIsSavedAsTheDayChosenEastOfUtc()
+		{
+			string dob = null;
+			InTokyo(() => Patients(f =>
+			{
+				NewPatient(f, "Adler", "Eva");
+				f.UcDate1.DateValue = (NSDate)new DateTime(1990, 2, 3);
+				f.UcDate1.PerformClick(null);
+				f.btnSavePatient.PerformClick(null);
+			}, f => dob = ((DateTime)f.UcDate1.DateValue).ToLocalTime().ToString("yyyy-MM-dd")));
+			Assert.Equal("1990-02-03", dob);
 		}
 
 		[Fact]
@@ -227,9 +276,28 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void P8_AConsultationIsOpenedBrowsedAndEdited()
+		public void AVisitKeepsTheDateAndTimeChosenEastOfUtc()
 		{
-			var seen = new List<string>(); string height = null;
+			string stored = null;
+			InTokyo(() => Patients(f =>
+			{
+				NewPatient(f, "Adler", "Eva");
+				Visit(f.btnNewConsultation, c =>
+				{
+					c.UcDateCtl1.DateValue = (NSDate)new DateTime(2024, 5, 6);
+					c.DateTimePicker2.DateValue = (NSDate)new DateTime(2024, 5, 6, 10, 30, 0);
+					c.btnSaveVisit.PerformClick(null);
+				});
+				f.lvConsultation.SelectRow(0, false);
+				Visit(f.btnEditConsultation, c => stored = ((DateTime)c.UcDateCtl1.DateValue).ToLocalTime().ToString("yyyy-MM-dd") + " " + ((DateTime)c.DateTimePicker2.DateValue).ToLocalTime().ToString("HH:mm:ss"));
+			}));
+			Assert.Equal("2024-05-06 10:30:00", stored);
+		}
+
+		[Fact]
+		public void ANewVisitSavedOnNextIsUpdatedByTheLaterSave()
+		{
+			int rows = -1;
 			var alerts = Patients(f =>
 			{
 				NewPatient(f, "Adler", "Eva");
@@ -238,9 +306,39 @@ namespace GalroVex.Tests
 				f.lvConsultation.SelectRow(1, false);
 				Visit(f.btnEditConsultation, c =>
 				{
+					// A new visit from the first one, dated today, so there is no visit after it.
+					c.cmdNewConsult.PerformClick(null);
+					c.txtHeight.StringValue = "62";
+					c.txtHeight.TextDidChange(null);
+					StandIn.AlertAnswers.Enqueue((nint)1000);
+					c.btnNextVisit.PerformClick(null);
+					c.txtHeight.StringValue = "63";
+					c.btnSaveVisit.PerformClick(null);
+					// New Visit left the notes changed; closing does not save again.
+					StandIn.AlertAnswers.Enqueue((nint)1001);
+				});
+				rows = (int)f.lvConsultation.RowCount;
+			});
+			Assert.Equal(3, rows);
+			Assert.Contains("alert: No Next Visit found. | ", alerts);
+		}
+
+		[Fact]
+		public void P8_AConsultationIsOpenedBrowsedAndEdited()
+		{
+			var seen = new List<string>(); string height = null, pot2 = null, cid = null;
+			var alerts = Patients(f =>
+			{
+				NewPatient(f, "Adler", "Eva");
+				NewVisit(f, "Alph", "6c", "60", 3, "30c");
+				NewVisit(f, "Borf", "200c", "61", 4);
+				f.lvConsultation.SelectRow(1, false);
+				Visit(f.btnEditConsultation, c =>
+				{
 					seen.Add(c.txtRx1.StringValue + " " + c.cmbPotency.StringValue + " " + c.txtHeight.StringValue);
 					c.btnNextVisit.PerformClick(null);
 					seen.Add(c.txtRx1.StringValue + " " + c.cmbPotency.StringValue + " " + c.txtHeight.StringValue);
+					pot2 = c.cmbPot2.StringValue; cid = c.txtCID.StringValue;
 					c.txtHeight.StringValue = "65";
 					c.btnSaveVisit.PerformClick(null);
 				});
@@ -253,6 +351,9 @@ namespace GalroVex.Tests
 				});
 			});
 			Assert.Equal(new[] { "Alph 6c 60", "Borf 200c 61" }, seen);
+			// Borf has no second potency and is the second visit saved.
+			Assert.Equal("", pot2);
+			Assert.Equal("2", cid);
 			Assert.Equal("65", height);
 			Assert.Empty(alerts);
 		}
