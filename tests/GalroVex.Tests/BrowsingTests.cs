@@ -23,11 +23,13 @@ namespace GalroVex.Tests
 		static string Text(NRichTextView v) => string.Join("\n", v.Content.Sections.SelectMany(s => s.Blocks).OfType<NParagraph>().Select(p => p.Text));
 		static BookChap Row(MainWindow w) => (BookChap)w.vwBookView.ItemAtRow(w.vwBookView.SelectedRow);
 
-		static void Click(NSView v, CGRect r, nint clicks = 1)
+		static NSEvent Mouse(NSView v, CGRect r, nint clicks = 1, NSEventModifierMask m = 0)
 		{
 			CGPoint p = v.ConvertPointToView(new CGPoint(r.X + r.Width / 2, r.Y + r.Height / 2), null);
-			v.MouseDown(NSEvent.MouseEvent(NSEventType.LeftMouseDown, p, 0, 0, v.Window.WindowNumber, null, 0, clicks, 1));
+			return NSEvent.MouseEvent(NSEventType.LeftMouseDown, p, m, 0, v.Window.WindowNumber, null, 0, clicks, 1);
 		}
+
+		static void Click(NSView v, CGRect r, nint clicks = 1, NSEventModifierMask m = 0) => v.MouseDown(Mouse(v, r, clicks, m));
 
 		// Selects item in the tree as a click does (a click on the selected row selects it anew).
 		static void Select(MainWindow w, BookChap item)
@@ -128,6 +130,11 @@ namespace GalroVex.Tests
 				Assert.Equal(new long[] { 5 }, w.rdv.lc.Select(c => c.NRubric));
 				w.vwBookView.KeyDown(Key(115));
 				Assert.Equal(0, w.sl1.IntValue);
+				// The slider's up-step button stops at the last position.
+				NSButton up = w.sl1.Subviews.OfType<SliderButton>().Single(b => b.Tag == 2);
+				up.PerformClick(null);
+				up.PerformClick(null);
+				Assert.Equal(w.sl1.MaxValue, w.sl1.IntValue);
 			}
 			finally { Home(); }
 		}
@@ -165,6 +172,32 @@ namespace GalroVex.Tests
 			}
 			finally
 			{
+				if (ModDeclare.bShowHier)
+					Tool(Gate.Main, 9).PerformClick(null);
+				Home();
+			}
+		}
+
+		[Fact]
+		public void R4_TheRubricPanesMenuSwitchesToTheHierarchyAndBackAndTheSliderGoesWithTheClassicView()
+		{
+			MainWindow w = Open(1202);
+			try
+			{
+				w.rdv.Display();
+				StandIn.MenuAnswers.Enqueue("Hierarchical/Classic View");
+				Click(w.rdv, w.rdv.lc[0].RLocation, 1, NSEventModifierMask.CommandKeyMask);
+				Assert.True(ModDeclare.bShowHier);
+				Assert.True(w.sl1.Hidden);
+				w.rhv.Display();
+				StandIn.MenuAnswers.Enqueue("Hierarchical/classic view");
+				Click(w.rhv, w.rhv.lc[0].RLocation, 1, NSEventModifierMask.CommandKeyMask);
+				Assert.False(ModDeclare.bShowHier);
+				Assert.False(w.sl1.Hidden);
+			}
+			finally
+			{
+				StandIn.MenuAnswers.Clear();
 				if (ModDeclare.bShowHier)
 					Tool(Gate.Main, 9).PerformClick(null);
 				Home();
@@ -286,6 +319,40 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
+		public void R8_TheBookOrderListsTheExcludedMateriaMedicaAlsoInItsOriginalOrder()
+		{
+			MainWindow w = Open(1202);
+			bool order = ModDeclare.bMMOrder, search = ModDeclare.bMMSrchOrder;
+			string[] excluded = null;
+			try
+			{
+				// Original order (the default) and the one materia medica excluded on both tabs.
+				ModDeclare.bMMOrder = ModDeclare.bMMSrchOrder = true;
+				ModDeclare.asMMExcl.Add("Sample Materia Medica");
+				ModDeclare.asMMSrchExcl.Add("Sample Materia Medica");
+				Later(() =>
+				{
+					var f = (FrmBookOrder)NSApplication.SharedApplication.KeyWindow;
+					excluded = f.dsMMEx.XRL.Concat(f.dsMMSEx.XRL).Select(x => x.SName).ToArray();
+					// Included again before the window closes and saves its lists.
+					f.dsMMEx.XRL.Clear();
+					f.dsMMSEx.XRL.Clear();
+					f.Close();
+				});
+				Menu(w, 4).PerformActionForItem(11);
+				Assert.Equal(new[] { "Sample Materia Medica", "Sample Materia Medica" }, excluded);
+			}
+			finally
+			{
+				ModDeclare.bMMOrder = order;
+				ModDeclare.bMMSrchOrder = search;
+				ModDeclare.asMMExcl.Clear();
+				ModDeclare.asMMSrchExcl.Clear();
+				Home();
+			}
+		}
+
+		[Fact]
 		public void R9_TheChapterGridJumpsToATypedChapter()
 		{
 			MainWindow w = Open(1203);
@@ -369,7 +436,13 @@ namespace GalroVex.Tests
 				Assert.False(w.rdv.rpuv.Hidden);
 				Assert.Equal("0|Boraxium fictum#Sample borax", w.rdv.rpuv.sTag);
 				Assert.Equal("Pain", w.rdv.rpuv.sTitle);
-				w.rdv.rpuv.Hidden = true;
+				// A click on the close mark at the top left hides the pop-up and selects nothing.
+				string rx = ModDeclare.sRemedy;
+				NSEvent close = Mouse(w.rdv.rpuv, new CGRect(0, w.rdv.rpuv.Frame.Height - 10, 10, 10));
+				w.rdv.rpuv.MouseDown(close);
+				w.rdv.rpuv.MouseUp(close);
+				Assert.True(w.rdv.rpuv.Hidden);
+				Assert.Equal(rx, ModDeclare.sRemedy);
 				w.rdv.rpuv.sTag = "";
 				Menu(w, 2).PerformActionForItem(12);
 				Assert.False(w.rdv.rpuv.Hidden);
@@ -559,6 +632,9 @@ namespace GalroVex.Tests
 				Assert.Contains("Worse from cold", ModDeclare.arrRemedy.Select(h => h.hypertext));
 				Remedy("Alph");
 				Assert.NotNull(w.rxdv.imView.Image);
+				// The picture takes the right half; the video player lies inside it.
+				Assert.Equal(w.rxdv.Frame.Width / 2, w.rxdv.imView.Frame.X);
+				Assert.Equal(0, (double)w.rxdv.avPlayer.Frame.X);
 			}
 			finally { Home(); }
 		}
@@ -699,6 +775,17 @@ namespace GalroVex.Tests
 		}
 
 		// Rules the jobs rest on.
+
+		[Fact]
+		public void ASeeReferenceStaysARubricLevelOfItsOwn()
+		{
+			foreach (int chapter in new[] { 1701, 601 })
+			{
+				string[] s = ModMain.BreakRubric("Fear (see Anxiety)", 0, chapter);
+				Assert.Equal("Fear", s[0]);
+				Assert.Equal("(see Anxiety)", s[1]);
+			}
+		}
 
 		[Fact]
 		public void DisplayRxWithoutExactlyOneHighlightedRubricSaysSo()

@@ -237,6 +237,9 @@ namespace GalroVex.Tests
 		public void TheRemedyMenuOfAChartColumnShowsTheRemedysPageAndMateriaMedica()
 		{
 			using Scene s = new Scene("Anxiety", "Restlessness");
+			// A remedy of the user's own, which the Remedies table does not hold.
+			CBRubric u = s.Clip.aRubric[1];
+			u.oRem = new List<Remedy>(u.oRem) { new Remedy { SRem = "Zeta", ICodeRem = 19999, ICodeSrc = -1 } };
 			Menu(6).PerformActionForItem(0);
 			FrmRepChart f = s.Chart.Window;
 			RCRemVertView v = f.vwRemedies.Subviews.Cast<RCRemVertView>().Single(x => x.rRem.SRem == "cerv");
@@ -254,6 +257,9 @@ namespace GalroVex.Tests
 			Assert.Equal(6, ModDeclare.nTabCtlIndex);
 			Assert.Equal("Sample Materia Medica", Rows(s.w).First());
 			Assert.True(f.IsMiniaturized);
+			StandIn.MenuAnswers.Enqueue("View materia medica");
+			f.vwRemedies.Subviews.Cast<RCRemVertView>().Single(x => x.rRem.SRem == "Zeta").MouseUp(Click(new CGPoint(), NSEventModifierMask.CommandKeyMask));
+			Assert.Contains(StandIn.Shown, l => l.StartsWith("alert: User remedy - no information"));
 		}
 
 		[Fact]
@@ -378,13 +384,18 @@ namespace GalroVex.Tests
 			using Scene s = new Scene("Anxiety", "Anxiety; evening", "Restlessness");
 			Menu(6).PerformActionForItem(0);
 			FrmRepChart f = s.Chart.Window;
+			int outside = -1;
 			NSApplication.SharedApplication.BeginInvokeOnMainThread(() =>
 			{
 				NSWindow w = NSApplication.SharedApplication.KeyWindow;
+				// A click right of the grid selects nothing.
+				w.ContentView.Subviews.OfType<PTImage>().Single().MouseDown(Click(new CGPoint(1100, 465)));
+				outside = ((FrmPT)w).lPer.Count;
 				w.ContentView.Subviews.OfType<PTImage>().Single().MouseDown(Click(new CGPoint(88, 465)));
 				w.ContentView.Subviews.OfType<NSButton>().Single(b => b.Title == "Filter").PerformClick(null);
 			});
 			f.vwSettings.d3.PerformActionForItem(3);
+			Assert.Equal(0, outside);
 			Assert.Equal("borf:1/2 kapp:1/1", Ranking(s.Chart.aRx));
 			f.vwSettings.d3.PerformActionForItem(0);
 		}
