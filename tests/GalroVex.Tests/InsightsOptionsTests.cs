@@ -400,6 +400,33 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
+		public void RestoreInTheOptionsBringsBackTheDefaultSettings()
+		{
+			using Keep keep = new Keep();
+			Chapter("Mind");
+			string def = ModDeclare.sDocPath + "VisionDefault.ini";
+			if (File.Exists(ModDeclare.sIniFile)) File.Copy(ModDeclare.sIniFile, def);
+			ModMain.SetBoolValue("Settings", "Use Repertories Original Book Order", "False", def);
+			Later(() =>
+			{
+				FrmOptions f = Win<FrmOptions>();
+				Button(f, "Restore").PerformClick(null);
+				Button(f, "Cancel").PerformClick(null);
+			});
+			try
+			{
+				RubricMenu(1, "Authors");
+				Assert.False(ModDeclare.bRepOrder);
+			}
+			finally
+			{
+				File.Delete(def);
+				ModMain.LoadIniFile(ModDeclare.sIniFile);
+				ModMain.LoadSettings();
+			}
+		}
+
+		[Fact]
 		public void RefreshingTheLicenceIsRefusedWithTheProgramsMessage()
 		{
 			_ = Gate.Main;
@@ -441,12 +468,17 @@ namespace GalroVex.Tests
 				string masked = null;
 				StartTests.Restart(l =>
 				{
+					// Backspace in the still empty field.
+					l.label1.TextDidChange(null);
 					Type(l.label1, "open sesam");
 					l.bOK.PerformClick(null);
 					refused = l.IsVisible && !l.boolOK;
 					l.label1.StringValue = "";
 					l.label1.TextDidChange(null);
-					Type(l.label1, "open sesame");
+					// The missing letter typed in the middle, after the sixth star.
+					Type(l.label1, "open ssame");
+					l.label1.StringValue = "●●●●●●e●●●●";
+					l.label1.TextDidChange(null);
 					masked = l.label1.StringValue;
 					l.bOK.PerformClick(null);
 				});

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using Xunit;
 
@@ -35,6 +36,7 @@ namespace GalroVex.Tests
 			string ini = Path.Combine(Gate.Home, "settings-test.ini");
 			ModMain.SetStringValue("Settings", "Current Case", "/tmp/case one.cdt", ini);
 			ModMain.SetIntValue("Settings", "Language", 2, ini);
+			ModMain.SetStringValue("Settings", "MM Font Size", "1.5", ini);
 			ModDeclare.tIniData.Clear();
 			Assert.Equal(0, ModMain.GetIntValue("Language", 0));
 
@@ -42,7 +44,35 @@ namespace GalroVex.Tests
 			Assert.Equal("/tmp/case one.cdt", ModMain.GetStringValue("Current case"));
 			Assert.Equal(2, ModMain.GetIntValue("language", 0));
 			Assert.Equal("none", ModMain.GetStringValue("Missing key", "none"));
+			// A "." decimal is read as one under a "," culture too.
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			try
+			{
+				CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+				Assert.Equal(1.5f, ModMain.GetFloatValue("MM Font Size", 14));
+			}
+			finally { CultureInfo.CurrentCulture = culture; }
 			ModMain.LoadIniFile(ModDeclare.sIniFile);
+		}
+
+		[Fact]
+		public void AnUnreadableIniWithAnUnreadableDefaultLeavesTheSettingsEmpty()
+		{
+			_ = Gate.Main;
+			string ini = Path.Combine(Gate.Home, "broken.ini"), def = ModDeclare.sDocPath + "VisionDefault.ini";
+			try
+			{
+				File.WriteAllText(ini, "not an ini");
+				File.WriteAllText(def, "not an ini either");
+				ModMain.LoadIniFile(ini);
+				Assert.Empty(ModDeclare.tIniData);
+			}
+			finally
+			{
+				File.Delete(ini);
+				File.Delete(def);
+				ModMain.LoadIniFile(ModDeclare.sIniFile);
+			}
 		}
 
 		[Fact]

@@ -397,6 +397,8 @@ namespace GalroVex.Tests
 			MainWindow w = Gate.Main;
 			Rubric a = w.lRubric[0], b = w.lRubric[1];
 			string brn = ModDeclare.sDocPath + "Data/Notes/SYN" + (a.lOrdRef / 1000000).ToString("00000") + ".brn";
+			int chapter = a.lOrdRef / 1000000 == 1203 ? 1201 : 1203;
+			string other = ModDeclare.sDocPath + "Data/Notes/SYN" + chapter.ToString("00000") + ".brn";
 			try
 			{
 				StandIn.Shown.Clear();
@@ -418,11 +420,23 @@ namespace GalroVex.Tests
 				Assert.Equal(a.lOrdRef, r.ReadInt64());
 				Assert.Equal("First", r.ReadString());
 				Assert.Equal(r.BaseStream.Length, r.BaseStream.Position);
+
+				// A note for a rubric of another chapter goes to that chapter's file alone.
+				Rubric[] rubrics = new Rubric[0];
+				ModMain.RepReader(chapter, ref rubrics);
+				Rubric c = rubrics.First(x => x != null && x.lOrdRef > 0);
+				NoteWindow("Other chapter", "Save");
+				ModMain2.AddEditDelete(c);
+				using var o = new BinaryReader(File.OpenRead(other), ModDeclare.fEncU);
+				Assert.Equal(c.lOrdRef, o.ReadInt64());
+				Assert.Equal("Other chapter", o.ReadString());
+				Assert.Equal(o.BaseStream.Length, o.BaseStream.Position);
 			}
 			finally
 			{
 				a.bHighlight = b.bHighlight = false;
 				File.Delete(brn);
+				File.Delete(other);
 				ModDeclare.aRNList.Clear();
 			}
 		}

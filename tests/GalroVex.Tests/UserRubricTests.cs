@@ -156,6 +156,24 @@ namespace GalroVex.Tests
 			Remedy z = Shown("Cheerfulness").oRem.Single(r => r.SRem == "Zeta");
 			Assert.Equal(19000, z.ICodeRem);
 			Assert.True(File.Exists(ModDeclare.sDocPath + "Remedies.dat"));
+
+			// On the chart, the family window of the user remedy (no row in Remedies) opens empty.
+			using Clips kept = new Clips();
+			foreach (FrmClipController c in ModDeclare.cClipform.Values) c.aRubric = new CBRubric[0];
+			Shown("Cheerfulness").bHighlight = true;
+			w.tb.Subviews.OfType<NSButton>().First(b => b.Title == "Take to CB").PerformClick(null);
+			w.tb.Subviews.OfType<NSButton>().First(b => b.Title == "Repertorise").PerformClick(null);
+			FrmRepChart chart = ModDeclare.cRepertForm[0].Window;
+			string[] groups = null;
+			Later(() =>
+			{
+				NSWindow f = Key<frmFamily>();
+				groups = f.ContentView.Subviews.OfType<NSButton>().Where(b => !b.Hidden).Select(b => b.Title).ToArray();
+				Press(f, "Close");
+			});
+			StandIn.MenuAnswers.Enqueue("Family members");
+			chart.vwRemedies.Subviews.OfType<RCRemVertView>().First(v => v.rRem.SRem == "Zeta").MouseUp(NSEvent.MouseEvent(NSEventType.LeftMouseUp, new CGPoint(), NSEventModifierMask.CommandKeyMask, 0, chart.WindowNumber, null, 0, 1, 1));
+			Assert.Equal(new[] { "Close" }, groups);
 		}
 
 		[Fact]
@@ -163,6 +181,9 @@ namespace GalroVex.Tests
 		{
 			EditRubric("Cheerfulness", f =>
 			{
+				// With no remedy selected the add button does nothing.
+				f.Button5.PerformClick(null);
+				Assert.Same(f, Key<NSWindow>());
 				f.Button4.PerformClick(null);
 				UserAuthor a = Key<UserAuthor>();
 				a.TextBox1.StringValue = "D. Mine";
@@ -174,7 +195,15 @@ namespace GalroVex.Tests
 				UserRemEdit e = Key<UserRemEdit>();
 				Assert.Equal("D. Mine", e.CbAuthor.StringValue);
 				Press(e, "Save");
+				// A new author sorting after the user author is offered for the authors list.
+				f.LBRemedies.SelectRow(f.lb1.Rx.FindIndex(r => r.ICodeRem == 7), false);
+				f.Button5.PerformClick(null);
+				e = Key<UserRemEdit>();
+				e.CbAuthor.StringValue = "E. Newcomer";
+				StandIn.AlertAnswers.Enqueue(No);
+				Press(e, "Save");
 			});
+			Assert.Contains(StandIn.Shown, s => s.StartsWith("alert: E. Newcomer") && s.Contains("Do you want to add this name to the Authors list?"));
 			Remedy iota = Shown("Cheerfulness").oRem.Single(r => r.ICodeRem % 10000 == 9);
 			Assert.Equal(9000, iota.ICodeSrc);
 			Assert.True(File.Exists(ModDeclare.sDocPath + "Author.dat"));
@@ -188,6 +217,12 @@ namespace GalroVex.Tests
 				f.ListView1.SelectRow(f.lv.Rx.FindIndex(r => r.ICodeRem % 10000 == 2), false);
 				f.Button6.PerformClick(null);
 				UserRemEdit e = Key<UserRemEdit>();
+				Assert.Equal(2, e.NUD1.IntValue);
+				Assert.Equal("B. Example", e.CbAuthor.StringValue);
+				// Revert brings back the stored grade and author.
+				e.NUD1.IntValue = 1;
+				e.CbAuthor.StringValue = "A. Sample";
+				Press(e, "Revert");
 				Assert.Equal(2, e.NUD1.IntValue);
 				Assert.Equal("B. Example", e.CbAuthor.StringValue);
 				e.NUD1.IntValue = 3;
