@@ -10,7 +10,7 @@ using Xunit;
 
 namespace GalroVex.Tests
 {
-	// Jobs R1-R16, Rx1-Rx6 and T4: browsing the repertory (book tree, rubric pane, hierarchy,
+	// Browsing the repertory (book tree, rubric pane, hierarchy,
 	// cross references), the remedy pages and their family and kingdom texts, on the sample book
 	// Combined (chapters 1201 Mind, 1202 Head, 1203 Sleep) and the quick repertory Sherr Qrep (1701).
 	public class BrowsingTests
@@ -73,7 +73,7 @@ namespace GalroVex.Tests
 		static RemedyHotSpot Rem(RepDisplayView v, int rubric, string abbr) => v.rhs.FirstOrDefault(h => h.nCtr == rubric && h.rRem.SRem == abbr);
 
 		[Fact]
-		public void R1_TheBrowseMenuSwitchesAreasAndBackOnTheLastChapter()
+		public void TheBrowseMenuSwitchesAreasAndBackOnTheLastChapter()
 		{
 			MainWindow w = Open(1202);
 			try
@@ -97,7 +97,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void R2_SelectingAChapterPutsItsRubricsWithGradedRemediesIntoTheRubricPane()
+		public void SelectingAChapterPutsItsRubricsWithGradedRemediesIntoTheRubricPane()
 		{
 			MainWindow w = Open(1202);
 			try
@@ -115,7 +115,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void R3_KeysInTheTreeScrollTheRubricPane()
+		public void KeysInTheTreeScrollTheRubricPane()
 		{
 			MainWindow w = Open(1202);
 			try
@@ -140,7 +140,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void R4_TheHierarchyViewShowsSubRubricsUnderTheirParent()
+		public void TheHierarchyViewShowsSubRubricsUnderTheirParent()
 		{
 			MainWindow w = Open(1202);
 			try
@@ -179,7 +179,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void R4_TheRubricPanesMenuSwitchesToTheHierarchyAndBackAndTheSliderGoesWithTheClassicView()
+		public void TheRubricPanesMenuSwitchesToTheHierarchyAndBackAndTheSliderGoesWithTheClassicView()
 		{
 			MainWindow w = Open(1202);
 			try
@@ -205,7 +205,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void R5_ShowHideRemediesFlipsWhatTheRubricPaneLaysOut()
+		public void ShowHideRemediesFlipsWhatTheRubricPaneLaysOut()
 		{
 			MainWindow w = Open(1202);
 			bool was = ModDeclare.bShowNoRem;
@@ -236,7 +236,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void R6_ColumnsAndGradeOrderChangeTheLayout()
+		public void ColumnsAndGradeOrderChangeTheLayout()
 		{
 			MainWindow w = Open(1202);
 			int cols = ModDeclare.nRepColumns;
@@ -266,7 +266,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void R7_CollapseTheTreeAndMoveToTheNextBook()
+		public void CollapseTheTreeAndMoveToTheNextBook()
 		{
 			MainWindow w = Open(1202);
 			try
@@ -283,7 +283,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void R8_ExcludingABookInTheBookOrderTakesItOutOfTheTree()
+		public void ExcludingABookInTheBookOrderTakesItOutOfTheTree()
 		{
 			MainWindow w = Open(1202);
 			var books = ModDeclare.asRepBook.ToList();
@@ -319,7 +319,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void R8_TheBookOrderListsTheExcludedMateriaMedicaAlsoInItsOriginalOrder()
+		public void TheBookOrderListsTheExcludedMateriaMedicaAlsoInItsOriginalOrder()
 		{
 			MainWindow w = Open(1202);
 			bool order = ModDeclare.bMMOrder, search = ModDeclare.bMMSrchOrder;
@@ -353,7 +353,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void R9_TheChapterGridJumpsToATypedChapter()
+		public void TheChapterGridJumpsToATypedChapter()
 		{
 			MainWindow w = Open(1203);
 			try
@@ -384,7 +384,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void R10_ShiftAInTheTreeHighlightsEveryRubric()
+		public void ShiftAInTheTreeHighlightsEveryRubric()
 		{
 			MainWindow w = Open(1202);
 			try
@@ -396,7 +396,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void R11_TheRemediesOfTheHighlightedRubricOpenInTheirOwnWindow()
+		public void TheRemediesOfTheHighlightedRubricOpenInTheirOwnWindow()
 		{
 			MainWindow w = Open(1202);
 			try
@@ -426,7 +426,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void R12_ARemedyShowsItsNamesAndSourcesInAPopup()
+		public void ARemedyShowsItsNamesAndSourcesInAPopup()
 		{
 			MainWindow w = Open(1202);
 			try
@@ -457,7 +457,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void R13_RemediesOfAnExcludedAuthorAreNoLongerShown()
+		public void RemediesOfAnExcludedAuthorAreNoLongerShown()
 		{
 			MainWindow w = Open(1202);
 			static void Authors(MainWindow w, string button, bool left)
@@ -491,7 +491,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void R14_FollowingACrossReferenceAndGoingBackReturnsToTheFirstRubric()
+		public void FollowingACrossReferenceAndGoingBackReturnsToTheFirstRubric()
 		{
 			MainWindow w = Open(1202);
 			try
@@ -520,7 +520,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void R14_CombiningACrossReferencePutsOneRubricNamedInTheCombineDialogOnClipboardOne()
+		public void CombiningACrossReferencePutsOneRubricNamedInTheCombineDialogOnClipboardOne()
 		{
 			MainWindow w = Open(1202);
 			CBRubric[] clip = ModDeclare.cClipform[0].aRubric;
@@ -549,7 +549,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void R15_ADoubleClickedQuickRepertoryTileGoesOnAndOffTheClipboardAndItsInfoButtonShowsItsNote()
+		public void ADoubleClickedQuickRepertoryTileGoesOnAndOffTheClipboardAndItsInfoButtonShowsItsNote()
 		{
 			MainWindow w = Open(1701);
 			bool changed = ModDeclare.bChangedClipboards, check = ModDeclare.bSaveCheck;
@@ -583,7 +583,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void R16_GoToRubricBringsAClipboardRubricBackInItsChapter()
+		public void GoToRubricBringsAClipboardRubricBackInItsChapter()
 		{
 			MainWindow w = Open(1202);
 			FrmClipController c = null;
@@ -617,7 +617,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void Rx1_TheRemedyPageShowsKeynotesRelationshipsAndClassificationLinksWithEveryFamily()
+		public void TheRemedyPageShowsKeynotesRelationshipsAndClassificationLinksWithEveryFamily()
 		{
 			MainWindow w = Remedy("Cerv");
 			try
@@ -640,7 +640,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void Rx2_APersonalKeynoteIsKeptWhenAnotherRemedyIsSelected()
+		public void APersonalKeynoteIsKeptWhenAnotherRemedyIsSelected()
 		{
 			MainWindow w = Remedy("Alph");
 			string file = ModDeclare.sDocPath + "My Keynotes/Alph.user.rtfd";
@@ -665,7 +665,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void Rx3_TheImagesFilterListsOnlyRemediesWithPictures()
+		public void TheImagesFilterListsOnlyRemediesWithPictures()
 		{
 			MainWindow w = Remedy("Cerv");
 			try
@@ -680,7 +680,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void Rx4_ThePictureChosenFromTheImagesMenuIsShown()
+		public void ThePictureChosenFromTheImagesMenuIsShown()
 		{
 			MainWindow w = Remedy("Alph");
 			try
@@ -694,7 +694,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void Rx5_OwnMediaForARemedyAreAddedAndRemoved()
+		public void OwnMediaForARemedyAreAddedAndRemoved()
 		{
 			MainWindow w = Remedy("Cerv");
 			string pic = Path.Combine(Gate.Home, "own.png"), added = ModDeclare.sDocPath + "media/p0000003_user.png";
@@ -730,7 +730,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void Rx6_AFamilyLinkListsTheRelatedRemediesAndItsDescription()
+		public void AFamilyLinkListsTheRelatedRemediesAndItsDescription()
 		{
 			MainWindow w = Remedy("Cerv");
 			try
@@ -756,7 +756,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void T4_AKingdomLinkOpensItsDescription()
+		public void AKingdomLinkOpensItsDescription()
 		{
 			MainWindow w = Remedy("Cerv");
 			try

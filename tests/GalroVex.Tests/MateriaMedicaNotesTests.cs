@@ -69,7 +69,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void M1_SelectingAChapterOfTheSampleBookPutsItsTextIntoTheMMPane()
+		public void SelectingAChapterOfTheSampleBookPutsItsTextIntoTheMMPane()
 		{
 			MainWindow w = OpenMM();
 			try
@@ -87,7 +87,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void M2_ChoosingTheMMFontReLaysTheChapterInItAndKeepsIt()
+		public void ChoosingTheMMFontReLaysTheChapterInItAndKeepsIt()
 		{
 			MainWindow w = OpenMM();
 			ModDeclare.MatMedFont old = ModDeclare.MMFont;
@@ -118,7 +118,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void M3_TypingLettersOnTheDictTabJumpsToTheEntryAndShowsIt()
+		public void TypingLettersOnTheDictTabJumpsToTheEntryAndShowsIt()
 		{
 			MainWindow w = OpenMM();
 			try
@@ -138,7 +138,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void M4_CommandClickOnTheTreeOpensTheNotesOrTheBookMenu()
+		public void CommandClickOnTheTreeOpensTheNotesOrTheBookMenu()
 		{
 			MainWindow w = OpenMM();
 			try
@@ -159,7 +159,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void N1_AddBookMakesAnEmptyNoteBookInTheFolderAndTree()
+		public void AddBookMakesAnEmptyNoteBookInTheFolderAndTree()
 		{
 			MainWindow w = OpenMM();
 			try
@@ -177,7 +177,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void N2_NewChapterTurnsTheBookIntoAFolderHoldingBothNotes()
+		public void NewChapterTurnsTheBookIntoAFolderHoldingBothNotes()
 		{
 			MainWindow w = OpenMM();
 			try
@@ -197,7 +197,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void N3_RenameThenDeleteANoteBook()
+		public void RenameThenDeleteANoteBook()
 		{
 			MainWindow w = OpenMM();
 			try
@@ -220,7 +220,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void N4_ImportLoadsTheChosenFileIntoTheOpenNote()
+		public void ImportLoadsTheChosenFileIntoTheOpenNote()
 		{
 			MainWindow w = OpenMM();
 			string file = Path.Combine(Gate.Home, "import.txt");
@@ -236,7 +236,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void N5_ANoteTypedIntoIsSavedOnLeavingReadBackAndPrinted()
+		public void ANoteTypedIntoIsSavedOnLeavingReadBackAndPrinted()
 		{
 			MainWindow w = OpenMM();
 			try
@@ -260,7 +260,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void N6_SearchingAfterEditingANoteReindexesMyNotes()
+		public void SearchingAfterEditingANoteReindexesMyNotes()
 		{
 			MainWindow w = OpenMM();
 			try
@@ -305,7 +305,7 @@ namespace GalroVex.Tests
 		});
 
 		[Fact]
-		public void N7_ARubricNoteIsStoredAndShownAgainForTheRubric()
+		public void ARubricNoteIsStoredAndShownAgainForTheRubric()
 		{
 			MainWindow w = Gate.Main;
 			Rubric r = RubricClick(w);

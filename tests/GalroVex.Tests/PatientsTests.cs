@@ -92,7 +92,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void P1_PatientsButtonOpensThePatientListOnANewDatabase()
+		public void PatientsButtonOpensThePatientListOnANewDatabase()
 		{
 			string title = null; int rows = -1; bool made = false;
 			var alerts = Patients(f => { title = f.Title; rows = (int)f.lvPatient.RowCount; made = File.Exists(ModDeclare.sDocPath + "cases.db"); });
@@ -103,7 +103,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void P2_ANewPatientIsCreatedListedAndSelected()
+		public void ANewPatientIsCreatedListedAndSelected()
 		{
 			string last = null, first = null, phone = null, second = null; int rows = 0; DateTime born = default;
 			var alerts = Patients(f =>
@@ -128,7 +128,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void P3_EditedDetailsAreSavedAndReadBack()
+		public void EditedDetailsAreSavedAndReadBack()
 		{
 			string city = null, email = null, sex = null, age = null, diag = null;
 			DateTime dob = new DateTime(1980, 5, 1);
@@ -189,7 +189,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void P4_ADeletedPatientLeavesTheList()
+		public void ADeletedPatientLeavesTheList()
 		{
 			var names = new List<string>();
 			var alerts = Patients(f =>
@@ -205,7 +205,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void P5_SearchFindsAndSelectsThePatient()
+		public void SearchFindsAndSelectsThePatient()
 		{
 			string selected = null;
 			var alerts = Patients(f =>
@@ -230,7 +230,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void P6_SelectingAPatientShowsTheirDetailsAndConsultations()
+		public void SelectingAPatientShowsTheirDetailsAndConsultations()
 		{
 			var seen = new List<string>();
 			var alerts = Patients(f =>
@@ -251,7 +251,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void P7_ANewConsultationIsSavedAndListed()
+		public void ANewConsultationIsSavedAndListed()
 		{
 			string row = null; string[] stored = null;
 			var alerts = Patients(f =>
@@ -324,7 +324,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void P8_AConsultationIsOpenedBrowsedAndEdited()
+		public void AConsultationIsOpenedBrowsedAndEdited()
 		{
 			var seen = new List<string>(); string height = null, pot2 = null, cid = null;
 			var alerts = Patients(f =>
@@ -359,7 +359,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void P9_ADeletedConsultationLeavesTheList()
+		public void ADeletedConsultationLeavesTheList()
 		{
 			var left = new List<string>();
 			var alerts = Patients(f =>
@@ -378,7 +378,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void P10_CopyPutsTheConsultationOnTheClipboard()
+		public void CopyPutsTheConsultationOnTheClipboard()
 		{
 			string text = null;
 			var alerts = Patients(f =>
@@ -397,7 +397,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void P11_TheHistoryReportHoldsThePatientsVisits()
+		public void TheHistoryReportHoldsThePatientsVisits()
 		{
 			string history = null; string title = null;
 			var alerts = Patients(f =>
@@ -435,7 +435,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void P12_RepertorisingFromAVisitOpensItsCaseLinkedToThePatient()
+		public void RepertorisingFromAVisitOpensItsCaseLinkedToThePatient()
 		{
 			MainWindow w = Gate.Main;
 			if (!w.lRubric.Any(r => r.sRubric == "Anxiety")) w.LoadData(1201);

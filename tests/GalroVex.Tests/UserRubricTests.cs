@@ -7,7 +7,7 @@ using Xunit;
 
 namespace GalroVex.Tests
 {
-	// Jobs U1-U6: user rubrics, user remedies and authors, My Repertory, on the sample chapter Mind (1201).
+	// User rubrics, user remedies and authors, My Repertory, on the sample chapter Mind (1201).
 	public class UserRubricTests : IDisposable
 	{
 		readonly MainWindow w;
@@ -90,7 +90,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void U1_ANewUserRubricIsInsertedAfterTheHighlightedOne()
+		public void ANewUserRubricIsInsertedAfterTheHighlightedOne()
 		{
 			Insert("Anxiety; evening", "Anxiety; evening; alone");
 			Assert.Contains(StandIn.Shown, s => s.StartsWith("alert: You are about to insert a new rubric") && s.Contains("Anxiety; evening"));
@@ -121,7 +121,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void U2_AnEditedRubricReplacesTheBooksAndResettingTheChapterBringsItBack()
+		public void AnEditedRubricReplacesTheBooksAndResettingTheChapterBringsItBack()
 		{
 			EditRubric("Cheerfulness; in company", f => f.TextBox1.StringValue = "Cheerfulness; in good company");
 			Assert.Equal(5, Row("Cheerfulness; in good company"));
@@ -136,7 +136,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void U3_AUserRemedyAddedInTheRubricWindowCanBeGivenToTheRubric()
+		public void AUserRemedyAddedInTheRubricWindowCanBeGivenToTheRubric()
 		{
 			EditRubric("Cheerfulness", f =>
 			{
@@ -177,7 +177,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void U4_AUserAuthorAddedInTheRubricWindowIsTheSourceOfAnAddedRemedy()
+		public void AUserAuthorAddedInTheRubricWindowIsTheSourceOfAnAddedRemedy()
 		{
 			EditRubric("Cheerfulness", f =>
 			{
@@ -210,7 +210,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void U5_GradeAndAuthorOfARemedyChangeInTheRubric()
+		public void GradeAndAuthorOfARemedyChangeInTheRubric()
 		{
 			EditRubric("Anxiety", f =>
 			{
@@ -238,7 +238,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void U6_TwoHighlightedRubricsAreCopiedToMyRepertoryWithTheirRemedies()
+		public void TwoHighlightedRubricsAreCopiedToMyRepertoryWithTheirRemedies()
 		{
 			Click("Anxiety; evening");
 			Click("Restlessness", NSEventModifierMask.ControlKeyMask);
