@@ -210,7 +210,7 @@ namespace GalroVex.Tests
 			MainWindow w = Open(1202);
 			bool was = ModDeclare.bShowNoRem;
 			// The toolbar button stores its state in the ini file, which a later restart reads.
-			string ini = File.ReadAllText(ModDeclare.sIniFile);
+			string ini = File.Exists(ModDeclare.sIniFile) ? File.ReadAllText(ModDeclare.sIniFile) : null;
 			try
 			{
 				Assert.False(was);
@@ -230,7 +230,7 @@ namespace GalroVex.Tests
 			{
 				if (ModDeclare.bShowNoRem != was)
 					Tool(Gate.Main, 8).PerformClick(null);
-				File.WriteAllText(ModDeclare.sIniFile, ini);
+				if (ini == null) File.Delete(ModDeclare.sIniFile); else File.WriteAllText(ModDeclare.sIniFile, ini);
 				Home();
 			}
 		}

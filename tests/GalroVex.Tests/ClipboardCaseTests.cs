@@ -294,6 +294,7 @@ namespace GalroVex.Tests
 			{
 				ModDeclare.gaCBSet[1].Username = name;
 				ModLoadSave.RunSaveINIFile();
+				Gate.RunQueued();
 			}
 		}
 

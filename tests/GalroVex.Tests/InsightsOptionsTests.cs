@@ -35,19 +35,6 @@ namespace GalroVex.Tests
 			w.rdv.MouseDown(NSEvent.MouseEvent(NSEventType.LeftMouseDown, p, NSEventModifierMask.CommandKeyMask, 0, w.WindowNumber, null, 0, 1, 1));
 		}
 
-		// OK in the preferences saves the ini again on a thread of its own: wait until the file stays the same.
-		static void SettleIni()
-		{
-			string last = null;
-			for (int i = 0; i < 40; i++)
-			{
-				System.Threading.Thread.Sleep(50);
-				string now = File.ReadAllText(ModDeclare.sIniFile);
-				if (now == last && now.TrimEnd().EndsWith("</ini>")) return;
-				last = now;
-			}
-		}
-
 		// Selects a chapter of the sample repertory in the book tree.
 		static void Chapter(string name)
 		{
@@ -231,7 +218,7 @@ namespace GalroVex.Tests
 				Assert.Equal(size + 2, s.ft1.DoubleValue);
 				Button(s, "OK").PerformClick(null);
 				Assert.False(s.IsVisible);
-				SettleIni();
+				Gate.RunQueued();
 				Assert.StartsWith("Name;Verdana;" + (size + 2) + ";", new IniFileReader(ModDeclare.sIniFile).GetIniValue("Settings", "Primary Font"));
 
 				ModMain.LoadIniFile(ModDeclare.sIniFile);
@@ -247,7 +234,7 @@ namespace GalroVex.Tests
 				Choose(s.fp3, fonts[2]);
 				s.fs1.DoubleValue = size;
 				Button(s, "OK").PerformClick(null);
-				SettleIni();
+				Gate.RunQueued();
 				ModMain.LoadIniFile(ModDeclare.sIniFile);
 			}
 		}

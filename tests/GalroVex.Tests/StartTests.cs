@@ -97,9 +97,12 @@ namespace GalroVex.Tests
 			Gate.Main.Menu.ItemAt(8).Submenu.PerformActionForItem(10);
 		}
 
-		// The program ends without a save and starts again; atLogin acts in the login window.
+		// The program ends without a save and starts again; atLogin acts in the login window. An
+		// autosaved case that other tests left is not offered.
 		internal static void Restart(Action<frmLogin> atLogin)
 		{
+			if (File.Exists(ModDeclare.TempSaveDir + ModDeclare.sTempFile))
+				File.Delete(ModDeclare.TempSaveDir + ModDeclare.sTempFile);
 			NSApplication.SharedApplication.BeginInvokeOnMainThread(() => atLogin(NSApplication.SharedApplication.Windows.OfType<frmLogin>().Last(l => l.IsVisible)));
 			Gate.Restart();
 		}
