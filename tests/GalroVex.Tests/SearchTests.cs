@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using AppKit;
 using CoreGraphics;
@@ -9,11 +10,11 @@ using Xunit;
 
 namespace GalroVex.Tests
 {
-	// Jobs X1-X10: the search window (repertory, materia medica, remedies, dictionary, connections,
+	// The search window (repertory, materia medica, remedies, dictionary, connections,
 	// themes), work with the hits, quick search, search as you type, find in the MM text, MM search
 	// from a chart rubric; on the sample book Combined (1201 Mind, 1202 Head, 1203 Sleep), the theme
-	// chapter 66 (book Meditative), the sample materia medica and dictionary. X11 (XrefSheet) has no
-	// opener in the program.
+	// chapter 66 (book Meditative), the sample materia medica and dictionary. The synonyms sheet
+	// (XrefSheet) has no opener in the program.
 	public class SearchTests
 	{
 		static void Later(Action a) => NSApplication.SharedApplication.BeginInvokeOnMainThread(a);
@@ -64,7 +65,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void X1_SearchingTheRepertoryForWordsListsTheChaptersAndRubricsHoldingThemOnTheSearchTab()
+		public void SearchingTheRepertoryForWordsListsTheChaptersAndRubricsHoldingThemOnTheSearchTab()
 		{
 			MainWindow w = Rep("anxiety evening");
 			try
@@ -78,7 +79,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void X2_SearchingTheMateriaMedicaShowsThePassageWhereTheWordsMeet()
+		public void SearchingTheMateriaMedicaShowsThePassageWhereTheWordsMeet()
 		{
 			int nPart = ModDeclare.nMMSrchPart;
 			MainWindow w = Search(1, f => { f.btnPara.PerformClick(null); f.Text1.StringValue = "alert hunted"; });
@@ -86,6 +87,9 @@ namespace GalroVex.Tests
 			{
 				Assert.Equal(new[] { "Sample Materia Medica", "Cervus imaginarius" }, Rows(w.vwBookView));
 				Assert.Equal("Alert and watchful, as if hunted; dreams of running.", Text(w.mmdv2).Trim());
+				// Words of a chapter's last paragraph show that paragraph.
+				Search(1, f => { f.btnPara.PerformClick(null); f.Text1.StringValue = "brittle winter"; });
+				Assert.Equal("Dry, brittle patches that crack in winter.", Text(w.mmdv2).Trim());
 			}
 			finally
 			{
@@ -95,7 +99,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void X3_SearchingRemediesByKingdomListsThePlants()
+		public void SearchingRemediesByKingdomListsThePlants()
 		{
 			MainWindow w = Search(2, f =>
 			{
@@ -111,7 +115,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void X4_SearchingTheDictionaryShowsTheEntryHoldingTheWord()
+		public void SearchingTheDictionaryShowsTheEntryHoldingTheWord()
 		{
 			MainWindow w = Search(3, f => f.Text1.StringValue = "symptom");
 			try
@@ -122,16 +126,18 @@ namespace GalroVex.Tests
 			finally { Leave(w); }
 		}
 
-		// The repertory search by connections or by themes (sMode), for the word or theme chosen.
-		static MainWindow Linked(string sMode, string sWord) => Rep("", f =>
+		// The repertory search by connections or by themes (sMode), for the words or themes chosen
+		// (all of them when none is named).
+		static MainWindow Linked(string sMode, params string[] asWords) => Rep("", f =>
 		{
 			All(f.vwRep).OfType<NSButton>().First(b => b.Title == sMode).PerformClick(null);
 			NSOutlineView words = All(f.vwRep).OfType<NSOutlineView>().First(v => v.Tag == 0 && v.TableColumns()[0].Title == "Themes");
-			words.SelectRow(Array.IndexOf(Rows(words), sWord), false);
+			foreach (string s in asWords.Length > 0 ? asWords : Rows(words))
+				words.SelectRow(Array.IndexOf(Rows(words), s), false);
 		});
 
 		[Fact]
-		public void X5_SearchingByConnectionsOrThemesListsTheRubricsLinkedToTheChosenWord()
+		public void SearchingByConnectionsOrThemesListsTheRubricsLinkedToTheChosenWord()
 		{
 			MainWindow w = Linked("Connections", "Hunted");
 			try
@@ -141,12 +147,42 @@ namespace GalroVex.Tests
 				Linked("Themes", "Shore theme");
 				Assert.Equal(new[] { "Meditative", "Themes" }, Rows(w.vwBookView));
 				Assert.Equal(new[] { "Coming and going like waves", "Withdrawn into a shell" }, Rubrics(w));
+				// With every theme chosen, a rubric carrying two of them is listed too.
+				Linked("Themes");
+				Assert.Contains("Withdrawn into a shell", Rubrics(w));
 			}
 			finally { Leave(w); }
 		}
 
 		[Fact]
-		public void X6_CombiningTheHitsPutsOneRubricWithAllTheirRemediesOnClipboardOne()
+		public void RepairingADriftedConnectionLeavesTheOtherConnectionsOfTheChapterAsTheyWere()
+		{
+			MainWindow w = Gate.Main;
+			string sFile = ModDeclare.sLibPath + "Data/con01201.bin";
+			byte[] aFile = File.ReadAllBytes(sFile);
+			ModDeclare.Connection[] aConn = ModDeclare.acConnections;
+			try
+			{
+				// Anxiety's record points at the wrong rubric; Restlessness's record holds an old name.
+				ModSearch.StreamReadConnections(1201);
+				ModDeclare.acConnections[0].nIndex = 1;
+				ModDeclare.acConnections[1].strRubric = "Restless (old name)";
+				ModSearch.StreamWriteConnections(1201);
+				Linked("Connections", "Hunted");
+				ModSearch.StreamReadConnections(1201);
+				Assert.Equal("0 Anxiety", ModDeclare.acConnections[0].nIndex + " " + ModDeclare.acConnections[0].strRubric.TrimEnd('\0', ' '));
+				Assert.Equal("6 Restlessness", ModDeclare.acConnections[1].nIndex + " " + ModDeclare.acConnections[1].strRubric.TrimEnd('\0', ' '));
+			}
+			finally
+			{
+				File.WriteAllBytes(sFile, aFile);
+				ModDeclare.acConnections = aConn;
+				Leave(w);
+			}
+		}
+
+		[Fact]
+		public void CombiningTheHitsPutsOneRubricWithAllTheirRemediesOnClipboardOne()
 		{
 			using Clips c = new Clips();
 			MainWindow w = Rep("sleep");
@@ -168,7 +204,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void X7_QuickSearchOpensTheRubricItFinds()
+		public void QuickSearchOpensTheRubricItFinds()
 		{
 			MainWindow w = Gate.Main;
 			int nHits = -1;
@@ -193,7 +229,24 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void X8_SearchAsYouTypeNarrowsTheRubricsAndOpensTheChosenOne()
+		public void FindWithNoRowSelectedInTheBookTreeDoesNothing()
+		{
+			MainWindow w = Gate.Main;
+			try
+			{
+				w.vwBookView.DeselectAll(null);
+				Menu(w, 2).PerformActionForItem(8);
+				Assert.DoesNotContain(NSApplication.SharedApplication.Windows, x => x is frmQSearch && x.IsVisible);
+			}
+			finally
+			{
+				Open(w, 1201);
+				Leave(w);
+			}
+		}
+
+		[Fact]
+		public void SearchAsYouTypeNarrowsTheRubricsAndOpensTheChosenOne()
 		{
 			MainWindow w = Gate.Main;
 			Open(w, 1202);
@@ -221,7 +274,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void X9_FindInTheOpenMateriaMedicaTextSelectsTheWord()
+		public void FindInTheOpenMateriaMedicaTextSelectsTheWord()
 		{
 			MainWindow w = Gate.Main;
 			try
@@ -235,6 +288,13 @@ namespace GalroVex.Tests
 				p.ContentView.Subviews.OfType<NSTextField>().First(t => t.Editable).StringValue = "hunted";
 				p.ContentView.Subviews.OfType<NSButton>().First(x => x.Title == "Find").PerformClick(null);
 				Assert.Equal("hunted", w.mmdv2.Selection.GetSelectedText());
+				// Find next goes on from the last match: "slightest", then "midnight".
+				p.ContentView.Subviews.OfType<NSTextField>().First(t => t.Editable).StringValue = "ight";
+				NSButton next = p.ContentView.Subviews.OfType<NSButton>().First(x => x.Title == "Find next");
+				next.PerformClick(null);
+				nint nFirst = w.mmdv2.Selection.Position;
+				next.PerformClick(null);
+				Assert.True(w.mmdv2.Selection.Position > nFirst);
 				p.ContentView.Subviews.OfType<NSButton>().First(x => x.Title == "Close").PerformClick(null);
 				Assert.False(p.IsVisible);
 			}
@@ -242,10 +302,11 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void X10_FindingAChartRubricInTheMateriaMedicaAsksAgainUntilItsWordsMeet()
+		public void FindingAChartRubricInTheMateriaMedicaAsksAgainUntilItsWordsMeet()
 		{
 			using Clips c = new Clips();
 			MainWindow w = Gate.Main;
+			string sFilter = ModDeclare.sMMFilter;
 			try
 			{
 				Open(w, 1203);
@@ -263,7 +324,12 @@ namespace GalroVex.Tests
 				StandIn.Shown.Clear();
 				StandIn.MenuAnswers.Enqueue("Find in Materia Medica");
 				NSButton OK(NSWindow mm) => mm.ContentView.Subviews.OfType<NSButton>().First(b => b.Title == "OK");
-				Later(() => OK(NSApplication.SharedApplication.KeyWindow).PerformClick(null));
+				Later(() =>
+				{
+					NSWindow mm = NSApplication.SharedApplication.KeyWindow;
+					All(mm.ContentView).OfType<NSButton>().First(b => b.Title == "Use selected MM Books").PerformClick(null);
+					OK(mm).PerformClick(null);
+				});
 				Later(() =>
 				{
 					NSWindow mm = NSApplication.SharedApplication.KeyWindow;
@@ -275,6 +341,34 @@ namespace GalroVex.Tests
 				Assert.True(f.IsMiniaturized);
 				Assert.Equal(new[] { "Sample Materia Medica", "Cervus imaginarius" }, Rows(w.vwBookView));
 				Assert.Contains("after midnight", Text(w.mmdv2));
+			}
+			finally
+			{
+				ModDeclare.sMMFilter = sFilter;
+				Leave(w);
+			}
+		}
+
+		[Fact]
+		public void ClearingTheSelectionInTheKingdomsAndFamiliesListKeepsWhatWasChosen()
+		{
+			MainWindow w = Gate.Main;
+			string[] chosen = null;
+			Later(() =>
+			{
+				FrmSearch f = (FrmSearch)NSApplication.SharedApplication.KeyWindow;
+				f.btnKingdoms.PerformClick(null);
+				NSOutlineView kf = All(f.vwRep).OfType<NSOutlineView>().First(v => v.TableColumns()[0].Title == "Kingdoms / Families");
+				kf.ExpandItem(kf.ItemAtRow(0));
+				kf.SelectRow(Array.IndexOf(Rows(kf), "Plants"), false);
+				kf.DeselectAll(null);
+				chosen = Rows(f.lstRepSearch);
+				f.Close();
+			});
+			try
+			{
+				Menu(w, 5).PerformActionForItem(0);
+				Assert.Equal(new[] { "Plants" }, chosen);
 			}
 			finally { Leave(w); }
 		}
