@@ -331,7 +331,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void PR1_PrintReachesThePrintOfTheMMTextAndRefusesABookNotPrintable()
+		public void PrintReachesThePrintOfTheMMTextAndRefusesABookNotPrintable()
 		{
 			MainWindow w = OpenMM();
 			try

@@ -418,7 +418,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void PR3_PrintingDrawsThePatientSheetAndTheVisit()
+		public void PrintingDrawsThePatientSheetAndTheVisit()
 		{
 			int from = StandIn.Shown.Count;
 			var alerts = Patients(f =>

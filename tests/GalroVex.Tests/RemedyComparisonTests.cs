@@ -67,7 +67,7 @@ namespace GalroVex.Tests
 			string.Join(" | ", c.l_aRSSymp.Select((r, j) => r.sRubric + ": " + string.Join(" ", Enumerable.Range(0, c.aRx.Count).Select(k => c.l_aRSRem[k, j] == null ? "-" : (c.l_aRSRem[k, j].ICodeRem / 10000).ToString()))));
 
 		[Fact]
-		public void RC1_ComparesTwoRemediesOverAChapter()
+		public void ComparesTwoRemediesOverAChapter()
 		{
 			using Picker p = new Picker();
 			p.Pick(5, "Cerv", "Echo");
@@ -98,7 +98,7 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
-		public void RC2_OrderMenuResortsTheRemedyColumns()
+		public void OrderMenuResortsTheRemedyColumns()
 		{
 			using Picker p = new Picker();
 			p.Pick(5, "Kapp", "Fulg", "Borf", "Alph");
