@@ -1590,7 +1590,7 @@ namespace GalroVex
 		}
 
 		/// <summary>
-		/// Here 1001 is treated as "save", whereas the navigation prompts treat 1000 as "save".
+		/// As in the navigation prompts, the first button ("Yes") saves.
 		/// </summary>
 		void FrmConsultation_Closing (object sender, System.ComponentModel.CancelEventArgs e)
 		{
@@ -1599,7 +1599,7 @@ namespace GalroVex
 			if (RecordChanged || txtNotes.Document.Modified)
 			{
 				result = fC.fM.AskMessageYN(ModLocal.GetLocalString("Do you want to save your changes?"),ModLocal.GetLocalString("Closing"));
-				if ((int)result==(int)NSAlertButtonReturn.Second)
+				if ((int)result==(int)NSAlertButtonReturn.First)
 				{
 					SaveVisit();
 				}
