@@ -222,9 +222,9 @@ namespace GalroVex
 			}
 
 			// After the loop, aNHD is reset to the list of the last matched level. If levels 0–2
-			// matched and sNode[3] is empty, j is 3 and aNHD becomes the level-2 list. With j of 0
-			// or 1, aNHD keeps the list from the loop.
-			if (j > 1)
+			// matched and sNode[3] is empty, j is 3 and aNHD becomes the level-2 list. With j of 0,
+			// aNHD keeps the level-0 list from the loop.
+			if (j > 0)
 			{
 				if (j - 1 == 0)
 					aNHD = ModDeclare.aHD;
@@ -295,7 +295,7 @@ namespace GalroVex
 				{
 					if (string.Compare(AL[i].sNode1.Substring(0, stext.Length), stext, true) == 0)
 						return i;
-					if (string.Compare(AL[i].sDisplay.Substring(0, stext.Length), stext, true) == 0)
+					if (AL[i].sDisplay.Length >= stext.Length && string.Compare(AL[i].sDisplay.Substring(0, stext.Length), stext, true) == 0)
 						return i;
 				}
 			}
@@ -578,6 +578,7 @@ namespace GalroVex
                                 {
                                     if (iSymptom[j].lOrdRef == ModDeclare.anRubrictoClip[i].lOrdRef && iSymptom[j].lOrdRefAdd == ModDeclare.anRubrictoClip[i].lOrdRefAdd)
                                     {
+                                        rubric = new Rubric();
                                         rubric.lOrdRef = ModDeclare.anRubrictoClip[i].lOrdRef;
                                         rubric.lOrdRefAdd = ModDeclare.anRubrictoClip[i].lOrdRefAdd;
                                         rubric.sRubric = iSymptom[j].sRubric;

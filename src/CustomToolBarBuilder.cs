@@ -32,10 +32,8 @@ namespace GalroVex
 			// visible note view.
 			NButton b = CreateButton(NResources.Image_Edit_Find_png, NRichTextView.FindCommand);
 			b.Click += B_Click;
-			b.MouseUp += B_MouseDown;
 			b.Enabled = true;
 			b.KeyUp += B_KeyUp;
-			b.MouseDown += B_MouseDown;
 			b.Tooltip = new NTooltip("Cmd F");
 			items.Add(b);
 
@@ -102,8 +100,8 @@ namespace GalroVex
 		}
 
 		/// <summary>
-		/// Shared by MouseDown and MouseUp on the find button, so each of those events opens the
-		/// sheet.
+		/// Opens the sheet as B_Click does. The find button opens it by its Click alone, so one click
+		/// gives one sheet.
 		/// </summary>
 		void B_MouseDown(NMouseButtonEventArgs arg)
 		{

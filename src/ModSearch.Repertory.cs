@@ -207,7 +207,7 @@ namespace GalroVex
                     {
                         if (noise.IndexOf(aword[j]) > -1)
                         { // got noise word
-                            sSearchString = sSearchString.Replace(aword[j], "");
+                            alines[i] = alines[i].Replace(aword[j], "");
                         }
                     }
                 }
@@ -234,7 +234,7 @@ namespace GalroVex
                     }
                     // A line may still hold several space-separated words. Each one becomes its
                     // own Searchlist entry.
-                    sSearchList = alines[j].Split(' ');
+                    sSearchList = alines[j].Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                     i = 0;
                     for (; i <= sSearchList.GetUpperBound(0); i++)
                     {
@@ -869,8 +869,8 @@ namespace GalroVex
                 }
                 else
                 {
-                    // Each variant, together with its synonyms, is tested on its own. One entry
-                    // can raise count more than once.
+                    // Each variant, together with its synonyms, is tested on its own. The first
+                    // variant found raises count once for the entry.
                     foreach (string word in s.Otherwords)
                     {
                         words = new List<string>();
@@ -892,10 +892,7 @@ namespace GalroVex
                         if (r.ContainsAny(words))
                         {
                             count += 1;
-                            // count is compared with the full entry count, and the "or" token is
-                            // part of that count.
-                            if (count == ModDeclare.lRepSearchString.Count)
-                                break;
+                            break;
                         }
                     }
                 }//or

@@ -469,6 +469,9 @@ namespace GalroVex
             catch (Exception ex)
             {
                 string s = ex.Message;
+                // The old files stay and are converted on a later read; a new file beside the old
+                // drug file would be read as the old format again.
+                return;
             }
             // Written only after the move, so the new UserSym file is not moved away with the old
             // ones.
@@ -516,8 +519,6 @@ namespace GalroVex
                     while (sr.BaseStream.Position < k)
                     {
                         UserDrug u = new UserDrug() { nOrdRef = sr.ReadInt64(), iCodeRem = sr.ReadInt32(), iCodeSrc = sr.ReadInt32(), iAuNum = sr.ReadInt32(), iAuCt = sr.ReadInt32(), iLibNum = sr.ReadInt32(), iLibCt = sr.ReadInt32() };
-                            // nOldOR is set only in the full layout; short records keep 0 and so
-                            // match no rubric reference above 0.
                             u.nOldOR = u.nOrdRef;
                         recRem.Add(u);
                     }
@@ -527,6 +528,7 @@ namespace GalroVex
                     while (sr.BaseStream.Position < k)
                     {
                         UserDrug u = new UserDrug() { nOrdRef = sr.ReadInt64(), iCodeRem = sr.ReadInt32(), iCodeSrc = sr.ReadInt32() };
+                        u.nOldOR = u.nOrdRef;
                         recRem.Add(u);
                     }
                 }

@@ -207,10 +207,8 @@ namespace GalroVex
                     sAttribs.ForegroundColor = NSColor.Black;
 					sAttribs.Font = NSFont.FromFontName("Helvetica", 9);
 
-                // The rectangle is sized from the string measured before the Order text is
-                // assigned, so it may clip or pad the Order label.
-                var rect = new CoreGraphics.CGRect(new CoreGraphics.CGPoint(LocalX + 20, LocalY + 120), aString.StringSize(sAttribs));
                     aString = (NSString)(ModLocal.GetLocalString("Order") + ": " + f.vwSettings.mnu2.Title);
+                var rect = new CoreGraphics.CGRect(new CoreGraphics.CGPoint(LocalX + 20, LocalY + 120), aString.StringSize(sAttribs));
                     aString.DrawInRect(rect , sAttribs);
  
                     aString = (NSString)ModLocal.GetLocalString("Count of Rubrics");

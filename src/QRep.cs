@@ -476,7 +476,7 @@ namespace GalroVex
 					}
 				}
 			} catch (Exception e) {
-
+				ModMain.ShowMessage(e.Message);
 			} finally {
 				// These flags and redraws run even when the copy threw or added nothing, so the
 				// clipboard is always marked changed and the toolbar button is enabled.

@@ -516,11 +516,14 @@ namespace GalroVex
                 }
             }
 
-            // Every highlight is cleared here, so the bClear branch below only repeats this for
-            // rubrics outside the click.
-            foreach (CBRubric cb in frmLocalRC.aRubric)
+            // Without the Control key every highlight is cleared here, so the bClear branch below
+            // only repeats this for rubrics outside the click.
+            if (bClear)
             {
-                cb.bHighlight =false;
+                foreach (CBRubric cb in frmLocalRC.aRubric)
+                {
+                    cb.bHighlight =false;
+                }
             }
  
             this.TextField.StringValue = "";

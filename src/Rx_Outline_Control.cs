@@ -213,8 +213,8 @@ namespace GalroVex
                                         // now becomes the Remedies filter built from the matched
                                         // codes.
                                         strValue2 = "";
-                                        // With no match the filter stays empty, and an empty
-                                        // RowFilter puts every remedy into the removal pass below.
+                                        // With no match the filter stays empty, and the removal
+                                        // pass below is skipped.
                                         if (dvSubClasses.Count > 0)
                                         {
                                             for (int i = 0; i < dvSubClasses.Count; i++)
@@ -304,7 +304,7 @@ namespace GalroVex
                                 dv.RowFilter = strValue2;
                                 dv.Sort = "[Abbreviation] Desc";
                                 thisRlw.treRemSel.DataSource = null;
-                                if (dv.Count > 0)
+                                if (dv.Count > 0 && strValue2.Length > 0)
                                 {
                                     for (int i = 0; i < dv.Count; i++)
                                     {
@@ -533,6 +533,8 @@ namespace GalroVex
         {
             var outlineView = (NSOutlineView)notification.Object;
             FrmSearch thisLwi = (FrmSearch)((NSView)outlineView).Window;
+            if (outlineView.SelectedRow < 0)
+                return;
             try
             {
                 // The list is identified by comparing data source references rather than by Tag.

@@ -20,7 +20,7 @@ namespace GalroVex {
 		private NSButton Command0;
 		private NSButton Command2;
 		internal FrmRepChart fRep;
-		private BookChapOutlineDataSource dsClass;
+		private BookChapOutlineDataSource dsClass = new BookChapOutlineDataSource();
 		internal NSOutlineView ov;
 		internal NSScrollView sv1;
 
@@ -104,8 +104,7 @@ namespace GalroVex {
 
 			sv1.DocumentView = ov;
 
-            // When dravirio.db is absent the outline gets no data source, and dsClass stays null until
-            // LoadData or Filter reads it.
+            // When dravirio.db is absent the outline gets no data source, and dsClass stays empty.
             string sSource = ModDeclare.sLibPath + "dravirio.db";
 			if (File.Exists(sSource)) 
 			{
@@ -234,7 +233,7 @@ namespace GalroVex {
                     foreach (ModDeclare.ClassArray ca in fRep.asClass) {
                         if (ca.key == "SC1key" + c.ChapCode.ToString()) {
                             var row = ov.RowForItem(c);
-							ov.SelectRow(row, true);
+							if (row > -1) ov.SelectRow(row, true);
                         }
                     }
 
@@ -242,7 +241,7 @@ namespace GalroVex {
                         foreach (ModDeclare.ClassArray ca in fRep.asClass) {
                             if (ca.key == "SC2key" + i.ChapCode.ToString()) {
                                 var row = ov.RowForItem(i);
-								ov.SelectRow(row, true);
+								if (row > -1) ov.SelectRow(row, true);
                             }
                         }
 					}

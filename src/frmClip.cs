@@ -420,11 +420,10 @@ namespace GalroVex
                                 }
 							}
 						}
-                        arr = arr + arr2 + Environment.NewLine;
-						// add line breaks to templinetext
-						linesb.AppendLine();
 					}
-
+					arr = arr + arr2 + Environment.NewLine;
+					// add line breaks to templinetext
+					linesb.AppendLine();
 				}
 			}
             NSPasteboard clippy = NSPasteboard.GeneralPasteboard;

@@ -309,12 +309,11 @@ namespace GalroVex
 
                         for (i = 0; i <= str2.GetUpperBound(0); i++)
                         {
-                            // Noise words are removed with a plain substring Replace on the whole
-                            // text. A noise word inside a longer word is cut out as well. str0 was
-                            // split before this step, so it still holds the noise words.
+                            // A noise word is cut from the split words, so it leaves an empty entry
+                            // that adds no search word below.
                             if (Noise.IndexOf(str2[i]) > -1)
                             {
-                                text = text.Replace(str2[i], "");
+                                str0[j] = str0[j].Replace(str2[i], "");
                             }
                         }
 
@@ -342,7 +341,7 @@ namespace GalroVex
                             str0[i] = str0[i].Substring(1);
                         }
 
-                        str1 = str0[i].Split(' ');
+                        str1 = str0[i].Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                         for (j = 0; j <= str1.GetUpperBound(0); j++)
                         {
                             bf = false;
