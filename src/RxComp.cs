@@ -100,17 +100,20 @@ namespace GalroVex
                 HEnabled = true;
 
             long t;
-            // Every highlight is cleared first, so after this handler only the clicked row can end
-            // up highlighted, whatever the control key state.
-            foreach (CBRubric c in fRC.l_aRSSymp)
-                c.bHighlight = false;
+            // Without the control key every highlight is cleared first, so only the clicked row
+            // ends up highlighted.
+            if (HEnabled)
+            {
+                foreach (CBRubric c in fRC.l_aRSSymp)
+                    c.bHighlight = false;
+            }
             foreach (RubricRect r in l)
             {
                 t = r.NRubric;
                 if (IsInRect(theEvent.LocationInWindow, r.RLocation))
                 {
-                    // This toggles the flag that was just cleared, so a click always leaves the
-                    // clicked row highlighted.
+                    // This toggles the flag, so a plain click always leaves the clicked row
+                    // highlighted and a control-click turns it on or off.
                     fRC.l_aRSSymp[t].bHighlight = !fRC.l_aRSSymp[t].bHighlight;
                     SetNeedsDisplayInRect(new CGRect(new CGPoint(0, 0), Frame.Size));
                 }

@@ -98,6 +98,27 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
+		public void ControlClickAddsAComparedRubricToTheHighlightedOnes()
+		{
+			using Picker p = new Picker();
+			p.Pick(5, "Kapp", "Fulg", "Borf", "Alph");
+			p.Pick(0, "Mind", "Head");
+			FrmRxComp c = p.Compare();
+			c.Display();
+			var l = (System.Collections.Generic.List<RubricRect>)typeof(RxCompRubricView).GetField("l", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(c.vwRubrics);
+			void Click(int n, NSEventModifierMask m)
+			{
+				CoreGraphics.CGRect r = l.First(x => x.NRubric == n).RLocation;
+				c.vwRubrics.MouseUp(NSEvent.MouseEvent(NSEventType.LeftMouseUp, new CoreGraphics.CGPoint(r.X + r.Width / 2, r.Y + r.Height / 2), m, 0, 0, null, 0, 1, 1));
+			}
+			Click(0, 0);
+			Click(2, NSEventModifierMask.ControlKeyMask);
+			Assert.Equal(new[] { true, false, true }, c.l_aRSSymp.Select(r => r.bHighlight));
+			Click(1, 0);
+			Assert.Equal(new[] { false, true, false }, c.l_aRSSymp.Select(r => r.bHighlight));
+		}
+
+		[Fact]
 		public void OrderMenuResortsTheRemedyColumns()
 		{
 			using Picker p = new Picker();
