@@ -593,6 +593,8 @@ namespace GalroVex
             DrillDown dd = new DrillDown();
             int ii = 0, itx = 0, tnPos = 0;
             List<HierData> ALtemp = new List<HierData>();
+            // The list of the last level that matched, which sl2 is positioned in.
+            List<HierData> ALmatched = ModDeclare.aHD;
 
             dd.Initialize();
             for (ii = 0; ii <= 4; ii++)
@@ -644,12 +646,11 @@ namespace GalroVex
                         tnPos = itx; dd.nHier[ii] = itx; dd.sNode[ii] = sSymptom.sNode[ii];
                     }
                 }
+                ALmatched = ALtemp;
             }
   
             sl2.MinValue = 0;
-            // ALtemp is the list of the last level tried, even if it did not match, so tnPos may
-            // index a different list.
-            sl2.MaxValue = ALtemp.Count;
+            sl2.MaxValue = ALmatched.Count;
 
             sl2.IntValue = tnPos;
 
@@ -682,8 +683,7 @@ namespace GalroVex
 
         /// <summary>
         /// Returns the first index from nStart whose sNode1 or sDisplay starts with stext, ignoring
-        /// case, or -1 if none does. The length check applies only to sNode1, so a shorter sDisplay
-        /// makes Substring throw.
+        /// case, or -1 if none does. Entries whose sNode1 is shorter than stext are skipped.
         /// </summary>
         internal static int ALPartSearch(List<HierData> AL, string stext, int nStart = 0)
         {
@@ -694,7 +694,7 @@ namespace GalroVex
                 {
                     if (String.Compare(AL[i].sNode1.Substring(0, stext.Length), stext, true)==0)
                         return i;
-                    else if (String.Compare(AL[i].sDisplay.Substring(0, stext.Length), stext, true) == 0)
+                    else if (AL[i].sDisplay.Length >= stext.Length && String.Compare(AL[i].sDisplay.Substring(0, stext.Length), stext, true) == 0)
                         return i;
                 }
             }

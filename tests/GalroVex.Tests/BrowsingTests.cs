@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using AppKit;
 using CoreGraphics;
+using Foundation;
 using Nevron.Nov.Text;
 using Nevron.Nov.UI;
 using Xunit;
@@ -174,6 +175,41 @@ namespace GalroVex.Tests
 			{
 				if (ModDeclare.bShowHier)
 					Tool(Gate.Main, 9).PerformClick(null);
+				Home();
+			}
+		}
+
+		[Fact]
+		public void FindingABookRubricTheUserRenamedInTheHierarchyStopsAtItsTopLevelWithThatLevelsRange()
+		{
+			MainWindow w = Open(1201);
+			try
+			{
+				// "Anxiety; morning" becomes "Anxiety; at dawn"; the find window still lists the book's text,
+				// whose second level is no longer under Anxiety.
+				w.lRubric[3].bHighlight = true;
+				Later(() =>
+				{
+					var f = (FrmUserRubric)NSApplication.SharedApplication.KeyWindow;
+					f.TextBox1.StringValue = "Anxiety; at dawn";
+					f.btnSaveRubric.PerformClick(null);
+				});
+				Menu(w, 2).PerformActionForItem(18);
+				Tool(w, 9).PerformClick(null);
+				w.vwBookView.KeyDown(Key(11, NSEventModifierMask.ShiftKeyMask));
+				var s = (FrmSAYT)NSApplication.SharedApplication.KeyWindow;
+				s.Text0.StringValue = "morning";
+				s.Text0.Delegate.Changed(NSNotification.FromName("NSControlTextDidChangeNotification", s.Text0));
+				s.KeyDown(Key(36));
+				Assert.Equal(0, w.rhv.ddTag.nNode);
+				Assert.Equal(0, w.sl1.IntValue);
+				Assert.Equal(ModDeclare.aHD.Count, (int)w.sl1.MaxValue);
+			}
+			finally
+			{
+				if (ModDeclare.bShowHier)
+					Tool(Gate.Main, 9).PerformClick(null);
+				File.Delete(ModDeclare.sDocPath + "USER/UserSym01201.bin");
 				Home();
 			}
 		}
@@ -579,6 +615,30 @@ namespace GalroVex.Tests
 				ModDeclare.bSaveCheck = check;
 				Home();
 				Assert.True(Gate.Main.pnlQRep.Hidden);
+			}
+		}
+
+		[Fact]
+		public void ACopyOfAQuickRepertoryTileThatFailsWithNoRowSelectedInTheTreeShowsTheError()
+		{
+			MainWindow w = Open(1701);
+			bool changed = ModDeclare.bChangedClipboards, check = ModDeclare.bSaveCheck;
+			QRep q = ModDeclare.qItem[2];
+			try
+			{
+				StandIn.Shown.Clear();
+				w.vwBookView.DeselectAll(null);
+				Assert.False(w.pnlQRep.Hidden);
+				Click(q, new CGRect(0, 0, 10, 10), 2);
+				Assert.DoesNotContain(ModDeclare.anRubrictoClip, c => c.lOrdRef == q.Rub.lOrdRef);
+				Assert.Contains(StandIn.Shown, s => s.StartsWith("alert: "));
+			}
+			finally
+			{
+				q.Selected = false;
+				ModDeclare.bChangedClipboards = changed;
+				ModDeclare.bSaveCheck = check;
+				Home();
 			}
 		}
 
