@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using AppKit;
@@ -256,6 +257,41 @@ namespace GalroVex.Tests
 			Assert.True(File.Exists(ModDeclare.sDocPath + "Data/SYM00038.bin"));
 		}
 
+		// Two My Repertory rubrics on a clipboard; two more copied at once sort between them.
+		[Fact]
+		public void MyRepertoryRubricsOnAClipboardStayOnItWhenMoreRubricsAreCopiedBetweenThem()
+		{
+			List<CBNums> onClip = new List<CBNums>(ModDeclare.anRubrictoClip);
+			using Clips kept = new Clips();
+			try
+			{
+				Click("Anxiety; evening");
+				Click("Restlessness", NSEventModifierMask.ControlKeyMask);
+				StandIn.AlertAnswers.Enqueue(Yes);
+				Menu(13);
+				// My Repertory has no row in the sample book tree; it is shown as its row would show it.
+				w.LoadData(38);
+				foreach (Rubric r in w.lRubric)
+					r.bHighlight = r.sRubric.Length > 0;
+				w.tb.Subviews.OfType<NSButton>().First(b => b.Title == "Take to CB").PerformClick(null);
+				w.LoadOVData(w.vwBookView);
+				Click("Anxiety");
+				Click("Cheerfulness", NSEventModifierMask.ControlKeyMask);
+				StandIn.AlertAnswers.Enqueue(Yes);
+				Menu(13);
+				Rubric[] a = MyRepertory();
+				Assert.Equal(5, a.Length);
+				Assert.Equal(new[] { a[2].sRubric, a[4].sRubric }, ModDeclare.anRubrictoClip.Skip(onClip.Count).Select(c => a.FirstOrDefault(r => r.lOrdRef == c.lOrdRef)?.sRubric));
+				Assert.StartsWith("MIND Anxiety; evening", a[2].sRubric);
+				Assert.StartsWith("MIND Restlessness", a[4].sRubric);
+			}
+			finally
+			{
+				ModDeclare.anRubrictoClip.Clear();
+				ModDeclare.anRubrictoClip.AddRange(onClip);
+			}
+		}
+
 		[Fact]
 		public void OneHighlightedRubricOpensTheMyRepertoryWindowWhereGradesAndTextAreSet()
 		{
@@ -323,6 +359,60 @@ namespace GalroVex.Tests
 				f.Button7.PerformClick(null);
 			});
 			Assert.Equal(new[] { 1, 4 }, Shown("Anxiety; evening").oRem.Select(r => r.ICodeRem % 10000).OrderBy(n => n));
+		}
+
+		// An old Windows user chapter: a rubric added after "Anxiety; evening" (old UserSym layout)
+		// with two drugs in short records (UserSDL).
+		void OldUserChapter(long ordRef)
+		{
+			string user = ModDeclare.sDocPath + "USER/";
+			Directory.CreateDirectory(user);
+			using (BinaryWriter b = new BinaryWriter(File.Create(user + "UserSym01201.bin"), ModDeclare.fEncU))
+			{
+				b.Write((uint)ordRef);
+				b.Write("Anxiety; evening; in bed");
+				for (int i = 0; i < 16; i++)
+					b.Write(0);
+			}
+			using (BinaryWriter b = new BinaryWriter(File.Create(user + "UserSDL01201.bin")))
+				foreach (int rem in new[] { 20007, 10009 })
+				{
+					b.Write(ordRef);
+					b.Write(rem);
+					b.Write(1);
+				}
+		}
+
+		[Fact]
+		public void AnOldWindowsUserChapterIsConvertedWithItsRemediesOnceItsFilesCanBeKeptInUserWin()
+		{
+			string doc = ModDeclare.sDocPath, sym = doc + "USER/UserSym01201.bin", sdl = doc + "USER/UserSDL01201.bin";
+			try
+			{
+				OldUserChapter(Shown("Anxiety; evening").lOrdRef);
+				byte[] oldSym = File.ReadAllBytes(sym), oldSdl = File.ReadAllBytes(sdl);
+				// A file named UserWin stands where the folder for the old files would go.
+				File.WriteAllText(doc + "UserWin", "");
+				w.LoadOVData(w.vwBookView);
+				Assert.Equal(oldSym, File.ReadAllBytes(sym));
+				Assert.Equal(oldSdl, File.ReadAllBytes(sdl));
+
+				File.Delete(doc + "UserWin");
+				w.LoadOVData(w.vwBookView);
+				Assert.Equal(new[] { 20007, 10009 }, Shown("Anxiety; evening; in bed").oRem.Select(r => r.ICodeRem));
+				Assert.Equal(Row("Anxiety; evening") + 1, Row("Anxiety; evening; in bed"));
+				Assert.False(File.Exists(sdl));
+				Assert.Equal(oldSym, File.ReadAllBytes(doc + "UserWin/UserSym01201.bin"));
+				Assert.Equal(oldSdl, File.ReadAllBytes(doc + "UserWin/UserSDL01201.bin"));
+			}
+			finally
+			{
+				File.Delete(sdl);
+				if (File.Exists(doc + "UserWin"))
+					File.Delete(doc + "UserWin");
+				else if (Directory.Exists(doc + "UserWin"))
+					Directory.Delete(doc + "UserWin", true);
+			}
 		}
 
 		[Fact]
