@@ -246,6 +246,27 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
+		public void CommandCInAClipboardWindowCopiesEachHighlightedRubricOnItsOwnLineWithRemediesHidden()
+		{
+			FrmClipController c = Take(0, 4);
+			c.ShowWindow(w);
+			c.aRubric[0].bHighlight = c.aRubric[1].bHighlight = true;
+			bool hide = ModDeclare.bShowNoRem;
+			ModDeclare.bShowNoRem = true;
+			try
+			{
+				c.Window.cbdv.KeyDown(Key(8, NSEventModifierMask.CommandKeyMask));
+				string[] lines = NSPasteboard.GeneralPasteboard.GetStringForType("public.utf8-plain-text").Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries);
+				Assert.Equal(new[] { "Combined, Mind, Anxiety (4)", "Combined, Mind, Cheerfulness (2)" }, lines.Select(l => l.Trim()));
+			}
+			finally
+			{
+				ModDeclare.bShowNoRem = hide;
+				NSPasteboard.GeneralPasteboard.ClearContents();
+			}
+		}
+
+		[Fact]
 		public void TakeToClipboardFromAClipboardsMenuCopiesItsRubricsToAnother()
 		{
 			FrmClipController c = Take(0, 4);

@@ -182,6 +182,19 @@ namespace GalroVex.Tests
 		}
 
 		[Fact]
+		public void ControlClickAddsAChartRubricToTheHighlightedOnesAndAPlainClickKeepsOnlyItself()
+		{
+			using Scene s = new Scene("Anxiety", "Anxiety; evening", "Restlessness");
+			Menu(6).PerformActionForItem(0);
+			FrmRepChart f = s.Chart.Window;
+			f.vwRubrics.MouseUp(Click(RubricAt(f, 0)));
+			f.vwRubrics.MouseUp(Click(RubricAt(f, 2), NSEventModifierMask.ControlKeyMask));
+			Assert.Equal(new[] { true, false, true }, s.Chart.aRubric.Select(r => r.bHighlight));
+			f.vwRubrics.MouseUp(Click(RubricAt(f, 1)));
+			Assert.Equal(new[] { false, true, false }, s.Chart.aRubric.Select(r => r.bHighlight));
+		}
+
+		[Fact]
 		public void ACrossReferenceOfAChartRubricSubstitutesItInTheChartAndTheClipboard()
 		{
 			using Scene s = new Scene("Anxiety", "Restlessness");
@@ -301,6 +314,36 @@ namespace GalroVex.Tests
 			f.vwSettings.d3.PerformActionForItem(0);
 			Assert.Equal(7, s.Chart.aRx.Count);
 			Assert.Equal("None", f.vwSettings.mnu3.Title);
+		}
+
+		[Fact]
+		public void WithoutTheRemedyDatabaseTheKingdomFilterOpensEmptyAndFiltersNothing()
+		{
+			using Scene s = new Scene("Anxiety", "Anxiety; evening", "Restlessness");
+			Menu(6).PerformActionForItem(0);
+			FrmRepChart f = s.Chart.Window;
+			string db = ModDeclare.sLibPath + "dravirio.db", away = db + ".away";
+			File.Move(db, away);
+			try
+			{
+				nint rows = -1;
+				NSApplication.SharedApplication.BeginInvokeOnMainThread(() =>
+				{
+					// The window has looked for the database; the chart's totals read it again.
+					File.Move(away, db);
+					frmClass c = (frmClass)NSApplication.SharedApplication.KeyWindow;
+					rows = c.ov.RowCount;
+					c.ContentView.Subviews.OfType<NSButton>().Single(b => b.Title == "Filter").PerformClick(null);
+				});
+				f.vwSettings.d3.PerformActionForItem(1);
+				Assert.Equal(0, rows);
+				Assert.Equal("alph:2/5 cerv:2/4 echo:2/4 borf:1/2 delt:1/1 iota:1/1 kapp:1/1", Ranking(s.Chart.aRx));
+			}
+			finally
+			{
+				if (File.Exists(away))
+					File.Move(away, db, true);
+			}
 		}
 
 		[Fact]

@@ -373,7 +373,80 @@ namespace GalroVex.Tests
 			finally { Leave(w); }
 		}
 
+		[Fact]
+		public void ClearingTheSelectionInTheMateriaMedicaKingdomsListKeepsWhatWasChosen()
+		{
+			MainWindow w = Gate.Main;
+			string[] chosen = null;
+			int nKFR = ModDeclare.nMMKFR;
+			string sKFR = ModDeclare.sMMKFR;
+			Later(() =>
+			{
+				FrmSearch f = (FrmSearch)NSApplication.SharedApplication.KeyWindow;
+				f.btnKing.PerformClick(null);
+				NSOutlineView kings = All(f.vwMM).OfType<NSOutlineView>().First(v => v.DataSource == f.kngData);
+				kings.SelectRow(Array.IndexOf(Rows(kings), "Plants"), false);
+				kings.DeselectAll(null);
+				chosen = f.kngSelData.BookChaps.Select(b => b?.Name).ToArray();
+				f.Close();
+			});
+			try
+			{
+				Menu(w, 5).PerformActionForItem(1);
+				Assert.Equal(new[] { "Plants" }, chosen);
+			}
+			finally
+			{
+				ModDeclare.nMMKFR = nKFR;
+				ModDeclare.sMMKFR = sKFR;
+				Leave(w);
+			}
+		}
+
 		// Rules the repertory search rests on.
+
+		// The noise words of the program's Noisewords.dat, here one word, for the time of `a`.
+		static void WithNoise(string sWord, Action a)
+		{
+			string sFile = ModDeclare.sResPath + "Noisewords.dat";
+			File.WriteAllText(sFile, sWord + "\n");
+			try { a(); }
+			finally { File.Delete(sFile); }
+		}
+
+		[Fact]
+		public void ANoiseWordTypedInTheRepertorySearchIsNotSearchedFor()
+		{
+			MainWindow w = Gate.Main;
+			try
+			{
+				WithNoise("from", () => Rep("pain from"));
+				Assert.Equal(new[] { "Pain", "Pain; morning", "Pain; morning; on waking", "Pain; from cold air" }, Rubrics(w));
+			}
+			finally { Leave(w); }
+		}
+
+		[Fact]
+		public void ANoiseWordTypedInTheQuickSearchIsNotSearchedFor()
+		{
+			MainWindow w = Gate.Main;
+			int nHits = -1;
+			Later(() =>
+			{
+				frmQSearch f = (frmQSearch)NSApplication.SharedApplication.KeyWindow;
+				QSEnterView t = f.tb.Subviews.OfType<QSEnterView>().First();
+				t.StringValue = "pain from";
+				t.KeyUp(Key(36, 0, NSEventType.KeyUp));
+				nHits = (int)f.tv.RowCount;
+				f.tb.Subviews.OfType<NSButton>().First(b => b.Tag == 2).PerformClick(null);
+			});
+			try
+			{
+				WithNoise("from", () => Menu(w, 2).PerformActionForItem(8));
+				Assert.Equal(4, nHits);
+			}
+			finally { Leave(w); }
+		}
 
 		[Fact]
 		public void AWordNoRubricHoldsIsReportedAndTheSearchWindowStaysOpen()
@@ -431,6 +504,36 @@ namespace GalroVex.Tests
 			finally
 			{
 				ModDeclare.sSearchExcWords = "";
+				Leave(w);
+			}
+		}
+
+		[Fact]
+		public void AUserRubricHoldingOnlyTheFirstOfTwoSearchWordsIsNotListed()
+		{
+			MainWindow w = Gate.Main;
+			string sUser = ModDeclare.sDocPath + "USER/UserSym01201.bin";
+			try
+			{
+				// Edit > Add User Rubric after Anxiety, confirmed, saved as "Anxiety; at noon".
+				w.rdv.Display();
+				RubricRect c = w.rdv.lc.First(x => w.lRubric[x.NRubric].sRubric == "Anxiety");
+				w.rdv.MouseUp(NSEvent.MouseEvent(NSEventType.LeftMouseUp, w.rdv.ConvertPointToView(new CGPoint(c.RLocation.X + 2, c.RLocation.Y + c.RLocation.Height / 2), null), 0, 0, w.WindowNumber, null, 0, 1, 1));
+				StandIn.AlertAnswers.Enqueue((nint)(long)NSAlertButtonReturn.First);
+				Later(() =>
+				{
+					FrmUserRubric f = (FrmUserRubric)NSApplication.SharedApplication.KeyWindow;
+					f.TextBox1.StringValue = "Anxiety; at noon";
+					f.btnSaveRubric.PerformClick(null);
+				});
+				Menu(w, 2).PerformActionForItem(17);
+				// Stemming takes "anx" as "anx" and "anxiety": the new rubric holds both, and not "evening".
+				Rep("anx evening");
+				Assert.Equal(new[] { "Anxiety; evening", "Anxiety; evening; in bed" }, Rubrics(w));
+			}
+			finally
+			{
+				File.Delete(sUser);
 				Leave(w);
 			}
 		}
