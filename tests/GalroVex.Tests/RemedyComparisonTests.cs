@@ -66,6 +66,9 @@ namespace GalroVex.Tests
 		static string Table(FrmRxComp c) => string.Join(" ", c.vwRemedies.Subviews.Cast<RCXRemVertView>().Select(v => v.rRem.SRem)) + " | " +
 			string.Join(" | ", c.l_aRSSymp.Select((r, j) => r.sRubric + ": " + string.Join(" ", Enumerable.Range(0, c.aRx.Count).Select(k => c.l_aRSRem[k, j] == null ? "-" : (c.l_aRSRem[k, j].ICodeRem / 10000).ToString()))));
 
+		// The hit boxes of the rubrics the comparison's rubric list drew last.
+		static System.Collections.Generic.List<RubricRect> Rects(FrmRxComp c) => (System.Collections.Generic.List<RubricRect>)typeof(RxCompRubricView).GetField("l", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(c.vwRubrics);
+
 		[Fact]
 		public void ComparesTwoRemediesOverAChapter()
 		{
@@ -89,7 +92,7 @@ namespace GalroVex.Tests
 			p.Pick(0, "Sleep");
 			FrmRxComp c = p.Compare();
 			c.Display();
-			RubricRect r = ((System.Collections.Generic.List<RubricRect>)typeof(RxCompRubricView).GetField("l", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(c.vwRubrics)).Single(x => c.l_aRSSymp[x.NRubric].sRubric == "Sleeplessness; after midnight");
+			RubricRect r = Rects(c).Single(x => c.l_aRSSymp[x.NRubric].sRubric == "Sleeplessness; after midnight");
 			NSImage shown = null;
 			StandIn.MenuAnswers.Enqueue("Multimedia");
 			NSApplication.SharedApplication.BeginInvokeOnMainThread(() => { FrmImage i = NSApplication.SharedApplication.Windows.OfType<FrmImage>().Last(w => w.IsVisible); shown = i.imgRemedy.Image; i.Close(); });
@@ -105,7 +108,7 @@ namespace GalroVex.Tests
 			p.Pick(0, "Mind", "Head");
 			FrmRxComp c = p.Compare();
 			c.Display();
-			var l = (System.Collections.Generic.List<RubricRect>)typeof(RxCompRubricView).GetField("l", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(c.vwRubrics);
+			var l = Rects(c);
 			void Click(int n, NSEventModifierMask m)
 			{
 				CoreGraphics.CGRect r = l.First(x => x.NRubric == n).RLocation;

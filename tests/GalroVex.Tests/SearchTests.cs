@@ -203,6 +203,15 @@ namespace GalroVex.Tests
 			finally { Leave(w); }
 		}
 
+		// Types the text in the quick search window and presses Return; gives the number of hits.
+		static int QuickSearch(frmQSearch f, string sText)
+		{
+			QSEnterView t = f.tb.Subviews.OfType<QSEnterView>().First();
+			t.StringValue = sText;
+			t.KeyUp(Key(36, 0, NSEventType.KeyUp));
+			return (int)f.tv.RowCount;
+		}
+
 		[Fact]
 		public void QuickSearchOpensTheRubricItFinds()
 		{
@@ -211,10 +220,7 @@ namespace GalroVex.Tests
 			Later(() =>
 			{
 				frmQSearch f = (frmQSearch)NSApplication.SharedApplication.KeyWindow;
-				QSEnterView t = f.tb.Subviews.OfType<QSEnterView>().First();
-				t.StringValue = "anxiety bed";
-				t.KeyUp(Key(36, 0, NSEventType.KeyUp));
-				nHits = (int)f.tv.RowCount;
+				nHits = QuickSearch(f, "anxiety bed");
 				f.tv.SelectRow(0, false);
 				f.tb.Subviews.OfType<NSButton>().First(b => b.Tag == 1).PerformClick(null);
 			});
@@ -434,10 +440,7 @@ namespace GalroVex.Tests
 			Later(() =>
 			{
 				frmQSearch f = (frmQSearch)NSApplication.SharedApplication.KeyWindow;
-				QSEnterView t = f.tb.Subviews.OfType<QSEnterView>().First();
-				t.StringValue = "pain from";
-				t.KeyUp(Key(36, 0, NSEventType.KeyUp));
-				nHits = (int)f.tv.RowCount;
+				nHits = QuickSearch(f, "pain from");
 				f.tb.Subviews.OfType<NSButton>().First(b => b.Tag == 2).PerformClick(null);
 			});
 			try
