@@ -542,7 +542,7 @@ namespace GalroVex
                             case 1:
                                 for (i = 0; i < ModDeclare.mainWindowController.Window.lRubric.GetLength(0); i++)
                                 {
-                                    if (ModDeclare.mainWindowController.Window.lRubric[i].bHighlight)
+                                    if (ModDeclare.mainWindowController.Window.lRubric[i] != null && ModDeclare.mainWindowController.Window.lRubric[i].bHighlight)
                                     {
                                         SaveMyRepRubric(ModDeclare.mainWindowController.Window.lRubric[i], ref iSymptom, ref iRemedy);
                                     }

@@ -1503,7 +1503,7 @@ namespace GalroVex
                                 }
                                 else if (s0.ToString().EndsWith(","))
                                 {
-                                    s0.Replace(",", ": ", s0.ToString().LastIndexOf(", "), 2);
+                                    s0.Replace(",", ": ", s0.ToString().LastIndexOf(","), 1);
                                 }
                                 else
                                 {
@@ -1561,7 +1561,7 @@ namespace GalroVex
                             }
                             else if (v.ToString().EndsWith(","))
                             {
-                                v.Replace(",", ": ", v.ToString().LastIndexOf(", "), 2);
+                                v.Replace(",", ": ", v.ToString().LastIndexOf(","), 1);
                             }
                             else
                                 v.Append(": ");

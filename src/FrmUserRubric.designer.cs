@@ -891,7 +891,7 @@ namespace GalroVex
 				for (i = 0; i < lrub.Count; i++)
 				{
 					arub = lrub[i];
-					if (arub.lOrdRef != aRub.lOrdRef)
+					if (arub.lOrdRef != aRub.lOrdRef || arub.lOrdRefAdd != aRub.lOrdRefAdd)
 					{
 						j = j + 1;
 						arrRub[j] = arub;

@@ -576,7 +576,7 @@ namespace GalroVex
                             }
                             else if (localMsg.ToString().EndsWith(","))
                             {
-                                localMsg.Replace(",", ": ", localMsg.ToString().LastIndexOf(", "), 2);
+                                localMsg.Replace(",", ": ", localMsg.ToString().LastIndexOf(","), 1);
                             }
                             else
                             {

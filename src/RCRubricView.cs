@@ -874,7 +874,7 @@ namespace GalroVex
                         }
                         else if (sb.ToString().EndsWith(","))
                         {
-                            _ = sb.Replace(",", ": ", sb.ToString().LastIndexOf(", "), 2);
+                            _ = sb.Replace(",", ": ", sb.ToString().LastIndexOf(","), 1);
                         }
                         else
                         {

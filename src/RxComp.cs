@@ -254,7 +254,7 @@ namespace GalroVex
                     if (sb.ToString().EndsWith(", "))
                         sb.Replace(", ", ": ", sb.ToString().LastIndexOf(", "), 2);
                     else if (sb.ToString().EndsWith(","))
-                        sb.Replace(",", ": ", sb.ToString().LastIndexOf(", "), 2);
+                        sb.Replace(",", ": ", sb.ToString().LastIndexOf(","), 1);
                     else
                         sb.Append(": ");
                     temp = sb.ToString();

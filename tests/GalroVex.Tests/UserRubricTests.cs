@@ -419,6 +419,7 @@ namespace GalroVex.Tests
 		public void DiscardRubricDeletesAnInsertedRubric()
 		{
 			Insert("Anxiety; morning", "Anxiety; morning; waking");
+			Insert("Anxiety; morning; waking", "Anxiety; morning; rising");
 			Assert.NotNull(Shown("Anxiety; morning; waking"));
 
 			Click("Anxiety; morning; waking");
@@ -426,7 +427,9 @@ namespace GalroVex.Tests
 			Later(() => Key<FrmUserRubric>().Button12.PerformClick(null));
 			Menu(18);
 			Assert.Null(Shown("Anxiety; morning; waking"));
-			Assert.Equal(7, w.lRubric.Length);
+			// Another rubric added after the same one of the book stays.
+			Assert.Equal(Row("Anxiety; morning") + 1, Row("Anxiety; morning; rising"));
+			Assert.Equal(8, w.lRubric.Length);
 		}
 
 		[Fact]
